@@ -1,0 +1,68 @@
+using System;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Forwards pointer events as events 4 (down), 5 (drag) and 6 (up) with this ability's Type, which
+/// the wheel listens for.
+/// </summary>
+public class SFAbilityGui : MonoBehaviour, IPointerDownHandler, IDragHandler, IPointerUpHandler
+{
+	public SFAbilityTypes Type;
+	
+	public Image CircleFillImage;
+	public Image HandFillImage;
+	
+	public Image FocusImage;
+	
+	SFFocusableObject _focusableObject;
+	
+	void Awake()
+	{
+		_focusableObject = GetComponent<SFFocusableObject>();
+	}
+	
+	public void OnPointerDown (PointerEventData data)
+	{
+		_focusableObject.ForceFocus ();
+		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(4, data, Type);
+	}
+	
+	public void OnPointerUp(PointerEventData data)
+	{
+		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(6, data, Type);
+	}
+	
+	public void OnDrag(PointerEventData data)
+	{
+		_focusableObject.ForceFocus ();
+		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(5, data, Type);
+	}
+
+	public void UpdateInfo(Color color, int currentLevel, int maxLevel)
+	{
+		CircleFillImage.color = color;
+		HandFillImage.color = color;
+		// Color channels range 0 to 1, so an alpha of 80 is beyond that range.
+		FocusImage.color = new Color(color.r, color.g, color.b, 80f);
+		
+		// Fill is (level + 1) / levels, e.g. level 1 of 4 gives 0.5; a maxLevel of 0 divides by
+		// zero.
+		CircleFillImage.fillAmount = (float)(currentLevel + 1) / (float)(maxLevel);
+	}
+	
+	public void UpdateLevel(int currentLevel, int maxLevel)
+	{
+		float a = CircleFillImage.fillAmount;
+		float b = (float)(currentLevel + 1) / (float)(maxLevel);
+		
+		// Animates the fill from its current value to the new one over 0.3 seconds instead of
+		// jumping.
+		SFTimerManager.GetInstance().AddAnimator(a, b, 0.3f, (float amount) =>
+		{
+			CircleFillImage.fillAmount = amount;
+		}, false, 0, "default", false, null);
+	}
+}

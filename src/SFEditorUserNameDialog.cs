@@ -1,0 +1,113 @@
+using LocalizationEditor;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+/// <summary>
+/// Registers an online user name; every path ends with OnNameChangedAction reporting success or
+/// failure.
+/// </summary>
+public class SFEditorUserNameDialog : MonoBehaviour
+{
+    public Canvas UiCanvas;
+    public InputField UserNameField;
+    public UnityAction<bool> OnNameChangedAction;
+
+    private void Start()
+    {
+    }
+
+    public void Show()
+    {
+        // A stored name only pre-fills the field; an empty one leaves whatever text was already
+        // there.
+        string usernname = PlayerPrefs.GetString("UserName", string.Empty);
+        if (!string.IsNullOrEmpty(usernname))
+        {
+            UserNameField.text = usernname;
+        }
+        UiCanvas.gameObject.SetActive(true);
+    }
+
+    public void OnOkButtonClicked(bool ok)
+    {
+        // Hidden first, so cancel, validation failure and the server reply all happen with the
+        // dialog closed.
+        UiCanvas.gameObject.SetActive(false);
+        if (!ok)
+        {
+            if (OnNameChangedAction != null)
+            {
+                OnNameChangedAction(false);
+            }
+            return;
+        }
+
+        if (!ValidateUserName(UserNameField.text))
+        {
+            SFEditorMessageBox MessageBox = FindObjectOfType<SFEditorMessageBox>();
+            if (MessageBox != null)
+            {
+                MessageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_usernameshort));
+            }
+            if (OnNameChangedAction != null)
+            {
+                OnNameChangedAction(false);
+            }
+            return;
+        }
+        JSONObject data = new JSONObject();
+        data.AddField("UserName", UserNameField.text);
+        // The reply arrives later, so the field's text is read again inside the callback rather
+        // than captured here.
+        SFCyvaFenServer.GetInstance().SendRequest("goolevelupdateusername", data, (bool result, JSONObject obj, byte[] d) =>
+        {
+            SFEditorMessageBox MessageBox1 = FindObjectOfType<SFEditorMessageBox>();
+            if (!result)
+            {
+                // Unlike the validation path, this assumes a message box exists in the scene.
+                MessageBox1.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
+                if (OnNameChangedAction != null)
+                {
+                    OnNameChangedAction(false);
+                }
+            }
+            else
+            {
+                bool success = false;
+                obj.GetField(ref success, "success");
+                if (!success)
+                {
+                    MessageBox1.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_nametaken));
+                    if (OnNameChangedAction != null)
+                    {
+                        OnNameChangedAction(false);
+                    }
+                }
+                else
+                {
+                    // The name is saved locally only after the server reports success.
+                    PlayerPrefs.SetString("UserName", UserNameField.text);
+                    // Success is reported only once the player dismisses the confirmation message.
+                    MessageBox1.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_usernameupdated), (b) =>
+                    {
+                        if (OnNameChangedAction != null)
+                        {
+                            OnNameChangedAction(true);
+                        }
+                    });
+                }
+            }
+        });
+    }
+
+    public bool ValidateUserName(string userName)
+    {
+        // Names shorter than 4 characters are rejected; a null name would throw here.
+        if (userName.Length < 4)
+        {
+            return false;
+        }
+        return true;
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members; adding it to an object gives it no behaviour.
+/// </summary>
+public class SFMobileMaterialsShaderReplacer : MonoBehaviour {
+}

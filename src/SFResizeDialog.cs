@@ -1,0 +1,61 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Scales the editor UI by changing the canvas scalers' reference height and persists the factor
+/// between sessions.
+/// </summary>
+public class SFResizeDialog : MonoBehaviour
+{
+    public Canvas UiCanvas;
+    public CanvasScaler[] CanvasScalers;
+    public Text SizeText;
+
+    
+
+    float Percent = 1f;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        Percent = PlayerPrefs.GetFloat("EditorScale", 1f);
+        ApplyScale();
+    }
+   
+    /// <summary>
+    /// Steps by 5 percent with no lower limit, so repeated decreases can reach zero or go negative.
+    /// </summary>
+    public void OnChangeSize(bool increase)
+    {
+        if (increase)
+        {
+            Percent += 0.05f;
+        }
+        else
+        {
+            Percent -= 0.05f;
+        }
+
+        ApplyScale();
+
+        PlayerPrefs.SetFloat("EditorScale", Percent);
+    }
+
+    void ApplyScale()
+    {
+        foreach (var c in CanvasScalers)
+            c.referenceResolution = new Vector2(c.referenceResolution.x, 600f / Percent);
+
+        SizeText.text = string.Empty + Mathf.Round(Percent * 100) + "%";
+    }
+
+    public void OnOkButtonClicked()
+    {
+        UiCanvas.gameObject.SetActive(false);
+    }
+
+    public void OnUIScaleButtonClicked()
+    {
+        UiCanvas.gameObject.SetActive(true);
+    }
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+
+/// <summary>
+/// Shakes this object around the position it had when DoShake was called.
+/// </summary>
+public class SFShaker : MonoBehaviour
+{
+    private Vector3 _startPosition;
+
+    public float Duration = 1.0f;
+
+    public Vector3 Amount = new Vector3(0.5f, 0.5f, 0.0f);
+
+    /// <summary>
+    /// Far in the past so no shake runs before DoShake is called.
+    /// </summary>
+    private float _startTime = -1000.0f;
+
+    void Start()
+    {
+
+    }
+
+    public void DoShake()
+    {
+        _startTime = Time.time;
+        _startPosition = transform.position;
+    }
+
+    public void Update()
+    {
+        if( Time.time - _startTime < Duration )
+        {
+            // One random factor scales all axes, so the offset always lies on the line through
+            // Amount.
+            transform.position = _startPosition + Random.Range(-1.0f, 1.0f) * Amount;
+        }
+    }
+}
