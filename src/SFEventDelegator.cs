@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Sends the game's events, keyed by SFEventTypes (or its int value), to listeners of the
+/// SFCallback delegate types. Listeners are dropped when a scene unloads unless their event was
+/// marked permanent. Removing an absent listener or broadcasting to none does nothing.
+/// </summary>
+public static class SFEventDelegator
+{
+    private static readonly Dictionary<int, Delegate> _listeners = new Dictionary<int, Delegate>();
+    private static readonly HashSet<int> _permanent = new HashSet<int>();
+
+    static SFEventDelegator()
+    {
+        SceneManager.sceneUnloaded += scene => Cleanup();
+    }
+
+    private static void Cleanup()
+    {
+        foreach (var id in new List<int>(_listeners.Keys))
+        {
+            if (!_permanent.Contains(id))
+            {
+                _listeners.Remove(id);
+            }
+        }
+    }
+
+    public static void MarkAsPermanent(int id)
+    {
+        _permanent.Add(id);
+    }
+
+    public static void MarkAsPermanent(SFEventTypes id) { MarkAsPermanent((int)id); }
+
+    private static void Add(int id, Delegate listener)
+    {
+        Delegate current;
+        _listeners.TryGetValue(id, out current);
+        _listeners[id] = Delegate.Combine(current, listener);
+    }
+
+    private static void Remove(int id, Delegate listener)
+    {
+        Delegate current;
+        if (!_listeners.TryGetValue(id, out current))
+        {
+            return;
+        }
+        current = Delegate.Remove(current, listener);
+        if (current == null)
+        {
+            _listeners.Remove(id);
+        }
+        else
+        {
+            _listeners[id] = current;
+        }
+    }
+
+    private static T Get<T>(int id) where T : class
+    {
+        Delegate current;
+        _listeners.TryGetValue(id, out current);
+        return current as T;
+    }
+
+    public static void AddListener(int id, SFCallback.SFCallbackHandler listener) { Add(id, listener); }
+    public static void AddListener<T>(int id, SFCallback.SFCallbackHandler<T> listener) { Add(id, listener); }
+    public static void AddListener<T, U>(int id, SFCallback.SFCallbackHandler<T, U> listener) { Add(id, listener); }
+    public static void AddListener<T, U, V>(int id, SFCallback.SFCallbackHandler<T, U, V> listener) { Add(id, listener); }
+    public static void AddListener<T, U, V, X>(int id, SFCallback.SFCallbackHandler<T, U, V, X> listener) { Add(id, listener); }
+
+    public static void AddListener(SFEventTypes id, SFCallback.SFCallbackHandler listener) { Add((int)id, listener); }
+    public static void AddListener<T>(SFEventTypes id, SFCallback.SFCallbackHandler<T> listener) { Add((int)id, listener); }
+    public static void AddListener<T, U>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U> listener) { Add((int)id, listener); }
+    public static void AddListener<T, U, V>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U, V> listener) { Add((int)id, listener); }
+    public static void AddListener<T, U, V, X>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U, V, X> listener) { Add((int)id, listener); }
+
+    public static void RemoveListener(int id, SFCallback.SFCallbackHandler listener) { Remove(id, listener); }
+    public static void RemoveListener<T>(int id, SFCallback.SFCallbackHandler<T> listener) { Remove(id, listener); }
+    public static void RemoveListener<T, U>(int id, SFCallback.SFCallbackHandler<T, U> listener) { Remove(id, listener); }
+    public static void RemoveListener<T, U, V>(int id, SFCallback.SFCallbackHandler<T, U, V> listener) { Remove(id, listener); }
+    public static void RemoveListener<T, U, V, X>(int id, SFCallback.SFCallbackHandler<T, U, V, X> listener) { Remove(id, listener); }
+
+    public static void RemoveListener(SFEventTypes id, SFCallback.SFCallbackHandler listener) { Remove((int)id, listener); }
+    public static void RemoveListener<T>(SFEventTypes id, SFCallback.SFCallbackHandler<T> listener) { Remove((int)id, listener); }
+    public static void RemoveListener<T, U>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U> listener) { Remove((int)id, listener); }
+    public static void RemoveListener<T, U, V>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U, V> listener) { Remove((int)id, listener); }
+    public static void RemoveListener<T, U, V, X>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U, V, X> listener) { Remove((int)id, listener); }
+
+    public static void Broadcast(int id)
+    {
+        var listener = Get<SFCallback.SFCallbackHandler>(id);
+        if (listener != null) listener();
+    }
+
+    public static void Broadcast<T>(int id, T arg1)
+    {
+        var listener = Get<SFCallback.SFCallbackHandler<T>>(id);
+        if (listener != null) listener(arg1);
+    }
+
+    public static void Broadcast<T, U>(int id, T arg1, U arg2)
+    {
+        var listener = Get<SFCallback.SFCallbackHandler<T, U>>(id);
+        if (listener != null) listener(arg1, arg2);
+    }
+
+    public static void Broadcast<T, U, V>(int id, T arg1, U arg2, V arg3)
+    {
+        var listener = Get<SFCallback.SFCallbackHandler<T, U, V>>(id);
+        if (listener != null) listener(arg1, arg2, arg3);
+    }
+
+    public static void Broadcast<T, U, V, X>(int id, T arg1, U arg2, V arg3, X arg4)
+    {
+        var listener = Get<SFCallback.SFCallbackHandler<T, U, V, X>>(id);
+        if (listener != null) listener(arg1, arg2, arg3, arg4);
+    }
+
+    public static void Broadcast(SFEventTypes id) { Broadcast((int)id); }
+    public static void Broadcast<T>(SFEventTypes id, T arg1) { Broadcast((int)id, arg1); }
+    public static void Broadcast<T, U>(SFEventTypes id, T arg1, U arg2) { Broadcast((int)id, arg1, arg2); }
+    public static void Broadcast<T, U, V>(SFEventTypes id, T arg1, U arg2, V arg3) { Broadcast((int)id, arg1, arg2, arg3); }
+    public static void Broadcast<T, U, V, X>(SFEventTypes id, T arg1, U arg2, V arg3, X arg4) { Broadcast((int)id, arg1, arg2, arg3, arg4); }
+}

@@ -1,0 +1,87 @@
+// Stand-in for UnityEngine.Application, SceneManagement and LogType: scene loading through Engine, the log hook and the host's data folder.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        private static string _persistentDataPath = Path.Combine(Path.GetTempPath(), "engine-data");
+
+        public static event LogCallback logMessageReceived;
+
+        /// <summary>The folder for the game's saved data; the host sets it.</summary>
+        public static string persistentDataPath
+        {
+            get { return _persistentDataPath; }
+            set
+            {
+                _persistentDataPath = value;
+                Directory.CreateDirectory(value);
+                PlayerPrefs.Reload();
+            }
+        }
+
+        public static string version { get; set; } = "1.0";
+        public static bool isEditor { get { return false; } }
+        public static bool isMobilePlatform { get { return false; } }
+        public static bool isWebPlayer { get { return false; } }
+
+        public static int loadedLevel { get { return Engine.LoadedLevel; } }
+        public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
+
+        public static void LoadLevel(int index) { Engine.RequestLoad(index, false, false); }
+        public static void LoadLevel(string name) { LoadLevel(Engine.SceneIndex(name)); }
+        public static AsyncOperation LoadLevelAsync(int index) { return Engine.RequestLoad(index, false, true); }
+        public static AsyncOperation LoadLevelAsync(string name) { return LoadLevelAsync(Engine.SceneIndex(name)); }
+        public static AsyncOperation LoadLevelAdditiveAsync(int index) { return Engine.RequestLoad(index, true, true); }
+        public static AsyncOperation LoadLevelAdditiveAsync(string name) { return LoadLevelAdditiveAsync(Engine.SceneIndex(name)); }
+
+        public static void ExternalCall(string functionName, params object[] args) { }
+
+        public static void Quit()
+        {
+            Engine.ForEachBehaviour(b => Engine.CallMessage(b, "OnApplicationQuit"));
+        }
+
+        internal static void RaiseLog(string condition, string stackTrace, LogType type)
+        {
+            logMessageReceived?.Invoke(condition, stackTrace, type);
+        }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene
+    {
+        public Scene(string name, int buildIndex)
+        {
+            this.name = name;
+            this.buildIndex = buildIndex;
+        }
+
+        public string name { get; }
+        public int buildIndex { get; }
+    }
+
+    public static class SceneManager
+    {
+        public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static event Events.UnityAction<Scene> sceneUnloaded;
+
+        public static Scene GetActiveScene() { return new Scene(Engine.LoadedLevelName, Engine.LoadedLevel); }
+
+        public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
+        public static void LoadScene(int sceneBuildIndex) { Application.LoadLevel(sceneBuildIndex); }
+
+        internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) { sceneLoaded?.Invoke(scene, mode); }
+        internal static void RaiseUnloaded(Scene scene) { sceneUnloaded?.Invoke(scene); }
+    }
+}
