@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: the host presses keys, sets axes, mouse buttons and touches through the setters here; GetKeyDown is true only in the frame the key went down.
+// Stand-in for UnityEngine.Input and the IMGUI Event: the host presses keys, sets axes, mouse buttons and touches through the setters here; GetKeyDown is true only in the frame the key went down.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -80,5 +80,15 @@ namespace UnityEngine
         Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
         JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5,
         JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9, JoystickButton10, JoystickButton11
+    }
+
+    public enum EventType { KeyDown = 4 }
+
+    /// <summary>The IMGUI event of the current OnGUI call; the engine sets it for each key that goes down.</summary>
+    public class Event
+    {
+        public static Event current { get; set; }
+        public EventType type { get; set; }
+        public KeyCode keyCode { get; set; }
     }
 }

@@ -150,7 +150,7 @@ namespace UnityEngine
                     return newList;
             }
             var type = value.GetType();
-            if (depth < 3 && type.IsClass && type.IsSerializable && !(value is string) && !(value is Delegate) && type.Namespace != "System")
+            if (depth < 3 && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !(value is string) && !(value is Delegate) && type.Namespace != "System")
             {
                 var copy = _memberwiseClone.Invoke(value, null);
                 RemapFields(copy, map, depth + 1);
