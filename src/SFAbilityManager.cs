@@ -95,11 +95,11 @@ public class SFAbilityManager : SFSingleton<SFAbilityManager>
 
         // The upgrade and reset events are marked permanent, presumably so these listeners outlive
         // scene changes.
-        SFEventDelegator.MarkAsPermanent(SFEventType.AbilityUpgradeRequest);
-        SFEventDelegator.MarkAsPermanent(SFEventType.AbilityResetRequest);
+        SFEventDelegator.MarkAsPermanent(SFEventTypes.AbilityUpgradeRequest);
+        SFEventDelegator.MarkAsPermanent(SFEventTypes.AbilityResetRequest);
 
-        SFEventDelegator.AddListener<SFAbilityTypes>(SFEventType.AbilityUpgradeRequest, OnAbilityUpgradeRequest);
-        SFEventDelegator.AddListener<SFAbilityTypes>(SFEventType.AbilityResetRequest, OnAbilityResetRequest);
+        SFEventDelegator.AddListener<SFAbilityTypes>(SFEventTypes.AbilityUpgradeRequest, OnAbilityUpgradeRequest);
+        SFEventDelegator.AddListener<SFAbilityTypes>(SFEventTypes.AbilityResetRequest, OnAbilityResetRequest);
 
         _initiliazed = true;
         _enabled = true;
@@ -142,7 +142,7 @@ public class SFAbilityManager : SFSingleton<SFAbilityManager>
         if (!ability.IsLocked())
         {
             SFDebug.LogError("Ability : " + ability.GetType() + " already unlocked.");
-            SFEventDelegator.Broadcast(SFEventType.AbilityUpgradeFailed, ability);
+            SFEventDelegator.Broadcast(SFEventTypes.AbilityUpdateFailed, ability);
             return false;
         }
 
@@ -151,7 +151,7 @@ public class SFAbilityManager : SFSingleton<SFAbilityManager>
 
         if (!HasEnoughCrystals(requiredCrystals))
         {
-            SFEventDelegator.Broadcast(SFEventType.AbilityUpgradeFailed, ability);
+            SFEventDelegator.Broadcast(SFEventTypes.AbilityUpdateFailed, ability);
             return false;
         }
 
@@ -162,7 +162,7 @@ public class SFAbilityManager : SFSingleton<SFAbilityManager>
         SFTutorial.ShowTutorial("TutorialLevelUpCongrats",
             ok => { SFTutorial.ShowTutorial("TutorialRemoveCrystal", null, 0.5f, false); }, 1f, false);
 
-        SFEventDelegator.Broadcast(SFEventType.AbilityUpgradeSucceeded, ability);
+        SFEventDelegator.Broadcast(SFEventTypes.AbilityUpdated, ability);
 
         SaveAbility(ability);
         return true;
@@ -185,7 +185,7 @@ public class SFAbilityManager : SFSingleton<SFAbilityManager>
         if (ability.IsLocked())
         {
             SFDebug.LogError("Ability : " + ability.GetType() + " is locked.");
-            SFEventDelegator.Broadcast(SFEventType.AbilityUpgradeFailed, ability);
+            SFEventDelegator.Broadcast(SFEventTypes.AbilityUpdateFailed, ability);
             return false;
         }
 
@@ -195,13 +195,13 @@ public class SFAbilityManager : SFSingleton<SFAbilityManager>
 
         if (!HasEnoughCrystals(requiredCrystals))
         {
-            SFEventDelegator.Broadcast(SFEventType.AbilityUpgradeFailed, ability);
+            SFEventDelegator.Broadcast(SFEventTypes.AbilityUpdateFailed, ability);
             return false;
         }
 
         var leveledUp = ability.LevelUp();
 
-        SFEventDelegator.Broadcast(leveledUp ? SFEventType.AbilityUpgradeSucceeded : SFEventType.AbilityUpgradeFailed, ability);
+        SFEventDelegator.Broadcast(leveledUp ? SFEventTypes.AbilityUpdated : SFEventTypes.AbilityUpdateFailed, ability);
 
         if (leveledUp)
         {
@@ -330,7 +330,7 @@ public class SFAbilityManager : SFSingleton<SFAbilityManager>
 
         SFTutorial.ShowTutorial("TutorialHowToEarnCrystals", null, 1f, false);
 
-        SFEventDelegator.Broadcast(SFEventType.AbilitiesReset);
+        SFEventDelegator.Broadcast(SFEventTypes.AbilityReseted);
 
         SaveAbility(ability);
     }

@@ -45,7 +45,7 @@ public class SFBossBase : MonoBehaviour
                                                foreach (SFPlaySound p in s)
                                                    p.StopSound();
 
-                                               SFEventDelegator.Broadcast(SFEventName.BossBattleEnd);
+                                               SFEventDelegator.Broadcast(SFEventTypes.BossDisabled);
 
                                                SFGooGlobals.LevelCompleted = true;
                                                Application.LoadLevel(CutSceneToPlay);

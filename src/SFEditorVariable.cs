@@ -5,7 +5,7 @@ public enum SFEditorVariableType {
     Float,
     Int,
     Bool,
-    Reference,
+    Reference, Color, Rectangle,
 }
 
 /// <summary>

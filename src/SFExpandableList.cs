@@ -23,7 +23,7 @@ public class SFExpandableList : MonoBehaviour
 	public AudioClip ExpandSound;
 	AudioSource _audioSource;
 
-	SFAudioMixer _audioMixer;
+	SFAudioSystemManagerInitiliazer _audioMixer;
 
 	/// <summary>
 	/// Disables Text and Image components of children entirely above or below the viewport;
@@ -70,7 +70,7 @@ public class SFExpandableList : MonoBehaviour
 	void Start()
 	{
 		_scrollRect = GetComponent<ScrollRect>();
-		_audioMixer = FindObjectOfType<SFAudioMixer>();
+		_audioMixer = FindObjectOfType<SFAudioSystemManagerInitiliazer>();
 
 		AddEventHandler(EventTriggerType.PointerUp, OnPointerUp);
 
@@ -82,7 +82,7 @@ public class SFExpandableList : MonoBehaviour
 			{
 				// Takes the first group matching "Sound"; this throws if the mixer holds no such
 				// group.
-				var results = _audioMixer.audioMixer.FindMatchingGroups("Sound");
+				var results = _audioMixer.MasterAudioMixer.FindMatchingGroups("Sound");
 				_audioSource.outputAudioMixerGroup = results[0];
 			}
 			_audioSource.playOnAwake = false;

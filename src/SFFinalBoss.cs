@@ -43,7 +43,7 @@ public class SFFinalBoss : SFBossBase {
 		collisionNotifier.CollisionEnterHandler = CollisionEnter2D;
 		// Damage is read back from the enemy component, so both start from the same hp.
 		scr_enemy.boss_hp = hp;
-		SFEventDelegator.Broadcast(EventType.START_BOSS, (float)hp, Color.clear, Color.clear, -1f);
+		SFEventDelegator.Broadcast(SFEventTypes.BossEnabled, (float)hp, Color.clear, Color.clear, -1f);
 
 		BossAchievement = "Boss4";
 	}
@@ -119,7 +119,7 @@ public class SFFinalBoss : SFBossBase {
 			anim.SetTrigger("OnHit");
 			hit_time = Time.time;
 			hp = scr_enemy.boss_hp;
-			SFEventDelegator.Broadcast(EventType.BOSS_HIT, (float)hp);
+			SFEventDelegator.Broadcast(SFEventTypes.BossLifeUpdated, (float)hp);
 			if(hp <= 0)
 			{
 				OnDeath(2f);

@@ -51,7 +51,7 @@ public class SFGiftBox : MonoBehaviour, SFSpawingBox {
 			SFCollectible[] collectibles = itemGO.GetComponentsInChildren<SFCollectible>();
 			if (collectibles != null && collectibles.Length > 0)
 			{
-				SFEventDelegator.Broadcast(EventType.SETUP_COLLECTIBLE, collectibles);
+				SFEventDelegator.Broadcast(SFEventTypes.CollectiblesSpawned, collectibles);
 			}
 		}
 	}

@@ -459,8 +459,8 @@ public class SFGoo : MonoBehaviour
 
         if (!StaticGoo)
         {
-            SFEventDelegator.AddListener<SFCollectible[]>(SFEventType.CollectiblesSpawned, OnCollectiblesSpawned);
-            SFEventDelegator.AddListener<SFAbility>(SFEventType.AbilityUpdated, OnAbilityUpdated);
+            SFEventDelegator.AddListener<SFCollectible[]>(SFEventTypes.CollectiblesSpawned, OnCollectiblesSpawned);
+            SFEventDelegator.AddListener<SFAbility>(SFEventTypes.AbilityUpdated, OnAbilityUpdated);
         }
     }
 

@@ -133,7 +133,7 @@ public class SFGooLevelLoader : MonoBehaviour {
 
     void OnEnable()
     {
-        SFEventDelegator.Broadcast(SFGooEventType.LevelLoading);
+        SFEventDelegator.Broadcast(SFEventTypes.LoaderEnabled);
         PatchImage.gameObject.SetActive(true);
         // RandomPatches must not be empty, or indexing throws.
         PatchImage.sprite = RandomPatches[UnityEngine.Random.Range(0, RandomPatches.Length)];
@@ -142,7 +142,7 @@ public class SFGooLevelLoader : MonoBehaviour {
 
     void OnDisable()
     {
-        SFEventDelegator.Broadcast(SFGooEventType.LevelLoadingEnd);
+        SFEventDelegator.Broadcast(SFEventTypes.LoaderDisabled);
     }
 
     public void GooFinishedLoading()

@@ -296,7 +296,7 @@ public class SFHUD : MonoBehaviour
 			SFSingleton<SFMusicThemeManager>.Instance.LowerVolume();
 
 		// notify all interested parties that the game state has changed
-		SFEventDelegator.Broadcast<bool>(SFCallbackEvent.GamePausedStateChanged, !controllerAttached);
+		SFEventDelegator.Broadcast<bool>(SFEventTypes.OnGameStateChanged, !controllerAttached);
 	}
 
 	void Update ()
@@ -451,7 +451,7 @@ public class SFHUD : MonoBehaviour
 
 
 		SFSingleton<SFMusicThemeManager>.Instance.LowerVolume();
-		SFEventDelegator.Broadcast<bool>(SFCallbackEvent.GamePausedStateChanged, true);
+		SFEventDelegator.Broadcast<bool>(SFEventTypes.OnGameStateChanged, true);
 	}
 	
 	public void OnResumeButtonClicked()
@@ -505,7 +505,7 @@ public class SFHUD : MonoBehaviour
 		SFDebug.Log("OnResumeButtonclicked");
 
 		SFSingleton<SFMusicThemeManager>.Instance.RaiseVolume();
-		SFEventDelegator.Broadcast<bool>(SFCallbackEvent.GamePausedStateChanged, false);
+		SFEventDelegator.Broadcast<bool>(SFEventTypes.OnGameStateChanged, false);
 	}
 	
 	public void OnMainMenuClicked()
@@ -873,8 +873,8 @@ public class SFHUD : MonoBehaviour
 	{
 		SFDebug.Log("OnEnable");
 
-		SFEventDelegator.MarkAsPermanent(SFCallbackEvent.InputDeviceStateChanged);
-		SFEventDelegator.AddListener(SFCallbackEvent.InputDeviceStateChanged, SetOnScreenControlsState);
+		SFEventDelegator.MarkAsPermanent(SFEventTypes.GameControllerConnectionStateChanged);
+		SFEventDelegator.AddListener(SFEventTypes.GameControllerConnectionStateChanged, SetOnScreenControlsState);
 
 		// Without a health bar, the boss events are never subscribed. RemoveListener in OnDisable
 		// still runs for them.
@@ -884,21 +884,21 @@ public class SFHUD : MonoBehaviour
 		}
 		HealthBar.gameObject.SetActive(false);
 
-		SFEventDelegator.MarkAsPermanent(SFCallbackEvent.BossHealthBarEnabled);
-		SFEventDelegator.MarkAsPermanent(SFCallbackEvent.BossHealthBarUpdated);
-		SFEventDelegator.MarkAsPermanent(SFCallbackEvent.BossHealthBarDisabled);
+		SFEventDelegator.MarkAsPermanent(SFEventTypes.BossEnabled);
+		SFEventDelegator.MarkAsPermanent(SFEventTypes.BossLifeUpdated);
+		SFEventDelegator.MarkAsPermanent(SFEventTypes.BossDisabled);
 
-		SFEventDelegator.AddListener<float, Color, Color, float>(SFCallbackEvent.BossHealthBarEnabled, OnBossEnabled);
-		SFEventDelegator.AddListener<float>(SFCallbackEvent.BossHealthBarUpdated, OnBossHealthUpdated);
-		SFEventDelegator.AddListener(SFCallbackEvent.BossHealthBarDisabled, OnBossDisabled);
+		SFEventDelegator.AddListener<float, Color, Color, float>(SFEventTypes.BossEnabled, OnBossEnabled);
+		SFEventDelegator.AddListener<float>(SFEventTypes.BossLifeUpdated, OnBossHealthUpdated);
+		SFEventDelegator.AddListener(SFEventTypes.BossDisabled, OnBossDisabled);
 	}
 
 	void OnDisable()
 	{
-		SFEventDelegator.RemoveListener<float, Color, Color, float>(SFCallbackEvent.BossHealthBarEnabled, OnBossEnabled);
-		SFEventDelegator.RemoveListener<float>(SFCallbackEvent.BossHealthBarUpdated, OnBossHealthUpdated);
-		SFEventDelegator.RemoveListener(SFCallbackEvent.BossHealthBarDisabled, OnBossDisabled);
-		SFEventDelegator.RemoveListener(SFCallbackEvent.InputDeviceStateChanged, SetOnScreenControlsState);
+		SFEventDelegator.RemoveListener<float, Color, Color, float>(SFEventTypes.BossEnabled, OnBossEnabled);
+		SFEventDelegator.RemoveListener<float>(SFEventTypes.BossLifeUpdated, OnBossHealthUpdated);
+		SFEventDelegator.RemoveListener(SFEventTypes.BossDisabled, OnBossDisabled);
+		SFEventDelegator.RemoveListener(SFEventTypes.GameControllerConnectionStateChanged, SetOnScreenControlsState);
 	}
 
 	private void UpdateHealthBarActiveState(bool activate)

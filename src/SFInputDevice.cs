@@ -5,6 +5,7 @@ public enum SFNavigationOrientation : int
 {
     Horizontal = 0,
     Vertical = 1,
+    None = 2,
 }
 
 /// <summary>

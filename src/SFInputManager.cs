@@ -361,7 +361,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 		SFDebug.Log("Game controller connection state changed.");
         // Listeners are told on every device change, including a reconfiguration of the same
         // device.
-        SFEventDelegator.Broadcast(SFGameEvent.TYPE.InputDeviceChanged);
+        SFEventDelegator.Broadcast(SFEventTypes.GameControllerConnectionStateChanged);
     }
 
     /// <summary>
@@ -649,7 +649,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
 	#region Query Actions
 
-	public float ExecuteAction(SFControlGameAction actionType, bool navigationScreen, SFNavigationOrientation orientation = SFNavigationOrientation.None)
+	public float ExecuteAction(SFControlGameAction actionType, bool navigationScreen = true, SFNavigationOrientation orientation = SFNavigationOrientation.None)
 	{
         if (_initiliazed == false)
             return 0;

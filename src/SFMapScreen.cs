@@ -105,7 +105,7 @@ public class SFMapScreen : MonoBehaviour
         Time.timeScale = 1;
 
         SFDebug.Log("Start called setting listener for loaderdisabled");
-        SFEventDelegator.AddListener(SFEventDelegator.SFCallbackType.SFLoaderDisableEvent, OnLoaderDisabled);
+        SFEventDelegator.AddListener(SFEventTypes.LoaderDisabled, OnLoaderDisabled);
 
         BackButton.OnClickAction = OnMapBackButtonClicked;
 
@@ -254,12 +254,12 @@ public class SFMapScreen : MonoBehaviour
         OnGameControllerStateUpdated();
         // The listener is added here and removed in OnDisable, so every enable is balanced by
         // exactly one subscription.
-        SFEventDelegator.AddListener(SFEventDelegator.SFCallbackType.SFGameControllerStateEvent, OnGameControllerStateUpdated);
+        SFEventDelegator.AddListener(SFEventTypes.GameControllerConnectionStateChanged, OnGameControllerStateUpdated);
 	}
 
     private void OnDisable()
     {
-        SFEventDelegator.RemoveListener(SFEventDelegator.SFCallbackType.SFGameControllerStateEvent, OnGameControllerStateUpdated);
+        SFEventDelegator.RemoveListener(SFEventTypes.GameControllerConnectionStateChanged, OnGameControllerStateUpdated);
     }
 
     private void OnGameControllerStateUpdated()

@@ -62,12 +62,12 @@ public class SFOptionsMenu : MonoBehaviour
         // and not listening.
         OnGameControllerConnectionStateChanged();
         // Paired with RemoveListener in OnDisable, so a hidden menu receives no controller events.
-        SFEventDelegator.AddListener(SFEventType.GameControllerConnectionStateChanged, this.OnGameControllerConnectionStateChanged);
+        SFEventDelegator.AddListener(SFEventTypes.GameControllerConnectionStateChanged, this.OnGameControllerConnectionStateChanged);
     }
 
     void OnDisable()
     {
-        SFEventDelegator.RemoveListener(SFEventType.GameControllerConnectionStateChanged, this.OnGameControllerConnectionStateChanged);
+        SFEventDelegator.RemoveListener(SFEventTypes.GameControllerConnectionStateChanged, this.OnGameControllerConnectionStateChanged);
     }
     #endregion Unity Methods
     #region Private Methods

@@ -60,8 +60,8 @@ public class SFPlaySound : MonoBehaviour
 
     void OnEnable()
     {
-        SFEventDelegator.AddListener(SFEventType.BackGroundLoaderEnabled , OnLoaderEnabled );
-        SFEventDelegator.AddListener<bool>(SFEventType.GameStateChanged, OnGameStateChanged);
+        SFEventDelegator.AddListener(SFEventTypes.LoaderEnabled , OnLoaderEnabled );
+        SFEventDelegator.AddListener<bool>(SFEventTypes.OnGameStateChanged, OnGameStateChanged);
     }
 
     /// <summary>

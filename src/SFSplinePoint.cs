@@ -11,9 +11,9 @@ public class SFSplinePoint
 	public SFSplinePoint( Vector3 pos, Vector3 left, Vector3 right, bool isCorner )
     {
 		if( isCorner )
-			PointType = EPointType.EPointType_CORNER;
+			PointType = EPointType.Corner;
 		else
-			PointType = EPointType.EPointType_BEZIER;
+			PointType = EPointType.Free;
 
 		Pos = pos;
 		_leftPos = left;
@@ -55,7 +55,7 @@ public class SFSplinePoint
 	public bool IsSegmentSelected = false;
 	public bool IsPointSelected = false;
 
-	public EPointType PointType = EPointType.EPointType_BEZIER;
+	public EPointType PointType = EPointType.Free;
 
 	/// <summary>
 	/// Per-style arrays grow on set; reads past their end return defaults: scale 1, offset 0, U

@@ -113,12 +113,12 @@ public class SFStartScreen : MonoBehaviour {
 
 		// Checks the controller state once on enable in addition to listening for later changes.
 		OnGameControllerStateUpdated ();
-		SFEventDelegator.AddListener(SFEventID.onGameControllerStateUpdated, OnGameControllerStateUpdated);
+		SFEventDelegator.AddListener(SFEventTypes.GameControllerConnectionStateChanged, OnGameControllerStateUpdated);
 	}
 
 	void OnDisable() {
 		UnRegisterForLEEvents ();
-		SFEventDelegator.RemoveListener(SFEventID.onGameControllerStateUpdated, OnGameControllerStateUpdated);
+		SFEventDelegator.RemoveListener(SFEventTypes.GameControllerConnectionStateChanged, OnGameControllerStateUpdated);
 	}
 
 	/// <summary>

@@ -51,7 +51,7 @@ public class SFStatisticsManager : MonoBehaviour
 	/// Each action uses the current NumActions value as its index, for example with 3 stored the
 	/// new fields end in 3 and the count becomes 4.
 	/// </summary>
-	public void RecordAction(string action, string actionDataString1, int actionDataInt1, float actionDataFloat1)
+	public void RecordAction(string action, string actionDataString1, int actionDataInt1, float actionDataFloat1 = 0f)
 	{
 		int numStats = PlayerPrefs.GetInt("NumActions");
 		PlayerPrefs.SetString("ActionType" + numStats, action);

@@ -16,6 +16,7 @@ namespace UnityEngine
         public float maxDistance { get; set; } = 500f;
         public bool bypassEffects { get; set; }
         public bool playOnAwake { get; set; } = true;
+        public bool loop { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool isPlaying { get; private set; }
 
@@ -29,5 +30,20 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { }
+    public class AudioMixerGroup : Object
+    {
+        private AudioMixer _audioMixer;
+
+        /// <summary>The mixer holding this group; setting it (the host's part) adds the group to that mixer.</summary>
+        public AudioMixer audioMixer
+        {
+            get { return _audioMixer; }
+            set
+            {
+                _audioMixer?._groups.Remove(this);
+                _audioMixer = value;
+                _audioMixer?._groups.Add(this);
+            }
+        }
+    }
 }

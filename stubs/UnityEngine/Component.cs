@@ -9,13 +9,13 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
+        public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
         internal virtual Component CloneFor(GameObject owner)
         {
             var c = (Component)MemberwiseClone();
             c.gameObject = owner;
-            c.name = owner.name;
             return c;
         }
 

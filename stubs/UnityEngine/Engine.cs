@@ -43,6 +43,8 @@ namespace UnityEngine
             Input.Reset();
             Resources.Reset();
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
+            Soomla.Levelup.SoomlaLevelUp.Reset();
+            Soomla.Profile.SoomlaProfile.Reset();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
         }
 

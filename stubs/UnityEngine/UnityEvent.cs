@@ -10,45 +10,32 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
+    /// <summary>Instantiate gives a clone an empty event of the same type: listeners added at run time are not copied, as in Unity.</summary>
     [Serializable]
     public abstract class UnityEventBase
     {
-        internal abstract UnityEventBase Copy();
+        internal UnityEventBase Copy() { return (UnityEventBase)Activator.CreateInstance(GetType()); }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        private List<UnityAction> _listeners = new List<UnityAction>();
+        private readonly List<UnityAction> _listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { _listeners.Add(call); }
         public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
         public void RemoveAllListeners() { _listeners.Clear(); }
         public void Invoke() { foreach (var l in _listeners.ToArray()) l(); }
-
-        internal override UnityEventBase Copy()
-        {
-            var copy = (UnityEvent)MemberwiseClone();
-            copy._listeners = new List<UnityAction>(_listeners);
-            return copy;
-        }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
-        private List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+        private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
         public void RemoveAllListeners() { _listeners.Clear(); }
         public void Invoke(T0 arg0) { foreach (var l in _listeners.ToArray()) l(arg0); }
-
-        internal override UnityEventBase Copy()
-        {
-            var copy = (UnityEvent<T0>)MemberwiseClone();
-            copy._listeners = new List<UnityAction<T0>>(_listeners);
-            return copy;
-        }
     }
 }

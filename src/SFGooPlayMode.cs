@@ -1,0 +1,6 @@
+public enum SFGooPlayMode
+{
+    Normal,
+    Survival,
+    TimeTrial,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Which events register a navigation screen with the manager.
+/// </summary>
+public enum SFNavigationScreenActivationEvent
+{
+    OnEnabled,
+    OnGainFocus,
+    OnAllEvents,
+}

@@ -1,0 +1,6 @@
+public enum SFNavigationScreenDeactivationEvent
+{
+    OnDisabled,
+    OnLostFocus,
+    OnAllEvents,
+}

@@ -1,0 +1,8 @@
+public enum SFRunningPlatform
+{
+    Windows,
+    Mac,
+    Android,
+    AndroidTV,
+    iOS,
+}

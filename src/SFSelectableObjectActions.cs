@@ -1,0 +1,10 @@
+public enum SFSelectableObjectActions
+{
+    OnPointerEnter,
+    OnPointerExited,
+    Click,
+    OnIncreaseValue,
+    OnDecreaseValue,
+    OnGamepadConnected,
+    OnGamepadDisconnected,
+}
