@@ -2,28 +2,32 @@ using UnityEngine;
 
 /// <summary>
 /// Builds in code what each scene of the game holds (the scene files are not part of the
-/// scripts) and registers the scenes in build order.
+/// scripts) and registers the scenes in build order: the logo, the levels "1".."24" at build
+/// indices 1..24, then "main", "intro", "credits" and "editor".
 /// </summary>
 public static class Scenes
 {
     /// <summary>Length of the logo clip; its end calls SFLogo.OnAnimationFinished.</summary>
     public const float LogoClipLength = 2.5f;
 
+    public const int LevelCount = 24;
+
     public static void Register()
     {
         Engine.AddScene("logo", BuildLogo);
-        Engine.AddScene("main", BuildMain);
+        for (var level = 1; level <= LevelCount; level++)
+        {
+            var index = level;
+            Engine.AddScene(index.ToString(), () => LevelScene.Build(index));
+        }
+        Engine.AddScene("main", MainScene.Build);
+        Engine.AddScene("intro", CutScenes.BuildIntro);
+        Engine.AddScene("credits", CutScenes.BuildCredits);
+        Engine.AddScene("editor", EditorScene.Build);
     }
 
     public static void BuildLogo()
     {
         new GameObject("Logo").AddComponent<SFLogo>();
-    }
-
-    public static void BuildMain()
-    {
-        var startUp = new GameObject("StartUpManager").AddComponent<SFStartUpManager>();
-        startUp.LogMessages = false;
-        startUp.Filters = new[] { "Level", "Server" };
     }
 }
