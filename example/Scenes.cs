@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Builds in code what each scene of the game holds (the scene files are not part of the
 /// scripts) and registers the scenes in build order: the logo, the levels "1".."24" at build
-/// indices 1..24, then "main", "intro", "credits" and "editor".
+/// indices 1..24, then "main", "intro", "credits", "editor" and the cut scenes "boss3" and "ending".
 /// </summary>
 public static class Scenes
 {
@@ -24,6 +24,8 @@ public static class Scenes
         Engine.AddScene("intro", CutScenes.BuildIntro);
         Engine.AddScene("credits", CutScenes.BuildCredits);
         Engine.AddScene("editor", EditorScene.Build);
+        Engine.AddScene("boss3", CutScenes.BuildBoss3);
+        Engine.AddScene("ending", CutScenes.BuildEnding);
     }
 
     public static void BuildLogo()

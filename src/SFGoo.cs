@@ -2456,18 +2456,18 @@ public class SFGoo : MonoBehaviour
 		int currentMaxHealthSlots = SFHUD.CurrentMaxHealthSlots;
 		int maxHealthSlots = SFHUD.MaxHealthSlots;
 		// If the stored slot count already covers the base plus the ability, it is clamped to that
-		// sum. Otherwise the ability is added, capped at MaxHealthSlots.
+		// sum. Otherwise it becomes that sum, capped at MaxHealthSlots.
 		if (currentMaxHealthSlots >= abilityEffect + initialHealthSlots)
 		{
 			currentMaxHealthSlots = abilityEffect + initialHealthSlots;
 		}
-		else if (currentMaxHealthSlots + abilityEffect > maxHealthSlots)
+		else if (initialHealthSlots + abilityEffect > maxHealthSlots)
 		{
 			currentMaxHealthSlots = maxHealthSlots;
 		}
 		else
 		{
-			currentMaxHealthSlots += abilityEffect;
+			currentMaxHealthSlots = initialHealthSlots + abilityEffect;
 		}
 
 		// Turns on the extra heart slots above the initial ones and shows them empty; SetPowerUps

@@ -160,6 +160,14 @@ public class SFGooEditor : MonoBehaviour
         SFGooGlobals.Modified = SFGooGlobals.Modified;
     }
 
+    /// <summary>
+    /// Levels run outside the editor (its scene unloaded) play as the game's own.
+    /// </summary>
+    private void OnDisable()
+    {
+        SFGooGlobals.GooEditor = false;
+    }
+
     private void Start()
     {
         PrefabSpace.OnDragStarted = OnPrefabDragStarted;
@@ -617,6 +625,7 @@ public class SFGooEditor : MonoBehaviour
             }
         }
         SFGooGlobals.Modified = false;
+        PlayMusic();
     }
 
     public void OnSaveButtonClicked()
@@ -658,6 +667,7 @@ public class SFGooEditor : MonoBehaviour
 
     private void ReturnToLobby()
     {
+        if (Music != null) Music.Stop();
         StopTools();
         ClearLevel();
         SFGooGlobals.Modified = false;
@@ -732,6 +742,14 @@ public class SFGooEditor : MonoBehaviour
         _game.SetActive(true);
         SFGoo goo = _game.GetComponentInChildren<SFGoo>();
         (goo != null ? goo.transform : _game.transform).position = spawn;
+        PlayMusic();
+    }
+
+    /// <summary>
+    /// The level's music plays while it is edited and played.
+    /// </summary>
+    private void PlayMusic()
+    {
         if (Music != null && Music.MusicClips != null && Music.MusicClips.Length > 0) Music.Play(EditorLevelInfo.Music);
     }
 
@@ -757,7 +775,7 @@ public class SFGooEditor : MonoBehaviour
         if (resetCheckPoints) SFCheckPoint.ClearCheckPoints();
         Destroy(_game);
         Time.timeScale = 1f;
-        if (Music != null) Music.Stop();
+        PlayMusic();
 
         ClearLevel();
         using (FileStream stream = File.OpenRead(PlayFileName))

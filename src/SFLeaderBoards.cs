@@ -213,7 +213,7 @@ public class SFLeaderBoards : MonoBehaviour
             int totalCount = 0;
             resObj.GetField(ref totalCount, "Count");
             // With 100 entries per page, a count of 250 gives 3 pages.
-            int numOfpages = totalCount / 100 + 1;
+            int numOfpages = (totalCount - 1) / 100 + 1;
             var leaderBoardEntryDatas = new List<SFLeaderBoardEntryData>();
             // create the leaderboard ui caells
             for (int i = 0; i < entriesResponse.Count; i++)

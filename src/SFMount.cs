@@ -387,6 +387,7 @@ public class SFMount : MonoBehaviour {
 
 						hud.RightButton.gameObject.SetActive(true);
 						hud.LeftButton.gameObject.SetActive(true);
+						hud.SmashButton.gameObject.SetActive(true);
 						break;
 				}
 				_mountedObject.ResetWaterState();
@@ -429,6 +430,7 @@ public class SFMount : MonoBehaviour {
 				hud.RightButton.interactable = true;
 				hud.LeftButton.interactable = true;
 				hud.JumpButton.interactable = false;
+				hud.SmashButton.interactable = true;
 				break;
 			case SFMountType.SubMarine:
 				hud.SmashButton.interactable = true;

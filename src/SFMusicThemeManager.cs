@@ -147,7 +147,12 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
         }
 
         _nextTheme = null;
-        if (fade && _audioSource.isPlaying)
+        if (_currentTheme != null && _currentTheme.PlayUntilEnd)
+        {
+            // A theme marked PlayUntilEnd is not cut off: it plays on to the end of its clip.
+            _audioSource.loop = false;
+        }
+        else if (fade && _audioSource.isPlaying)
         {
             FadeTo(0f, seconds, Stop);
         }

@@ -261,7 +261,7 @@ public class SFOutlinePainter : MonoBehaviour {
         foreach (var spline in Splines)
         {
             SFGooGlobals.Modified = true;
-            spline.ClearStyle(_materialIndices[_selectedStyle]);
+            spline.ClearStyle(_materialIndices[_selectedStyle], false);
             spline.BuildMesh(spline.RenderPoints);
             
         }
@@ -286,7 +286,7 @@ public class SFOutlinePainter : MonoBehaviour {
         foreach (var spline in Splines)
         {
             SFGooGlobals.Modified = true;
-            spline.FillStyle(_materialIndices[_selectedStyle]);
+            spline.FillStyle(_materialIndices[_selectedStyle], false);
             spline.BuildMesh(spline.RenderPoints);
         }
     }

@@ -227,9 +227,7 @@ public class SFPlatformAchievementsManager : MonoBehaviour
     //if this achievement is fully completed, report progress to steam
     void ReportProgress(SFPlatformAchievement achievement)
     {
-        // Only single-step achievements unlock on Steam. With TotalSteps 3, three increments send
-        // nothing.
-        if (achievement.TotalSteps == 1 && achievement.CurrentStep == achievement.TotalSteps)
+        if (achievement.CurrentStep == achievement.TotalSteps)
         {
             SFDebug.LogError("reporting progress to steam for achievement " + achievement.GetPlatformId());
             SteamUserStats.SetAchievement(achievement.GetPlatformId());
@@ -271,6 +269,7 @@ public class SFPlatformAchievementsManager : MonoBehaviour
             onSavedAction(false);
             return;
         }
+        onSavedAction(SteamRemoteStorage.FileWrite(fileName, data, data.Length));
     }
 
     public void LoadGame(string fileName, UnityAction<bool, byte[]> onLoadedAction)
@@ -281,6 +280,8 @@ public class SFPlatformAchievementsManager : MonoBehaviour
             onLoadedAction(false, null);
             return;
         }
+        byte[] data = new byte[SteamRemoteStorage.GetFileSize(fileName)];
+        onLoadedAction(SteamRemoteStorage.FileRead(fileName, data, data.Length) == data.Length, data);
     }
 
     /// <summary>

@@ -10,6 +10,7 @@ public class SFPlaySoundOnRotation : MonoBehaviour
 {
     private AudioSource _audioSource;
     private Rigidbody2D _rigidBody;
+    private bool _fadingOut;
 
     void Start()
     {
@@ -43,10 +44,11 @@ public class SFPlaySoundOnRotation : MonoBehaviour
         }
         else
         {
-            // Runs every frame while playing below the threshold, so a new fade-out is added each
-            // frame until the callback stops the sound.
-            if( _audioSource.isPlaying )
+            // One fade-out at a time while playing below the threshold; its callback stops the
+            // sound.
+            if( _audioSource.isPlaying && !_fadingOut )
             {
+                _fadingOut = true;
                 SFDebug.Log( "Stop playing." );
                 float currentVolume = _audioSource.volume;
                 SFTimerManager.GetInstance().AddAnimator( currentVolume, 0.0f, 0.9f, delegate (float volume)
@@ -57,6 +59,7 @@ public class SFPlaySoundOnRotation : MonoBehaviour
                     }
                 }, false, 0.0f, "Default", false, delegate ()
                 {
+                    _fadingOut = false;
                     if( _audioSource != null )
                     {
                         _audioSource.Stop();

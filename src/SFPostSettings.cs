@@ -40,13 +40,19 @@ public class SFPostSettings : MonoBehaviour
 			return;
 		}
 
+		// A zone (with a collider) applies when a tentacle enters it, not at start.
+		if (GetComponent<Collider2D>() != null) {
+			post_scr = Camera.main.GetComponent<SFPostProccessing>();
+			return;
+		}
+
 		ApplySettings();
 	}
 
 	public void ApplySettings()
 	{
-		// Needs Camera.main carrying SFPostProccessing. post_scr stays null until this runs, and
-		// the trigger and instant paths use it.
+		// Needs Camera.main carrying SFPostProccessing. The trigger and instant paths use post_scr,
+		// set here or, for a zone, in Start.
 		post_scr = Camera.main.GetComponent<SFPostProccessing>();
 
 		// Sets every value at once, including ramp, noise material and bloom, which the trigger

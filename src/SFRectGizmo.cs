@@ -98,8 +98,8 @@ public class SFRectGizmo : MonoBehaviour
             // normalisation is done here.
             RectBounds = new Rect(start.x, start.y, end.x - start.x, end.y - start.y);
 
-            // Fires every frame while one touch is held, even when no corner is grabbed.
-            if (OnRectangleChanged != null)
+            // Fires every frame while a corner is held.
+            if (_drag != 0 && OnRectangleChanged != null)
                 OnRectangleChanged.Invoke(RectBounds);
         }
         else

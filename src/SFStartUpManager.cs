@@ -17,6 +17,7 @@ public class SFStartUpManager : MonoBehaviour {
 
     void Start () {
         SFDebug.Configure(TurnOffEverything, GoogleNativeDebug, GooglePlayDebug, GooglePlayWarning, FacebookDebug, LogMessages, LogWarnings, LogErrors, Filters);
+        SFStatisticsManager.Initialize();
     }
 
 }

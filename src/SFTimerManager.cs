@@ -95,7 +95,7 @@ public class SFTimerManager : MonoBehaviour
             if (entry.OnValue == null)
             {
                 _entries.Remove(entry);
-                entry.OnDone();
+                if (entry.OnDone != null) entry.OnDone();
                 continue;
             }
             var t = entry.Duration > 0f ? (entry.Elapsed - entry.Delay) / entry.Duration : 1f;

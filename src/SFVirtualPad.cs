@@ -103,7 +103,7 @@ public class SFVirtualPad : MonoBehaviour
 					_fingerId = touch.fingerId;
 					
 					Delta = touch.position - new Vector2(_rectTransform.position.x, _rectTransform.position.y);
-					Delta /= this.Radius;
+					Delta /= radius;
                     Delta.x = 0.34f;
 					Delta.y = Mathf.Clamp(Delta.y, -1.0f, 1.0f);
 					axis = Delta;

@@ -1,7 +1,8 @@
-// Stand-in for the game's own web server (JSON POST to <base URL><request name>): answers WWW requests in-process, for one local player, and keeps what it is sent in memory.
+// Stand-in for the game's own web server (JSON POST to <base URL><request name>), its file host (flag pictures) and the location service: answers WWW requests in-process, for one local player, and keeps what it is sent in memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
 
@@ -9,6 +10,14 @@ public static class GameServer
 {
     /// <summary>The base URL the stand-in answers; a WWW to any other URL fails as if offline.</summary>
     public static string Url = "http://services.gameservices.example/services/";
+    /// <summary>The game's file host: any file there is a small picture.</summary>
+    public static string FilesUrl = "http://www.gameservices.example/games/";
+    /// <summary>The location service the game asks for its country, and the two-letter code it answers (null: unreachable).</summary>
+    public static string LocationUrl = "http://ipinfo.io/country", Country = "US";
+    /// <summary>The key the game's AuthToken header is checked against, and the role and options a registration receives.</summary>
+    public static string GameKey = "YOUR_GAME_KEY";
+    public static int Role;
+    public static readonly Dictionary<string, string> Options = new Dictionary<string, string>();
 
     private const int EntriesPerPage = 100;
     private const int LevelsPerPage = 10;
@@ -32,23 +41,34 @@ public static class GameServer
     private static readonly Dictionary<string, string> _userNames = new Dictionary<string, string>();
     private static readonly List<Level> _levels = new List<Level>();
     private static readonly Dictionary<string, List<Entry>> _boards = new Dictionary<string, List<Entry>>();
-    private static string _device = string.Empty, _country = string.Empty;
+    private static string _device = string.Empty, _country = string.Empty, _token;
     private static int _order;
 
     /// <summary>Every request received this session: its name and JSON body, in order.</summary>
     public static List<KeyValuePair<string, JSONObject>> Requests { get { Sync(); return _requests; } }
 
-    /// <summary>The body of the reply (null on error) to a request; error is set for a URL outside Url or an unknown request.</summary>
+    /// <summary>The body of the reply (null on error) to a request; error is set for an unknown URL or request, or a request other than
+    /// registeruser/crashreport without the AuthToken of the last registration.</summary>
     internal static byte[] Answer(string url, byte[] body, Dictionary<string, string> headers, out string error)
     {
         error = "Cannot resolve destination host";
-        if (string.IsNullOrEmpty(Url) || url == null || !url.StartsWith(Url, StringComparison.OrdinalIgnoreCase)) return null;
+        if (url == null) return null;
+        if (url == LocationUrl && Country != null) { error = null; return Encoding.UTF8.GetBytes(Country + "\n"); }
+        if (!string.IsNullOrEmpty(FilesUrl) && url.StartsWith(FilesUrl, StringComparison.OrdinalIgnoreCase)) { error = null; return Png(16, 11); }
+        if (string.IsNullOrEmpty(Url) || !url.StartsWith(Url, StringComparison.OrdinalIgnoreCase)) return null;
         Sync();
         string name = url.Substring(Url.Length);
         var data = new JSONObject(body == null ? null : Encoding.UTF8.GetString(body));
         _requests.Add(new KeyValuePair<string, JSONObject>(name, data));
+        name = name.ToLowerInvariant();
+        string token;
+        if (name != "registeruser" && name != "crashreport" && (headers == null || !headers.TryGetValue("AuthToken", out token) || token != _token))
+        {
+            error = "401 Unauthorized";
+            return null;
+        }
         JSONObject reply;
-        try { reply = Handle(name.ToLowerInvariant(), data); }
+        try { reply = Handle(name, data); }
         catch (Exception e)
         {
             error = "500 Internal Server Error: " + e.Message;
@@ -63,6 +83,31 @@ public static class GameServer
         return Encoding.UTF8.GetBytes(reply.ToString());
     }
 
+    /// <summary>A picture file: just the PNG header giving its size.</summary>
+    internal static byte[] Png(int width, int height)
+    {
+        var png = new byte[24];
+        new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R' }.CopyTo(png, 0);
+        png[19] = (byte)width;
+        png[23] = (byte)height;
+        return png;
+    }
+
+    /// <summary>For Engine.Reset: the settings back to their defaults, and the game's client free to connect again as at a
+    /// new launch (its static "ended" flag, set when its object is destroyed, is not reloaded by the engine stand-in).</summary>
+    internal static void Reset()
+    {
+        Url = "http://services.gameservices.example/services/";
+        FilesUrl = "http://www.gameservices.example/games/";
+        LocationUrl = "http://ipinfo.io/country";
+        Country = "US";
+        GameKey = "YOUR_GAME_KEY";
+        Role = 0;
+        Options.Clear();
+        _session = null;
+        Type.GetType("SFCyvaFenServer, Game")?.GetField("_ended", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, false);
+    }
+
     /// <summary>A fresh data folder (Engine.Reset) starts a fresh server.</summary>
     private static void Sync()
     {
@@ -73,6 +118,7 @@ public static class GameServer
         _levels.Clear();
         _boards.Clear();
         _device = _country = string.Empty;
+        _token = null;
         _order = 0;
     }
 
@@ -81,10 +127,15 @@ public static class GameServer
         switch (name)
         {
             case "registeruser":
+            {
                 _device = Str(data, "DeviceId");
                 _country = Str(data, "Country");
-                return Obj("success", true, "message", "", "AlphaMobileToken", Guid.NewGuid().ToString("N"),
-                    "key", Convert.ToBase64String(Guid.NewGuid().ToByteArray()), "Options", Arr(new JSONObject[0]), "Role", 0);
+                // The AuthToken header the game must send from now on: PBKDF2 (HMAC-SHA1, 1000 rounds, 24 bytes) of the game key with this salt.
+                var salt = Guid.NewGuid().ToByteArray();
+                _token = Convert.ToBase64String(Rfc2898DeriveBytes.Pbkdf2(GameKey, salt, 1000, HashAlgorithmName.SHA1, 24));
+                return Obj("success", true, "message", "", "AlphaMobileToken", Guid.NewGuid().ToString("N"), "key", Convert.ToBase64String(salt),
+                    "Options", Arr(Options.Select(o => Obj("KeyName", o.Key, "Value", o.Value))), "Role", Role);
+            }
             case "crashreport":
             case "saveactions":
                 return Obj("success", true);

@@ -102,13 +102,11 @@ namespace Steamworks
             return true;
         }
 
-        public static bool FileExists(string pchFile) { return File.Exists(PathOf(pchFile)); }
-
-        public static int GetFileSize(string pchFile) { return FileExists(pchFile) ? (int)new FileInfo(PathOf(pchFile)).Length : 0; }
+        public static int GetFileSize(string pchFile) { return File.Exists(PathOf(pchFile)) ? (int)new FileInfo(PathOf(pchFile)).Length : 0; }
 
         public static int FileRead(string pchFile, byte[] pubDataToRead, int cubDataToRead)
         {
-            if (!FileExists(pchFile)) return 0;
+            if (!File.Exists(PathOf(pchFile))) return 0;
             var bytes = File.ReadAllBytes(PathOf(pchFile));
             int count = Math.Min(cubDataToRead, bytes.Length);
             Array.Copy(bytes, pubDataToRead, count);

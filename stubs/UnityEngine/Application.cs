@@ -28,6 +28,7 @@ namespace UnityEngine
             get { return _persistentDataPath; }
             set
             {
+                PlayerPrefs.Flush();
                 _persistentDataPath = value;
                 Directory.CreateDirectory(value);
                 PlayerPrefs.Reload();
@@ -55,10 +56,16 @@ namespace UnityEngine
 
         public static void ExternalCall(string functionName, params object[] args) { }
 
+        /// <summary>Host reader (not Unity): true once Quit was called since Engine.Reset.</summary>
+        public static bool QuitCalled { get; internal set; }
+
         public static void Quit()
         {
+            QuitCalled = true;
             Engine.ForEachBehaviour(b => Engine.CallMessage(b, "OnApplicationQuit"));
         }
+
+        internal static void ClearLogHandlers() { logMessageReceived = null; }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {

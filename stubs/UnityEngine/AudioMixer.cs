@@ -18,6 +18,9 @@ namespace UnityEngine.Audio
         /// <summary>False (value 0) for a parameter never set.</summary>
         public bool GetFloat(string name, out float value) { return _parameters.TryGetValue(name, out value); }
 
+        /// <summary>Host reader (not Unity): the snapshot last transitioned to.</summary>
+        public AudioMixerSnapshot Snapshot { get; internal set; }
+
         /// <summary>The groups whose name contains the given text.</summary>
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
@@ -27,6 +30,8 @@ namespace UnityEngine.Audio
 
     public class AudioMixerSnapshot : Object
     {
-        public void TransitionTo(float timeToReach) { }
+        public AudioMixer audioMixer { get; set; }
+
+        public void TransitionTo(float timeToReach) { if (audioMixer) audioMixer.Snapshot = this; }
     }
 }

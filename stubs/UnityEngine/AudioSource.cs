@@ -19,12 +19,17 @@ namespace UnityEngine
         public bool loop { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool isPlaying { get; private set; }
+        private bool _paused;
 
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void UnPause() { isPlaying = clip != null; }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
+        /// <summary>Host reader (not Unity): the clip of the last PlayOneShot.</summary>
+        public AudioClip LastOneShot { get; private set; }
+
+        public void Play() { isPlaying = true; _paused = false; }
+        public void Stop() { isPlaying = _paused = false; }
+        public void Pause() { _paused = isPlaying; isPlaying = false; }
+        public void UnPause() { isPlaying = _paused; _paused = false; }
+        /// <summary>Plays on beside the clip: isPlaying until Stop, as clips here never end.</summary>
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { LastOneShot = clip; isPlaying = true; _paused = false; }
     }
 }
 

@@ -30,8 +30,12 @@ namespace UnityEngine
         /// <summary>Empties the engine for a fresh test: objects, scenes, time, input, prefs (in a new temporary folder), resources.</summary>
         public static void Reset()
         {
-            foreach (var go in Objects.ToArray()) DestroyNow(go);
-            Objects.Clear();
+            // Until none is left: an OnDisable/OnDestroy may make an object (a singleton it looks up).
+            while (Objects.Count > 0)
+            {
+                foreach (var go in Objects.ToArray()) DestroyNow(go);
+                Objects.RemoveAll(go => !go);
+            }
             _scenes.Clear();
             _destroyQueue.Clear();
             _coroutines.Clear();
@@ -43,8 +47,12 @@ namespace UnityEngine
             Input.Reset();
             Resources.Reset();
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
+            Application.QuitCalled = false;
             Soomla.Levelup.SoomlaLevelUp.Reset();
             Soomla.Profile.SoomlaProfile.Reset();
+            GameServer.Reset();
+            FB.Reset();
+            Application.ClearLogHandlers();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
         }
 
@@ -82,6 +90,7 @@ namespace UnityEngine
                 _destroyQueue.Remove(entry);
                 DestroyNow(entry.Key);
             }
+            PlayerPrefs.Flush();
         }
 
         internal static void ForEachBehaviour(Action<Behaviour> action)

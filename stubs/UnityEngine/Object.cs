@@ -139,7 +139,7 @@ namespace UnityEngine
             {
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out var mapped) ? mapped : o;
-                case Events.UnityEventBase e: return e.Copy();
+                case Events.UnityEventBase e: return e.Copy(map);
                 case Array array:
                     var copy = (Array)array.Clone();
                     for (int i = 0; i < copy.Length; i++) copy.SetValue(CopyValue(copy.GetValue(i), map, depth + 1), i);

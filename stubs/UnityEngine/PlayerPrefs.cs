@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs: a key/value store written to "playerprefs.txt" under Application.persistentDataPath on every change.
+// Stand-in for UnityEngine.PlayerPrefs: a key/value store written to "playerprefs.txt" under Application.persistentDataPath at the end of a frame that changed it (and before the folder changes).
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -9,6 +9,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         private static Dictionary<string, object> _values;
+        private static bool _dirty;
 
         private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.txt"); } }
 
@@ -51,11 +52,13 @@ namespace UnityEngine
         private static void Set(string key, object value)
         {
             Values[key] = value;
-            Save();
+            _dirty = true;
         }
 
-        private static void Save()
+        internal static void Flush()
         {
+            if (!_dirty) return;
+            _dirty = false;
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllLines(FilePath, Values.Select(kv =>
                 (kv.Value is int ? "i" : kv.Value is float ? "f" : "s") + "\t" + Escape(kv.Key) + "\t" +
@@ -72,7 +75,7 @@ namespace UnityEngine
 
         public static void DeleteKey(string key)
         {
-            if (Values.Remove(key)) Save();
+            if (Values.Remove(key)) _dirty = true;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW: a request to GameServer.Url is answered in-process by the game server's stand-in; any other URL fails as if offline. Nothing reaches the network.
+// Stand-in for UnityEngine.WWW: the game server's, its file host's, the location service's and Facebook's pictures' URLs are answered in-process by their stand-ins; any other URL fails as if offline. Nothing reaches the network.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -12,8 +12,8 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            string error;
-            bytes = GameServer.Answer(url, postData, headers, out error) ?? new byte[0];
+            string error = null;
+            bytes = FB.Picture(url) ?? GameServer.Answer(url, postData, headers, out error) ?? new byte[0];
             this.error = error;
         }
 

@@ -17,7 +17,6 @@ public class StartTests
         UnityEngine.Events.UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => scenes.Add(scene.name);
         Application.LogCallback onLog = (text, stack, type) => lines.Add(text);
         SceneManager.sceneLoaded += onLoaded;
-        Application.logMessageReceived += onLog;
         try
         {
             Program.Start();
@@ -25,6 +24,7 @@ public class StartTests
             Assert.Equal("main", Application.loadedLevelName);
             Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
 
+            Application.logMessageReceived += onLog;
             SFDebug.Log("Level message while messages are off");
             SFDebug.LogWarning("a warning matching no filter");
             SFDebug.LogError("Server error");

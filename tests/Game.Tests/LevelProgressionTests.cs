@@ -1,0 +1,58 @@
+using System.Linq;
+using Soomla;
+using Soomla.Levelup;
+using UnityEngine;
+using Xunit;
+using static Program;
+
+public class LevelProgressionTests
+{
+    private static void StartMain()
+    {
+        Engine.Reset();
+        SFGooGlobals.ShowMapScreen = SFGooGlobals.LevelCompleted = SFGooGlobals.GooEditor = false;
+        SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
+        SFCheckPoint.ClearCheckPoints();
+        Scenes.Register();
+        Start();
+    }
+
+    /// <summary>Level 1's times started, played and completed, its collectible record and mission, and the gates of levels 2 and 3.</summary>
+    private static object[] Progress()
+    {
+        var level = SoomlaLevelUp.GetLevel("Level1");
+        return new object[] { LevelStorage.GetTimesStarted(level), LevelStorage.GetTimesPlayed(level), LevelStorage.GetTimesCompleted(level),
+            ScoreStorage.GetRecordScore(SoomlaLevelUp.GetScore("CollectibleScore1")), SoomlaLevelUp.GetMission("CollectibleMission1").IsCompleted(),
+            SoomlaLevelUp.GetGate("Gate2").IsOpen(), SoomlaLevelUp.GetGate("Gate3").IsOpen() };
+    }
+
+    [Fact]
+    public void LevelProgressionWorldKeepsWhatThePlaysWroteAndTheSaveCarriesIt()
+    {
+        StartMain();
+        KeyValueStorage.SetValue("secondPlay", bool.TrueString);
+        var start = Object.FindObjectOfType<SFStartScreen>();
+        Click(start.PlayButton);
+        RunSeconds(0.5f);
+        var button = start.MapScreen.LevelButtons[0];
+        Click(button);
+        Click(button.LegsParent.GetChild(0));
+        RunSeconds(0.5f);
+        Object.FindObjectOfType<SFCutScene>().SendMessage("OnIntroFinished");
+        SFGooLevelLoader.GetInstance().SendMessage("OnStartLoading");
+        RunSeconds(0.1f);
+        Assert.Equal("1", Application.loadedLevelName);
+
+        GameObject.Find("Acid").SendMessage("OnTriggerEnter2D", SFGooGlobals.FindGoo().Balls[0].GetComponent<Collider2D>());
+        RunSeconds(3.5f);
+        GameObject.Find("LevelEnd").SendMessage("OnTriggerEnter2D", SFGooGlobals.FindGoo().Balls[0].GetComponent<Collider2D>());
+        var expected = new object[] { 2, 2, 1, 100.0, true, true, false };
+        Assert.Equal(expected, Progress());
+        var bytes = new SFGooSaveGame().Save();
+
+        StartMain();
+        Assert.Equal(new object[] { 0, 0, 0, -1.0, false, false, false }, Progress());
+        new SFGooSaveGame().Load(bytes);
+        Assert.Equal(expected, Progress());
+    }
+}

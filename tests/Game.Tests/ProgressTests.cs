@@ -1,0 +1,325 @@
+using System.IO;
+using System.Linq;
+using Assets.Common.Source.Achievements;
+using Assets.Common.Source.Achievements.Triggers;
+using LocalizationEditor;
+using Soomla;
+using Soomla.Levelup;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class ProgressTests
+{
+    private static void StartMain()
+    {
+        Engine.Reset();
+        Scenes.Register();
+        Program.Start();
+    }
+
+    private static void Click(Component root, string path)
+    {
+        Program.Click(root.transform.Find(path));
+    }
+
+    /// <summary>The program starts again on the same data folder; on a reinstall the local data goes and the Steam cloud (kept in that folder) stays.</summary>
+    private static void Restart(bool reinstall)
+    {
+        var data = Application.persistentDataPath;
+        Engine.Reset();
+        if (reinstall) File.Delete(Path.Combine(data, "playerprefs.txt"));
+        Application.persistentDataPath = data;
+        Scenes.Register();
+        Program.Start();
+    }
+
+    /// <summary>Level 1 played and completed in the progression world, as the HUD does.</summary>
+    private static void CompleteLevel1()
+    {
+        var level = SoomlaLevelUp.GetLevel("Level1");
+        level.Start();
+        level.End(true);
+    }
+
+    /// <summary>The host's part of a load through the level loader: its clip's two events.</summary>
+    private static void PlayLoader()
+    {
+        var loader = SFGooLevelLoader.GetInstance();
+        loader.SendMessage("OnStartLoading");
+        Engine.Step();
+        Engine.Step();
+        loader.SendMessage("OnLoadCompletedAnimationFinished");
+        Engine.Step();
+    }
+
+    /// <summary>Options, then the options menu's cloud entry (its button is hidden by SFOptionsMenu).</summary>
+    private static SFCloudOptionsMenu OpenCloudMenu()
+    {
+        var start = Object.FindObjectOfType<SFStartScreen>();
+        Program.Click(start.OptionsButton);
+        var options = start.OptionsMenu.GetComponent<SFOptionsMenu>();
+        options.CloudButton.GetComponent<Button>().onClick.Invoke();
+        Program.RunSeconds(0.2f);
+        return options.CloudDialog.GetComponent<SFCloudOptionsMenu>();
+    }
+
+    /// <summary>Progress as the level's end, the upgrades and the skins write it: level 6 (a boss level, normal mode only) done.</summary>
+    private static void MakeProgress()
+    {
+        KeyValueStorage.SetValue("secondPlay", "True");
+        PlayerPrefs.SetInt("PISNormalCompleted6", 1);
+        PlayerPrefs.SetInt("PISNumTimesLevelCompleted6", 2);
+        PlayerPrefs.SetInt("PISLevelUnlocked7", 1);
+        PlayerPrefs.SetInt("AchCollector6", 1);
+        PlayerPrefs.SetInt("Chkp6_2", 1);
+        PlayerPrefs.SetInt("SecretRoom6_1", 1);
+        PlayerPrefs.SetInt("tutorialfinished", 1);
+        Assert.True(SFAbilityManager.Instance.BuyAbility((SFAbilityTypes)0));
+        SFSkinManager.Instance.UnLockSkin(1);
+        SFSkinManager.Instance.SetCurrentSkin(SFSkinManager.Instance.GetSkin(1));
+    }
+
+    private static void AssertProgress(bool made)
+    {
+        Assert.Equal(made ? 1 : 0, PlayerPrefs.GetInt("PISNormalCompleted6"));
+        Assert.Equal(made ? 1 : 0, PlayerPrefs.GetInt("SecretRoom6_1"));
+        Assert.Equal(made, !SFAbilityManager.Instance.GetAbility((SFAbilityTypes)0).IsLocked());
+        Assert.Equal(made ? "Lava" : "Goo", SFSkinManager.Instance.GetCurrentSkin().SkinName);
+        Assert.Equal(made, SFSkinManager.Instance.GetSkin(1) != null);
+    }
+
+    private static GameObject SyncDialog()
+    {
+        return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name.StartsWith("CloudSyncDialog"));
+    }
+
+    private static bool Unlocked(string achievement)
+    {
+        bool achieved;
+        SteamUserStats.GetAchievement(achievement, out achieved);
+        return achieved;
+    }
+
+    [Fact]
+    public void SaveSnapshotRoundTripsOnAFreshProfileAndACorruptOneLeavesTheOldProgress()
+    {
+        StartMain();
+        MakeProgress();
+        AssertProgress(true);
+        var bytes = new SFGooSaveGame().Save2();
+
+        StartMain();
+        AssertProgress(false);
+        new SFGooSaveGame().Load2(bytes);
+        AssertProgress(true);
+
+        SteamRemoteStorage.FileWrite("goostate2.dat", bytes, bytes.Length / 2);
+        var menu = OpenCloudMenu();
+        Click(menu, "CloudLoadButton");
+        Click(menu, "LoadConfirmationDialog/Yes");
+        Program.RunSeconds(0.5f);
+        AssertProgress(true);
+        Assert.Equal(LEManager.GetLocString(LEKeys.txt_cloud_load_failed), menu.CloudMessageText.text);
+    }
+
+    [Fact]
+    public void ResetProgressLoadsTheCleanStateAndReloadsMainWithNoProgress()
+    {
+        StartMain();
+        Assert.Equal(((TextAsset)Resources.Load("cleanstate")).bytes, new SFGooSaveGame().Save2());
+        MakeProgress();
+        var start = Object.FindObjectOfType<SFStartScreen>();
+        var menu = OpenCloudMenu();
+        Click(menu, "ResetProgressButton");
+        Click(menu, "ConfirmationDialog/Yes");
+        PlayLoader();
+
+        Assert.False(start);
+        Assert.Equal("main", Application.loadedLevelName);
+        Assert.NotNull(Object.FindObjectOfType<SFStartScreen>());
+        AssertProgress(false);
+        Assert.Equal("False", KeyValueStorage.GetValue("secondPlay"));
+    }
+
+    [Fact]
+    public void CloudSaveAndLoadFromTheStartScreenRestoreTheCloudSnapshotWhenItHasMoreGatesOpen()
+    {
+        StartMain();
+        CompleteLevel1();
+        Click(Object.FindObjectOfType<SFStartScreen>(), "CloudSaveButton");
+        Assert.True(SteamRemoteStorage.GetFileSize("goostate2.dat") > 0);
+
+        Restart(true);
+        Assert.False(GateStorage.IsOpen(SoomlaLevelUp.GetGate("Gate2")));
+        Click(Object.FindObjectOfType<SFStartScreen>(), "CloudLoadButton");
+        Assert.NotNull(SyncDialog());
+        Program.RunSeconds(0.1f);
+        PlayLoader();
+
+        Assert.Null(SyncDialog());
+        Assert.True(GateStorage.IsOpen(SoomlaLevelUp.GetGate("Gate2")));
+        Assert.Equal(1, LevelStorage.GetTimesCompleted(SoomlaLevelUp.GetLevel("Level1")));
+    }
+
+    [Fact]
+    public void CloudLoadOnAFirstLoadKeepsLocalProgressWithMoreGatesOpenAndSavesItToTheCloud()
+    {
+        StartMain();
+        Click(Object.FindObjectOfType<SFStartScreen>(), "CloudSaveButton");
+        Restart(true);
+        CompleteLevel1();
+        var start = Object.FindObjectOfType<SFStartScreen>();
+        Click(start, "CloudLoadButton");
+        Program.RunSeconds(0.5f);
+
+        Assert.True(start);
+        Assert.True(GateStorage.IsOpen(SoomlaLevelUp.GetGate("Gate2")));
+        var cloud = new byte[SteamRemoteStorage.GetFileSize("goostate2.dat")];
+        SteamRemoteStorage.FileRead("goostate2.dat", cloud, cloud.Length);
+        Assert.Equal(new SFGooSaveGame().Save(), cloud);
+    }
+
+    [Fact]
+    public void CloudSaveAndLoadFromTheCloudOptionsMenuShowTheSyncDialogAndTheResult()
+    {
+        StartMain();
+        MakeProgress();
+        var menu = OpenCloudMenu();
+        Click(menu, "CloudSaveButton");
+        Click(menu, "SaveConfirmationDialog/Yes");
+        Assert.NotNull(SyncDialog());
+        Engine.Step();
+        Assert.Null(SyncDialog());
+        Assert.True(menu.transform.Find("MessagePanel").gameObject.activeSelf);
+        Assert.Equal(LEManager.GetLocString(LEKeys.txt_cloud_save_success), menu.CloudMessageText.text);
+
+        Click(menu, "MessagePanel/OkButton");
+        Program.RunSeconds(0.3f);
+        Assert.False(menu.transform.Find("MessagePanel").gameObject.activeSelf);
+        PlayerPrefs.SetInt("SecretRoom6_1", 0);
+        Click(menu, "CloudLoadButton");
+        Click(menu, "LoadConfirmationDialog/Yes");
+        Assert.NotNull(SyncDialog());
+        Program.RunSeconds(0.1f);
+        PlayLoader();
+
+        Assert.Null(SyncDialog());
+        Assert.False(menu);
+        AssertProgress(true);
+    }
+
+    [Fact]
+    public void PlatformAchievementsCountStepsAddStatsPostTimeTrialScoresAndOverlayPausesTime()
+    {
+        StartMain();
+        var crate = new GameObject("Crate");
+        crate.SetActive(false);
+        var gift = crate.AddComponent<SFGiftBox>();
+        gift.Prefabs = new SFGiftBox.SFSpawnable[0];
+        crate.SetActive(true);
+
+        gift.SpawnItem(); // as the crate breaks, before the stats have arrived
+        Engine.Step();
+        gift.SpawnItem();
+        Assert.False(Unlocked("UnboxArtist"));
+        gift.SpawnItem();
+        int crates;
+        SteamUserStats.GetStat("StatCrates", out crates);
+        Assert.Equal(2, crates);
+        Assert.True(Unlocked("UnboxArtist"));
+
+        var manager = SFPlatformAchievementsManager.GetInstance();
+        manager.PostScore(manager.Leaderboards.First(b => b.LevelId == 3), 42500);
+        Engine.Step();
+        manager.PostScore(manager.Leaderboards.First(b => b.LevelId == 3), 50000);
+        Engine.Step();
+        Assert.Equal(42500, SteamClient.LeaderboardScore("TimeTrial3"));
+
+        Time.timeScale = 0.5f;
+        SteamClient.SetOverlayActive(true);
+        Engine.Step();
+        Assert.Equal(0f, Time.timeScale);
+        SteamClient.SetOverlayActive(false);
+        Engine.Step();
+        Assert.Equal(0.5f, Time.timeScale);
+    }
+
+    [Fact]
+    public void AchievementsFrameworkCompletesANotifiedTriggerAndGivesItsReward()
+    {
+        StartMain();
+        var manager = SFSingleton<SFAchievementsManager>.Instance;
+
+        manager.Notify<SFLoseAchievementTrigger>(t => t.NotifyLost(45f));
+        Assert.Null(KeyValueStorage.GetValue("AchievementReward_crystal"));
+        manager.Notify<SFLoseAchievementTrigger>(t => t.NotifyLost(12.5f));
+
+        Assert.Equal("1", KeyValueStorage.GetValue("AchievementReward_crystal"));
+        Assert.Equal("30:False:1", KeyValueStorage.GetValue("Achievement_QuickLoss"));
+    }
+
+    [Fact]
+    public void SkinsUnlockFromASkinBoxBecomeCurrentInTheSkinsDialogAndAllUnlockedCountTheAchievement()
+    {
+        StartMain();
+        var start = Object.FindObjectOfType<SFStartScreen>();
+        var dialog = start.MapScreen.UpgradeDialog;
+        var box = new GameObject("SkinBox");
+        box.SetActive(false);
+        var skinBox = box.AddComponent<SFSkinBox>();
+        skinBox.SkinIndex = 1;
+        skinBox.Goo = dialog.GetComponentInChildren<SFGoo>(true);
+        box.SetActive(true);
+        Engine.Step();
+        skinBox.SpawnItem();
+        Assert.Equal("True", KeyValueStorage.GetValue("gs_1"));
+
+        KeyValueStorage.SetValue("secondPlay", "True");
+        Program.Click(start.PlayButton);
+        Program.RunSeconds(4f);
+        Program.Click(start.MapScreen.MapUpgradeButton);
+        Program.RunSeconds(1f);
+        dialog.GetComponentInChildren<SFSelectedSkinArea>().OnPointerDown(new PointerEventData(EventSystem.current));
+        var slots = dialog.GetComponentsInChildren<SFGooSkinContainer>();
+        Assert.Equal(3, slots.Length);
+        Assert.False(slots[1].transform.parent.Find("Locked").gameObject.activeSelf);
+        Assert.True(slots[2].transform.parent.Find("Locked").gameObject.activeSelf);
+        slots[1].OnPointerDown(new PointerEventData(EventSystem.current));
+
+        Assert.Equal("1", KeyValueStorage.GetValue("gcs"));
+        Assert.Equal("Lava", SFSkinManager.Instance.GetCurrentSkin().SkinName);
+        Assert.True(slots[1].transform.parent.Find("glow").gameObject.activeSelf);
+        Assert.False(slots[0].transform.parent.Find("glow").gameObject.activeSelf);
+        Assert.False(Unlocked("Skins"));
+        SFSkinManager.Instance.UnLockSkin(2);
+        Assert.True(Unlocked("Skins"));
+
+        Application.LoadLevel("1");
+        Program.RunSeconds(0.1f);
+        Assert.Equal("Lava", SFGooGlobals.FindGoo().GooMaterial.mainTexture.name);
+    }
+
+    [Fact]
+    public void StatisticsAreKeptUploadedAfterRegistrationAndClearedAndPlayTimeIsSaved()
+    {
+        StartMain();
+        SFStatisticsManager.GetInstance().RecordAction("InviteFriends", string.Empty, 3);
+        Assert.Equal(1, PlayerPrefs.GetInt("NumActions"));
+        Assert.Equal("InviteFriends", PlayerPrefs.GetString("ActionType0"));
+
+        Program.RunSeconds(11f);
+        var sent = GameServer.Requests.Single(r => r.Key == "saveactions").Value;
+        Assert.Equal("InviteFriends", sent[0]["ActionType"].str);
+        Assert.Equal(0, PlayerPrefs.GetInt("NumActions"));
+        Assert.Equal("", PlayerPrefs.GetString("ActionType0"));
+
+        var saved = PlayerPrefs.GetFloat("TotalTime");
+        Assert.True(saved > 5f);
+        Restart(false);
+        Engine.Step();
+        Assert.True(SFTimeKeeping.GetInstance().TotalTime > saved);
+    }
+}

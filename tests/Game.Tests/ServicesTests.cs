@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Soomla.Profile;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class ServicesTests
+{
+    /// <summary>Starts the program (logo, then "main") against the stand-ins, set up first by the host.</summary>
+    private static SFCyvaFenServer Launch(Action setUp = null)
+    {
+        Engine.Reset();
+        Scenes.Register();
+        setUp?.Invoke();
+        Program.Start();
+        Program.RunSeconds(0.1f);
+        return SFCyvaFenServer.GetInstance();
+    }
+
+    private static JSONObject Body(string name = "DeviceType", string value = "Editor")
+    {
+        var body = new JSONObject();
+        body.AddField(name, value);
+        return body;
+    }
+
+    private static string Field(JSONObject obj, string name) { return obj.GetField(name).ToString().Trim('"'); }
+
+    private static void Click(Selectable button)
+    {
+        ExecuteEvents.Execute(button.gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+        Program.RunSeconds(0.3f);
+    }
+
+    [Fact]
+    public void RegistrationStoresTokenRoleAndOptionsAsServerParams()
+    {
+        var server = Launch(() =>
+        {
+            GameServer.Options["VideoReward"] = "50";
+            GameServer.Role = 2;
+        });
+
+        var registration = GameServer.Requests.Single(r => r.Key == "registeruser").Value;
+        Assert.Equal(SystemInfo.deviceUniqueIdentifier, Field(registration, "DeviceId"));
+        Assert.True(server.IsRegistrationCompleted());
+        Assert.NotEmpty(server.AlphaMobileToken);
+        Assert.Equal(2, server.Role);
+        Assert.Equal(50, SFServerParams.GetInstance().VideoReward);
+    }
+
+    [Fact]
+    public void FailedConnectionTellsQueuedCallersOnceAndLaterRequestsGoOutAfterRegistering()
+    {
+        var server = Launch(() => GameServer.Url = "http://offline.example/");
+        var answers = new List<bool>();
+        server.SendRequest("getrank", Body(), (ok, reply, bytes) => answers.Add(ok));
+        Program.RunSeconds(0.1f);
+        Assert.Equal(new[] { false }, answers);
+        Assert.False(server.IsRegistrationCompleted());
+
+        GameServer.Url = SFCyvaFenServer.BaseUrl;
+        server.SendRequest("getrank", Body(), (ok, reply, bytes) => answers.Add(ok));
+        Program.RunSeconds(0.1f);
+        Assert.Equal(new[] { false, true }, answers);
+        Assert.Equal(new[] { "registeruser", "getrank" }, GameServer.Requests.Select(r => r.Key));
+    }
+
+    [Fact]
+    public void RequestsCarryTheAuthTokenAndTheCountryComesFromTheLocationService()
+    {
+        var server = Launch(() => GameServer.Country = "DE");
+        JSONObject answer = null;
+        // The stand-in answers only with the AuthToken hashed from the salt it gave at registration.
+        server.SendRequest("getrank", Body(), (ok, reply, bytes) => answer = reply);
+        Program.RunSeconds(0.1f);
+        Assert.Equal("1", Field(answer, "Rank"));
+        Assert.Equal("DE", server.GetCountryCode());
+
+        var language = Application.systemLanguage;
+        try
+        {
+            GameServer.Country = null;
+            Application.systemLanguage = SystemLanguage.French;
+            server.SendCountryRequest();
+            Program.RunSeconds(0.1f);
+            Assert.Equal("FR", server.GetCountryCode());
+        }
+        finally
+        {
+            Application.systemLanguage = language;
+        }
+    }
+
+    [Fact]
+    public void LeaderBoardsScreenPagesPlayersThenFriendsAfterFacebookSignIn()
+    {
+        var server = Launch();
+        FB.AddFriend("friend-1", "Ann", "Lee", "en_GB");
+        Soomla.KeyValueStorage.SetValue("BestTime", "42.5");
+        for (var i = 0; i < 200; i++)
+        {
+            var score = Body("FacebookAppId", i == 0 ? "friend-1" : "player-" + i);
+            score.AddField("FirstName", i == 0 ? "Ann" : "P" + i);
+            score.AddField("LastName", i == 0 ? "Lee" : "");
+            score.AddField("DeviceType", "Editor");
+            score.AddField("Score", 10f + i);
+            server.SendRequest("postscore", score, null);
+        }
+        Click(GameObject.Find("FacebookLeaderBoardsButton").GetComponent<Button>());
+
+        var board = UnityEngine.Object.FindObjectOfType<SFLeaderBoards>();
+        Assert.Equal("42.5", board.BestTimeText.text);
+        Assert.Equal("1/2", board.PageText.text);
+        Assert.Equal(100, board.Entries.Count);
+        var first = board.Entries[0];
+        Assert.Equal(new[] { "1", "Ann Lee", "10.0" }, new[] { first.RankText.text, first.NameText.text, first.ScoreText.text });
+        Assert.True(first.FlagImage.gameObject.activeSelf && first.FlagImage.sprite != null);
+        Assert.NotNull(first.ProfileImage.sprite);
+
+        Click(board.NextButton);
+        Assert.Equal("2/2", board.PageText.text);
+        Assert.Equal("101", board.Entries[0].RankText.text);
+        Assert.False(board.NextButton.interactable);
+        Click(board.PrevButton);
+        Assert.Equal("1/2", board.PageText.text);
+
+        Click(board.FriendsButton);
+        var posted = GameServer.Requests.Last(r => r.Key == "postscore").Value;
+        Assert.Equal(new[] { "local-user", "42.5" }, new[] { Field(posted, "FacebookAppId"), Field(posted, "Score") });
+        Assert.NotNull(board.ProfileImage.sprite);
+        Assert.Equal(new[] { "Ann Lee", "Player " }, board.Entries.Select(e => e.NameText.text));
+
+        Click(board.RewardsButton);
+        Assert.Empty(board.Entries);
+        Assert.Equal(new[] { "1/2", "1/5", "1/10" }, board.GetComponentsInChildren<SFLeaderBoardFriendReward>().Select(r => r.FriendCounterText.text));
+    }
+
+    [Fact]
+    public void SocialSignInBlocksInputKeepsProfileReplaysQueuedPostsAndLogsOut()
+    {
+        Launch();
+        var social = UnityEngine.Object.FindObjectOfType<SFSocialManager>();
+        var button = GameObject.Find("FacebookLeaderBoardsButton").GetComponent<Button>();
+        var blocked = new List<bool>();
+        var posted = new List<SocialActionType>();
+        ProfileEvents.OnLoginStarted += (provider, autoLogin, payload) => blocked.Add(!button.IsInteractable());
+        ProfileEvents.OnSocialActionFinished += (provider, action, payload) => posted.Add(action);
+
+        social.PostStory(Provider.FACEBOOK, "I did it", "The Bait", "caption", "description", "link", "picture", null);
+        Assert.Equal(new[] { true }, blocked);
+        Assert.Equal(new[] { SocialActionType.UPDATE_STORY }, posted);
+        Assert.True(button.IsInteractable());
+        Assert.Equal("Player", social.GetUserProfile(Provider.FACEBOOK).FirstName);
+        Assert.Equal("local-user", Soomla.KeyValueStorage.GetValue("LastFacebookId"));
+
+        social.Logout(Provider.FACEBOOK);
+        Assert.Null(social.GetUserProfile(Provider.FACEBOOK));
+        Assert.False(SFSocialManager.IsLoggedInFacebook());
+        social.PostImage(Provider.FACEBOOK, "look", "shot.png", new Texture2D(2, 2, TextureFormat.ARGB32, false), "", null);
+        Assert.Equal(new[] { SocialActionType.UPDATE_STORY, SocialActionType.UPLOAD_IMAGE }, posted);
+        Assert.True(button.IsInteractable());
+    }
+
+    private class Faulty : MonoBehaviour
+    {
+        private void Start() { throw new InvalidOperationException("boom"); }
+    }
+
+    [Fact]
+    public void ExceptionLoggedByTheEngineIsSentOnceAsCrashReport()
+    {
+        Launch();
+        new GameObject("Faulty").AddComponent<Faulty>();
+        Program.RunSeconds(0.1f);
+        var reports = GameServer.Requests.Where(r => r.Key == "crashreport").Select(r => Field(r.Value, "Condition"));
+        Assert.Equal(new[] { "InvalidOperationException: boom" }, reports);
+    }
+
+    [Fact]
+    public void RateDialogSendsStarsAndSkullsAndShowsTheReply()
+    {
+        Engine.Reset();
+        Scenes.Register();
+        Application.LoadLevel("editor");
+        Program.RunSeconds(0.1f);
+        var dialog = UnityEngine.Object.FindObjectOfType<SFRateDialog>();
+        // As the lobby's Rate button does for the selected level.
+        dialog.Show(new SFEditorLevelInfo { Id = "level-1", Name = "Cave", AuthorName = "Ann" });
+        Click(dialog.StarToggles[4].GetComponent<Toggle>());
+        Click(dialog.SkullToggles[1].GetComponent<Toggle>());
+        Click(dialog.MainCanvas.transform.Find("Ok").GetComponent<Button>());
+
+        var rate = GameServer.Requests.Single(r => r.Key == "goolevelrate").Value;
+        Assert.Equal(new[] { "level-1", "5", "2" }, new[] { Field(rate, "LevelId"), Field(rate, "Rating"), Field(rate, "Difficulty") });
+        Assert.Equal("Thanks for rating 'Cave'", UnityEngine.Object.FindObjectOfType<SFEditorMessageBox>().MessageText.text);
+    }
+
+    [Fact]
+    public void FacebookAppIsActivatedAtStartAndOnResume()
+    {
+        Launch();
+        Assert.Equal(1, FB.Activations);
+        var tracker = UnityEngine.Object.FindObjectOfType<SFFacebookTracker>();
+        tracker.SendMessage("OnApplicationPause", true);
+        Assert.Equal(1, FB.Activations);
+        tracker.SendMessage("OnApplicationPause", false);
+        Assert.Equal(2, FB.Activations);
+
+        Application.LoadLevel("main");
+        Program.RunSeconds(0.1f);
+        Assert.Equal(2, FB.Activations);
+    }
+}
