@@ -93,8 +93,7 @@ public static class GameServer
         return png;
     }
 
-    /// <summary>For Engine.Reset: the settings back to their defaults, and the game's client free to connect again as at a
-    /// new launch (its static "ended" flag, set when its object is destroyed, is not reloaded by the engine stand-in).</summary>
+    /// <summary>For Engine.Reset: the settings back to their defaults.</summary>
     internal static void Reset()
     {
         Url = "http://services.gameservices.example/services/";
@@ -105,7 +104,6 @@ public static class GameServer
         Role = 0;
         Options.Clear();
         _session = null;
-        Type.GetType("SFCyvaFenServer, Game")?.GetField("_ended", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, false);
     }
 
     /// <summary>A fresh data folder (Engine.Reset) starts a fresh server.</summary>

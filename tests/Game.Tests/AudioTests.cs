@@ -21,8 +21,7 @@ public class AudioTests
 
     private static void StartLevel(string level)
     {
-        Engine.Reset();
-        SFGooGlobals.GooEditor = false;
+        Session.Fresh();
         Scenes.Register();
         Load(level);
     }
@@ -34,8 +33,7 @@ public class AudioTests
 
     private static SFStartScreen StartMain()
     {
-        Engine.Reset();
-        SFGooGlobals.ShowMapScreen = SFGooGlobals.GooEditor = false;
+        Session.Fresh();
         SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
         Scenes.Register();
         Program.Start();
@@ -78,7 +76,7 @@ public class AudioTests
     [Fact]
     public void AudioStartUpSetsStoredVolumesAndThemesOnce()
     {
-        Engine.Reset();
+        Session.Fresh();
         Scenes.Register();
         KeyValueStorage.SetValue("MusicVolume", "-10");
         KeyValueStorage.SetValue("SoundVolume", "-20");

@@ -16,7 +16,7 @@ public class EditorTests
     /// <summary>A fresh engine and server stand-in; levels and server state can be set up before Load.</summary>
     private void Reset()
     {
-        Engine.Reset();
+        Session.Fresh();
         Scenes.Register();
         Application.logMessageReceived += (text, stack, type) =>
         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Soomla;
 using Steamworks;
 using UnityEngine;
@@ -17,15 +16,9 @@ public class LevelObjectTests
     /// <summary>A fresh engine with level <paramref name="level"/> loaded as the map would (from the main menu when asked) and its first frame run.</summary>
     private static SFGoo Play(int level, bool fromMain = false)
     {
-        Engine.Reset();
-        foreach (var name in new[] { "_listeners", "_permanent" })
-        {
-            var value = typeof(SFEventDelegator).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            value.GetType().GetMethod("Clear").Invoke(value, null);
-        }
+        Session.Fresh();
         SFCheckPoint.ClearCheckPoints();
         SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
-        SFGooGlobals.GooEditor = false;
         SFGooGlobals.LevelIndex = level;
         SFHUD.CurrentMaxHealthSlots = SFHUD.InitialHealthSlots;
         Scenes.Register();
@@ -504,7 +497,7 @@ public class LevelObjectTests
     [Fact]
     public void CutScenesPickTheEndingByCrystalsRememberTheyWereSeenAndReturn()
     {
-        Engine.Reset();
+        Session.Fresh();
         Scenes.Register();
         Application.LoadLevel("intro");
         Run(0.5f);
@@ -518,7 +511,7 @@ public class LevelObjectTests
 
         foreach (var crystals in new[] { 18, 17 })
         {
-            Engine.Reset();
+            Session.Fresh();
             Scenes.Register();
             Crystals(crystals);
             Application.LoadLevel("ending");
@@ -543,7 +536,7 @@ public class LevelObjectTests
     [Fact]
     public void LevelChosenOnTheMapShowsItsTitleAndFarEnemiesAreCulled()
     {
-        Engine.Reset();
+        Session.Fresh();
         Scenes.Register();
         Program.Start();
         PlayerPrefs.SetInt("PISLevelUnlocked3", 1);

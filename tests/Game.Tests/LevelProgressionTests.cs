@@ -1,4 +1,3 @@
-using System.Linq;
 using Soomla;
 using Soomla.Levelup;
 using UnityEngine;
@@ -9,8 +8,7 @@ public class LevelProgressionTests
 {
     private static void StartMain()
     {
-        Engine.Reset();
-        SFGooGlobals.ShowMapScreen = SFGooGlobals.LevelCompleted = SFGooGlobals.GooEditor = false;
+        Session.Fresh();
         SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
         SFCheckPoint.ClearCheckPoints();
         Scenes.Register();
@@ -46,6 +44,7 @@ public class LevelProgressionTests
         GameObject.Find("Acid").SendMessage("OnTriggerEnter2D", SFGooGlobals.FindGoo().Balls[0].GetComponent<Collider2D>());
         RunSeconds(3.5f);
         GameObject.Find("LevelEnd").SendMessage("OnTriggerEnter2D", SFGooGlobals.FindGoo().Balls[0].GetComponent<Collider2D>());
+        // The death ended a play uncompleted; the first level's collectible target always counts as reached (record 100), so its mission and level 2's gate open.
         var expected = new object[] { 2, 2, 1, 100.0, true, true, false };
         Assert.Equal(expected, Progress());
         var bytes = new SFGooSaveGame().Save();

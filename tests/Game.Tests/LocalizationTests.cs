@@ -9,7 +9,7 @@ public class LocalizationTests
     [Fact]
     public void LanguageItemSwitchesTheTableLanguageOfShownTexts()
     {
-        Engine.Reset();
+        Session.Fresh();
         Scenes.Register();
         Application.LoadLevel("main");
         Engine.Step();

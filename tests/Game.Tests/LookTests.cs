@@ -13,8 +13,7 @@ public class LookTests
 
     private static SFGoo StartLevel(string level)
     {
-        Engine.Reset();
-        SFGooGlobals.GooEditor = false;
+        Session.Fresh();
         SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
         Scenes.Register();
         Application.LoadLevel(level);

@@ -13,8 +13,7 @@ public class MainMenuTests
     /// <summary>A new start of the program, with the given int prefs stored, up to the start screen.</summary>
     private static SFStartScreen StartMain(params string[] prefs)
     {
-        Engine.Reset();
-        SFGooGlobals.ShowMapScreen = SFGooGlobals.LevelCompleted = SFGooGlobals.ActivateTutorial = false;
+        Session.Fresh();
         SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
         foreach (var pref in prefs)
         {
@@ -263,7 +262,7 @@ public class MainMenuTests
         RunSeconds(0.2f);
 
         var data = Application.persistentDataPath;
-        Engine.Reset();
+        Session.Fresh();
         Application.persistentDataPath = data;
         Scenes.Register();
         Start();

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Soomla;
 using Soomla.Levelup;
 using Steamworks;
@@ -29,16 +28,9 @@ public class PlayerTests
     /// <summary>A fresh engine (and game statics, as on a new start), setup's saved state, then the level loaded.</summary>
     private static SFGoo Play(Action setup = null)
     {
-        Engine.Reset();
-        // A new run has no listeners: those of managers destroyed by the reset would still answer.
-        foreach (var name in new[] { "_listeners", "_permanent" })
-        {
-            var value = typeof(SFEventDelegator).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            value.GetType().GetMethod("Clear").Invoke(value, null);
-        }
+        Session.Fresh();
         SFCheckPoint.ClearCheckPoints();
         SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
-        SFGooGlobals.GooEditor = false;
         SFGooGlobals.DeathCount = 0;
         SFGooGlobals.LevelIndex = LevelScene.PlayerLevel;
         SFHUD.CurrentMaxHealthSlots = SFHUD.InitialHealthSlots;

@@ -15,7 +15,7 @@ public class ProgressTests
 {
     private static void StartMain()
     {
-        Engine.Reset();
+        Session.Fresh();
         Scenes.Register();
         Program.Start();
     }
@@ -29,7 +29,7 @@ public class ProgressTests
     private static void Restart(bool reinstall)
     {
         var data = Application.persistentDataPath;
-        Engine.Reset();
+        Session.Fresh();
         if (reinstall) File.Delete(Path.Combine(data, "playerprefs.txt"));
         Application.persistentDataPath = data;
         Scenes.Register();

@@ -12,7 +12,7 @@ public class ServicesTests
     /// <summary>Starts the program (logo, then "main") against the stand-ins, set up first by the host.</summary>
     private static SFCyvaFenServer Launch(Action setUp = null)
     {
-        Engine.Reset();
+        Session.Fresh();
         Scenes.Register();
         setUp?.Invoke();
         Program.Start();
@@ -183,7 +183,7 @@ public class ServicesTests
     [Fact]
     public void RateDialogSendsStarsAndSkullsAndShowsTheReply()
     {
-        Engine.Reset();
+        Session.Fresh();
         Scenes.Register();
         Application.LoadLevel("editor");
         Program.RunSeconds(0.1f);

@@ -10,7 +10,7 @@ public class StartTests
     [Fact]
     public void ProgramStartShowsLogoThenMainWithDebugConfigured()
     {
-        Engine.Reset();
+        Session.Fresh();
         Scenes.Register();
         var scenes = new List<string>();
         var lines = new List<string>();

@@ -14,7 +14,7 @@ public class TimerAndEventTests
 
     private static void StartLogoScene()
     {
-        Engine.Reset();
+        Session.Fresh();
         Scenes.Register();
         Application.LoadLevel("logo");
         Engine.Step();
