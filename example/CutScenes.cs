@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using static Blocks;
 
 /// <summary>
 /// The cut scenes: the intro (then level 1), the credits (then the main menu), boss 3's cut scene
@@ -59,12 +60,5 @@ public static class CutScenes
         skip.AddComponent<CanvasGroup>();
         skip.AddComponent<SFTheButton>();
         return scene;
-    }
-
-    private static GameObject Ui(string name, Transform parent)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        if (parent != null) go.transform.SetParent(parent, false);
-        return go;
     }
 }

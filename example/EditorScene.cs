@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Blocks;
 
 /// <summary>
 /// The "editor" scene: the level editor's lobby, editor, gizmos, prefab space and dialogs. Each UI
@@ -338,115 +339,14 @@ public static class EditorScene
     }
 
     /// <summary>
-    /// What a play of the edited level runs, inactive until PlayGame copies it: the goo with its ball
-    /// template, the HUD with its controls and pause menu (resume, retry, exit), and the game camera.
+    /// What a play of the edited level runs, inactive until PlayGame copies it: the level's goo, HUD and
+    /// camera, with a retry in the pause menu.
     /// </summary>
     private static GameObject GamePrefab()
     {
         var game = new GameObject("Game");
-        var prefabs = Add<Transform>("Prefabs", game.transform);
-        prefabs.gameObject.SetActive(false);
-
-        var hud = Add<SFHUD>("HUD", game.transform);
-        var t = hud.transform;
-        hud.gameObject.AddComponent<Canvas>();
-        hud.anim = hud.gameObject.AddComponent<Animator>();
-        hud.LeftButton = Btn("Left", t, null);
-        hud.RightButton = Btn("Right", t, null);
-        hud.JumpButton = Btn("Jump", t, null);
-        hud.SmashButton = Btn("Smash", t, null);
-        foreach (var button in new[] { hud.LeftButton, hud.RightButton, hud.JumpButton, hud.SmashButton })
-        {
-            button.gameObject.AddComponent<Image>();
-        }
-        hud.VirtualPadLeft = Add<SFVirtualPad>("VirtualPad", t);
-        hud.VirtualPadLeft.stick = Add<RectTransform>("Stick", hud.VirtualPadLeft.transform);
-        hud.JumpText = Add<Text>("JumpText", t);
-        hud.TimeText = Add<Text>("TimeText", t);
-        hud.CollectiblesGameObject = Add<RectTransform>("Collectibles", t).gameObject;
-        hud.CollectibleText = Add<Text>("Text", hud.CollectiblesGameObject.transform);
-        hud.TimeCountDownObject = Add<Text>("CountDown", t).gameObject;
-        hud.TimeCountDownObject.SetActive(false);
-        hud.PauseMenu = Add<Animator>("PauseMenu", t).gameObject;
-        var menu = hud.PauseMenu.transform;
-        hud.LevelNameText = Add<Text>("LevelName", menu);
-        hud.FinalCollectiblesText = Add<Text>("Collectibles", menu);
-        hud.FinalTimeText = Add<Text>("Time", menu);
-        hud.DeathCountText = Add<Text>("Deaths", menu);
-        Btn("Resume", menu, hud.OnResumeButtonClicked);
-        Btn("Retry", menu, hud.OnRetryButtonClicked);
-        Btn("Exit", menu, hud.OnMainMenuClicked);
-        hud.PauseMenu.SetActive(false);
-        hud.PauseImage = Btn("Pause", t, hud.OnPauseButtonClicked).gameObject;
-        hud.Hearts = new Image[SFHUD.MaxHealthSlots];
-        for (int i = 0; i < hud.Hearts.Length; i++)
-        {
-            hud.Hearts[i] = Add<Image>("Heart" + i, t);
-            hud.Hearts[i].gameObject.SetActive(i < SFHUD.InitialHealthSlots);
-        }
-        hud.HeartOn = new Sprite { name = "HeartOn" };
-        hud.HeartOff = new Sprite { name = "HeartOff" };
-        hud.HealthBar = Add<SFHealthBar>("BossHealthBar", t);
-        hud.HealthBar.FillImage = Add<Image>("Fill", hud.HealthBar.transform);
-        hud.ControllerGameObject = Add<RectTransform>("Controller", t).gameObject;
-        hud.ControllerImage = hud.ControllerGameObject.AddComponent<Image>();
-        hud.DisconnectImage = Add<Image>("Disconnected", hud.ControllerGameObject.transform);
-        hud.ControllerGameObject.SetActive(false);
-        hud.ControlsMenuWindow = Add<SFGameControlsWindow>("ControlsWindow", t);
-        var window = hud.ControlsMenuWindow;
-        window.DeviceNameText = Add<Text>("Device", window.transform);
-        window.ControlsText = Add<Text>("Controls", window.transform);
-        window.PromptText = Add<Text>("Prompt", window.transform);
-        window.ControllersText = Add<Text>("Controllers", window.transform);
-        window.CloseButton = Btn("Close", window.transform, null).gameObject.AddComponent<SFTheButton>();
-        window.gameObject.SetActive(false);
-
-        var goo = Add<SFGoo>("Goo", game.transform);
-        var go = goo.gameObject;
-        go.AddComponent<SkinnedMeshRenderer>().sharedMaterial = goo.GooMaterial = Mat("Goo");
-        go.AddComponent<AudioSource>();
-        goo.anim = go.AddComponent<Animator>();
-        goo.NumBalls = 8;
-        goo.Complex = true;
-        goo.HUD = hud;
-        goo.BlobDead = goo.Bubbles = goo.BlobParts = goo.EyeTrail = goo.UICollectibleMat = Mat("GooPart");
-        goo.Leg_Materials = new[] { Mat("Leg1"), Mat("Leg2") };
-        goo.eyemats = new[] { Mat("Eye1"), Mat("Eye2"), Mat("Eye3") };
-        goo.EyeTrailRenderers = new TrailRenderer[0];
-        goo.EyeRims = new SpriteRenderer[0];
-        goo.CenterObject = Add<Transform>("Center", go.transform);
-        goo.Eyes = Add<Transform>("Eyes", go.transform).gameObject;
-        goo.Eye = new[] { Add<Transform>("EyeL", goo.Eyes.transform).gameObject, Add<Transform>("EyeR", goo.Eyes.transform).gameObject };
-        goo.Eyeballs = new[] { Add<SpriteRenderer>("EyeballL", goo.Eye[0].transform).gameObject, Add<SpriteRenderer>("EyeballR", goo.Eye[1].transform).gameObject };
-        goo.BlobGlow = Add<SpriteRenderer>("Glow", go.transform);
-        goo.BlobGlow.sharedMaterial = Mat("Glow");
-        goo.ImpactParticle = goo.DeathParticle = goo.water_bubbles = goo.water_bubbles2 = goo.move_particles = goo.jump_particles = Add<ParticleSystem>("Particles", go.transform);
-        goo.MagnetCollider = Add<CircleCollider2D>("Magnet", go.transform);
-        goo.MagnetCollider.isTrigger = true;
-        goo.MagnetCollider.tag = "Magnet";
-        var ball = Add<CircleCollider2D>("Ball", prefabs).gameObject;
-        ball.GetComponent<CircleCollider2D>().radius = 0.4f;
-        ball.AddComponent<Rigidbody2D>();
-        Add<SpriteRenderer>("Skin", ball.transform);
-        var tentacle = ball.AddComponent<SFTentacle>();
-        tentacle.LegMaterial1 = goo.Leg_Materials[0];
-        tentacle.LegMaterial2 = goo.Leg_Materials[1];
-        tentacle.parts = ball.AddComponent<ParticleSystem>();
-        goo.BallTemplate = ball;
-        goo.JumpEffect = Add<Transform>("JumpEffect", prefabs);
-        goo.pref_deadgoo = Add<Rigidbody2D>("DeadGoo", prefabs).transform;
-        var title = Add<SFLevelTitle>("LevelTitle", prefabs);
-        title.text = Add<Text>("Name", title.transform);
-        goo.level_title = title.transform;
-
-        var camera = Add<Camera>("GameCamera", game.transform);
-        camera.tag = "MainCamera";
-        camera.transform.position = new Vector3(0f, 0f, -20f);
-        var follow = camera.gameObject.AddComponent<SFCamera>();
-        follow.target = goo.CenterObject;
-        follow.listener = Add<Transform>("Listener", camera.transform);
-        follow.env_parts = Add<Transform>("Environment", game.transform);
-        goo.MainCamera = camera;
+        var hud = LevelScene.Game(game.transform).HUD;
+        LevelScene.Button("RetryButton", hud.PauseMenu.transform, 640f, 100f, hud.OnRetryButtonClicked);
         game.SetActive(false);
         return game;
     }
@@ -544,26 +444,11 @@ public static class EditorScene
     #endregion
 
     #region Building blocks
-    private static T Add<T>(string name, Transform parent) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return typeof(T) == typeof(Transform) ? go.GetComponent<T>() : go.AddComponent<T>();
-    }
-
     private static Transform Canvas(string name, Transform parent)
     {
         var canvas = Add<Canvas>(name, parent);
         canvas.gameObject.AddComponent<CanvasScaler>();
         return canvas.transform;
-    }
-
-    private static Button Btn(string name, Transform parent, UnityAction click)
-    {
-        var button = Add<Button>(name, parent);
-        Add<Text>("Text", button.transform).text = name;
-        if (click != null) button.onClick.AddListener(click);
-        return button;
     }
 
     /// <summary>A toggle, on from the start when on is set (without telling its handler).</summary>

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using static Blocks;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -388,23 +389,9 @@ public static class LevelObjects
         return collider;
     }
 
-    private static ParticleSystem Particles(string name, Transform parent)
-    {
-        return Obj(name, parent, parent.position.x, parent.position.y, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-    }
-
-    private static GameObject Ui(string name, Transform parent, params Type[] types)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        foreach (var type in types) go.AddComponent(type);
-        return go;
-    }
-
     private static GameObject Obj(string name, Transform parent, float x, float y, params Type[] types)
     {
-        var go = new GameObject(name, types);
-        if (parent != null) go.transform.SetParent(parent, false);
+        var go = Child(name, parent, types);
         go.transform.position = new Vector3(x, y, 0f);
         return go;
     }

@@ -1,7 +1,7 @@
-using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Blocks;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -19,23 +19,33 @@ public static class LevelScene
     {
         AudioScene.BuildLevel(level);
         RegisterResources();
-        var prefabs = new GameObject("Prefabs");
-        prefabs.SetActive(false);
         if (!Object.FindObjectOfType<SFInputManager>()) new GameObject("InputManager").AddComponent<SFInputManager>();
         var fader = Ui("ScreenFader", null, 640f, 360f, 1280f, 720f, typeof(Image), typeof(CanvasGroup));
         fader.GetComponent<Image>().color = Color.clear;
         fader.GetComponent<CanvasGroup>().alpha = 0f;
         fader.AddComponent<SFScreenFader>();
-        var hud = Hud();
-        var goo = Goo(hud, prefabs.transform);
-        var cam = new GameObject("Main Camera", typeof(Camera), typeof(SFShaker), typeof(SFPostProccessing)) { tag = "MainCamera" };
+        var goo = Game(null);
+        if (level == PlayerLevel) PlayerObjects(goo, goo.BallTemplate.transform.parent);
+        LevelObjects.Build(level);
+    }
+
+    /// <summary>
+    /// What a play runs, under parent (the level's root, or the editor's game prefab): the inactive "Prefabs",
+    /// the HUD with its pause menu, the goo and the camera that follows it.
+    /// </summary>
+    public static SFGoo Game(Transform parent)
+    {
+        var prefabs = Child("Prefabs", parent);
+        prefabs.SetActive(false);
+        var goo = Goo(Hud(parent), parent, prefabs.transform);
+        var cam = Child("Main Camera", parent, typeof(Camera), typeof(SFShaker), typeof(SFPostProccessing));
+        cam.tag = "MainCamera";
         var follow = cam.AddComponent<SFCamera>();
         follow.target = goo.CenterObject;
         follow.listener = Child("Listener", cam.transform).transform;
-        follow.env_parts = new GameObject("Environment").transform;
+        follow.env_parts = Child("Environment", parent).transform;
         goo.MainCamera = cam.GetComponent<Camera>();
-        if (level == PlayerLevel) PlayerObjects(goo, prefabs.transform);
-        LevelObjects.Build(level);
+        return goo;
     }
 
     /// <summary>The host's part of a touch: OnCollisionEnter2D on each ball of the goo, one contact with other.</summary>
@@ -71,9 +81,9 @@ public static class LevelScene
         Resources.Register("Abilities", abilities);
     }
 
-    private static SFHUD Hud()
+    private static SFHUD Hud(Transform parent)
     {
-        var root = Ui("HUD", null, 640f, 360f, 1280f, 720f, typeof(Canvas), typeof(CanvasGroup), typeof(Animator));
+        var root = Ui("HUD", parent, 640f, 360f, 1280f, 720f, typeof(Canvas), typeof(CanvasGroup), typeof(Animator));
         var t = root.transform;
         var hud = root.AddComponent<SFHUD>();
         hud.anim = root.GetComponent<Animator>();
@@ -90,7 +100,7 @@ public static class LevelScene
         hud.TimeCountDownObject = Ui("TimeCountDown", t, 640f, 660f, 160f, 60f);
         Text("CountDownText", hud.TimeCountDownObject.transform);
         hud.TimeCountDownObject.SetActive(false);
-        hud.PauseMenu = Ui("PauseMenu", null, 640f, 360f, 600f, 400f, typeof(Canvas), typeof(Animator));
+        hud.PauseMenu = Ui("PauseMenu", parent, 640f, 360f, 600f, 400f, typeof(Canvas), typeof(Animator));
         var menu = hud.PauseMenu.transform;
         hud.LevelNameText = Text("LevelName", menu);
         hud.FinalCollectiblesText = Text("Collectibles", menu);
@@ -128,9 +138,9 @@ public static class LevelScene
         return hud;
     }
 
-    private static SFGoo Goo(SFHUD hud, Transform prefabs)
+    private static SFGoo Goo(SFHUD hud, Transform parent, Transform prefabs)
     {
-        var go = new GameObject("Goo", typeof(SkinnedMeshRenderer), typeof(AudioSource), typeof(Animator));
+        var go = Child("Goo", parent, typeof(SkinnedMeshRenderer), typeof(AudioSource), typeof(Animator));
         go.transform.position = GooStart;
         var goo = go.AddComponent<SFGoo>();
         goo.NumBalls = 8;
@@ -293,30 +303,7 @@ public static class LevelScene
         return wheel;
     }
 
-    private static GameObject Child(string name, Transform parent, params Type[] components)
-    {
-        var go = new GameObject(name, components);
-        if (parent != null) go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    private static ParticleSystem Particles(string name, Transform parent)
-    {
-        return Child(name, parent, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-    }
-
-    /// <summary>A UI object centred on screen point (x, y); on the screen-space canvases screen pixels are world units.</summary>
-    private static GameObject Ui(string name, Transform parent, float x, float y, float width, float height, params Type[] components)
-    {
-        var go = Child(name, parent, typeof(RectTransform));
-        var rect = (RectTransform)go.transform;
-        rect.sizeDelta = new Vector2(width, height);
-        rect.position = new Vector3(x, y, 0f);
-        foreach (var type in components) go.AddComponent(type);
-        return go;
-    }
-
-    private static Button Button(string name, Transform parent, float x, float y, UnityAction onClick = null)
+    public static Button Button(string name, Transform parent, float x, float y, UnityAction onClick = null)
     {
         var button = Ui(name, parent, x, y, 150f, 150f, typeof(Image), typeof(Button)).GetComponent<Button>();
         if (onClick != null) button.onClick.AddListener(onClick);

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static Blocks;
 
 /// <summary>
 /// The "main" scene: the start-up manager and the main menu.
@@ -73,7 +74,7 @@ public static class MainScene
         loader.PatchImage = Ui("Patch", loader.transform).AddComponent<Image>();
         loader.RandomPatches = new[] { new Sprite { name = "Patch 1" }, new Sprite { name = "Patch 2" } };
 
-        var fader = Ui("ScreenFader", null, false).AddComponent<SFScreenFader>();
+        var fader = Hidden("ScreenFader", null).AddComponent<SFScreenFader>();
         fader.gameObject.AddComponent<Image>().color = Color.black;
         fader.gameObject.AddComponent<CanvasGroup>();
         Ui("Loading", fader.transform).AddComponent<Text>().text = "Loading";
@@ -106,12 +107,7 @@ public static class MainScene
         start.OptionsMenu = BuildOptions(canvas.transform, start.ControlsMenuWindow.gameObject);
         foreach (var name in Tutorials)
         {
-            var tutorial = Ui(name, canvas.transform).AddComponent<SFTutorial>();
-            tutorial.UiCanvas = Ui("Canvas", tutorial.transform).AddComponent<Canvas>();
-            tutorial.UiGroup = tutorial.UiCanvas.gameObject.AddComponent<CanvasGroup>();
-            tutorial.HandAnimator = Ui("Hand", tutorial.UiCanvas.transform).AddComponent<Animator>();
-            tutorial.DismissOnTap = tutorial.DeactivateOnDismiss = true;
-            tutorial.IsLastTutorial = name == Tutorials[Tutorials.Length - 1];
+            CutScenes.Tutorial(name, canvas.transform).IsLastTutorial = name == Tutorials[Tutorials.Length - 1];
         }
     }
 
@@ -127,7 +123,7 @@ public static class MainScene
 
     private static SFMapScreen BuildMap(Transform parent, SFStartScreen start, Camera camera)
     {
-        var mapObject = Ui("MapScreen", parent, false);
+        var mapObject = Hidden("MapScreen", parent);
         mapObject.AddComponent<SFNavigationScreen>();
         var map = mapObject.AddComponent<SFMapScreen>();
         mapObject.AddComponent<Animator>();
@@ -191,7 +187,7 @@ public static class MainScene
     /// <summary>The upgrades dialog (hiding the map's back and upgrade buttons) with its selected skin area, which opens the skins dialog.</summary>
     private static SFPowerUpsDialog BuildUpgrades(SFMapScreen map)
     {
-        var dialog = Ui("UpgradesDialog", map.transform, false).AddComponent<SFPowerUpsDialog>();
+        var dialog = Hidden("UpgradesDialog", map.transform).AddComponent<SFPowerUpsDialog>();
         dialog.ButtonsToHide = new[] { map.BackButton, map.MapUpgradeButton };
         dialog.CrystalTransform = (RectTransform)Ui("Crystal", dialog.transform).transform;
         dialog.CloseButton = TheButton("CloseButton", dialog.transform);
@@ -207,7 +203,7 @@ public static class MainScene
         area.NavigationScreen = Nav(dialog.gameObject, SFNavigationOrientation.Horizontal, dialog.OnCloseButtonClicked, area, dialog.CloseButton);
         area.NavigationScreen.ActivationEvent = SFNavigationScreenActivationEvent.OnAllEvents;
 
-        var skins = Ui("SkinsDialog", dialog.transform, false).AddComponent<SFSkinsDialog>();
+        var skins = Hidden("SkinsDialog", dialog.transform).AddComponent<SFSkinsDialog>();
         skins.CloseButton = TheButton("CloseButton", skins.transform);
         skins.SelectedSkinArea = area;
         skins.PowerUpsCanvaGroup = panel;
@@ -237,7 +233,7 @@ public static class MainScene
     /// <summary>The options menu with its audio, language, tips and graphics panels; the controls button opens the controls window.</summary>
     private static GameObject BuildOptions(Transform parent, GameObject controlsWindow)
     {
-        var options = Ui("OptionsMenu", parent, false).AddComponent<SFOptionsMenu>();
+        var options = Hidden("OptionsMenu", parent).AddComponent<SFOptionsMenu>();
         options.AudioButton = TheButton("AudioButton", options.transform);
         options.ControlsButton = TheButton("ControlsButton", options.transform);
         options.LanguageButton = TheButton("LanguageButton", options.transform);
@@ -249,7 +245,7 @@ public static class MainScene
         Nav(options.gameObject, SFNavigationOrientation.Vertical, options.OnBackButtonClickAction, options.AudioButton,
             options.ControlsButton, options.LanguageButton, options.TipsButton, options.GraphicsButton, options.BackButton);
 
-        var audio = Ui("AudioMenu", parent, false).AddComponent<SFAudioMenu>();
+        var audio = Hidden("AudioMenu", parent).AddComponent<SFAudioMenu>();
         audio.OptionsMenu = options.gameObject;
         audio.MusicSlider = Focusable(Ui("MusicSlider", audio.transform)).AddComponent<Slider>();
         audio.SoundSlider = Focusable(Ui("SoundSlider", audio.transform)).AddComponent<Slider>();
@@ -259,7 +255,7 @@ public static class MainScene
         Nav(audio.gameObject, SFNavigationOrientation.Vertical, audio.OnBackButtonClickAction, audio.MusicSlider, audio.SoundSlider, audio.BackButton);
         options.AudioDialog = audio.gameObject;
 
-        var language = Ui("LanguageMenu", parent, false).AddComponent<SFLanguageMenu>();
+        var language = Hidden("LanguageMenu", parent).AddComponent<SFLanguageMenu>();
         language.OptionsMenu = options.gameObject;
         language.BackButton = TheButton("BackButton", language.transform);
         language.LanguageItems = new SFLanguageMenutItem[Languages.Length];
@@ -273,7 +269,7 @@ public static class MainScene
         Nav(Ui("Navigation", language.transform), SFNavigationOrientation.Vertical, language.OnBackButtonClickAction, language.LanguageItems);
         options.LanguageDialog = language.gameObject;
 
-        var tips = Ui("TipsWindow", parent, false).AddComponent<SFTipsWindow>();
+        var tips = Hidden("TipsWindow", parent).AddComponent<SFTipsWindow>();
         tips.OptionsMenu = options.gameObject;
         tips.TipText = Ui("Tip", tips.transform).AddComponent<Text>();
         tips.TipNumber = Ui("Number", tips.transform).AddComponent<Text>();
@@ -292,7 +288,7 @@ public static class MainScene
         options.TipsDialog = tips.gameObject;
 
         // The graphics panel has no script of its own: its scene entries switch back to the options.
-        var graphics = Ui("GraphicsMenu", parent, false);
+        var graphics = Hidden("GraphicsMenu", parent);
         UnityAction back = () => { graphics.SetActive(false); options.gameObject.SetActive(true); };
         var resolution = Focusable(Ui("Resolution", graphics.transform)).AddComponent<Dropdown>();
         resolution.gameObject.AddComponent<EventTrigger>();
@@ -308,7 +304,7 @@ public static class MainScene
 
     private static SFGameControlsWindow BuildControlsWindow(Transform parent)
     {
-        var window = Ui("ControlsWindow", parent, false).AddComponent<SFGameControlsWindow>();
+        var window = Hidden("ControlsWindow", parent).AddComponent<SFGameControlsWindow>();
         window.DeviceNameText = Ui("DeviceName", window.transform).AddComponent<Text>();
         window.ControlsText = Ui("Controls", window.transform).AddComponent<Text>();
         window.PromptText = Ui("Prompt", window.transform).AddComponent<Text>();
@@ -347,17 +343,17 @@ public static class MainScene
         return screen;
     }
 
-    private static GameObject Ui(string name, Transform parent, bool active = true)
+    /// <summary>A UI object made inactive at once, before its components are added.</summary>
+    private static GameObject Hidden(string name, Transform parent)
     {
-        var go = new GameObject(name);
-        go.AddComponent<RectTransform>().SetParent(parent, false);
-        go.SetActive(active);
+        var go = Ui(name, parent);
+        go.SetActive(false);
         return go;
     }
 
     private static GameObject Focusable(GameObject go)
     {
-        go.AddComponent<SFFocusableObject>().FocusHighlight = Ui("Highlight", go.transform, false);
+        go.AddComponent<SFFocusableObject>().FocusHighlight = Hidden("Highlight", go.transform);
         return go;
     }
 
@@ -372,7 +368,7 @@ public static class MainScene
     /// <summary>A prefab template: inactive, at the root, cloned by the map for each level.</summary>
     private static GameObject Template(string name, bool button)
     {
-        var go = Ui(name, null, false);
+        var go = Hidden(name, null);
         go.AddComponent<Image>();
         if (button) go.AddComponent<Button>();
         return go;

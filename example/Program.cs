@@ -18,7 +18,7 @@ public static class Program
         SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[scene] " + scene.buildIndex + " \"" + scene.name + "\" loaded");
         Scenes.Register();
         Start();
-        RunSeconds(1f);
+        Run(1f);
         Console.WriteLine("[engine] Screen.sleepTimeout = " + Screen.sleepTimeout);
         TryMenus();
     }
@@ -31,7 +31,7 @@ public static class Program
     {
         var start = UnityEngine.Object.FindObjectOfType<SFStartScreen>();
         Click(start.PlayButton);
-        RunSeconds(1f);
+        Run(1f);
         if (!start || !start.MapScreen.gameObject.activeSelf)
         {
             Console.WriteLine("[menu] Play: first play, scene \"" + Application.loadedLevelName + "\"");
@@ -40,7 +40,7 @@ public static class Program
         var map = start.MapScreen;
         Console.WriteLine("[menu] Play: world map, " + map.LevelButtons.Count(level => !level.IsLocked()) + " of " + map.LevelButtons.Length + " levels unlocked, crystals" + map.CrystalCountText.text);
         Click(map.LevelButtons[0]);
-        RunSeconds(0.6f);
+        Run(0.6f);
         Console.WriteLine("[menu] " + map.LevelButtons[0].LevelNameText.text + " selected: " + map.MissionText.text);
     }
 
@@ -53,12 +53,13 @@ public static class Program
     public static void Start()
     {
         Application.LoadLevel(0);
-        RunSeconds(Scenes.LogoClipLength);
+        Run(Scenes.LogoClipLength);
         UnityEngine.Object.FindObjectOfType<SFLogo>().SendMessage("OnAnimationFinished");
         Engine.Step();
     }
 
-    public static void RunSeconds(float seconds)
+    /// <summary>Runs frames for the given seconds of game time.</summary>
+    public static void Run(float seconds)
     {
         for (var i = 0; i < seconds / Engine.FrameTime; i++)
         {

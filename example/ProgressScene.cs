@@ -4,6 +4,7 @@ using Assets.Common.Source.Achievements.Representation;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Blocks;
 
 /// <summary>
 /// What "main" holds for the player's progress: the "cleanstate", "Skins" and (the level's) "Abilities" resources, the platform
@@ -34,20 +35,20 @@ public static class ProgressScene
         platform.AddComponent<SFPlatformAchievementsManager>();
         foreach (var entry in Achievements.Split(' '))
         {
-            var achievement = Child(platform, entry.Split(':')[0]).AddComponent<SFPlatformAchievement>();
+            var achievement = Child(entry.Split(':')[0], platform.transform).AddComponent<SFPlatformAchievement>();
             achievement.AchievementId = achievement.name;
             achievement.TotalSteps = int.Parse(entry.Split(':')[1]);
         }
         for (var level = 1; level <= Scenes.LevelCount; level++)
         {
-            var board = Child(platform, "TimeTrial" + level).AddComponent<SFPlatformLeaderboard>();
+            var board = Child("TimeTrial" + level, platform.transform).AddComponent<SFPlatformLeaderboard>();
             board.Id = board.name;
             board.LevelId = level;
         }
 
         var configuration = new GameObject("Achievements");
         configuration.AddComponent<SFAchievementsConfiguration>().AllowActivationBeforeAllCompletion = true;
-        var quickLoss = Child(configuration, "QuickLoss").AddComponent<SFAchievementItem>();
+        var quickLoss = Child("QuickLoss", configuration.transform).AddComponent<SFAchievementItem>();
         quickLoss.Id = quickLoss.Name = quickLoss.name;
         quickLoss.Trigger = new SFAchievementTriggerItem(SFAchievementTriggerType.LostTrigger, 30, null, false, -1, false);
         quickLoss.Reward = new SFRewardItem { VirtualItemId = "crystal", Quantity = 1 };
@@ -91,14 +92,14 @@ public static class ProgressScene
         menu.CloudLoadButton = Button(menuObject, "CloudLoadButton", menu.OnCloudLoadButtonClicked);
         Button(menuObject, "ResetProgressButton", menu.OnResetProgressButtonClicked);
         Button(menuObject, "BackButton", menu.OnBackButtonClicked);
-        menu.CloudEnabledToggle = Child(menuObject, "CloudEnabledToggle").AddComponent<Toggle>();
+        menu.CloudEnabledToggle = Child("CloudEnabledToggle", menuObject.transform).AddComponent<Toggle>();
         menu.CloudEnabledToggle.onValueChanged.AddListener(menu.OnCloudToggled);
         menu.ConfirmationDialog = Dialog(menuObject, "ConfirmationDialog", menu.OnResetProgressYes, menu.OnResetProgressNo);
         menu.SaveConfirmationDialog = Dialog(menuObject, "SaveConfirmationDialog", menu.OnSaveGameYes, menu.OnResetProgressNo);
         menu.LoadConfirmationDialog = Dialog(menuObject, "LoadConfirmationDialog", menu.OnLoadGameYes, menu.OnResetProgressNo);
-        var message = Child(menuObject, "MessagePanel");
+        var message = Child("MessagePanel", menuObject.transform);
         message.SetActive(false);
-        menu.CloudMessageText = Child(Child(Child(message, "Frame"), "Body"), "Text").AddComponent<Text>();
+        menu.CloudMessageText = Add<Text>("Text", Child("Body", Child("Frame", message.transform).transform).transform);
         Button(message, "OkButton", menu.OnResetProgressNo);
     }
 
@@ -107,42 +108,35 @@ public static class ProgressScene
     {
         var dialog = Object.FindObjectOfType<SFStartScreen>().MapScreen.UpgradeDialog.transform.Find("SkinsDialog").gameObject;
         dialog.AddComponent<AudioSource>();
-        var row = Child(Child(dialog, "Frame"), "Row");
+        var row = Child("Row", Child("Frame", dialog.transform).transform);
         for (var i = 0; i < SkinNames.Length; i++)
         {
-            var slot = Child(row, "Slot" + i);
-            var container = Child(slot, "Container");
+            var slot = Child("Slot" + i, row.transform);
+            var container = Child("Container", slot.transform);
             container.AddComponent<SFFocusableObject>();
-            var goo = Child(container, "PreviewGoo").AddComponent<SFGoo>();
+            var goo = Child("PreviewGoo", container.transform).AddComponent<SFGoo>();
             goo.StaticGoo = true;
             goo.enabled = false;
             foreach (var image in new[] { "Locked", "glow", "focus" })
             {
-                Child(slot, image).AddComponent<Image>();
+                Child(image, slot.transform).AddComponent<Image>();
             }
             var skinContainer = container.AddComponent<SFGooSkinContainer>();
             skinContainer.SkinIndex = i;
-            skinContainer.SelectedBackground = Child(slot, "Selected");
+            skinContainer.SelectedBackground = Child("Selected", slot.transform);
         }
-    }
-
-    private static GameObject Child(GameObject parent, string name)
-    {
-        var child = new GameObject(name);
-        child.transform.SetParent(parent.transform, false);
-        return child;
     }
 
     private static Button Button(GameObject parent, string name, UnityAction onClick)
     {
-        var button = Child(parent, name).AddComponent<Button>();
+        var button = Add<Button>(name, parent.transform);
         button.onClick.AddListener(onClick);
         return button;
     }
 
     private static GameObject Dialog(GameObject parent, string name, UnityAction yes, UnityAction no)
     {
-        var dialog = Child(parent, name);
+        var dialog = Child(name, parent.transform);
         dialog.SetActive(false);
         Button(dialog, "Yes", yes);
         Button(dialog, "No", no);

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
+using static Blocks;
 
 /// <summary>
 /// The "main" scene's services: server params, social sign-in, crash reports, Facebook activation, the
@@ -76,20 +76,5 @@ public static class ServicesScene
             reward.FriendCounterText = Add<Text>("Count", reward.transform);
         }
         return board;
-    }
-
-    private static T Add<T>(string name, Transform parent) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return typeof(T) == typeof(Transform) ? go.GetComponent<T>() : go.AddComponent<T>();
-    }
-
-    private static Button Btn(string name, Transform parent, UnityAction click)
-    {
-        var button = Add<Button>(name, parent);
-        Add<Text>("Text", button.transform).text = name;
-        button.onClick.AddListener(click);
-        return button;
     }
 }

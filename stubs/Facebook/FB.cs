@@ -5,7 +5,7 @@ using Facebook;
 
 namespace Facebook
 {
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 }
 
 public delegate void InitDelegate();

@@ -57,7 +57,6 @@ public class JSONObject
     public void AddField(string name, string value) { AddField(name, value == null ? new JSONObject(Type.NULL) : CreateStringObject(value)); }
     public void AddField(string name, int value) { AddField(name, Number(value)); }
     public void AddField(string name, float value) { AddField(name, Number(double.Parse(value.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture))); }
-    public void AddField(string name, bool value) { AddField(name, Bool(value)); }
 
     public void AddField(string name, JSONObject value)
     {

@@ -1,6 +1,4 @@
 // Stand-in for Steamworks.NET's Callback<T> and CallResult<T>: handlers registered here are answered by SteamClient on the frame after the call.
-using System.Collections.Generic;
-
 namespace Steamworks
 {
     internal interface ISteamHandler

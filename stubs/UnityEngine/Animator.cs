@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator: holds its parameters (bools, ints, floats, triggers) and speed; clips don't run.
+// Stand-in for UnityEngine.Animator: holds its parameters (bools, ints, triggers) and speed; clips don't run.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,13 +20,11 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { _parameters[name] = value; }
         public void SetInteger(string name, int value) { _parameters[name] = value; }
-        public void SetFloat(string name, float value) { _parameters[name] = value; }
         /// <summary>A trigger stays set until ResetTrigger (no transition consumes it here); GetBool reads it.</summary>
         public void SetTrigger(string name) { _parameters[name] = true; }
         public void ResetTrigger(string name) { _parameters[name] = false; }
 
         public bool GetBool(string name) { return Get<bool>(name); }
         public int GetInteger(string name) { return Get<int>(name); }
-        public float GetFloat(string name) { return Get<float>(name); }
     }
 }

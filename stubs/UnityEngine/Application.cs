@@ -4,7 +4,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Log, Exception }
 
     public enum SystemLanguage
     {
@@ -98,7 +98,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return new Scene(Engine.LoadedLevelName, Engine.LoadedLevel); }
 
         public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
-        public static void LoadScene(int sceneBuildIndex) { Application.LoadLevel(sceneBuildIndex); }
 
         internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) { sceneLoaded?.Invoke(scene, mode); }
         internal static void RaiseUnloaded(Scene scene) { sceneUnloaded?.Invoke(scene); }

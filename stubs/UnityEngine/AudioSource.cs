@@ -1,10 +1,7 @@
 // Stand-in for UnityEngine.AudioSource and AudioClip: they hold what they are given and whether they are playing; nothing is heard.
 namespace UnityEngine
 {
-    public class AudioClip : Object
-    {
-        public float length { get; set; }
-    }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {

@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: the parts attached to a GameObject, with the lifecycle messages (Awake, OnEnable, Start, OnDisable, OnDestroy) that Engine calls by name.
-using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -20,13 +18,11 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
         public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
-        public void BroadcastMessage(string methodName, object value = null) { gameObject.BroadcastMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -73,7 +69,7 @@ namespace UnityEngine
         {
             if (!_onEnabled) return;
             _onEnabled = false;
-            if (this is MonoBehaviour mb) Engine.StopCoroutines(mb, null);
+            if (this is MonoBehaviour mb) Engine.StopCoroutines(mb);
             Engine.CallMessage(this, "OnDisable");
         }
     }
@@ -81,10 +77,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, routine); }
-
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -1,16 +1,10 @@
-// Stand-in for UnityEngine's coroutine types (Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation), run by Engine.Step.
+// Stand-in for UnityEngine's coroutine types (Coroutine, YieldInstruction, WaitForEndOfFrame, CustomYieldInstruction, AsyncOperation), run by Engine.Step.
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float Seconds;
-        public WaitForSeconds(float seconds) { Seconds = seconds; }
-    }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
@@ -69,10 +63,6 @@ namespace UnityEngine
                 }
                 switch (top.Current)
                 {
-                    case WaitForSeconds wait:
-                        var until = Time.time + wait.Seconds;
-                        _ready = () => Time.time >= until;
-                        return;
                     case WaitForEndOfFrame _:
                         _endOfFrame = true;
                         return;

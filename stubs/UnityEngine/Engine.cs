@@ -177,10 +177,10 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Coroutine only)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (var co in _coroutines.ToArray())
-                if (co.Owner == owner && (only == null || only == co)) co.Stop();
+                if (co.Owner == owner) co.Stop();
             _coroutines.RemoveAll(c => c.Done);
         }
 

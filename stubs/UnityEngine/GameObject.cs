@@ -146,11 +146,6 @@ namespace UnityEngine
                 if (c) Engine.CallMessage(c, methodName, value == null ? new object[0] : new[] { value });
         }
 
-        public void BroadcastMessage(string methodName, object value = null)
-        {
-            transform.ForSelfAndChildren(t => t.gameObject.SendMessage(methodName, value));
-        }
-
         public static GameObject Find(string name)
         {
             return Engine.Objects.FirstOrDefault(g => g && g.activeInHierarchy && g.name == name);

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
@@ -23,7 +23,7 @@ namespace UnityEngine
         public static string[] JoystickNames { get; set; } = new string[0];
         public static Vector3 mousePosition { get; set; }
 
-        /// <summary>Host setter: presses or releases a key (mouse buttons are KeyCode.Mouse0..6) from the next frame on.</summary>
+        /// <summary>Host setter: presses or releases a key (mouse buttons are KeyCode.Mouse0 and Mouse1) from the next frame on.</summary>
         public static void SetKey(KeyCode key, bool pressed)
         {
             if (pressed == _keysHeld.ContainsKey(key)) return;
@@ -35,7 +35,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Host setter: an axis value; unknown axes read 0.</summary>
+        /// <summary>Host setter: an axis value (a gamepad stick); unknown axes read 0.</summary>
         public static void SetAxis(string axisName, float value) { _axes[axisName] = value; }
 
         /// <summary>Host setter: the touches of the next frames.</summary>
@@ -71,13 +71,12 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         Delete = 127,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+        RightShift = 303, LeftShift, RightControl, LeftControl,
+        Mouse0 = 323, Mouse1,
         JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5,
         JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9, JoystickButton10, JoystickButton11
     }

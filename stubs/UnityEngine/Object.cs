@@ -15,8 +15,6 @@ namespace UnityEngine
 
         public virtual string name { get; set; }
 
-        public int GetInstanceID() { return _id; }
-
         public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o._destroyed; }
 
         public static bool operator ==(Object a, Object b)
@@ -48,8 +46,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 
         public static Object[] FindObjectsOfType(Type type)
@@ -74,10 +70,6 @@ namespace UnityEngine
             t.rotation = rotation;
             return clone;
         }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate<Object>(original, position, rotation); }
-
-        public static Object Instantiate(Object original) { return Instantiate<Object>(original); }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
 

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
+    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezeRotation = 4 }
 
     public class Rigidbody2D : Component
     {
@@ -58,12 +58,6 @@ namespace UnityEngine
                 return new Bounds(transform.TransformPoint(offset), new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), 0f));
             }
         }
-
-        public virtual bool OverlapPoint(Vector2 point)
-        {
-            var b = bounds;
-            return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
-        }
     }
 
     public class BoxCollider2D : Collider2D
@@ -104,7 +98,7 @@ namespace UnityEngine
             }
         }
 
-        public override bool OverlapPoint(Vector2 point)
+        public bool OverlapPoint(Vector2 point)
         {
             Vector2 local = transform.InverseTransformPoint(point);
             local -= offset;

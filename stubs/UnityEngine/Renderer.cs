@@ -109,7 +109,6 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         private Vector3[] _positions = new Vector3[2];
-        private float _startWidth = 1f, _endWidth = 1f;
 
         public bool useWorldSpace { get; set; } = true;
 
@@ -117,11 +116,7 @@ namespace UnityEngine
 
         public void SetPosition(int index, Vector3 position) { _positions[index] = position; }
 
-        public void SetWidth(float start, float end)
-        {
-            _startWidth = start;
-            _endWidth = end;
-        }
+        public void SetWidth(float start, float end) { }
     }
 
     public class TrailRenderer : Renderer { }

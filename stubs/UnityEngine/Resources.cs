@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public static Object Load(string path, System.Type type) { var asset = Load(path); return type.IsInstanceOfType(asset) ? asset : null; }
 
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-
         internal static void Reset() { _assets.Clear(); }
     }
 }

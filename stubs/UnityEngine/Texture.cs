@@ -16,7 +16,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         private Color[] _pixels;
-        private byte[] _imageData;
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) { Resize(width, height); }
 
@@ -41,11 +40,10 @@ namespace UnityEngine
 
         public void Apply() { }
 
-        /// <summary>Keeps the bytes; a PNG's header gives the new size. Pixels are not decoded.</summary>
+        /// <summary>A PNG's header gives the new size; pixels are not decoded.</summary>
         public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length == 0) return false;
-            _imageData = (byte[])data.Clone();
             if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
                 Resize(ReadInt(data, 16), ReadInt(data, 20));
             return true;
@@ -66,22 +64,19 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        internal Texture2D _texture;
         internal Bounds bounds;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             var size = new Vector3(rect.width, rect.height) / pixelsPerUnit;
             var center = new Vector3((0.5f - pivot.x) * size.x, (0.5f - pivot.y) * size.y);
-            return new Sprite { _texture = texture, bounds = new Bounds(center, size), name = texture != null ? texture.name : "" };
+            return new Sprite { bounds = new Bounds(center, size), name = texture != null ? texture.name : "" };
         }
     }
 
     public class TextAsset : Object
     {
         public byte[] bytes { get; private set; }
-
-        public TextAsset(string text) { bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
 
         public TextAsset(ReadOnlySpan<byte> bytes) { this.bytes = bytes.ToArray(); }
     }

@@ -2,54 +2,23 @@ using System.Linq;
 using Soomla;
 using UnityEngine;
 using Xunit;
+using static Program;
+using static Session;
 
 public class AudioTests
 {
-    private static void Run(float seconds)
-    {
-        for (var i = 0; i < seconds / Engine.FrameTime; i++)
-        {
-            Engine.Step();
-        }
-    }
-
     private static void Load(string scene)
     {
         Application.LoadLevel(scene);
         Engine.Step();
     }
 
-    private static void StartLevel(string level)
-    {
-        Session.Fresh();
-        Scenes.Register();
-        Load(level);
-    }
-
-    private static AudioSource Music()
-    {
-        return SFSingleton<SFMusicThemeManager>.Instance.GetComponent<AudioSource>();
-    }
-
-    private static SFStartScreen StartMain()
-    {
-        Session.Fresh();
-        SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
-        Scenes.Register();
-        Program.Start();
-        return Object.FindObjectOfType<SFStartScreen>();
-    }
-
     /// <summary>What the map does for a chosen level: the loader shows, loads on its clip's events and hides.</summary>
     private static void LoadThroughLoader(string level)
     {
-        var loader = SFGooLevelLoader.GetInstance();
-        loader.LoadLevel(level);
+        SFGooLevelLoader.GetInstance().LoadLevel(level);
         Run(1f);
-        loader.SendMessage("OnStartLoading");
-        Engine.Step();
-        Engine.Step();
-        loader.SendMessage("OnLoadCompletedAnimationFinished");
+        PlayLoader();
     }
 
     /// <summary>The pause key, then the pause menu's show animation.</summary>
@@ -59,11 +28,6 @@ public class AudioTests
         Engine.Step();
         Input.SetKey(KeyCode.P, false);
         Run(0.5f);
-    }
-
-    private static Collider2D Ball()
-    {
-        return Object.FindObjectOfType<SFGoo>().Balls[0].GetComponent<Collider2D>();
     }
 
     private static float MixerValue(string name)
@@ -211,14 +175,14 @@ public class AudioTests
     [Fact]
     public void EvilLaughPlaysWhenATrapKillsTheGooInListedLevels()
     {
-        foreach (var level in new[] { "3", "14" })
+        foreach (var level in new[] { 3, 14 })
         {
-            StartLevel(level);
+            Play(level);
             var goo = Object.FindObjectOfType<SFGoo>();
             GameObject.Find("Acid").SendMessage("OnTriggerEnter2D", Ball());
             Assert.True(goo.IsDead());
             var laugh = SFSingleton<SFEvilLaughManager>.Instance.GetComponent<AudioSource>().LastOneShot;
-            if (level == "3") Assert.Contains(laugh, AudioScene.Laughs.Select(l => l.Clip));
+            if (level == 3) Assert.Contains(laugh, AudioScene.Laughs.Select(l => l.Clip));
             else Assert.Null(laugh);
         }
     }
@@ -226,7 +190,7 @@ public class AudioTests
     [Fact]
     public void AmbientAndMotionSoundsPlayAndStop()
     {
-        StartLevel("3");
+        Play(3);
         var ambience = GameObject.FindGameObjectWithTag("SceneAudioEffect").GetComponent<AudioSource>();
         Assert.Contains(ambience.LastOneShot, ambience.GetComponent<SFEnvSoundRandom>().sounds);
         var pitch = ambience.pitch;
@@ -258,7 +222,7 @@ public class AudioTests
     [Fact]
     public void FogIsSetOnMaterialsBlendsInAZoneAndIsSetAgainAfterACheckpointRespawn()
     {
-        StartLevel("3");
+        Play(3);
         var material = AudioScene.FogMaterials[1];
         Assert.Equal(8f, material.GetFloat("_FogMaxDistance"));
         GameObject.Find("FogZone").SendMessage("OnTriggerEnter2D", Ball());

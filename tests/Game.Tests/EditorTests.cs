@@ -7,6 +7,8 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Program;
+using static Session;
 
 public class EditorTests
 {
@@ -35,14 +37,6 @@ public class EditorTests
     private void NoErrors()
     {
         Assert.True(_errors.Count == 0, string.Join("\n----\n", _errors.Distinct()));
-    }
-
-    private static void Run(float seconds)
-    {
-        for (var i = 0; i < seconds / Engine.FrameTime; i++)
-        {
-            Engine.Step();
-        }
     }
 
     /// <summary>A component by path from a root object ("Lobby" and "GooEditor" are found even when hidden).</summary>
@@ -423,7 +417,7 @@ public class EditorTests
         Assert.False(editor.EditorUI.activeSelf);
         Assert.Same(goo.MainCamera, Camera.main);
 
-        editor.Level.Find("Spikes").SendMessage("OnTriggerEnter2D", goo.Balls[0].GetComponent<Collider2D>());
+        editor.Level.Find("Spikes").SendMessage("OnTriggerEnter2D", Ball(goo));
         Assert.True(goo.IsDead());
         Run(3.5f);
         var again = Object.FindObjectOfType<SFGoo>();
@@ -431,13 +425,13 @@ public class EditorTests
         Assert.False(again.IsDead());
         Assert.False(editor.Level.Find("Spikes").GetComponent<SFTrap>().InjureGoo);
 
-        editor.Level.Find("LevelEnd").SendMessage("OnTriggerEnter2D", again.Balls[0].GetComponent<Collider2D>());
+        editor.Level.Find("LevelEnd").SendMessage("OnTriggerEnter2D", Ball(again));
         Assert.False(editor.PlayToolbar.gameObject.activeSelf);
-        again.HUD.transform.Find("PauseMenu/Retry").GetComponent<Button>().onClick.Invoke();
+        again.HUD.PauseMenu.transform.Find("RetryButton").GetComponent<Button>().onClick.Invoke();
         Run(0.2f);
         Assert.True(again == null);
         var retried = Object.FindObjectOfType<SFGoo>();
-        retried.HUD.transform.Find("PauseMenu/Exit").GetComponent<Button>().onClick.Invoke();
+        retried.HUD.PauseMenu.transform.Find("MainMenuButton").GetComponent<Button>().onClick.Invoke();
         Run(0.2f);
         Assert.Null(Object.FindObjectOfType<SFGoo>());
         Assert.True(editor.EditorUI.activeSelf);

@@ -5,29 +5,11 @@ using Steamworks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static Program;
+using static Session;
 
 public class LevelObjectTests
 {
-    private static void Run(float seconds)
-    {
-        for (var i = 0; i < seconds / Engine.FrameTime; i++) Engine.Step();
-    }
-
-    /// <summary>A fresh engine with level <paramref name="level"/> loaded as the map would (from the main menu when asked) and its first frame run.</summary>
-    private static SFGoo Play(int level, bool fromMain = false)
-    {
-        Session.Fresh();
-        SFCheckPoint.ClearCheckPoints();
-        SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
-        SFGooGlobals.LevelIndex = level;
-        SFHUD.CurrentMaxHealthSlots = SFHUD.InitialHealthSlots;
-        Scenes.Register();
-        if (fromMain) Program.Start();
-        Application.LoadLevel(level.ToString());
-        Engine.Step();
-        return SFGooGlobals.FindGoo();
-    }
-
     private static T Find<T>(string name) where T : Component
     {
         return GameObject.Find(name).GetComponent<T>();
@@ -58,7 +40,7 @@ public class LevelObjectTests
     /// <summary>The goo reaches the level's end; the gears screen comes up, its clip's events count the gear and show the buttons.</summary>
     private static SFEndlevelgears Finish(SFGoo goo)
     {
-        GameObject.Find("LevelEnd").SendMessage("OnTriggerEnter2D", goo.Balls[0].GetComponent<Collider2D>());
+        GameObject.Find("LevelEnd").SendMessage("OnTriggerEnter2D", Ball(goo));
         return CountGears();
     }
 
@@ -108,7 +90,7 @@ public class LevelObjectTests
     public void ButtonAndLeverActivateTheirTargetsWhichResetAfterTheirTime()
     {
         var goo = Play(3);
-        var ball = goo.Balls[0].GetComponent<Collider2D>();
+        var ball = Ball(goo);
         var door = GameObject.Find("Door").transform;
         var beam = Find<LineRenderer>("ButtonBeam");
         var gate = Find<Animator>("Gate");
@@ -190,7 +172,7 @@ public class LevelObjectTests
         Assert.Equal(2, balls().Length);
         Assert.Equal(new Vector2(-10f, 0f), ball.GetComponent<Rigidbody2D>().velocity);
 
-        ball.gameObject.SendMessage("OnTriggerEnter2D", goo.Balls[0].GetComponent<Collider2D>());
+        ball.gameObject.SendMessage("OnTriggerEnter2D", Ball(goo));
         Engine.Step();
         Assert.Single(balls());
         Assert.NotNull(GameObject.Find("ProjectileExplosion(Clone)"));
@@ -224,7 +206,7 @@ public class LevelObjectTests
     public void TrapsHurtOrKillTheGooAndKillEnemies()
     {
         var goo = Play(3);
-        var ball = goo.Balls[0].GetComponent<Collider2D>();
+        var ball = Ball(goo);
         var spikes = GameObject.Find("Spikes");
         spikes.SendMessage("OnTriggerEnter2D", ball);
         Assert.Equal(1, goo.Health);
@@ -254,7 +236,7 @@ public class LevelObjectTests
         Run(2f);
         Assert.Equal(2f, body.velocity.x);
 
-        var tentacle = goo.Balls[0].GetComponent<Collider2D>();
+        var tentacle = Ball(goo);
         var snail = Find<SFCrawler>("Snail");
         snail.transform.Find("Sensor").SendMessage("OnTriggerEnter2D", tentacle);
         Run(0.8f);
@@ -327,7 +309,7 @@ public class LevelObjectTests
     public void CollectibleIsCountedAndRemovedAndHeartHealsUnlessFull()
     {
         var goo = Play(3);
-        var ball = goo.Balls[0].GetComponent<Collider2D>();
+        var ball = Ball(goo);
         var collectible = GameObject.Find("Collectible").GetComponent<SFCollectible>();
         collectible.gameObject.SendMessage("OnTriggerEnter2D", goo.MagnetCollider);
         Assert.True(collectible.Magnetized());
@@ -352,7 +334,7 @@ public class LevelObjectTests
     [Fact]
     public void SmashedGiftBoxGivesItsItemToTheMagnetAndSkinBoxUnlocksItsSkin()
     {
-        var goo = Play(3, true);
+        var goo = Play(3, Program.Start);
         Crystals(1);
         Assert.True(SFAbilityManager.Instance.BuyAbility(SFAbilityTypes.CollectiblesMagnet));
         Run(0.5f);
@@ -377,8 +359,8 @@ public class LevelObjectTests
     [Fact]
     public void CheckpointRespawnsTheGooWithCollectedThingsKeptAndCountsItsFirstUse()
     {
-        var goo = Play(3, true);
-        var ball = goo.Balls[0].GetComponent<Collider2D>();
+        var goo = Play(3, Program.Start);
+        var ball = Ball(goo);
         GameObject.Find("Collectible").SendMessage("OnTriggerEnter2D", ball);
         var checkpoint = GameObject.Find("CheckPoint");
         checkpoint.SendMessage("OnTriggerEnter2D", ball);
@@ -394,7 +376,7 @@ public class LevelObjectTests
         Assert.Equal(new Vector3(19f, 2f, 0f), goo.transform.position);
         Assert.Equal(1, goo.CollectibleCount);
         Assert.Equal(2, Object.FindObjectsOfType<SFCollectible>().Length);
-        GameObject.Find("CheckPoint").SendMessage("OnTriggerEnter2D", goo.Balls[0].GetComponent<Collider2D>());
+        GameObject.Find("CheckPoint").SendMessage("OnTriggerEnter2D", Ball(goo));
         SteamUserStats.GetStat("StatCheckpoints", out stat);
         Assert.Equal(1, stat);
     }
@@ -402,10 +384,10 @@ public class LevelObjectTests
     [Fact]
     public void LevelEndStopsTheMusicSavesCompletionCountsAchievementsAndShowsTheGears()
     {
-        var goo = Play(3, true);
+        var goo = Play(3, Program.Start);
         var music = SFSingleton<SFMusicThemeManager>.Instance.GetComponent<AudioSource>();
         var levelMusic = music.clip;
-        var ball = goo.Balls[0].GetComponent<Collider2D>();
+        var ball = Ball(goo);
         Run(0.6f);
         Smash(goo, GameObject.Find("GiftBox").transform);
         Smash(goo, Find<SFEnemy>("Blob"));
@@ -435,7 +417,7 @@ public class LevelObjectTests
     [Fact]
     public void GearsRetryReplaysTheLevelAndNextGoesToTheMap()
     {
-        var goo = Play(3, true);
+        var goo = Play(3, Program.Start);
         ClickAndLoad(Finish(goo).RetryButton);
         Assert.Equal("3", Application.loadedLevelName);
         Assert.NotSame(goo, SFGooGlobals.FindGoo());
@@ -450,13 +432,13 @@ public class LevelObjectTests
     [Fact]
     public void SecretRoomIsRememberedAndCountedOnce()
     {
-        var goo = Play(3, true);
-        GameObject.Find("SecretRoom").SendMessage("OnTriggerEnter2D", goo.Balls[0].GetComponent<Collider2D>());
-        GameObject.Find("SecretRoom").SendMessage("OnTriggerEnter2D", goo.Balls[1].GetComponent<Collider2D>());
+        var goo = Play(3, Program.Start);
+        GameObject.Find("SecretRoom").SendMessage("OnTriggerEnter2D", Ball(goo));
+        GameObject.Find("SecretRoom").SendMessage("OnTriggerEnter2D", Ball(goo, 1));
         Assert.Equal(1, PlayerPrefs.GetInt("SecretRoom3_1"));
         Application.LoadLevel("3");
         Run(0.1f);
-        GameObject.Find("SecretRoom").SendMessage("OnTriggerEnter2D", SFGooGlobals.FindGoo().Balls[0].GetComponent<Collider2D>());
+        GameObject.Find("SecretRoom").SendMessage("OnTriggerEnter2D", Ball());
         int rooms;
         SteamUserStats.GetStat("StatSecretRooms", out rooms);
         Assert.Equal(1, rooms);
@@ -467,7 +449,7 @@ public class LevelObjectTests
     {
         foreach (var level in new[] { LevelObjects.Boss3Level, LevelObjects.FinalBossLevel })
         {
-            var goo = Play(level, true);
+            var goo = Play(level, Program.Start);
             var bar = goo.HUD.HealthBar;
             var boss = Object.FindObjectsOfType<SFEnemy>().Single(e => e.IsBoss);
             Assert.True(bar.gameObject.activeSelf);
@@ -569,7 +551,7 @@ public class LevelObjectTests
         Application.logMessageReceived += onLog;
         try
         {
-            Play(1, true);
+            Play(1, Program.Start);
             foreach (var scene in new[] { "1", "3", "18", "24", "intro", "ending", "credits" })
             {
                 Application.LoadLevel(scene);

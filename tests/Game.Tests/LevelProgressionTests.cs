@@ -3,18 +3,10 @@ using Soomla.Levelup;
 using UnityEngine;
 using Xunit;
 using static Program;
+using static Session;
 
 public class LevelProgressionTests
 {
-    private static void StartMain()
-    {
-        Session.Fresh();
-        SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
-        SFCheckPoint.ClearCheckPoints();
-        Scenes.Register();
-        Start();
-    }
-
     /// <summary>Level 1's times started, played and completed, its collectible record and mission, and the gates of levels 2 and 3.</summary>
     private static object[] Progress()
     {
@@ -31,19 +23,19 @@ public class LevelProgressionTests
         KeyValueStorage.SetValue("secondPlay", bool.TrueString);
         var start = Object.FindObjectOfType<SFStartScreen>();
         Click(start.PlayButton);
-        RunSeconds(0.5f);
+        Run(0.5f);
         var button = start.MapScreen.LevelButtons[0];
         Click(button);
         Click(button.LegsParent.GetChild(0));
-        RunSeconds(0.5f);
+        Run(0.5f);
         Object.FindObjectOfType<SFCutScene>().SendMessage("OnIntroFinished");
         SFGooLevelLoader.GetInstance().SendMessage("OnStartLoading");
-        RunSeconds(0.1f);
+        Run(0.1f);
         Assert.Equal("1", Application.loadedLevelName);
 
-        GameObject.Find("Acid").SendMessage("OnTriggerEnter2D", SFGooGlobals.FindGoo().Balls[0].GetComponent<Collider2D>());
-        RunSeconds(3.5f);
-        GameObject.Find("LevelEnd").SendMessage("OnTriggerEnter2D", SFGooGlobals.FindGoo().Balls[0].GetComponent<Collider2D>());
+        GameObject.Find("Acid").SendMessage("OnTriggerEnter2D", Ball());
+        Run(3.5f);
+        GameObject.Find("LevelEnd").SendMessage("OnTriggerEnter2D", Ball());
         // The death ended a play uncompleted; the first level's collectible target always counts as reached (record 100), so its mission and level 2's gate open.
         var expected = new object[] { 2, 2, 1, 100.0, true, true, false };
         Assert.Equal(expected, Progress());

@@ -1,35 +1,14 @@
 using UnityEngine;
 using Xunit;
+using static Program;
+using static Session;
 
 public class LookTests
 {
-    private static void Run(float seconds)
-    {
-        for (var i = 0; i < seconds / Engine.FrameTime; i++)
-        {
-            Engine.Step();
-        }
-    }
-
-    private static SFGoo StartLevel(string level)
-    {
-        Session.Fresh();
-        SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
-        Scenes.Register();
-        Application.LoadLevel(level);
-        Engine.Step();
-        return Object.FindObjectOfType<SFGoo>();
-    }
-
-    private static Collider2D Ball(SFGoo goo)
-    {
-        return goo.Balls[0].GetComponent<Collider2D>();
-    }
-
     [Fact]
     public void PostProcessingTakesTheLevelsSettingsBlendsInAZoneAndIsSetAgainAfterACheckpointRespawn()
     {
-        var goo = StartLevel("3");
+        var goo = Play(3);
         var post = Camera.main.GetComponent<SFPostProccessing>();
         Assert.Equal(10f, post.max_depth);
         Assert.Equal(0.1f, post.noise_amount);
@@ -54,7 +33,7 @@ public class LookTests
     [Fact]
     public void CollectibleColoursGoThroughHslAndLightsAndFlaresTakeTheirColours()
     {
-        var goo = StartLevel(LevelScene.PlayerLevel.ToString());
+        var goo = Play(LevelScene.PlayerLevel);
         var collectible = GameObject.Find("Collectible").GetComponent<SFCollectible>();
         var color = collectible.ren.material.color;
         double h, s, l;

@@ -7,30 +7,22 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Program;
+using static Session;
 
 public class MainMenuTests
 {
     /// <summary>A new start of the program, with the given int prefs stored, up to the start screen.</summary>
     private static SFStartScreen StartMain(params string[] prefs)
     {
-        Session.Fresh();
-        SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
-        foreach (var pref in prefs)
+        var start = Session.StartMain(() =>
         {
-            PlayerPrefs.SetInt(pref.Split('=')[0], int.Parse(pref.Split('=')[1]));
-        }
-        Scenes.Register();
-        Start();
+            foreach (var pref in prefs)
+            {
+                PlayerPrefs.SetInt(pref.Split('=')[0], int.Parse(pref.Split('=')[1]));
+            }
+        });
         Engine.Step();
-        return Object.FindObjectOfType<SFStartScreen>();
-    }
-
-    private static void Press(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        Engine.Step();
-        Input.SetKey(key, false);
-        Engine.Step();
+        return start;
     }
 
     /// <summary>Play after the first play: the start screen fades out to the map.</summary>
@@ -38,7 +30,7 @@ public class MainMenuTests
     {
         KeyValueStorage.SetValue("secondPlay", bool.TrueString);
         Click(start.PlayButton);
-        RunSeconds(0.5f);
+        Run(0.5f);
         return start.MapScreen;
     }
 
@@ -46,11 +38,6 @@ public class MainMenuTests
     {
         Click(start.OptionsButton);
         return start.OptionsMenu.GetComponent<SFOptionsMenu>();
-    }
-
-    private static AudioClip Music()
-    {
-        return SFSingleton<SFMusicThemeManager>.Instance.GetComponent<AudioSource>().clip;
     }
 
     private static bool Shown(string tutorial)
@@ -83,13 +70,13 @@ public class MainMenuTests
         Assert.Equal("intro", Application.loadedLevelName);
 
         Application.LoadLevel("main");
-        RunSeconds(0.1f);
+        Run(0.1f);
         start = Object.FindObjectOfType<SFStartScreen>();
         Click(start.PlayButton);
-        RunSeconds(0.5f);
+        Run(0.5f);
         Assert.False(start.gameObject.activeSelf);
         Assert.True(start.MapScreen.gameObject.activeSelf);
-        Assert.Same(AudioScene.LevelMusics[0].MusicThemes[1].Clip, Music());
+        Assert.Same(AudioScene.LevelMusics[0].MusicThemes[1].Clip, Music().clip);
     }
 
     [Fact]
@@ -99,7 +86,7 @@ public class MainMenuTests
         var level = map.LevelButtons[1];
         Click(level);
         Click(level.LegsParent.GetChild(1));
-        RunSeconds(0.1f);
+        Run(0.1f);
         Assert.Equal(SFGooPlayMode.Survival, SFGooGlobals.GooPlayMode);
         Assert.Equal(2, SFGooGlobals.LevelIndex);
         var loader = SFGooLevelLoader.GetInstance();
@@ -120,7 +107,7 @@ public class MainMenuTests
         loader.SendMessage("OnLoadCompletedAnimationFinished");
         Assert.Equal(1, completed);
         Assert.False(loader.Loading);
-        RunSeconds(0.8f);
+        Run(0.8f);
         Assert.False(loader.gameObject.activeSelf);
         Assert.Equal(1, ended);
     }
@@ -140,7 +127,7 @@ public class MainMenuTests
         Click(levels[2]);
         Assert.False(selected.GetBool("IsLevelSelected"));
         Click(levels[1]);
-        RunSeconds(0.6f);
+        Run(0.6f);
         Assert.True(selected.GetBool("IsLevelSelected"));
         Assert.Equal(LEManager.GetLocString("lvl_info_compl_survival"), map.MissionText.text);
         Assert.True(levels[1].LegsParent.GetChild(1).gameObject.activeSelf);
@@ -152,10 +139,10 @@ public class MainMenuTests
         Assert.False(selected.GetBool("IsLevelSelected"));
         levels[1].SendMessage("OnLegAnimationFinished");
         Click(map.BackButton);
-        RunSeconds(0.5f);
+        Run(0.5f);
         Assert.True(start.gameObject.activeSelf);
         Assert.False(map.gameObject.activeSelf);
-        Assert.Same(AudioScene.LevelMusics[0].MusicThemes[0].Clip, Music());
+        Assert.Same(AudioScene.LevelMusics[0].MusicThemes[0].Clip, Music().clip);
     }
 
     [Fact]
@@ -171,12 +158,12 @@ public class MainMenuTests
         Assert.True(options.gameObject.activeSelf);
 
         Press(KeyCode.Space);
-        RunSeconds(0.2f);
+        Run(0.2f);
         var music = options.AudioDialog.GetComponent<SFAudioMenu>().MusicSlider;
         Press(KeyCode.LeftArrow);
         Assert.Equal(-0.1f, music.value, 3);
         Press(KeyCode.Escape);
-        RunSeconds(0.2f);
+        Run(0.2f);
         Assert.True(options.gameObject.activeSelf);
 
         for (var i = 0; i < 4; i++)
@@ -184,7 +171,7 @@ public class MainMenuTests
             Press(KeyCode.DownArrow);
         }
         Press(KeyCode.Space);
-        RunSeconds(0.2f);
+        Run(0.2f);
         Assert.True(options.GraphicsDialog.activeSelf);
         Press(KeyCode.Space);
         Assert.True(options.GraphicsDialog.transform.Find("Resolution/Dropdown List").gameObject.activeSelf);
@@ -206,14 +193,14 @@ public class MainMenuTests
         var start = StartMain();
         var window = start.ControlsMenuWindow;
         Input.JoystickNames = new[] { "Wireless Gamepad" };
-        RunSeconds(0.6f);
+        Run(0.6f);
         Assert.Equal(SFControllerType.GenericController, SFInputManager.Instance.GetInputDevice().ControllerType);
         Assert.True(window.IsWindowVisible());
         Assert.True(window.ControlAssignementActive());
         Assert.Contains("PENDING CONFIGURATION  : True", window.ControllersText.text);
 
         Input.JoystickNames = new string[0];
-        RunSeconds(0.6f);
+        Run(0.6f);
         Assert.Equal(SFControllerType.Keyboard, SFInputManager.Instance.GetInputDevice().ControllerType);
         Assert.False(window.ControlAssignementActive());
     }
@@ -224,7 +211,7 @@ public class MainMenuTests
         var start = StartMain();
         var options = OpenOptions(start);
         Click(options.ControlsButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         Assert.True(start.ControlsMenuWindow.IsWindowVisible());
         Click(start.ControlsMenuWindow.CloseButton);
         Assert.False(start.ControlsMenuWindow.IsWindowVisible());
@@ -235,14 +222,14 @@ public class MainMenuTests
         for (var i = 0; i < buttons.Length; i++)
         {
             Click(buttons[i]);
-            RunSeconds(0.2f);
+            Run(0.2f);
             Assert.True(panels[i].activeSelf && !options.gameObject.activeSelf);
             Click(panels[i].transform.Find("BackButton"));
-            RunSeconds(0.2f);
+            Run(0.2f);
             Assert.True(!panels[i].activeSelf && options.gameObject.activeSelf);
         }
         Click(options.BackButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         Assert.False(options.gameObject.activeSelf);
         Assert.True(start.gameObject.activeSelf);
     }
@@ -252,14 +239,14 @@ public class MainMenuTests
     {
         var options = OpenOptions(StartMain());
         Click(options.AudioButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         var audio = options.AudioDialog.GetComponent<SFAudioMenu>();
         audio.MusicSlider.value = -20f;
         audio.SoundSlider.value = -30f;
         float volume;
         Assert.True(AudioScene.Mixer.GetFloat("SFXSoundVolume", out volume) && volume == -30f);
         Click(audio.BackButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
 
         var data = Application.persistentDataPath;
         Session.Fresh();
@@ -276,7 +263,7 @@ public class MainMenuTests
         var start = StartMain();
         var options = OpenOptions(start);
         Click(options.LanguageButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         var image = start.OptionsButton.transform.Find("Options-fr-FR").gameObject;
         Assert.False(image.activeSelf);
 
@@ -285,9 +272,9 @@ public class MainMenuTests
         Assert.True(image.activeSelf);
         Assert.False(start.OptionsButton.transform.Find("Options-en-US").gameObject.activeSelf);
         Click(options.LanguageDialog.transform.Find("BackButton"));
-        RunSeconds(0.2f);
+        Run(0.2f);
         Click(options.TipsButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         Assert.Equal("Astuce 1", options.TipsDialog.GetComponent<SFTipsWindow>().TipNumber.text);
     }
 
@@ -297,14 +284,14 @@ public class MainMenuTests
         var start = StartMain();
         var options = OpenOptions(start);
         Click(options.ControlsButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         var window = start.ControlsMenuWindow;
         Click(window.AssignButton);
         var keys = new[] { KeyCode.A, KeyCode.D, KeyCode.W, KeyCode.S, KeyCode.K, KeyCode.L, KeyCode.Return, KeyCode.Backspace, KeyCode.I, KeyCode.O };
         foreach (var key in keys)
         {
             Press(key);
-            RunSeconds(0.35f);
+            Run(0.35f);
         }
         Assert.False(window.IsWindowVisible());
         Assert.Equal("A::False:False:False", KeyValueStorage.GetValue("Keyboard:MoveLeft"));
@@ -315,7 +302,7 @@ public class MainMenuTests
 
         OpenOptions(start);
         Click(options.ControlsButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         Click(window.DefaultButton);
         Assert.Equal("LeftArrow::False:False:False", KeyValueStorage.GetValue("Keyboard:MoveLeft"));
         Assert.Equal("LeftArrow", SFInputManager.Instance.GetKeyCode(SFControlGameAction.MoveLeft));
@@ -328,24 +315,24 @@ public class MainMenuTests
         SFGooGlobals.ActivateTutorial = true;
         var finished = new bool[1];
         SFTutorial.ShowTutorial("TutorialRemoveCrystal", done => finished[0] = done, 0.5f);
-        RunSeconds(0.4f);
+        Run(0.4f);
         Assert.False(Shown("TutorialRemoveCrystal"));
-        RunSeconds(0.7f);
+        Run(0.7f);
         Assert.True(Shown("TutorialRemoveCrystal"));
         Assert.Equal(1, PlayerPrefs.GetInt("TutorialRemoveCrystal"));
         Press(KeyCode.Mouse0);
         Assert.True(Shown("TutorialRemoveCrystal"));
-        RunSeconds(2f);
+        Run(2f);
         Press(KeyCode.Mouse0);
-        RunSeconds(0.6f);
+        Run(0.6f);
         Assert.False(Shown("TutorialRemoveCrystal"));
         Assert.True(finished[0]);
         SFTutorial.ShowTutorial("TutorialSkinInfo");
-        RunSeconds(1f);
+        Run(1f);
         Assert.False(Shown("TutorialSkinInfo"));
 
         Click(options.TipsButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         var tips = options.TipsDialog.GetComponent<SFTipsWindow>();
         Assert.Equal("Tip 1", tips.TipNumber.text);
         Assert.Equal(LEManager.GetLocString("tip_5"), tips.TipText.text);
@@ -360,20 +347,20 @@ public class MainMenuTests
     public void ScreenFaderCallsBackAfterItsFadesAndOutlivesASceneLoad()
     {
         ShowMap(StartMain());
-        RunSeconds(3f);
+        Run(3f);
         var fader = SFScreenFader.GetInstance();
         Assert.False(fader.gameObject.activeSelf);
         var calls = 0;
         fader.FadeOut(0.5f, () => calls++);
         Application.LoadLevel("credits");
-        RunSeconds(0.4f);
+        Run(0.4f);
         Assert.Equal(0, calls);
-        RunSeconds(0.2f);
+        Run(0.2f);
         Assert.Equal(1, calls);
         Assert.Same(fader, SFScreenFader.GetInstance());
         Assert.Equal(1f, fader.GetComponent<CanvasGroup>().alpha);
         fader.FadeIn(0.5f, () => calls++);
-        RunSeconds(0.6f);
+        Run(0.6f);
         Assert.Equal(2, calls);
         Assert.False(fader.gameObject.activeSelf);
     }
@@ -385,21 +372,21 @@ public class MainMenuTests
         SFGooGlobals.ActivateTutorial = true;
         Click(map.MapUpgradeButton);
         var dialog = map.UpgradeDialog;
-        RunSeconds(1.1f);
+        Run(1.1f);
         Assert.True(dialog.gameObject.activeSelf);
         Assert.False(map.BackButton.gameObject.activeSelf || map.LevelButtons[0].enabled);
         Assert.True(Shown("TutorialWelcomeUpgrades"));
         Click(dialog.CloseButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         Assert.True(dialog.gameObject.activeSelf);
-        RunSeconds(1.5f);
+        Run(1.5f);
         Press(KeyCode.Mouse0);
-        RunSeconds(1.5f);
+        Run(1.5f);
         Assert.False(Shown("TutorialWelcomeUpgrades"));
         Assert.True(Shown("TutorialRotateWheel"));
-        RunSeconds(1.5f);
+        Run(1.5f);
         Press(KeyCode.Mouse0);
-        RunSeconds(0.6f);
+        Run(0.6f);
 
         PlayerPrefs.SetInt("SkinTutorial", 1);
         var area = dialog.GetComponentInChildren<SFSelectedSkinArea>();
@@ -407,19 +394,19 @@ public class MainMenuTests
         var skins = area.SkinsDialog.GetComponent<SFSkinsDialog>();
         Assert.True(skins.gameObject.activeSelf);
         Assert.Equal(0f, skins.PowerUpsCanvaGroup.alpha);
-        RunSeconds(1f);
+        Run(1f);
         Assert.True(Shown("TutorialSkinInfo"));
         Assert.Equal(2, PlayerPrefs.GetInt("SkinTutorial"));
-        RunSeconds(1.5f);
+        Run(1.5f);
         Press(KeyCode.Mouse0);
-        RunSeconds(0.6f);
+        Run(0.6f);
         Click(skins.CloseButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         Assert.False(skins.gameObject.activeSelf);
         Assert.Equal(1f, skins.PowerUpsCanvaGroup.alpha);
 
         Click(dialog.CloseButton);
-        RunSeconds(0.2f);
+        Run(0.2f);
         Assert.False(dialog.gameObject.activeSelf);
         Assert.True(map.BackButton.gameObject.activeSelf && map.LevelButtons[0].enabled);
     }
@@ -431,11 +418,11 @@ public class MainMenuTests
         Click(start.CreditsButton);
         Engine.Step();
         Assert.Equal("credits", Application.loadedLevelName);
-        Assert.Same(AudioScene.Themes.CreditsTheme.Clip, Music());
+        Assert.Same(AudioScene.Themes.CreditsTheme.Clip, Music().clip);
 
         start = StartMain();
         Click(start.EditorButton);
-        RunSeconds(0.1f);
+        Run(0.1f);
         var loader = SFGooLevelLoader.GetInstance();
         Assert.True(loader.Loading);
         loader.SendMessage("OnStartLoading");

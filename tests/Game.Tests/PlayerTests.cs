@@ -7,40 +7,13 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Program;
+using static Session;
 using Object = UnityEngine.Object;
 
 /// <summary>The player's side of a level (the goo, its controls, abilities and the HUD) in the example's level 2.</summary>
 public class PlayerTests
 {
-    private static void Run(float seconds)
-    {
-        for (var i = 0; i < seconds / Engine.FrameTime; i++) Engine.Step();
-    }
-
-    private static void Hold(KeyCode key, float seconds)
-    {
-        Input.SetKey(key, true);
-        Run(seconds);
-        Input.SetKey(key, false);
-        Engine.Step();
-    }
-
-    /// <summary>A fresh engine (and game statics, as on a new start), setup's saved state, then the level loaded.</summary>
-    private static SFGoo Play(Action setup = null)
-    {
-        Session.Fresh();
-        SFCheckPoint.ClearCheckPoints();
-        SFGooGlobals.GooPlayMode = SFGooPlayMode.Normal;
-        SFGooGlobals.DeathCount = 0;
-        SFGooGlobals.LevelIndex = LevelScene.PlayerLevel;
-        SFHUD.CurrentMaxHealthSlots = SFHUD.InitialHealthSlots;
-        setup?.Invoke();
-        Scenes.Register();
-        Application.LoadLevel(LevelScene.PlayerLevel);
-        Engine.Step();
-        return SFGooGlobals.FindGoo();
-    }
-
     /// <summary>Crystals earned, as the map records completed levels.</summary>
     private static void Crystals(int count)
     {
@@ -50,11 +23,6 @@ public class PlayerTests
             PlayerPrefs.SetInt("PIMLevelUniqueId" + i, i + 1);
             PlayerPrefs.SetInt("PISNormalCompleted" + (i + 1), 1);
         }
-    }
-
-    private static Collider2D Ball(SFGoo goo, int i = 0)
-    {
-        return goo.Balls[i].GetComponent<Collider2D>();
     }
 
     private static PointerEventData Pointer(float x, float y)
@@ -88,16 +56,16 @@ public class PlayerTests
     {
         var goo = Play();
         Run(0.3f);
-        Hold(KeyCode.RightArrow, 0.3f);
+        Press(KeyCode.RightArrow, 0.3f);
         var right = goo.GetAverageVelocity().x;
         Assert.True(right > 0f);
-        Hold(KeyCode.LeftArrow, 0.5f);
+        Press(KeyCode.LeftArrow, 0.5f);
         Assert.True(goo.GetAverageVelocity().x < 0f);
 
-        Hold(KeyCode.UpArrow, 0.3f);
+        Press(KeyCode.UpArrow, 0.3f);
         Assert.Equal(2, goo.anim.GetInteger("EyeState"));
         Assert.Equal(12f, goo.TargetVelocity, 3);
-        Hold(KeyCode.DownArrow, 0.6f);
+        Press(KeyCode.DownArrow, 0.6f);
         Assert.Equal(0, goo.anim.GetInteger("EyeState"));
         Assert.Equal(5.6f, goo.TargetVelocity, 3);
         Assert.All(goo.WheelJoints, j => Assert.False(j.enabled));
@@ -108,11 +76,11 @@ public class PlayerTests
     {
         var goo = Play();
         Run(0.3f);
-        Hold(KeyCode.Space, 0.2f);
+        Press(KeyCode.Space, 0.2f);
         Assert.All(goo.BallRigs, b => Assert.Equal(0f, b.velocity.y));
 
         LevelScene.Contact(goo, new GameObject("Ground").AddComponent<BoxCollider2D>(), Vector2.up);
-        Hold(KeyCode.Space, 0.1f);
+        Press(KeyCode.Space, 0.1f);
         Assert.All(goo.BallRigs, b => Assert.InRange(b.velocity.y, 9.6f, 12f));
         Assert.StartsWith("jump x=", goo.HUD.JumpText.text);
     }
@@ -121,7 +89,7 @@ public class PlayerTests
     public void SmashHurtsThenKillsAnEnemyBreaksABoxAndCountsSmashes()
     {
         SFPlatformAchievement machine = null;
-        var goo = Play(() =>
+        var goo = Play(setup: () =>
         {
             var platform = new GameObject("Platform"); // as the main scene holds it
             machine = new GameObject("SmashMachine1").AddComponent<SFPlatformAchievement>();
@@ -132,14 +100,14 @@ public class PlayerTests
         });
         var enemy = Object.FindObjectOfType<SFEnemy>();
         Run(0.7f);
-        Hold(KeyCode.LeftShift, 0.05f);
+        Press(KeyCode.LeftShift, 0.05f);
         Assert.All(goo.BallRigs, b => Assert.Equal(-30f, b.velocity.y));
         LevelScene.Contact(goo, enemy.GetComponent<Collider2D>(), Vector2.up);
         Assert.Equal(1, enemy.HitPoints);
         Assert.All(goo.BallRigs, b => Assert.Equal(20f, b.velocity.y));
 
         Run(0.7f);
-        Hold(KeyCode.LeftShift, 0.05f);
+        Press(KeyCode.LeftShift, 0.05f);
         LevelScene.Contact(goo, enemy.GetComponent<Collider2D>(), Vector2.up);
         Assert.True(enemy.dead);
         Assert.Equal(2, goo.Health);
@@ -148,7 +116,7 @@ public class PlayerTests
         Assert.Equal((1, 1), (smashes, machine.CurrentStep));
 
         Run(0.7f);
-        Hold(KeyCode.LeftShift, 0.05f);
+        Press(KeyCode.LeftShift, 0.05f);
         var box = Object.FindObjectOfType<SFGiftBox>();
         LevelScene.Contact(goo, box.GetComponent<Collider2D>(), Vector2.up);
         Run(1.3f);
@@ -183,7 +151,7 @@ public class PlayerTests
     [Fact]
     public void CollectibleCountsOnTheHudAndTheMagnetPullsItIn()
     {
-        var goo = Play(() => KeyValueStorage.SetValue("Attractiveness", "0"));
+        var goo = Play(setup: () => KeyValueStorage.SetValue("Attractiveness", "0"));
         Assert.Equal(1.8f, goo.MagnetCollider.radius, 3);
         var collectible = Object.FindObjectOfType<SFCollectible>();
         collectible.SendMessage("OnTriggerEnter2D", goo.MagnetCollider);
@@ -228,10 +196,10 @@ public class PlayerTests
         var right = (RectTransform)goo.HUD.RightButton.transform;
         Assert.True(right.gameObject.activeSelf);
         Assert.Equal((new Vector2(1f, 0f), new Vector2(-72f, 180f)), (right.anchorMin, right.anchoredPosition));
-        Hold(KeyCode.RightArrow, 0.3f);
+        Press(KeyCode.RightArrow, 0.3f);
         Assert.True(mount.GetComponent<Rigidbody2D>().velocity.x > 0f);
 
-        Hold(KeyCode.LeftShift, 0.05f);
+        Press(KeyCode.LeftShift, 0.05f);
         Assert.Null(goo.GetMount());
         Assert.True(goo.HUD.JumpButton.gameObject.activeSelf);
     }
@@ -239,7 +207,7 @@ public class PlayerTests
     [Fact]
     public void AbilityUpgradeBuysAndLevelsWithCrystalsReachesTheGooIsStoredAndResetRefunds()
     {
-        var goo = Play(() => Crystals(3));
+        var goo = Play(setup: () => Crystals(3));
         var failed = 0;
         SFEventDelegator.AddListener<SFAbility>(SFEventTypes.AbilityUpdateFailed, a => failed++);
         SFEventDelegator.Broadcast(SFEventTypes.AbilityUpgradeRequest, SFAbilityTypes.IncreaseMaxHealth);
@@ -261,7 +229,7 @@ public class PlayerTests
     [Fact]
     public void AbilityWheelDragSnapsToAnAbilityAndACrystalUpgradesIt()
     {
-        var goo = Play(() => Crystals(1));
+        var goo = Play(setup: () => Crystals(1));
         var wheel = LevelScene.AbilityWheel(goo.HUD.transform);
         Engine.Step();
         wheel.OnPointerDown(Pointer(740f, 360f));
@@ -293,7 +261,7 @@ public class PlayerTests
         Assert.True(goo.HUD.ControlsMenuWindow.IsWindowVisible());
         foreach (SFControlGameAction action in Enum.GetValues(typeof(SFControlGameAction)))
         {
-            Hold(KeyCode.JoystickButton0 + (int)action, 0.35f);
+            Press(KeyCode.JoystickButton0 + (int)action, 0.35f);
         }
         Assert.False(goo.HUD.ControlsMenuWindow.IsWindowVisible());
 
@@ -328,7 +296,7 @@ public class PlayerTests
     [Fact]
     public void HudShowsTimeAndTheTimeTrialEndsTheLevelAtZero()
     {
-        var goo = Play(() =>
+        var goo = Play(setup: () =>
         {
             SFGooGlobals.GooPlayMode = SFGooPlayMode.TimeTrial;
             SFGooGlobals.TimeTrialTime = 3f;
@@ -347,14 +315,14 @@ public class PlayerTests
     [Fact]
     public void PauseStopsTimeAndShowsTheLevelAndResumeRestoresIt()
     {
-        var goo = Play(() =>
+        var goo = Play(setup: () =>
         {
             var world = new World("main");
             world.AddInnerWorld(new Level("Level2"));
             SoomlaLevelUp.Initialize(world);
         });
         Run(1.5f);
-        Hold(KeyCode.P, 0.05f);
+        Press(KeyCode.P, 0.05f);
         Run(0.5f);
         Assert.Equal(0f, Time.timeScale);
         Assert.True(goo.HUD.PauseMenu.GetComponent<Animator>().GetBool("IsVisible"));

@@ -10,16 +10,10 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Session;
 
 public class ProgressTests
 {
-    private static void StartMain()
-    {
-        Session.Fresh();
-        Scenes.Register();
-        Program.Start();
-    }
-
     private static void Click(Component root, string path)
     {
         Program.Click(root.transform.Find(path));
@@ -29,11 +23,11 @@ public class ProgressTests
     private static void Restart(bool reinstall)
     {
         var data = Application.persistentDataPath;
-        Session.Fresh();
-        if (reinstall) File.Delete(Path.Combine(data, "playerprefs.txt"));
-        Application.persistentDataPath = data;
-        Scenes.Register();
-        Program.Start();
+        StartMain(() =>
+        {
+            if (reinstall) File.Delete(Path.Combine(data, "playerprefs.txt"));
+            Application.persistentDataPath = data;
+        });
     }
 
     /// <summary>Level 1 played and completed in the progression world, as the HUD does.</summary>
@@ -44,17 +38,6 @@ public class ProgressTests
         level.End(true);
     }
 
-    /// <summary>The host's part of a load through the level loader: its clip's two events.</summary>
-    private static void PlayLoader()
-    {
-        var loader = SFGooLevelLoader.GetInstance();
-        loader.SendMessage("OnStartLoading");
-        Engine.Step();
-        Engine.Step();
-        loader.SendMessage("OnLoadCompletedAnimationFinished");
-        Engine.Step();
-    }
-
     /// <summary>Options, then the options menu's cloud entry (its button is hidden by SFOptionsMenu).</summary>
     private static SFCloudOptionsMenu OpenCloudMenu()
     {
@@ -62,7 +45,7 @@ public class ProgressTests
         Program.Click(start.OptionsButton);
         var options = start.OptionsMenu.GetComponent<SFOptionsMenu>();
         options.CloudButton.GetComponent<Button>().onClick.Invoke();
-        Program.RunSeconds(0.2f);
+        Program.Run(0.2f);
         return options.CloudDialog.GetComponent<SFCloudOptionsMenu>();
     }
 
@@ -120,7 +103,7 @@ public class ProgressTests
         var menu = OpenCloudMenu();
         Click(menu, "CloudLoadButton");
         Click(menu, "LoadConfirmationDialog/Yes");
-        Program.RunSeconds(0.5f);
+        Program.Run(0.5f);
         AssertProgress(true);
         Assert.Equal(LEManager.GetLocString(LEKeys.txt_cloud_load_failed), menu.CloudMessageText.text);
     }
@@ -156,7 +139,7 @@ public class ProgressTests
         Assert.False(GateStorage.IsOpen(SoomlaLevelUp.GetGate("Gate2")));
         Click(Object.FindObjectOfType<SFStartScreen>(), "CloudLoadButton");
         Assert.NotNull(SyncDialog());
-        Program.RunSeconds(0.1f);
+        Program.Run(0.1f);
         PlayLoader();
 
         Assert.Null(SyncDialog());
@@ -173,7 +156,7 @@ public class ProgressTests
         CompleteLevel1();
         var start = Object.FindObjectOfType<SFStartScreen>();
         Click(start, "CloudLoadButton");
-        Program.RunSeconds(0.5f);
+        Program.Run(0.5f);
 
         Assert.True(start);
         Assert.True(GateStorage.IsOpen(SoomlaLevelUp.GetGate("Gate2")));
@@ -197,13 +180,13 @@ public class ProgressTests
         Assert.Equal(LEManager.GetLocString(LEKeys.txt_cloud_save_success), menu.CloudMessageText.text);
 
         Click(menu, "MessagePanel/OkButton");
-        Program.RunSeconds(0.3f);
+        Program.Run(0.3f);
         Assert.False(menu.transform.Find("MessagePanel").gameObject.activeSelf);
         PlayerPrefs.SetInt("SecretRoom6_1", 0);
         Click(menu, "CloudLoadButton");
         Click(menu, "LoadConfirmationDialog/Yes");
         Assert.NotNull(SyncDialog());
-        Program.RunSeconds(0.1f);
+        Program.Run(0.1f);
         PlayLoader();
 
         Assert.Null(SyncDialog());
@@ -279,9 +262,9 @@ public class ProgressTests
 
         KeyValueStorage.SetValue("secondPlay", "True");
         Program.Click(start.PlayButton);
-        Program.RunSeconds(4f);
+        Program.Run(4f);
         Program.Click(start.MapScreen.MapUpgradeButton);
-        Program.RunSeconds(1f);
+        Program.Run(1f);
         dialog.GetComponentInChildren<SFSelectedSkinArea>().OnPointerDown(new PointerEventData(EventSystem.current));
         var slots = dialog.GetComponentsInChildren<SFGooSkinContainer>();
         Assert.Equal(3, slots.Length);
@@ -298,7 +281,7 @@ public class ProgressTests
         Assert.True(Unlocked("Skins"));
 
         Application.LoadLevel("1");
-        Program.RunSeconds(0.1f);
+        Program.Run(0.1f);
         Assert.Equal("Lava", SFGooGlobals.FindGoo().GooMaterial.mainTexture.name);
     }
 
@@ -310,7 +293,7 @@ public class ProgressTests
         Assert.Equal(1, PlayerPrefs.GetInt("NumActions"));
         Assert.Equal("InviteFriends", PlayerPrefs.GetString("ActionType0"));
 
-        Program.RunSeconds(11f);
+        Program.Run(11f);
         var sent = GameServer.Requests.Single(r => r.Key == "saveactions").Value;
         Assert.Equal("InviteFriends", sent[0]["ActionType"].str);
         Assert.Equal(0, PlayerPrefs.GetInt("NumActions"));

@@ -12,11 +12,8 @@ public class ServicesTests
     /// <summary>Starts the program (logo, then "main") against the stand-ins, set up first by the host.</summary>
     private static SFCyvaFenServer Launch(Action setUp = null)
     {
-        Session.Fresh();
-        Scenes.Register();
-        setUp?.Invoke();
-        Program.Start();
-        Program.RunSeconds(0.1f);
+        Session.StartMain(setUp);
+        Program.Run(0.1f);
         return SFCyvaFenServer.GetInstance();
     }
 
@@ -32,7 +29,7 @@ public class ServicesTests
     private static void Click(Selectable button)
     {
         ExecuteEvents.Execute(button.gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
-        Program.RunSeconds(0.3f);
+        Program.Run(0.3f);
     }
 
     [Fact]
@@ -58,13 +55,13 @@ public class ServicesTests
         var server = Launch(() => GameServer.Url = "http://offline.example/");
         var answers = new List<bool>();
         server.SendRequest("getrank", Body(), (ok, reply, bytes) => answers.Add(ok));
-        Program.RunSeconds(0.1f);
+        Program.Run(0.1f);
         Assert.Equal(new[] { false }, answers);
         Assert.False(server.IsRegistrationCompleted());
 
         GameServer.Url = SFCyvaFenServer.BaseUrl;
         server.SendRequest("getrank", Body(), (ok, reply, bytes) => answers.Add(ok));
-        Program.RunSeconds(0.1f);
+        Program.Run(0.1f);
         Assert.Equal(new[] { false, true }, answers);
         Assert.Equal(new[] { "registeruser", "getrank" }, GameServer.Requests.Select(r => r.Key));
     }
@@ -76,7 +73,7 @@ public class ServicesTests
         JSONObject answer = null;
         // The stand-in answers only with the AuthToken hashed from the salt it gave at registration.
         server.SendRequest("getrank", Body(), (ok, reply, bytes) => answer = reply);
-        Program.RunSeconds(0.1f);
+        Program.Run(0.1f);
         Assert.Equal("1", Field(answer, "Rank"));
         Assert.Equal("DE", server.GetCountryCode());
 
@@ -86,7 +83,7 @@ public class ServicesTests
             GameServer.Country = null;
             Application.systemLanguage = SystemLanguage.French;
             server.SendCountryRequest();
-            Program.RunSeconds(0.1f);
+            Program.Run(0.1f);
             Assert.Equal("FR", server.GetCountryCode());
         }
         finally
@@ -175,7 +172,7 @@ public class ServicesTests
     {
         Launch();
         new GameObject("Faulty").AddComponent<Faulty>();
-        Program.RunSeconds(0.1f);
+        Program.Run(0.1f);
         var reports = GameServer.Requests.Where(r => r.Key == "crashreport").Select(r => Field(r.Value, "Condition"));
         Assert.Equal(new[] { "InvalidOperationException: boom" }, reports);
     }
@@ -186,7 +183,7 @@ public class ServicesTests
         Session.Fresh();
         Scenes.Register();
         Application.LoadLevel("editor");
-        Program.RunSeconds(0.1f);
+        Program.Run(0.1f);
         var dialog = UnityEngine.Object.FindObjectOfType<SFRateDialog>();
         // As the lobby's Rate button does for the selected level.
         dialog.Show(new SFEditorLevelInfo { Id = "level-1", Name = "Cave", AuthorName = "Ann" });
@@ -211,7 +208,7 @@ public class ServicesTests
         Assert.Equal(2, FB.Activations);
 
         Application.LoadLevel("main");
-        Program.RunSeconds(0.1f);
+        Program.Run(0.1f);
         Assert.Equal(2, FB.Activations);
     }
 }

@@ -25,6 +25,60 @@ public static class Session
         }
     }
 
+    /// <summary>A fresh start of the program (setup's saved state first) up to the main menu's start screen.</summary>
+    public static SFStartScreen StartMain(Action setup = null)
+    {
+        Fresh();
+        Scenes.Register();
+        setup?.Invoke();
+        Program.Start();
+        return UnityEngine.Object.FindObjectOfType<SFStartScreen>();
+    }
+
+    /// <summary>A fresh start, setup's saved state, then the level loaded as the map loads it (its index set) and its first frame run.</summary>
+    public static SFGoo Play(int level = LevelScene.PlayerLevel, Action setup = null)
+    {
+        Fresh();
+        SFGooGlobals.LevelIndex = level;
+        Scenes.Register();
+        setup?.Invoke();
+        Application.LoadLevel(level);
+        Engine.Step();
+        return SFGooGlobals.FindGoo();
+    }
+
+    /// <summary>The collider of the goo's ball i (of the level's goo for none).</summary>
+    public static Collider2D Ball(SFGoo goo = null, int i = 0)
+    {
+        return (goo ?? SFGooGlobals.FindGoo()).Balls[i].GetComponent<Collider2D>();
+    }
+
+    /// <summary>The key held down for the given time, then let go.</summary>
+    public static void Press(KeyCode key, float seconds = Engine.FrameTime)
+    {
+        Input.SetKey(key, true);
+        Program.Run(seconds);
+        Input.SetKey(key, false);
+        Engine.Step();
+    }
+
+    /// <summary>The music theme manager's source.</summary>
+    public static AudioSource Music()
+    {
+        return SFSingleton<SFMusicThemeManager>.Instance.GetComponent<AudioSource>();
+    }
+
+    /// <summary>The host's part of a load through the level loader: its clip's two events.</summary>
+    public static void PlayLoader()
+    {
+        var loader = SFGooLevelLoader.GetInstance();
+        loader.SendMessage("OnStartLoading");
+        Engine.Step();
+        Engine.Step();
+        loader.SendMessage("OnLoadCompletedAnimationFinished");
+        Engine.Step();
+    }
+
     private static List<KeyValuePair<FieldInfo, object>> Snapshot()
     {
         var types = typeof(SFGoo).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToList();

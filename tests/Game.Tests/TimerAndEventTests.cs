@@ -1,17 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Program;
 
 public class TimerAndEventTests
 {
-    private static void Run(float seconds)
-    {
-        for (var i = 0; i < seconds / Engine.FrameTime; i++)
-        {
-            Engine.Step();
-        }
-    }
-
     private static void StartLogoScene()
     {
         Session.Fresh();

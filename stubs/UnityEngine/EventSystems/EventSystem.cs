@@ -9,10 +9,6 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
-
-        protected virtual void OnEnable() { current = this; }
-
-        protected virtual void OnDisable() { if (current == this) current = null; }
     }
 
     public class BaseEventData
