@@ -27,7 +27,7 @@ namespace UnityEngine
         /// <summary>Registers a scene builder; the build index is the order of registration.</summary>
         public static void AddScene(string name, Action build) { _scenes.Add(new KeyValuePair<string, Action>(name, build)); }
 
-        /// <summary>Empties the engine for a fresh test: objects, scenes, time, input, prefs (in a new temporary folder), resources.</summary>
+        /// <summary>Empties the engine for a fresh test: objects, scenes, time, input, prefs (in a new temporary folder), resources and the outside stand-ins.</summary>
         public static void Reset()
         {
             // Until none is left: an OnDisable/OnDestroy may make an object (a singleton it looks up).
