@@ -70,25 +70,13 @@ public static class SFEventDelegator
     public static void AddListener(int id, SFCallback.SFCallbackHandler listener) { Add(id, listener); }
     public static void AddListener<T>(int id, SFCallback.SFCallbackHandler<T> listener) { Add(id, listener); }
     public static void AddListener<T, U>(int id, SFCallback.SFCallbackHandler<T, U> listener) { Add(id, listener); }
-    public static void AddListener<T, U, V>(int id, SFCallback.SFCallbackHandler<T, U, V> listener) { Add(id, listener); }
-    public static void AddListener<T, U, V, X>(int id, SFCallback.SFCallbackHandler<T, U, V, X> listener) { Add(id, listener); }
 
     public static void AddListener(SFEventTypes id, SFCallback.SFCallbackHandler listener) { Add((int)id, listener); }
     public static void AddListener<T>(SFEventTypes id, SFCallback.SFCallbackHandler<T> listener) { Add((int)id, listener); }
-    public static void AddListener<T, U>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U> listener) { Add((int)id, listener); }
-    public static void AddListener<T, U, V>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U, V> listener) { Add((int)id, listener); }
     public static void AddListener<T, U, V, X>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U, V, X> listener) { Add((int)id, listener); }
-
-    public static void RemoveListener(int id, SFCallback.SFCallbackHandler listener) { Remove(id, listener); }
-    public static void RemoveListener<T>(int id, SFCallback.SFCallbackHandler<T> listener) { Remove(id, listener); }
-    public static void RemoveListener<T, U>(int id, SFCallback.SFCallbackHandler<T, U> listener) { Remove(id, listener); }
-    public static void RemoveListener<T, U, V>(int id, SFCallback.SFCallbackHandler<T, U, V> listener) { Remove(id, listener); }
-    public static void RemoveListener<T, U, V, X>(int id, SFCallback.SFCallbackHandler<T, U, V, X> listener) { Remove(id, listener); }
 
     public static void RemoveListener(SFEventTypes id, SFCallback.SFCallbackHandler listener) { Remove((int)id, listener); }
     public static void RemoveListener<T>(SFEventTypes id, SFCallback.SFCallbackHandler<T> listener) { Remove((int)id, listener); }
-    public static void RemoveListener<T, U>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U> listener) { Remove((int)id, listener); }
-    public static void RemoveListener<T, U, V>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U, V> listener) { Remove((int)id, listener); }
     public static void RemoveListener<T, U, V, X>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U, V, X> listener) { Remove((int)id, listener); }
 
     public static void Broadcast(int id)
@@ -109,21 +97,12 @@ public static class SFEventDelegator
         if (listener != null) listener(arg1, arg2);
     }
 
-    public static void Broadcast<T, U, V>(int id, T arg1, U arg2, V arg3)
-    {
-        var listener = Get<SFCallback.SFCallbackHandler<T, U, V>>(id);
-        if (listener != null) listener(arg1, arg2, arg3);
-    }
-
-    public static void Broadcast<T, U, V, X>(int id, T arg1, U arg2, V arg3, X arg4)
-    {
-        var listener = Get<SFCallback.SFCallbackHandler<T, U, V, X>>(id);
-        if (listener != null) listener(arg1, arg2, arg3, arg4);
-    }
-
     public static void Broadcast(SFEventTypes id) { Broadcast((int)id); }
     public static void Broadcast<T>(SFEventTypes id, T arg1) { Broadcast((int)id, arg1); }
-    public static void Broadcast<T, U>(SFEventTypes id, T arg1, U arg2) { Broadcast((int)id, arg1, arg2); }
-    public static void Broadcast<T, U, V>(SFEventTypes id, T arg1, U arg2, V arg3) { Broadcast((int)id, arg1, arg2, arg3); }
-    public static void Broadcast<T, U, V, X>(SFEventTypes id, T arg1, U arg2, V arg3, X arg4) { Broadcast((int)id, arg1, arg2, arg3, arg4); }
+
+    public static void Broadcast<T, U, V, X>(SFEventTypes id, T arg1, U arg2, V arg3, X arg4)
+    {
+        var listener = Get<SFCallback.SFCallbackHandler<T, U, V, X>>((int)id);
+        if (listener != null) listener(arg1, arg2, arg3, arg4);
+    }
 }
