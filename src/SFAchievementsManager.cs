@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Soomla;
@@ -7,9 +6,8 @@ namespace Assets.Common.Source.Achievements
 {
 	/// <summary>
 	/// Builds an achievement from each SFAchievementItem in the scene, keeps up to the configured
-	/// number of them active, passes notifications to the active ones' triggers and gives the reward
-	/// of each one completed. KeyValueStorage holds each achievement's storable under
-	/// "Achievement_&lt;id&gt;" and the rewards given under "AchievementReward_&lt;item id&gt;".
+	/// number of them active. KeyValueStorage holds each achievement's storable under
+	/// "Achievement_&lt;id&gt;".
 	/// </summary>
 	public class SFAchievementsManager : SFSingleton<SFAchievementsManager>
 	{
@@ -58,52 +56,6 @@ namespace Assets.Common.Source.Achievements
 
 			ActivateAchievements();
 			Save();
-		}
-
-		/// <summary>
-		/// Passes a notification to every active achievement whose trigger is a T, for example
-		/// Notify&lt;SFLoseAchievementTrigger&gt;(t =&gt; t.NotifyLost(time)). Each achievement this
-		/// completes gives its reward, and the next ones are activated.
-		/// </summary>
-		public void Notify<T>(Func<T, bool> notify) where T : SFAchievementTrigger
-		{
-			var changed = false;
-			foreach (var achievement in _achievements.Where(a => a.IsActive()).ToList())
-			{
-				var trigger = achievement.GetTrigger() as T;
-				var wasCompleted = achievement.IsCompleted();
-				if (trigger == null || !notify(trigger))
-				{
-					continue;
-				}
-
-				changed = true;
-				if (!wasCompleted && achievement.IsCompleted())
-				{
-					GiveReward(achievement);
-				}
-			}
-
-			if (changed)
-			{
-				ActivateAchievements();
-				Save();
-			}
-		}
-
-		private void GiveReward(SFAchievement achievement)
-		{
-			var reward = achievement.GetReward();
-			SFDebug.Log("Achievement completed : " + achievement.GetName());
-			if (reward == null || string.IsNullOrEmpty(reward.GetVirtualItemId()))
-			{
-				return;
-			}
-
-			var key = "AchievementReward_" + reward.GetVirtualItemId();
-			int balance;
-			int.TryParse(KeyValueStorage.GetValue(key), out balance);
-			KeyValueStorage.SetValue(key, (balance + reward.GetQuantity()).ToString());
 		}
 
 		/// <summary>

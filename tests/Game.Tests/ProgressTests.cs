@@ -1,7 +1,5 @@
 using System.IO;
 using System.Linq;
-using Assets.Common.Source.Achievements;
-using Assets.Common.Source.Achievements.Triggers;
 using LocalizationEditor;
 using Soomla;
 using Soomla.Levelup;
@@ -228,20 +226,6 @@ public class ProgressTests
         SteamClient.SetOverlayActive(false);
         Engine.Step();
         Assert.Equal(0.5f, Time.timeScale);
-    }
-
-    [Fact]
-    public void AchievementsFrameworkCompletesANotifiedTriggerAndGivesItsReward()
-    {
-        StartMain();
-        var manager = SFSingleton<SFAchievementsManager>.Instance;
-
-        manager.Notify<SFLoseAchievementTrigger>(t => t.NotifyLost(45f));
-        Assert.Null(KeyValueStorage.GetValue("AchievementReward_crystal"));
-        manager.Notify<SFLoseAchievementTrigger>(t => t.NotifyLost(12.5f));
-
-        Assert.Equal("1", KeyValueStorage.GetValue("AchievementReward_crystal"));
-        Assert.Equal("30:False:1", KeyValueStorage.GetValue("Achievement_QuickLoss"));
     }
 
     [Fact]
