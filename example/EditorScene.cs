@@ -118,7 +118,6 @@ public static class EditorScene
         Btn("Outlines", editor.TopButtons, editor.OnOutlinesButtonClicked);
         var resize = Object.FindObjectOfType<SFResizeDialog>();
         Btn("UIScale", editor.TopButtons, resize.OnUIScaleButtonClicked);
-        editor.GroupSelectToggle = Tgl("GroupSelect", editor.TopButtons, null);
 
         editor.CreateToolbar = Add<RectTransform>("CreateToolbar", ui);
         Btn("CreateShape", editor.CreateToolbar, editor.OnCreateShapeButtonClicked);
@@ -126,11 +125,6 @@ public static class EditorScene
         editor.PlayToolbar = Add<RectTransform>("PlayToolbar", root);
         Btn("Stop", editor.PlayToolbar, editor.OnStopButtonClicked);
         editor.PlayToolbar.gameObject.SetActive(false);
-
-        editor.GroupToolbar = Add<RectTransform>("GroupToolbar", ui);
-        Btn("GroupAdd", editor.GroupToolbar, editor.OnGroupAddButtonClicked);
-        Btn("GroupRemove", editor.GroupToolbar, editor.OnGroupRemoveButtonClicked);
-        editor.GroupToolbar.gameObject.SetActive(false);
 
         editor.SelectionGizmo = SelectionGizmo(root, ui);
         editor.FingerPainter = FingerPainter(editor, ui);

@@ -33,12 +33,10 @@ public class SFGooEditor : MonoBehaviour
     public RectTransform CreateToolbar;
     public RectTransform ShapeToolbar;
     public RectTransform OutlineToolbar;
-    public RectTransform GroupToolbar;
     /// <summary>
     /// The stop button, shown while a level started from the editor is played.
     /// </summary>
     public RectTransform PlayToolbar;
-    public Toggle GroupSelectToggle;
     public Text SaveText;
     /// <summary>
     /// Goo, HUD and game camera. A fresh copy is made for each play, with the goo at the SFGooStart.
@@ -263,7 +261,7 @@ public class SFGooEditor : MonoBehaviour
     }
 
     /// <summary>
-    /// A tap selects the object under it; with Shift or the group-select toggle it adds to the selection.
+    /// A tap selects the object under it; with Shift it adds to the selection.
     /// A tap on nothing clears the selection.
     /// </summary>
     private void SelectAt(Vector2 screen)
@@ -272,7 +270,7 @@ public class SFGooEditor : MonoBehaviour
         HashSet<Transform> selection = SelectionGizmo.GetSelection();
         if (hit != null && selection.Contains(hit)) return;
 
-        bool add = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift) || (GroupSelectToggle != null && GroupSelectToggle.isOn);
+        bool add = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
         if (!add && selection.Count > 0) SelectionGizmo.ClearSelection();
         if (hit != null) SelectionGizmo.AddToSelection(hit);
     }
@@ -404,42 +402,6 @@ public class SFGooEditor : MonoBehaviour
     {
         SetSelection(null);
         _editedGroup = _editedGroup == group ? null : group;
-        Show(GroupToolbar, _editedGroup != null);
-    }
-
-    /// <summary>
-    /// Puts the other selected objects into the first selected group.
-    /// </summary>
-    public void OnGroupAddButtonClicked()
-    {
-        var selection = new List<Transform>(SelectionGizmo.GetSelection());
-        SFEditorGroup group = null;
-        foreach (Transform t in selection)
-        {
-            if (group == null) group = t.GetComponent<SFEditorGroup>();
-        }
-        if (group == null) return;
-
-        SetSelection(null);
-        foreach (Transform t in selection)
-        {
-            if (t != group.transform) t.SetParent(group.transform, true);
-        }
-        SFGooGlobals.Modified = true;
-    }
-
-    /// <summary>
-    /// Takes the selected members out of their group, back into the level.
-    /// </summary>
-    public void OnGroupRemoveButtonClicked()
-    {
-        var selection = new List<Transform>(SelectionGizmo.GetSelection());
-        SetSelection(null);
-        foreach (Transform t in selection)
-        {
-            t.SetParent(LevelRoot, true);
-        }
-        SFGooGlobals.Modified = true;
     }
     #endregion
 
@@ -680,7 +642,6 @@ public class SFGooEditor : MonoBehaviour
     {
         SetSelection(null);
         _editedGroup = null;
-        Show(GroupToolbar, false);
         for (int i = LevelRoot.childCount - 1; i >= 0; i--)
         {
             Remove(LevelRoot.GetChild(i).gameObject);
@@ -716,7 +677,6 @@ public class SFGooEditor : MonoBehaviour
         StopTools();
         SetSelection(null);
         _editedGroup = null;
-        Show(GroupToolbar, false);
         using (FileStream stream = new FileStream(PlayFileName, FileMode.Create))
         {
             WriteLevel(new BinaryWriter(stream));
