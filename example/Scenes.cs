@@ -1,9 +1,11 @@
+using System.IO;
 using UnityEngine;
 
 /// <summary>
 /// Builds in code what each scene of the game holds (the scene files are not part of the
 /// scripts) and registers the scenes in build order: the logo, the levels "1".."24" at build
-/// indices 1..24, then "main", "intro", "credits", "editor" and the cut scenes "boss3" and "ending".
+/// indices 1..24, then "main", "intro", "credits", "editor" and the cut scenes "boss3" and "ending";
+/// and the "Localization" resource every scene reads its texts from.
 /// </summary>
 public static class Scenes
 {
@@ -14,6 +16,8 @@ public static class Scenes
 
     public static void Register()
     {
+        var file = Path.Combine(Path.GetDirectoryName(typeof(SFGooSaveGame).Assembly.Location), "Resources", "Localization.txt");
+        Resources.Register("Localization", new TextAsset(File.ReadAllBytes(file)));
         Engine.AddScene("logo", BuildLogo);
         for (var level = 1; level <= LevelCount; level++)
         {

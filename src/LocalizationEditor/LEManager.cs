@@ -1,16 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 namespace LocalizationEditor
 {
     /// <summary>
     /// Looks texts up by key (see LEKeys) in the language CurrentLocSet names: a language id such as
-    /// "en-US", which is also the name of its item in the language menu. The table ships with the
-    /// game as Resources/Localization.tsv next to its assembly: tab-separated, a header "key" plus
-    /// the language ids, then one row per key. A missing text falls back to the first language, and
-    /// a key not in the table reads as itself.
+    /// "en-US", which is also the name of its item in the language menu. The table is the text asset
+    /// Resources/Localization: tab-separated, a header "key" plus the language ids, then one row per
+    /// key. A missing text falls back to the first language, and a key not in the table reads as itself.
     /// </summary>
     public static class LEManager
     {
@@ -70,14 +68,14 @@ namespace LocalizationEditor
 
             _texts = new Dictionary<string, string[]>();
             _languages = new string[0];
-            string path = Path.Combine(Path.GetDirectoryName(typeof(LEManager).Assembly.Location), "Resources", "Localization.tsv");
-            if (!File.Exists(path))
+            var table = Resources.Load("Localization") as TextAsset;
+            if (table == null)
             {
-                SFDebug.LogError("Localization table not found : " + path);
+                SFDebug.LogError("Localization table not found");
                 return;
             }
 
-            foreach (string line in File.ReadAllLines(path))
+            foreach (string line in table.text.Split('\r', '\n'))
             {
                 string[] cells = line.Split('\t');
                 if (_languages.Length == 0)

@@ -77,6 +77,7 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public byte[] bytes { get; private set; }
+        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 
         public TextAsset(ReadOnlySpan<byte> bytes) { this.bytes = bytes.ToArray(); }
     }
