@@ -5,7 +5,9 @@ public enum SFEditorVariableType {
     Float,
     Int,
     Bool,
-    Reference, Color, Rectangle,
+    Reference,
+    Color,
+    Rectangle,
 }
 
 /// <summary>
