@@ -147,7 +147,7 @@ public class ServicesTests
         ProfileEvents.OnLoginStarted += (provider, autoLogin, payload) => blocked.Add(!button.IsInteractable());
         ProfileEvents.OnSocialActionFinished += (provider, action, payload) => posted.Add(action);
 
-        social.PostStory(Provider.FACEBOOK, "I did it", "The Bait", "caption", "description", "link", "picture", null);
+        social.PostStory(Provider.FACEBOOK, "I did it", "name", "caption", "description", "link", "picture", null);
         Assert.Equal(new[] { true }, blocked);
         Assert.Equal(new[] { SocialActionType.UPDATE_STORY }, posted);
         Assert.True(button.IsInteractable());
