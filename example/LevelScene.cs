@@ -265,44 +265,6 @@ public static class LevelScene
         point.zoom_level = -4f;
     }
 
-    /// <summary>The upgrade wheel over the "Abilities": 8 slots, texts, a crystal to press; built inactive, then shown.</summary>
-    public static SFAbilitiesWheelContainer AbilityWheel(Transform parent)
-    {
-        var screen = Ui("UpgradeScreen", parent, 640f, 360f, 1280f, 720f).AddComponent<SFNavigationScreen>();
-        screen.gameObject.SetActive(false);
-        var uiCamera = Child("UICamera", screen.transform, typeof(Camera)).GetComponent<Camera>();
-        uiCamera.orthographic = true;
-        uiCamera.orthographicSize = 360f;
-        uiCamera.transform.position = new Vector3(640f, 360f, -10f);
-        var wheel = Ui("Wheel", screen.transform, 640f, 360f, 500f, 500f, typeof(Animator), typeof(AudioSource)).AddComponent<SFAbilitiesWheelContainer>();
-        wheel.UICamera = uiCamera;
-        wheel.CenterGooContainer = Ui("CenterGoo", screen.transform, 640f, 360f, 200f, 200f).transform;
-        wheel.AbilityNameText = Text("AbilityName", screen.transform);
-        wheel.AbilityDescriptionText = Text("AbilityDescription", screen.transform);
-        wheel.AbilityLevelText = Text("AbilityLevel", screen.transform);
-        wheel.AbilityLevelUpCostText = Text("Crystals", screen.transform);
-        wheel.Speculars = new Transform[0];
-        wheel.WheelAnimator = wheel.GetComponent<Animator>();
-        wheel.WheelAudioSource = wheel.GetComponent<AudioSource>();
-        wheel.ResetAudioSource = wheel.GetComponent<AudioSource>();
-        wheel.SnapSound = new AudioClip { name = "Snap" };
-        wheel.Glow = Ui("Glow", wheel.transform, 640f, 360f, 500f, 500f).AddComponent<Image>();
-        wheel.Glow2 = Ui("Glow2", wheel.transform, 640f, 360f, 500f, 500f).AddComponent<Image>();
-        for (var i = 0; i < 8; i++)
-        {
-            var angle = (90f + 45f * i) * Mathf.Deg2Rad;
-            var slot = Ui("Ability" + i, wheel.transform, 640f + 200f * Mathf.Cos(angle), 360f + 200f * Mathf.Sin(angle), 80f, 80f, typeof(SFFocusableObject));
-            var gui = slot.AddComponent<SFAbilityGui>();
-            gui.Type = (SFAbilityTypes)i;
-            gui.CircleFillImage = slot.AddComponent<Image>();
-            gui.HandFillImage = Ui("Hand", slot.transform, 0f, 0f, 40f, 40f).AddComponent<Image>();
-            gui.FocusImage = Ui("Focus", slot.transform, 0f, 0f, 90f, 90f).AddComponent<Image>();
-        }
-        Ui("Crystal", screen.transform, 640f, 120f, 80f, 80f, typeof(Image), typeof(SFCrystal));
-        screen.gameObject.SetActive(true);
-        return wheel;
-    }
-
     public static Button Button(string name, Transform parent, float x, float y, UnityAction onClick = null)
     {
         var button = Ui(name, parent, x, y, 150f, 150f, typeof(Image), typeof(Button)).GetComponent<Button>();

@@ -184,23 +184,30 @@ public static class MainScene
         return map;
     }
 
-    /// <summary>The upgrades dialog (hiding the map's back and upgrade buttons) with its selected skin area, which opens the skins dialog.</summary>
+    /// <summary>
+    /// The upgrades dialog (hiding the map's back and upgrade buttons and its crystal counter): the wheel with the goo at its
+    /// centre, the crystal that upgrades the wheel's ability, and the selected skin area, which opens the skins dialog.
+    /// </summary>
     private static SFPowerUpsDialog BuildUpgrades(SFMapScreen map)
     {
         var dialog = Hidden("UpgradesDialog", map.transform).AddComponent<SFPowerUpsDialog>();
         dialog.ButtonsToHide = new[] { map.BackButton, map.MapUpgradeButton };
-        dialog.CrystalTransform = (RectTransform)Ui("Crystal", dialog.transform).transform;
+        dialog.CrystalTransform = (RectTransform)map.CrystalCountText.transform;
         dialog.CloseButton = TheButton("CloseButton", dialog.transform);
         var panel = Ui("PowerUps", dialog.transform).AddComponent<CanvasGroup>();
-        var goo = PreviewGoo("PowerUpsGoo", panel.transform);
+        var wheel = Wheel(panel.transform);
+        var goo = PreviewGoo("PowerUpsGoo", wheel.CenterGooContainer);
+        var crystal = Ui("Crystal", panel.transform, 640f, 120f, 80f, 80f, typeof(Image), typeof(SFFocusableObject)).AddComponent<SFCrystal>();
         var area = Ui("SelectedSkin", panel.transform).AddComponent<SFSelectedSkinArea>();
         area.gameObject.AddComponent<SFFocusableObject>();
         area.Goo = PreviewGoo("SelectedGoo", area.transform);
         area.ClickAudioSource = area.gameObject.AddComponent<AudioSource>();
         area.PowerUpsCanvaGroup = panel;
         area.PowerUpsGoo = goo;
-        area.PowerUpsCrystal = dialog.CrystalTransform.gameObject;
-        area.NavigationScreen = Nav(dialog.gameObject, SFNavigationOrientation.Horizontal, dialog.OnCloseButtonClicked, area, dialog.CloseButton);
+        area.PowerUpsCrystal = crystal.gameObject;
+        // The wheel's slots first, as the wheel focuses the item of its selected slot's index.
+        var items = new System.Collections.Generic.List<Component>(wheel.GetComponentsInChildren<SFAbilityGui>(true)) { crystal, area, dialog.CloseButton };
+        area.NavigationScreen = Nav(dialog.gameObject, SFNavigationOrientation.Horizontal, dialog.OnCloseButtonClicked, items.ToArray());
         area.NavigationScreen.ActivationEvent = SFNavigationScreenActivationEvent.OnAllEvents;
 
         var skins = Hidden("SkinsDialog", dialog.transform).AddComponent<SFSkinsDialog>();
@@ -212,6 +219,40 @@ public static class MainScene
         area.SkinsDialog = skins.gameObject;
         Nav(skins.gameObject, SFNavigationOrientation.Horizontal, skins.OnCloseButtonClicked, skins.CloseButton);
         return dialog;
+    }
+
+    /// <summary>The wheel over the "Abilities", seen by its own camera: 8 slots, the centre and the selected ability's texts.</summary>
+    private static SFAbilitiesWheelContainer Wheel(Transform parent)
+    {
+        var uiCamera = Child("UICamera", parent, typeof(Camera)).GetComponent<Camera>();
+        uiCamera.orthographic = true;
+        uiCamera.orthographicSize = 360f;
+        uiCamera.transform.position = new Vector3(640f, 360f, -10f);
+        var wheel = Ui("Wheel", parent, 640f, 360f, 500f, 500f, typeof(Animator), typeof(AudioSource)).AddComponent<SFAbilitiesWheelContainer>();
+        wheel.UICamera = uiCamera;
+        wheel.CenterGooContainer = Ui("CenterGoo", parent, 640f, 360f, 200f, 200f).transform;
+        wheel.AbilityNameText = Ui("AbilityName", parent).AddComponent<Text>();
+        wheel.AbilityDescriptionText = Ui("AbilityDescription", parent).AddComponent<Text>();
+        wheel.AbilityLevelText = Ui("AbilityLevel", parent).AddComponent<Text>();
+        wheel.AbilityLevelUpCostText = Ui("Crystals", parent).AddComponent<Text>();
+        wheel.Speculars = new Transform[0];
+        wheel.WheelAnimator = wheel.GetComponent<Animator>();
+        wheel.WheelAudioSource = wheel.GetComponent<AudioSource>();
+        wheel.ResetAudioSource = wheel.GetComponent<AudioSource>();
+        wheel.SnapSound = new AudioClip { name = "Snap" };
+        wheel.Glow = Ui("Glow", wheel.transform, 640f, 360f, 500f, 500f).AddComponent<Image>();
+        wheel.Glow2 = Ui("Glow2", wheel.transform, 640f, 360f, 500f, 500f).AddComponent<Image>();
+        for (var i = 0; i < 8; i++)
+        {
+            var angle = (90f + 45f * i) * Mathf.Deg2Rad;
+            var slot = Ui("Ability" + i, wheel.transform, 640f + 200f * Mathf.Cos(angle), 360f + 200f * Mathf.Sin(angle), 80f, 80f, typeof(SFFocusableObject));
+            var gui = slot.AddComponent<SFAbilityGui>();
+            gui.Type = (SFAbilityTypes)i;
+            gui.CircleFillImage = slot.AddComponent<Image>();
+            gui.HandFillImage = Ui("Hand", slot.transform, 0f, 0f, 40f, 40f).AddComponent<Image>();
+            gui.FocusImage = Ui("Focus", slot.transform, 0f, 0f, 90f, 90f).AddComponent<Image>();
+        }
+        return wheel;
     }
 
     /// <summary>A goo preview as the dialogs show it; it is not simulated, so its component stays off.</summary>
@@ -337,6 +378,8 @@ public static class MainScene
                 : go.GetComponent<Toggle>() != null ? SFSelectableObjectType.Toggle
                 : go.GetComponent<SFLanguageMenutItem>() != null ? SFSelectableObjectType.Language
                 : go.GetComponent<SFSelectedSkinArea>() != null ? SFSelectableObjectType.SelectedSkin
+                : go.GetComponent<SFAbilityGui>() != null ? SFSelectableObjectType.Ability
+                : go.GetComponent<SFCrystal>() != null ? SFSelectableObjectType.Crystal
                 : SFSelectableObjectType.Default;
             screen.SelectableObjects[i] = new SFSelectableConfig { Name = go.name, Type = type, Object = go };
         }

@@ -229,9 +229,14 @@ public class PlayerTests
     [Fact]
     public void AbilityWheelDragSnapsToAnAbilityAndACrystalUpgradesIt()
     {
-        var goo = Play(setup: () => Crystals(1));
-        var wheel = LevelScene.AbilityWheel(goo.HUD.transform);
-        Engine.Step();
+        var start = StartMain();
+        PlayerPrefs.SetInt("PISNormalCompleted6", 1); // the crystal of level 6, a boss level (normal mode only)
+        KeyValueStorage.SetValue("secondPlay", "True");
+        Click(start.PlayButton);
+        Run(4f);
+        Click(start.MapScreen.MapUpgradeButton);
+        Run(1f);
+        var wheel = start.MapScreen.UpgradeDialog.GetComponentInChildren<SFAbilitiesWheelContainer>();
         wheel.OnPointerDown(Pointer(740f, 360f));
         wheel.OnDrag(Pointer(640f + 100f * Mathf.Cos(100f * Mathf.Deg2Rad), 360f + 100f * Mathf.Sin(100f * Mathf.Deg2Rad)));
         wheel.OnPointerUp(Pointer(623f, 458f));
