@@ -188,13 +188,14 @@ public static class LevelObjects
         Enemy("FarSentry", -100f, 0f).gameObject.AddComponent<SFStaticEnemy>().GetComponent<SFEnemy>().UseOldCullingSystem = true;
     }
 
-    /// <summary>Boss 3 in its arena (x -349..-325), with its juniors, bullets and armour.</summary>
+    /// <summary>Boss 3 in its arena (x -349..-325), with its juniors, bullets and armour; its enemy (with the collider) is its child, so its clip's Break only sheds armour.</summary>
     private static void Boss3(SFGoo goo)
     {
-        var enemy = Enemy("Boss3", -330f, 2f);
+        var boss = Obj("Boss3", null, -330f, 2f, typeof(Rigidbody2D), typeof(Animator)).AddComponent<SFBoss3>();
+        var enemy = Obj("Body", boss.transform, -330f, 2f, typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<SFEnemy>();
+        enemy.DeathCollectiblesCount = 0;
         enemy.IsBoss = true;
         enemy.boss_hp = 3;
-        var boss = enemy.gameObject.AddComponent<SFBoss3>();
         boss.CutSceneToPlay = "boss3";
         boss.enemy = enemy;
         boss.anim = boss.GetComponent<Animator>();

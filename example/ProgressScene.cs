@@ -16,7 +16,7 @@ public static class ProgressScene
 {
     /// <summary>Platform achievements as id:steps (steps are placeholders for the platform's settings).</summary>
     private const string Achievements = "BadEnding:1 GoodEnding:1 Checkpoints:10 Evolution1:1 Evolution2:8 Evolution3:16 Evolution4:24 " +
-        "Bosses:4 Collector1:1 Collector2:10 Collector3:24 Survivalist1:1 Survivalist2:10 Survivalist3:24 SpeedDemon1:1 SpeedDemon2:10 " +
+        "Bosses:4 Boss3:1 Boss4:1 Collector1:1 Collector2:10 Collector3:24 Survivalist1:1 Survivalist2:10 Survivalist3:24 SpeedDemon1:1 SpeedDemon2:10 " +
         "SpeedDemon3:24 SmashMachine1:10 SmashMachine2:100 SmashMachine3:500 Blobpods:10 UnboxArtist:3 SecretRooms:5 Skins:1";
 
     private static readonly string[] SkinNames = { "Goo", "Lava", "Frost" };

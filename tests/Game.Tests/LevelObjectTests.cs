@@ -464,15 +464,22 @@ public class LevelObjectTests
             Assert.Equal(0f, bar.FillImage.fillAmount);
             if (level == LevelObjects.Boss3Level)
             {
-                boss.SendMessage("SpawnJunior");
+                var boss3 = Object.FindObjectOfType<SFBoss3>();
+                boss3.SendMessage("Break"); // the clip's events
+                boss3.SendMessage("SpawnJunior");
+                Engine.Step();
+                Assert.True(boss3.anim && !boss3.breakable_parts[0].gameObject.activeSelf);
                 Assert.NotNull(GameObject.Find("Junior(Clone)"));
-                boss.SendMessage("OnDeathAnimationFinished");
+                boss3.SendMessage("OnDeathAnimationFinished");
             }
             var gears = CountGears();
             Assert.Same(gears.boss_defeated, gears.level_complete[0].sprite);
             Run(2.5f);
             Assert.Equal(level == LevelObjects.Boss3Level ? "boss3" : "ending", Application.loadedLevelName);
             Assert.Equal(1, PlayerPrefs.GetInt("PISNormalCompleted" + level));
+            bool counted;
+            SteamUserStats.GetAchievement(level == LevelObjects.Boss3Level ? "Boss3" : "Boss4", out counted);
+            Assert.True(counted);
         }
     }
 
