@@ -56,13 +56,14 @@ public static class LevelObjects
         Trap("Spikes", 4f, -2f, true);
         Trap("Acid", 6f, -2f, false);
 
+        // The goo ids hearts, collectibles, boxes and enemies by (x + y) * 100, so no two of them share x + y.
         foreach (var p in new[] { new Vector2(1f, 4f), new Vector2(2f, 5f), new Vector2(3f, 6f) })
         {
             Object.Instantiate(goo.CollectiblePrefab, p, Quaternion.identity).name = "Collectible";
         }
         var heartEffect = Prefab("HeartEffect", typeof(ParticleSystem));
         Trigger(Obj("Heart", null, -3f, 4f)).gameObject.AddComponent<SFHeartCollectible>().collect_effect = heartEffect;
-        Trigger(Obj("Heart", null, -4f, 5f)).gameObject.AddComponent<SFHeartCollectible>().collect_effect = heartEffect;
+        Trigger(Obj("Heart", null, -4f, 6f)).gameObject.AddComponent<SFHeartCollectible>().collect_effect = heartEffect;
         Box("GiftBox", 5f, 3f).AddComponent<SFGiftBox>().Prefabs = new[] { new SFGiftBox.SFSpawnable { Spawnable = goo.CollectiblePrefab, Weight = 1, NumCollectibles = 1 } };
         var skinBox = Box("SkinBox", -5f, 3f).AddComponent<SFSkinBox>();
         skinBox.SkinIndex = 1;
@@ -129,7 +130,7 @@ public static class LevelObjects
     {
         Wall("WallLeft", 8f);
         Wall("WallRight", 18f);
-        Crawler(Enemy("Crawler", 12f, 0f));
+        Crawler(Enemy("Crawler", 11f, 0f));
         var blob = Enemy("Blob", 10f, 2f);
         blob.DeathCollectiblesCount = 2;
         blob.break_parts = new[] { Obj("Shell", blob.transform, 10f, 2.5f, typeof(SpriteRenderer)), Obj("Core", blob.transform, 10f, 1.5f, typeof(SpriteRenderer)) };
@@ -158,13 +159,13 @@ public static class LevelObjects
         hoover.AttackSound = new AudioClip { name = "Suck" };
         Sensor(hoover.transform);
 
-        var snake = Enemy("FlySnake", 11f, 10f).gameObject.AddComponent<SFFlySnake>();
+        var snake = Enemy("FlySnake", 12f, 10f).gameObject.AddComponent<SFFlySnake>();
         snake.speed = 3f;
         snake.jump_interval = 2f;
-        snake.gfx = Obj("Gfx", snake.transform, 11f, 10f).transform;
+        snake.gfx = Obj("Gfx", snake.transform, 12f, 10f).transform;
         snake.steam_parts = new[] { Particles("Steam", snake.transform) };
 
-        var medusa = Enemy("Medusa", 9f, 12f).gameObject.AddComponent<SFMedussa>();
+        var medusa = Enemy("Medusa", 8f, 12f).gameObject.AddComponent<SFMedussa>();
         medusa.rig = medusa.GetComponent<Rigidbody2D>();
         medusa.anim = medusa.GetComponent<Animator>();
 

@@ -362,6 +362,8 @@ public class LevelObjectTests
         var goo = Play(3, Program.Start);
         var ball = Ball(goo);
         GameObject.Find("Collectible").SendMessage("OnTriggerEnter2D", ball);
+        GameObject.Find("Heart").SendMessage("OnTriggerEnter2D", ball);
+        Engine.Step();
         var checkpoint = GameObject.Find("CheckPoint");
         checkpoint.SendMessage("OnTriggerEnter2D", ball);
         Assert.True(checkpoint.GetComponent<Animator>().GetBool("OnActivate"));
@@ -376,6 +378,7 @@ public class LevelObjectTests
         Assert.Equal(new Vector3(19f, 2f, 0f), goo.transform.position);
         Assert.Equal(1, goo.CollectibleCount);
         Assert.Equal(2, Object.FindObjectsOfType<SFCollectible>().Length);
+        Assert.Single(Object.FindObjectsOfType<SFHeartCollectible>());
         GameObject.Find("CheckPoint").SendMessage("OnTriggerEnter2D", Ball(goo));
         SteamUserStats.GetStat("StatCheckpoints", out stat);
         Assert.Equal(1, stat);
