@@ -31,7 +31,7 @@ public static class LevelScene
 
     /// <summary>
     /// What a play runs, under parent (the level's root, or the editor's game prefab): the inactive "Prefabs",
-    /// the HUD with its pause menu, the goo and the camera that follows it.
+    /// the HUD and, beside it (the HUD is made non-interactable while they show), its pause menu and controls window, the goo and the camera that follows it.
     /// </summary>
     public static SFGoo Game(Transform parent)
     {
@@ -125,7 +125,7 @@ public static class LevelScene
         hud.DisconnectImage = Ui("Disconnected", hud.ControllerGameObject.transform, 640f, 60f, 80f, 80f).AddComponent<Image>();
         hud.ControllerGameObject.SetActive(false);
 
-        var window = Ui("ControlsWindow", t, 640f, 360f, 800f, 600f).AddComponent<SFGameControlsWindow>();
+        var window = Ui("ControlsWindow", parent, 640f, 360f, 800f, 600f).AddComponent<SFGameControlsWindow>();
         window.DeviceNameText = Text("Device", window.transform);
         window.ControlsText = Text("Controls", window.transform);
         window.PromptText = Text("Prompt", window.transform);
@@ -133,6 +133,8 @@ public static class LevelScene
         var screen = Ui("Menu", window.transform, 640f, 360f, 800f, 600f).AddComponent<SFNavigationScreen>();
         window.CloseButton = Button("CloseButton", screen.transform, 640f, 100f).gameObject.AddComponent<SFTheButton>();
         screen.SelectableObjects = new[] { new SFSelectableConfig { Name = "Close", Type = SFSelectableObjectType.Default, Object = window.CloseButton.gameObject } };
+        screen.OnCancel = new UnityEvent();
+        screen.OnCancel.AddListener(window.CloseButton.OnClicked);
         hud.ControlsMenuWindow = window;
         window.gameObject.SetActive(false);
         return hud;

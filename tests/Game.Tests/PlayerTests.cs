@@ -280,6 +280,24 @@ public class PlayerTests
     }
 
     [Fact]
+    public void NewPadsControlsWindowClosesByTheBackKeyAndByItsButton()
+    {
+        var window = Play().HUD.ControlsMenuWindow;
+        Input.JoystickNames = new[] { "Acme Pad" };
+        Run(0.6f);
+        Input.JoystickNames = new string[0]; // unplugged while its controls are asked: the window stays, on the keyboard
+        Run(0.6f);
+        Press(KeyCode.Escape, 0.05f);
+        Assert.False(window.IsWindowVisible());
+
+        Input.JoystickNames = new[] { "Acme Pad" };
+        Run(0.6f);
+        Assert.True(window.IsWindowVisible());
+        Click(window.CloseButton);
+        Assert.False(window.IsWindowVisible());
+    }
+
+    [Fact]
     public void TouchPressesAHudButtonAndTheVirtualPadSetsTheBodyState()
     {
         var goo = Play();
