@@ -177,9 +177,12 @@ public static class AudioScene
         };
         FogMaterials = new[] { new Material(new Shader { name = "Goo/Fog" }), new Material(new Shader { name = "Goo/FogSprite" }) };
 
+        // Active, so that its clones play; its holder is inactive, so that it does not run itself.
+        var holder = new GameObject("AudioPrefabs");
+        holder.SetActive(false);
+        Object.DontDestroyOnLoad(holder);
         var source = new GameObject("AudioDefaultSource", typeof(AudioSource));
-        source.SetActive(false);
-        Object.DontDestroyOnLoad(source);
+        source.transform.SetParent(holder.transform, false);
         Resources.Register("AudioDefaultSource", source);
     }
 

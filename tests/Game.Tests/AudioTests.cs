@@ -156,6 +156,7 @@ public class AudioTests
         machine.SendMessage("PlaySound", clank);
         var source = machine.transform.Find("DefaultAudioSource").GetComponent<AudioSource>();
         Assert.Same(clank, source.LastOneShot);
+        Assert.True(source.isActiveAndEnabled);
         Assert.Same(AudioScene.SfxGroup, source.outputAudioMixerGroup);
 
         Pause();
