@@ -31,7 +31,7 @@ public static class LevelScene
 
     /// <summary>
     /// What a play runs, under parent (the level's root, or the editor's game prefab): the inactive "Prefabs",
-    /// the HUD with its pause menu, the goo and the camera that follows it.
+    /// the HUD and, beside it (the HUD is made non-interactable while they show), its pause menu and controls window, the goo and the camera that follows it.
     /// </summary>
     public static SFGoo Game(Transform parent)
     {
@@ -125,7 +125,7 @@ public static class LevelScene
         hud.DisconnectImage = Ui("Disconnected", hud.ControllerGameObject.transform, 640f, 60f, 80f, 80f).AddComponent<Image>();
         hud.ControllerGameObject.SetActive(false);
 
-        var window = Ui("ControlsWindow", t, 640f, 360f, 800f, 600f).AddComponent<SFGameControlsWindow>();
+        var window = Ui("ControlsWindow", parent, 640f, 360f, 800f, 600f).AddComponent<SFGameControlsWindow>();
         window.DeviceNameText = Text("Device", window.transform);
         window.ControlsText = Text("Controls", window.transform);
         window.PromptText = Text("Prompt", window.transform);
@@ -133,6 +133,8 @@ public static class LevelScene
         var screen = Ui("Menu", window.transform, 640f, 360f, 800f, 600f).AddComponent<SFNavigationScreen>();
         window.CloseButton = Button("CloseButton", screen.transform, 640f, 100f).gameObject.AddComponent<SFTheButton>();
         screen.SelectableObjects = new[] { new SFSelectableConfig { Name = "Close", Type = SFSelectableObjectType.Default, Object = window.CloseButton.gameObject } };
+        screen.OnCancel = new UnityEvent();
+        screen.OnCancel.AddListener(window.CloseButton.OnClicked);
         hud.ControlsMenuWindow = window;
         window.gameObject.SetActive(false);
         return hud;
@@ -263,44 +265,6 @@ public static class LevelScene
         point.transform.position = new Vector3(50f, 4f, 0f);
         point.distance = new Vector2(6f, 6f);
         point.zoom_level = -4f;
-    }
-
-    /// <summary>The upgrade wheel over the "Abilities": 8 slots, texts, a crystal to press; built inactive, then shown.</summary>
-    public static SFAbilitiesWheelContainer AbilityWheel(Transform parent)
-    {
-        var screen = Ui("UpgradeScreen", parent, 640f, 360f, 1280f, 720f).AddComponent<SFNavigationScreen>();
-        screen.gameObject.SetActive(false);
-        var uiCamera = Child("UICamera", screen.transform, typeof(Camera)).GetComponent<Camera>();
-        uiCamera.orthographic = true;
-        uiCamera.orthographicSize = 360f;
-        uiCamera.transform.position = new Vector3(640f, 360f, -10f);
-        var wheel = Ui("Wheel", screen.transform, 640f, 360f, 500f, 500f, typeof(Animator), typeof(AudioSource)).AddComponent<SFAbilitiesWheelContainer>();
-        wheel.UICamera = uiCamera;
-        wheel.CenterGooContainer = Ui("CenterGoo", screen.transform, 640f, 360f, 200f, 200f).transform;
-        wheel.AbilityNameText = Text("AbilityName", screen.transform);
-        wheel.AbilityDescriptionText = Text("AbilityDescription", screen.transform);
-        wheel.AbilityLevelText = Text("AbilityLevel", screen.transform);
-        wheel.AbilityLevelUpCostText = Text("Crystals", screen.transform);
-        wheel.Speculars = new Transform[0];
-        wheel.WheelAnimator = wheel.GetComponent<Animator>();
-        wheel.WheelAudioSource = wheel.GetComponent<AudioSource>();
-        wheel.ResetAudioSource = wheel.GetComponent<AudioSource>();
-        wheel.SnapSound = new AudioClip { name = "Snap" };
-        wheel.Glow = Ui("Glow", wheel.transform, 640f, 360f, 500f, 500f).AddComponent<Image>();
-        wheel.Glow2 = Ui("Glow2", wheel.transform, 640f, 360f, 500f, 500f).AddComponent<Image>();
-        for (var i = 0; i < 8; i++)
-        {
-            var angle = (90f + 45f * i) * Mathf.Deg2Rad;
-            var slot = Ui("Ability" + i, wheel.transform, 640f + 200f * Mathf.Cos(angle), 360f + 200f * Mathf.Sin(angle), 80f, 80f, typeof(SFFocusableObject));
-            var gui = slot.AddComponent<SFAbilityGui>();
-            gui.Type = (SFAbilityTypes)i;
-            gui.CircleFillImage = slot.AddComponent<Image>();
-            gui.HandFillImage = Ui("Hand", slot.transform, 0f, 0f, 40f, 40f).AddComponent<Image>();
-            gui.FocusImage = Ui("Focus", slot.transform, 0f, 0f, 90f, 90f).AddComponent<Image>();
-        }
-        Ui("Crystal", screen.transform, 640f, 120f, 80f, 80f, typeof(Image), typeof(SFCrystal));
-        screen.gameObject.SetActive(true);
-        return wheel;
     }
 
     public static Button Button(string name, Transform parent, float x, float y, UnityAction onClick = null)

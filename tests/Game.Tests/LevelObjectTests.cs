@@ -362,6 +362,8 @@ public class LevelObjectTests
         var goo = Play(3, Program.Start);
         var ball = Ball(goo);
         GameObject.Find("Collectible").SendMessage("OnTriggerEnter2D", ball);
+        GameObject.Find("Heart").SendMessage("OnTriggerEnter2D", ball);
+        Engine.Step();
         var checkpoint = GameObject.Find("CheckPoint");
         checkpoint.SendMessage("OnTriggerEnter2D", ball);
         Assert.True(checkpoint.GetComponent<Animator>().GetBool("OnActivate"));
@@ -376,6 +378,7 @@ public class LevelObjectTests
         Assert.Equal(new Vector3(19f, 2f, 0f), goo.transform.position);
         Assert.Equal(1, goo.CollectibleCount);
         Assert.Equal(2, Object.FindObjectsOfType<SFCollectible>().Length);
+        Assert.Single(Object.FindObjectsOfType<SFHeartCollectible>());
         GameObject.Find("CheckPoint").SendMessage("OnTriggerEnter2D", Ball(goo));
         SteamUserStats.GetStat("StatCheckpoints", out stat);
         Assert.Equal(1, stat);
@@ -464,15 +467,22 @@ public class LevelObjectTests
             Assert.Equal(0f, bar.FillImage.fillAmount);
             if (level == LevelObjects.Boss3Level)
             {
-                boss.SendMessage("SpawnJunior");
+                var boss3 = Object.FindObjectOfType<SFBoss3>();
+                boss3.SendMessage("Break"); // the clip's events
+                boss3.SendMessage("SpawnJunior");
+                Engine.Step();
+                Assert.True(boss3.anim && !boss3.breakable_parts[0].gameObject.activeSelf);
                 Assert.NotNull(GameObject.Find("Junior(Clone)"));
-                boss.SendMessage("OnDeathAnimationFinished");
+                boss3.SendMessage("OnDeathAnimationFinished");
             }
             var gears = CountGears();
             Assert.Same(gears.boss_defeated, gears.level_complete[0].sprite);
             Run(2.5f);
             Assert.Equal(level == LevelObjects.Boss3Level ? "boss3" : "ending", Application.loadedLevelName);
             Assert.Equal(1, PlayerPrefs.GetInt("PISNormalCompleted" + level));
+            bool counted;
+            SteamUserStats.GetAchievement(level == LevelObjects.Boss3Level ? "Boss3" : "Boss4", out counted);
+            Assert.True(counted);
         }
     }
 
