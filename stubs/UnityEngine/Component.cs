@@ -12,7 +12,7 @@ namespace UnityEngine
 
         internal virtual Component CloneFor(GameObject owner)
         {
-            var c = (Component)MemberwiseClone();
+            var c = GetType().Assembly == typeof(Component).Assembly ? (Component)MemberwiseClone() : CopySerialized(this);
             c.gameObject = owner;
             return c;
         }

@@ -116,6 +116,31 @@ namespace UnityEngine
             return _fields[type] = list.ToArray();
         }
 
+        /// <summary>A game script's copy starts from its own field initializers and takes only the fields the engine saves; the engine's own parts are copied whole.</summary>
+        internal static Component CopySerialized(Component source)
+        {
+            var copy = (Component)Activator.CreateInstance(source.GetType(), true);
+            for (var t = source.GetType(); t != typeof(Object); t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (t.Assembly == typeof(Object).Assembly || IsSaved(f)) f.SetValue(copy, f.GetValue(source));
+                }
+            }
+            return copy;
+        }
+
+        private static bool IsSaved(FieldInfo f)
+        {
+            if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) return false;
+            var type = f.FieldType;
+            if (type.IsArray) type = type.GetElementType();
+            else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) type = type.GetGenericArguments()[0];
+            if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
+            if (type.Assembly == typeof(Object).Assembly) return type.IsValueType || typeof(Events.UnityEventBase).IsAssignableFrom(type);
+            return type.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false);
+        }
+
         private static void RemapFields(object clone, Dictionary<Object, Object> map, int depth = 0)
         {
             foreach (var f in FieldsOf(clone.GetType()))

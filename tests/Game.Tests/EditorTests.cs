@@ -411,6 +411,7 @@ public class EditorTests
         Place("Objects", "Spikes", new Vector3(-4f, 2f, 0f));
         Row(LEManager.GetLocString(LEKeys.editor_txt_instantdeath)).GetComponent<Toggle>().isOn = true;
         Place("Objects", "LevelEnd", new Vector3(6f, 2f, 0f));
+        var platform = Place("Objects", "MovingPlatform", new Vector3(0f, -3f, 0f)).position;
         Click("GooEditor/EditorUI/TopButtons/Play");
         Run(0.2f);
         var goo = Object.FindObjectOfType<SFGoo>();
@@ -436,7 +437,8 @@ public class EditorTests
         Assert.Null(Object.FindObjectOfType<SFGoo>());
         Assert.True(editor.EditorUI.activeSelf);
         Assert.Same(editor.EditorCamera, Camera.main);
-        Assert.Equal(new[] { "GooStart", "Spikes", "LevelEnd" }, editor.Level.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(new[] { "GooStart", "Spikes", "LevelEnd", "MovingPlatform" }, editor.Level.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(platform, editor.Level.Find("MovingPlatform").position);
         NoErrors();
     }
 
