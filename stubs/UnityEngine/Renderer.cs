@@ -37,7 +37,7 @@ namespace UnityEngine
         public Material[] materials
         {
             get { Instance(); return sharedMaterials; }
-            set { sharedMaterials = value; _instanced = true; }
+            set { sharedMaterials = value; }
         }
 
         private void SetFirst(Material value)

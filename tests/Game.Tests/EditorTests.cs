@@ -302,6 +302,8 @@ public class EditorTests
         Click("GooEditor/EditorUI/OutlineToolbar/Done");
 
         TapAt(OnScreen(Vector3.zero + new Vector3(1f, -1f, 0f)));
+        Assert.Equal(new Color(1f, 0f, 1f, 1f), shape.GetComponent<MeshRenderer>().material.color);
+        Assert.NotEqual(new Color(1f, 0f, 1f, 1f), editor.SelectionGizmo.MaterialSelector.Materials[0].color);
         var fill = Row(LEManager.GetLocString(LEKeys.editor_txt_fill)).GetComponent<Toggle>();
         fill.isOn = false;
         Assert.Null(shape.GetComponent<MeshRenderer>());
