@@ -177,9 +177,12 @@ public static class AudioScene
         };
         FogMaterials = new[] { new Material(new Shader { name = "Goo/Fog" }), new Material(new Shader { name = "Goo/FogSprite" }) };
 
+        // The prefab is active, so its clones play; an inactive holder keeps it out of the scene.
+        var holder = new GameObject("Assets");
+        holder.SetActive(false);
+        Object.DontDestroyOnLoad(holder);
         var source = new GameObject("AudioDefaultSource", typeof(AudioSource));
-        source.SetActive(false);
-        Object.DontDestroyOnLoad(source);
+        source.transform.SetParent(holder.transform);
         Resources.Register("AudioDefaultSource", source);
     }
 

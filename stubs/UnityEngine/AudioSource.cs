@@ -21,12 +21,19 @@ namespace UnityEngine
         /// <summary>Host reader (not Unity): the clip of the last PlayOneShot.</summary>
         public AudioClip LastOneShot { get; private set; }
 
-        public void Play() { isPlaying = true; _paused = false; }
+        /// <summary>A source on an inactive object or a disabled source does not play.</summary>
+        public void Play() { if (!isActiveAndEnabled) return; isPlaying = true; _paused = false; }
         public void Stop() { isPlaying = _paused = false; }
         public void Pause() { _paused = isPlaying; isPlaying = false; }
-        public void UnPause() { isPlaying = _paused; _paused = false; }
+        public void UnPause() { if (_paused) isPlaying = true; _paused = false; }
         /// <summary>Plays on beside the clip: isPlaying until Stop, as clips here never end.</summary>
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { LastOneShot = clip; isPlaying = true; _paused = false; }
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        {
+            if (!isActiveAndEnabled) return;
+            LastOneShot = clip;
+            isPlaying = true;
+            _paused = false;
+        }
     }
 }
 

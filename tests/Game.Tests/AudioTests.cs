@@ -160,6 +160,7 @@ public class AudioTests
 
         Pause();
         Assert.False(source.isPlaying || shared.isPlaying);
+        machine.SendMessage("PlaySound", clank); // started while paused: the resume keeps it on
         var menu = Object.FindObjectOfType<SFHUD>().PauseMenu.transform;
         Program.Click(menu.Find("ResumeButton"));
         Assert.True(source.isPlaying && shared.isPlaying);
