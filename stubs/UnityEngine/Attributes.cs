@@ -22,7 +22,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        internal readonly Type _needed;
+        public RequireComponent(Type requiredComponent) { _needed = requiredComponent; }
     }
 }

@@ -5,21 +5,21 @@ namespace UnityEngine
 {
     public struct Bounds : IEquatable<Bounds>
     {
-        private Vector3 m_Center;
-        private Vector3 m_Extents;
+        private Vector3 _middle;
+        private Vector3 _halfSize;
 
-        public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+        public Bounds(Vector3 center, Vector3 size) { _middle = center; _halfSize = size * 0.5f; }
 
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
-        public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-        public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
-        public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
+        public Vector3 center => _middle;
+        public Vector3 size => _halfSize * 2f;
+        public Vector3 extents => _halfSize;
+        public Vector3 min => _middle - _halfSize;
+        public Vector3 max => _middle + _halfSize;
 
         public void SetMinMax(Vector3 min, Vector3 max)
         {
-            m_Extents = (max - min) * 0.5f;
-            m_Center = min + m_Extents;
+            _halfSize = (max - min) * 0.5f;
+            _middle = min + _halfSize;
         }
 
         public bool Contains(Vector3 point)
@@ -42,8 +42,8 @@ namespace UnityEngine
             Encapsulate(bounds.center + bounds.extents);
         }
 
-        public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
+        public bool Equals(Bounds other) => _middle.Equals(other._middle) && _halfSize.Equals(other._halfSize);
         public override bool Equals(object other) => other is Bounds b && Equals(b);
-        public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
+        public override int GetHashCode() => HashCode.Combine(_middle, _halfSize);
     }
 }

@@ -87,7 +87,7 @@ namespace UnityEngine
             c.gameObject = this;
             _components.Add(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
+                if (GetComponent(req._needed) == null) AddComponent(req._needed);
             if (c is Behaviour b && activeInHierarchy) b.Activate();
             return c;
         }

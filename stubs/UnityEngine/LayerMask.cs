@@ -14,14 +14,14 @@ namespace UnityEngine
             { "UI", 5 },
         };
 
-        private int m_Mask;
+        private int _bits;
 
-        public int value { get => m_Mask; set => m_Mask = value; }
+        public int value { get => _bits; set => _bits = value; }
 
         public static int NameToLayer(string layerName) =>
             layerName != null && Layers.TryGetValue(layerName, out int layer) ? layer : -1;
 
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+        public static implicit operator int(LayerMask mask) => mask._bits;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { _bits = intVal };
     }
 }

@@ -42,30 +42,25 @@ namespace UnityEngine
 
         public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
 
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) =>
-            SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-
-        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+        /// <summary>
+        /// Eases current toward target as a critically damped spring that settles in about smoothTime
+        /// over this frame's deltaTime; currentVelocity carries the speed between calls. It never passes the target.
+        /// </summary>
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
         {
-            // Critically damped spring (Game Programming Gems 4, ch. 1.10).
-            smoothTime = Math.Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float goal = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * decay;
-            float result = target + (change + temp) * decay;
-            if (goal - current > 0f == result > goal)
+            float dt = Time.deltaTime;
+            float rate = 2f / Math.Max(smoothTime, 1e-4f);
+            float offset = current - target;
+            float pull = currentVelocity + rate * offset;
+            float fade = (float)Math.Exp(-rate * dt);
+            float next = target + (offset + pull * dt) * fade;
+            currentVelocity = (currentVelocity - rate * pull * dt) * fade;
+            if ((next - target) * offset < 0f)
             {
-                result = goal;
-                currentVelocity = deltaTime > 0f ? (result - goal) / deltaTime : 0f;
+                next = target;
+                currentVelocity = 0f;
             }
-            return result;
+            return next;
         }
 
         private static readonly int[] perm = BuildPermutation();

@@ -22,12 +22,12 @@ namespace UnityEngine
                     case 4: return m10; case 5: return m11; case 6: return m12; case 7: return m13;
                     case 8: return m20; case 9: return m21; case 10: return m22; case 11: return m23;
                     case 12: return m30; case 13: return m31; case 14: return m32; case 15: return m33;
-                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                    default: throw new IndexOutOfRangeException("A 4x4 matrix has no cell " + row + "," + column);
                 }
             }
             set
             {
-                if (row < 0 || row > 3 || column < 0 || column > 3) throw new IndexOutOfRangeException("Invalid matrix index!");
+                if (row < 0 || row > 3 || column < 0 || column > 3) throw new IndexOutOfRangeException("A 4x4 matrix has no cell " + row + "," + column);
                 switch (row * 4 + column)
                 {
                     case 0: m00 = value; break; case 1: m01 = value; break; case 2: m02 = value; break; case 3: m03 = value; break;

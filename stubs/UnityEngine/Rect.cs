@@ -5,64 +5,48 @@ namespace UnityEngine
 {
     public struct Rect : IEquatable<Rect>
     {
-        private float m_XMin;
-        private float m_YMin;
-        private float m_Width;
-        private float m_Height;
+        private float _left;
+        private float _bottom;
+        private float _width;
+        private float _height;
 
-        public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
+        public Rect(float x, float y, float width, float height) { _left = x; _bottom = y; _width = width; _height = height; }
 
-        public float x { get => m_XMin; set => m_XMin = value; }
-        public float y { get => m_YMin; set => m_YMin = value; }
-        public float width { get => m_Width; set => m_Width = value; }
-        public float height { get => m_Height; set => m_Height = value; }
+        public float x => _left;
+        public float y => _bottom;
+        public float width { get => _width; set => _width = value; }
+        public float height { get => _height; set => _height = value; }
 
-        public Vector2 size
-        {
-            get => new Vector2(m_Width, m_Height);
-            set { m_Width = value.x; m_Height = value.y; }
-        }
+        public Vector2 size => new Vector2(_width, _height);
 
-        public Vector2 center
-        {
-            get => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
-            set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
-        }
+        public Vector2 center => new Vector2(_left + _width / 2f, _bottom + _height / 2f);
 
-        public Vector2 min
-        {
-            get => new Vector2(xMin, yMin);
-            set { xMin = value.x; yMin = value.y; }
-        }
+        public Vector2 min => new Vector2(xMin, yMin);
 
-        public Vector2 max
-        {
-            get => new Vector2(xMax, yMax);
-            set { xMax = value.x; yMax = value.y; }
-        }
+        public Vector2 max => new Vector2(xMax, yMax);
 
         public float xMin
         {
-            get => m_XMin;
-            set { float oldMax = xMax; m_XMin = value; m_Width = oldMax - m_XMin; }
+            get => _left;
+            set { float right = xMax; _left = value; _width = right - _left; }
         }
 
         public float yMin
         {
-            get => m_YMin;
-            set { float oldMax = yMax; m_YMin = value; m_Height = oldMax - m_YMin; }
+            get => _bottom;
+            set { float top = yMax; _bottom = value; _height = top - _bottom; }
         }
 
         public float xMax
         {
-            get => m_Width + m_XMin;
-            set => m_Width = value - m_XMin;
+            get => _left + _width;
+            set => _width = value - _left;
         }
 
         public float yMax
         {
-            get => m_Height + m_YMin;
-            set => m_Height = value - m_YMin;
+            get => _bottom + _height;
+            set => _height = value - _bottom;
         }
 
         public bool Contains(Vector2 point) =>
@@ -72,12 +56,12 @@ namespace UnityEngine
             point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 
         public static bool operator ==(Rect lhs, Rect rhs) =>
-            lhs.m_XMin == rhs.m_XMin && lhs.m_YMin == rhs.m_YMin && lhs.m_Width == rhs.m_Width && lhs.m_Height == rhs.m_Height;
+            lhs._left == rhs._left && lhs._bottom == rhs._bottom && lhs._width == rhs._width && lhs._height == rhs._height;
         public static bool operator !=(Rect lhs, Rect rhs) => !(lhs == rhs);
 
         public bool Equals(Rect other) =>
-            m_XMin.Equals(other.m_XMin) && m_YMin.Equals(other.m_YMin) && m_Width.Equals(other.m_Width) && m_Height.Equals(other.m_Height);
+            _left.Equals(other._left) && _bottom.Equals(other._bottom) && _width.Equals(other._width) && _height.Equals(other._height);
         public override bool Equals(object other) => other is Rect r && Equals(r);
-        public override int GetHashCode() => HashCode.Combine(m_XMin, m_YMin, m_Width, m_Height);
+        public override int GetHashCode() => HashCode.Combine(_left, _bottom, _width, _height);
     }
 }

@@ -18,16 +18,7 @@ namespace UnityEngine
                 {
                     case 0: return x;
                     case 1: return y;
-                    default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
+                    default: throw new IndexOutOfRangeException("A 2D vector has no component " + index);
                 }
             }
         }
@@ -76,7 +67,7 @@ namespace UnityEngine
         public static bool operator ==(Vector2 a, Vector2 b)
         {
             float dx = a.x - b.x, dy = a.y - b.y;
-            return dx * dx + dy * dy < 9.99999944E-11f;
+            return dx * dx + dy * dy < Vector3.SameSpotSqr;
         }
         public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
 
@@ -85,6 +76,6 @@ namespace UnityEngine
 
         public bool Equals(Vector2 other) => x.Equals(other.x) && y.Equals(other.y);
         public override bool Equals(object other) => other is Vector2 v && Equals(v);
-        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+        public override int GetHashCode() => HashCode.Combine(x, y);
     }
 }
