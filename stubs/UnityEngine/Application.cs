@@ -35,7 +35,7 @@ namespace UnityEngine
             }
         }
 
-        public static string version { get; set; } = "1.0";
+        public static string version { get; } = "1.0";
 
         /// <summary>The language of the machine's culture; the host may set it.</summary>
         public static SystemLanguage systemLanguage { get; set; } =

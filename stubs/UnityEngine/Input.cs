@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input and the IMGUI Event: the host presses keys, sets axes, mouse buttons and touches through the setters here; GetKeyDown is true only in the frame the key went down.
+// Stand-in for UnityEngine.Input and the IMGUI Event: the host presses keys, mouse buttons and touches through the setters here; GetKeyDown is true only in the frame the key went down.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<KeyCode, int> _keysHeld = new Dictionary<KeyCode, int>();
         private static readonly Dictionary<KeyCode, int> _keysUp = new Dictionary<KeyCode, int>();
-        private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
         private static Touch[] _touches = new Touch[0];
 
         public static string[] JoystickNames { get; set; } = new string[0];
@@ -35,9 +34,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Host setter: an axis value (a gamepad stick); unknown axes read 0.</summary>
-        public static void SetAxis(string axisName, float value) { _axes[axisName] = value; }
-
         /// <summary>Host setter: the touches of the next frames.</summary>
         public static void SetTouches(params Touch[] touches) { _touches = touches; }
 
@@ -51,7 +47,8 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-        public static float GetAxis(string axisName) { return _axes.TryGetValue(axisName, out var v) ? v : 0f; }
+        /// <summary>No host moves an axis, so every axis reads 0.</summary>
+        public static float GetAxis(string axisName) { return 0f; }
 
         public static string[] GetJoystickNames() { return JoystickNames; }
 
@@ -62,7 +59,6 @@ namespace UnityEngine
         {
             _keysHeld.Clear();
             _keysUp.Clear();
-            _axes.Clear();
             _touches = new Touch[0];
             JoystickNames = new string[0];
             mousePosition = Vector3.zero;

@@ -20,9 +20,9 @@ namespace UnityEngine
         public Vector3[] normals { get { return Copy(_normals); } set { _normals = Copy(value); } }
         public Vector2[] uv { get { return Copy(_uv); } set { _uv = Copy(value); } }
         public Color[] colors { get { return Copy(_colors); } set { _colors = Copy(value); } }
-        public Vector4[] tangents { get { return Copy(_tangents); } set { _tangents = Copy(value); } }
-        public Matrix4x4[] bindposes { get { return Copy(_bindposes); } set { _bindposes = Copy(value); } }
-        public BoneWeight[] boneWeights { get { return Copy(_boneWeights); } set { _boneWeights = Copy(value); } }
+        public Vector4[] tangents { set { _tangents = Copy(value); } }
+        public Matrix4x4[] bindposes { set { _bindposes = Copy(value); } }
+        public BoneWeight[] boneWeights { set { _boneWeights = Copy(value); } }
         public int vertexCount { get { return _vertices.Length; } }
         public Bounds bounds { get; set; }
 

@@ -15,7 +15,7 @@ namespace UnityEngine
             public void ShowLeaderboardUI() { }
         }
 
-        public static ISocialPlatform Active { get; set; } = new LocalPlatform();
+        public static ISocialPlatform Active { get; } = new LocalPlatform();
         public static ILocalUser localUser { get { return Active.localUser; } }
         public static void ShowAchievementsUI() { }
         public static void ShowLeaderboardUI() { Active.ShowLeaderboardUI(); }

@@ -10,7 +10,6 @@ namespace Soomla.Profile
         public static Action<UserProfile, bool, string> OnLoginFinished;
         public static Action<Provider, bool, string> OnLoginCancelled;
         public static Action<Provider, string, bool, string> OnLoginFailed;
-        public static Action<Provider> OnLogoutFinished;
         public static Action<Provider, SocialActionType, string> OnSocialActionFinished;
         public static Action<Provider, SocialActionType, string> OnSocialActionCancelled;
         public static Action<Provider, SocialActionType, string, string> OnSocialActionFailed;
@@ -22,7 +21,6 @@ namespace Soomla.Profile
             OnLoginFinished = null;
             OnLoginCancelled = null;
             OnLoginFailed = null;
-            OnLogoutFinished = null;
             OnSocialActionFinished = null;
             OnSocialActionCancelled = null;
             OnSocialActionFailed = null;

@@ -21,7 +21,6 @@ namespace Soomla.Profile
         public static void Logout(Provider provider)
         {
             _loggedIn.Remove(provider);
-            ProfileEvents.OnLogoutFinished?.Invoke(provider);
         }
 
         public static bool IsLoggedIn(Provider provider) { return _loggedIn.Contains(provider); }
