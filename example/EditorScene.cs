@@ -353,10 +353,8 @@ public static class EditorScene
     #endregion
 
     #region Dialogs
-    /// <summary>
-    /// The dialogs the scripts find with FindObjectOfType stay active; what they show and hide is a child.
-    /// </summary>
-    private static void Dialogs()
+    /// <summary>The game's message box, in "main" too.</summary>
+    public static void MessageBox()
     {
         var box = new GameObject("MessageBox").AddComponent<SFEditorMessageBox>();
         box.MessageBoxCanvas = Add<Canvas>("Canvas", box.transform);
@@ -371,6 +369,14 @@ public static class EditorScene
             Btn(new[] { "Yes", "No", "Cancel" }[i], box.YesNoCancelButtons, () => box.OnYesButtonClicked(answer));
         }
         box.MessageBoxCanvas.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// The dialogs the scripts find with FindObjectOfType stay active; what they show and hide is a child.
+    /// </summary>
+    private static void Dialogs()
+    {
+        MessageBox();
 
         var name = new GameObject("UserNameDialog").AddComponent<SFEditorUserNameDialog>();
         name.UiCanvas = Add<Canvas>("Canvas", name.transform);

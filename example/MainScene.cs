@@ -18,6 +18,7 @@ public static class MainScene
         BuildMenu();
         ProgressScene.Build();
         ServicesScene.Build();
+        EditorScene.MessageBox();
     }
 
     /// <summary>Levels per chapter of the map; the last level of a chapter is its boss.</summary>

@@ -41,6 +41,7 @@ public static class ServicesScene
         board.RewardsButton = Btn("Rewards", canvas, board.OnRewardsButtonClicked);
         board.InviteFriendsButton = Btn("Invite", canvas, board.OnInviteButtonClicked);
         Btn("FacebookLogin", canvas, board.OnFacebookLoginButtonPressed);
+        Btn("FacebookLogout", canvas, board.OnFacebookLogoutButtonPressed);
         Btn("Close", canvas, board.OnCloseButtonPressed);
         board.BestTimeText = Add<Text>("BestTime", canvas);
         board.RankText = Add<Text>("Rank", canvas);

@@ -64,6 +64,7 @@ public class SFLeaderBoards : MonoBehaviour
         _socialManager = FindObjectOfType<SFSocialManager>();
         _animator = GetComponent<Animator>();
         _scrollRect = GetComponentInChildren<ScrollRect>();
+        ShowMessageCallback = (message, answer) => FindObjectOfType<SFEditorMessageBox>().ShowMessage(message, answer, true);
         // The invite button is shown only on the Friends and Rewards tabs.
         InviteFriendsButton.gameObject.SetActive(false);
     }
@@ -82,8 +83,7 @@ public class SFLeaderBoards : MonoBehaviour
 
     public void OnFacebookLogoutButtonPressed()
     {
-        // ShowMessageCallback must be assigned before logout is pressed. The callback's bool is
-        // the user's answer.
+        // The callback's bool is the user's answer.
         ShowMessageCallback("Are you sure you want to logout from facebook?", (bool res) =>
         {
             if (!res)
@@ -101,8 +101,8 @@ public class SFLeaderBoards : MonoBehaviour
         _bestScore = score;
         _animator.SetBool("Visible", true);
 
-        // Page loading is deferred by 0.2 seconds after the show animation starts.
-        SFTimerManager.GetInstance().AddTimer(0.2f, OnShowCompleted);
+        // Page loading waits for the player's rank with that score, then is deferred by 0.2 seconds.
+        RequestRank(score, (bool res, int rank, int totalCount, bool inLeaderBoards) => SFTimerManager.GetInstance().AddTimer(0.2f, OnShowCompleted));
     }
 
     public void OnShowCompleted()

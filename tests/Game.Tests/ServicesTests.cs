@@ -97,7 +97,7 @@ public class ServicesTests
     {
         var server = Launch();
         FB.AddFriend("friend-1", "Ann", "Lee", "en_GB");
-        Soomla.KeyValueStorage.SetValue("BestTime", "42.5");
+        Soomla.KeyValueStorage.SetValue("BestTime", "142.5");
         for (var i = 0; i < 200; i++)
         {
             var score = Body("FacebookAppId", i == 0 ? "friend-1" : "player-" + i);
@@ -110,7 +110,9 @@ public class ServicesTests
         Click(GameObject.Find("FacebookLeaderBoardsButton").GetComponent<Button>());
 
         var board = UnityEngine.Object.FindObjectOfType<SFLeaderBoards>();
-        Assert.Equal("42.5", board.BestTimeText.text);
+        Assert.Equal(new[] { "142.5", "134", "2/2", "101" }, new[] { board.BestTimeText.text, board.RankText.text, board.PageText.text, board.Entries[0].RankText.text });
+        Assert.False(board.NextButton.interactable);
+        Click(board.PrevButton);
         Assert.Equal("1/2", board.PageText.text);
         Assert.Equal(100, board.Entries.Count);
         var first = board.Entries[0];
@@ -118,22 +120,24 @@ public class ServicesTests
         Assert.True(first.FlagImage.gameObject.activeSelf && first.FlagImage.sprite != null);
         Assert.NotNull(first.ProfileImage.sprite);
 
-        Click(board.NextButton);
-        Assert.Equal("2/2", board.PageText.text);
-        Assert.Equal("101", board.Entries[0].RankText.text);
-        Assert.False(board.NextButton.interactable);
-        Click(board.PrevButton);
-        Assert.Equal("1/2", board.PageText.text);
-
         Click(board.FriendsButton);
         var posted = GameServer.Requests.Last(r => r.Key == "postscore").Value;
-        Assert.Equal(new[] { "local-user", "42.5" }, new[] { Field(posted, "FacebookAppId"), Field(posted, "Score") });
+        Assert.Equal(new[] { "local-user", "142.5" }, new[] { Field(posted, "FacebookAppId"), Field(posted, "Score") });
         Assert.NotNull(board.ProfileImage.sprite);
         Assert.Equal(new[] { "Ann Lee", "Player " }, board.Entries.Select(e => e.NameText.text));
 
         Click(board.RewardsButton);
         Assert.Empty(board.Entries);
         Assert.Equal(new[] { "1/2", "1/5", "1/10" }, board.GetComponentsInChildren<SFLeaderBoardFriendReward>().Select(r => r.FriendCounterText.text));
+
+        var box = UnityEngine.Object.FindObjectOfType<SFEditorMessageBox>();
+        Click(board.transform.Find("FacebookLogout").GetComponent<Button>());
+        Assert.Equal("Are you sure you want to logout from facebook?", box.MessageText.text);
+        Click(box.CancelButton);
+        Assert.True(SFSocialManager.IsLoggedInFacebook());
+        Click(board.transform.Find("FacebookLogout").GetComponent<Button>());
+        Click(box.OkButton);
+        Assert.False(SFSocialManager.IsLoggedInFacebook() || board.GetComponent<Animator>().GetBool("PersonalVisible"));
     }
 
     [Fact]
