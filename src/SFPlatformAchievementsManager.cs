@@ -237,6 +237,13 @@ public class SFPlatformAchievementsManager : MonoBehaviour
 
     void SyncAchievements()
     {
+        foreach (var achievement in Achievements)
+        {
+            bool achieved;
+            SteamUserStats.GetAchievement(achievement.GetPlatformId(), out achieved);
+            if (achieved)
+                achievement.CurrentStep = achievement.TotalSteps;
+        }
     }
 
     public void PostScore(SFPlatformLeaderboard leaderBoard, long score)

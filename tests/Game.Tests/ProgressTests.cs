@@ -195,7 +195,7 @@ public class ProgressTests
     }
 
     [Fact]
-    public void PlatformAchievementsCountStepsAddStatsPostTimeTrialScoresAndOverlayPausesTime()
+    public void PlatformAchievementsCountStepsAddStatsPostTimeTrialScoresOverlayPausesTimeAndSyncOnRestart()
     {
         StartMain();
         var crate = new GameObject("Crate");
@@ -228,6 +228,9 @@ public class ProgressTests
         SteamClient.SetOverlayActive(false);
         Engine.Step();
         Assert.Equal(0.5f, Time.timeScale);
+
+        Restart(false);
+        Assert.True(SFPlatformAchievementsManager.GetInstance().Achievements.Single(a => a.AchievementId == "UnboxArtist").IsCompleted());
     }
 
     [Fact]
