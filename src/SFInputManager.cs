@@ -542,6 +542,7 @@ public class SFInputManager : SFSingleton<SFInputManager>
 
 		//Reconfigure the overall device
 		ConfigureInputDevice (inputDeviceProfile);
+		_inputDevicesProfiles[inputDeviceProfile.OSJoystickName] = inputDeviceProfile;
 
 		//Save the input device configuration
 		SaveInputDeviceProfile ();

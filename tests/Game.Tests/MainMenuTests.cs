@@ -306,6 +306,11 @@ public class MainMenuTests
         Click(window.DefaultButton);
         Assert.Equal("LeftArrow::False:False:False", KeyValueStorage.GetValue("Keyboard:MoveLeft"));
         Assert.Equal("LeftArrow", SFInputManager.Instance.GetKeyCode(SFControlGameAction.MoveLeft));
+        Input.JoystickNames = new[] { "Generic Gamepad" };
+        Run(0.6f);
+        Input.JoystickNames = new string[0];
+        Run(0.6f);
+        Assert.Equal("LeftArrow", SFInputManager.Instance.GetKeyCode(SFControlGameAction.MoveLeft));
     }
 
     [Fact]
