@@ -242,7 +242,7 @@ public class SFOutlinePainter : MonoBehaviour {
         if (Splines.Count > 1)
         {
             SFEditorMessageBox box = FindObjectOfType<SFEditorMessageBox>();
-            box.ShowMessage(LocalizationEditor.LEKeys.editor_txt_applyoutlineconfirm, (ok) =>
+            box.ShowMessage(LocalizationEditor.LEManager.GetLocString(LocalizationEditor.LEKeys.editor_txt_applyoutlineconfirm), (ok) =>
             {
                 if (ok)
                     this.ClearStyle();

@@ -312,6 +312,15 @@ public class EditorTests
         Assert.Equal(outline, shape.RenderPoints.Count);
         Assert.NotEmpty(shape.GetComponent<MeshFilter>().sharedMesh.triangles);
         Assert.NotEmpty(shape.SplineObjects);
+
+        Click("GooEditor/EditorUI/CreateToolbar/CreateShape");
+        Tap("GooEditor/EditorUI/ShapeToolbar/Box");
+        Drag(OnScreen(new Vector3(-7f, -4f, 0f)), OnScreen(new Vector3(-5f, -5f, 0f)));
+        Click("GooEditor/EditorUI/ShapeToolbar/Accept");
+        TapAt(OnScreen(new Vector3(8f, 4f, 0f)));
+        Click("GooEditor/EditorUI/TopButtons/Outlines");
+        Click("GooEditor/EditorUI/OutlineToolbar/ClearStyle");
+        Assert.Equal(LEManager.GetLocString(LEKeys.editor_txt_applyoutlineconfirm), Message());
         NoErrors();
     }
 
