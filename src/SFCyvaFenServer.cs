@@ -115,7 +115,6 @@ public class SFCyvaFenServer : MonoBehaviour {
         if (_registrationCompletedHandler != null) {
             _registrationCompletedHandler(false);
         }
-        _registrationCompletedHandler = null;
     }
 
     void HandleRegistrationResponse(bool success, JSONObject obj, byte[] data) {

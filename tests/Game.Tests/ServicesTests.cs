@@ -50,7 +50,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void FailedConnectionTellsQueuedCallersOnceAndLaterRequestsGoOutAfterRegistering()
+    public void FailedConnectionTellsQueuedCallersAndALaterRegistrationSendsTheirRequestsAndServerParams()
     {
         var server = Launch(() => GameServer.Url = "http://offline.example/");
         var answers = new List<bool>();
@@ -60,10 +60,12 @@ public class ServicesTests
         Assert.False(server.IsRegistrationCompleted());
 
         GameServer.Url = SFCyvaFenServer.BaseUrl;
+        GameServer.Options["VideoReward"] = "50";
         server.SendRequest("getrank", Body(), (ok, reply, bytes) => answers.Add(ok));
         Program.Run(0.1f);
-        Assert.Equal(new[] { false, true }, answers);
-        Assert.Equal(new[] { "registeruser", "getrank" }, GameServer.Requests.Select(r => r.Key));
+        Assert.Equal(new[] { false, true, true }, answers);
+        Assert.Equal(new[] { "registeruser", "getrank", "getrank" }, GameServer.Requests.Select(r => r.Key));
+        Assert.Equal(50, SFServerParams.GetInstance().VideoReward);
     }
 
     [Fact]
