@@ -374,7 +374,7 @@ public class EditorTests
 
         Place("Objects", "Spikes", new Vector3(-4f, 2f, 0f));
         Click("GooEditor/EditorUI/TopButtons/Lobby");
-        Assert.Equal(LEManager.GetLocString(LEKeys.editor_txt_confirm_save), Message());
+        Assert.Equal("Save the changes to this level?", Message());
         Click("MessageBox/Canvas/YesNoCancel/Cancel");
         Assert.True(_lobby.GooEditor.gameObject.activeSelf);
         Click("GooEditor/EditorUI/TopButtons/Lobby");
