@@ -314,6 +314,15 @@ public class EditorTests
         Assert.Equal(outline, shape.RenderPoints.Count);
         Assert.NotEmpty(shape.GetComponent<MeshFilter>().sharedMesh.triangles);
         Assert.NotEmpty(shape.SplineObjects);
+
+        Click("GooEditor/EditorUI/CreateToolbar/CreateShape");
+        Tap("GooEditor/EditorUI/ShapeToolbar/Box");
+        Drag(OnScreen(new Vector3(-7f, -4f, 0f)), OnScreen(new Vector3(-5f, -5f, 0f)));
+        Click("GooEditor/EditorUI/ShapeToolbar/Accept");
+        TapAt(OnScreen(new Vector3(8f, 4f, 0f)));
+        Click("GooEditor/EditorUI/TopButtons/Outlines");
+        Click("GooEditor/EditorUI/OutlineToolbar/ClearStyle");
+        Assert.Equal(LEManager.GetLocString(LEKeys.editor_txt_applyoutlineconfirm), Message());
         NoErrors();
     }
 
@@ -367,7 +376,7 @@ public class EditorTests
 
         Place("Objects", "Spikes", new Vector3(-4f, 2f, 0f));
         Click("GooEditor/EditorUI/TopButtons/Lobby");
-        Assert.Equal(LEManager.GetLocString(LEKeys.editor_txt_confirm_save), Message());
+        Assert.Equal("Save the changes to this level?", Message());
         Click("MessageBox/Canvas/YesNoCancel/Cancel");
         Assert.True(_lobby.GooEditor.gameObject.activeSelf);
         Click("GooEditor/EditorUI/TopButtons/Lobby");
