@@ -88,16 +88,7 @@ public class PlayerTests
     [Fact]
     public void SmashHurtsThenKillsAnEnemyBreaksABoxAndCountsSmashes()
     {
-        SFPlatformAchievement machine = null;
-        var goo = Play(setup: () =>
-        {
-            var platform = new GameObject("Platform"); // as the main scene holds it
-            machine = new GameObject("SmashMachine1").AddComponent<SFPlatformAchievement>();
-            machine.AchievementId = "SmashMachine1";
-            machine.TotalSteps = 10;
-            machine.transform.SetParent(platform.transform);
-            platform.AddComponent<SFPlatformAchievementsManager>();
-        });
+        var goo = Play(setup: Program.Start);
         var enemy = Object.FindObjectOfType<SFEnemy>();
         Run(0.7f);
         Press(KeyCode.LeftShift, 0.05f);
@@ -113,7 +104,7 @@ public class PlayerTests
         Assert.Equal(2, goo.Health);
         int smashes;
         SteamUserStats.GetStat("StatSmashes", out smashes);
-        Assert.Equal((1, 1), (smashes, machine.CurrentStep));
+        Assert.Equal((1, 1), (smashes, GameObject.Find("SmashMachine1").GetComponent<SFPlatformAchievement>().CurrentStep));
 
         Run(0.7f);
         Press(KeyCode.LeftShift, 0.05f);

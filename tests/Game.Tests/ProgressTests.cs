@@ -195,14 +195,9 @@ public class ProgressTests
     [Fact]
     public void PlatformAchievementsCountStepsAddStatsPostTimeTrialScoresAndOverlayPausesTime()
     {
-        StartMain();
-        var crate = new GameObject("Crate");
-        crate.SetActive(false);
-        var gift = crate.AddComponent<SFGiftBox>();
-        gift.Prefabs = new SFGiftBox.SFSpawnable[0];
-        crate.SetActive(true);
-
-        gift.SpawnItem(); // as the crate breaks, before the stats have arrived
+        Play(setup: () => Application.LoadLevel("main")); // the main scene's manager lives on in the level
+        var gift = Object.FindObjectOfType<SFGiftBox>();
+        gift.SpawnItem(); // as the level's crates break, the first before the stats have arrived
         Engine.Step();
         gift.SpawnItem();
         Assert.False(Unlocked("UnboxArtist"));
@@ -231,20 +226,15 @@ public class ProgressTests
     [Fact]
     public void SkinsUnlockFromASkinBoxBecomeCurrentInTheSkinsDialogAndAllUnlockedCountTheAchievement()
     {
-        StartMain();
-        var start = Object.FindObjectOfType<SFStartScreen>();
-        var dialog = start.MapScreen.UpgradeDialog;
-        var box = new GameObject("SkinBox");
-        box.SetActive(false);
-        var skinBox = box.AddComponent<SFSkinBox>();
-        skinBox.SkinIndex = 1;
-        skinBox.Goo = dialog.GetComponentInChildren<SFGoo>(true);
-        box.SetActive(true);
-        Engine.Step();
-        skinBox.SpawnItem();
+        Play(1, Program.Start);
+        Object.FindObjectOfType<SFSkinBox>().GetComponent<SFBreakableScripted>().Break();
         Assert.Equal("True", KeyValueStorage.GetValue("gs_1"));
 
         KeyValueStorage.SetValue("secondPlay", "True");
+        Application.LoadLevel("main");
+        Engine.Step();
+        var start = Object.FindObjectOfType<SFStartScreen>();
+        var dialog = start.MapScreen.UpgradeDialog;
         Program.Click(start.PlayButton);
         Program.Run(4f);
         Program.Click(start.MapScreen.MapUpgradeButton);
