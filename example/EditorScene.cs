@@ -80,6 +80,11 @@ public static class EditorScene
         lobby.PlayButton = Btn("Play", details, lobby.OnPlayButtonClicked);
         lobby.EditButton = Btn("Edit", details, lobby.OnEditButtonClicked);
         lobby.DeleteButton = Btn("Delete", details, lobby.OnDeleteButtonClicked);
+        // Its label reads in the player's language: its key is set before it is enabled, as the scene holds it.
+        var label = lobby.DeleteButton.transform.GetChild(0).gameObject;
+        label.SetActive(false);
+        label.AddComponent<LocalizationEditor.LELocalize>().Key = LocalizationEditor.LEKeys.editor_btn_delete;
+        label.SetActive(true);
         lobby.RateButton = Btn("Rate", details, lobby.OnRateButtonClicked);
         lobby.RemoveButton = Btn("Remove", details, lobby.OnRemoveButtonClicked);
 

@@ -3,31 +3,25 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Program;
 
 public class LocalizationTests
 {
     [Fact]
     public void LanguageItemSwitchesTheTableLanguageOfShownTexts()
     {
-        Session.Fresh();
-        Scenes.Register();
-        Application.LoadLevel("main");
-        Engine.Step();
-        var title = new GameObject("Title");
-        title.SetActive(false);
-        var text = title.AddComponent<Text>();
-        title.AddComponent<LELocalize>().Key = LEKeys.lvl_1_name;
-        title.SetActive(true);
-        var french = new GameObject("fr-FR");
-        french.AddComponent<Image>();
-        french.AddComponent<SFFocusableObject>();
-        var item = french.AddComponent<SFLanguageMenutItem>();
-        Assert.Equal("Level 1", text.text);
+        var start = Session.StartMain();
+        Click(start.OptionsButton);
+        var options = start.OptionsMenu.GetComponent<SFOptionsMenu>();
+        Click(options.LanguageButton);
+        Run(0.2f);
 
-        item.OnPointerDown(new PointerEventData(EventSystem.current));
+        options.LanguageDialog.GetComponent<SFLanguageMenu>().LanguageItems[1].OnPointerDown(new PointerEventData(EventSystem.current));
+        Application.LoadLevel("editor");
+        Engine.Step();
 
         Assert.Equal("fr-FR", LEManager.CurrentLocSet);
-        Assert.Equal("Niveau 1", text.text);
+        Assert.Equal("Supprimer", Object.FindObjectOfType<SFEditorLobby>().DeleteButton.GetComponentInChildren<Text>(true).text);
         Assert.Equal("no_such_key", LEManager.GetLocString("no_such_key"));
     }
 }
