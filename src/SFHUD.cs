@@ -275,7 +275,7 @@ public class SFHUD : MonoBehaviour
 
 	/// <summary>
 	/// Despite its name, the parameter means that the controls menu is open. True cuts touch input
-	/// and hit-testing, lowers the music and broadcasts the game as not paused-state false.
+	/// and hit-testing, lowers the music and broadcasts the game as paused.
 	/// </summary>
 	private void OnControlsMenuStateChanged(bool controllerAttached)
 	{
@@ -296,7 +296,7 @@ public class SFHUD : MonoBehaviour
 			SFSingleton<SFMusicThemeManager>.Instance.LowerVolume();
 
 		// notify all interested parties that the game state has changed
-		SFEventDelegator.Broadcast<bool>(SFEventTypes.OnGameStateChanged, !controllerAttached);
+		SFEventDelegator.Broadcast<bool>(SFEventTypes.OnGameStateChanged, controllerAttached);
 	}
 
 	void Update ()
@@ -339,7 +339,7 @@ public class SFHUD : MonoBehaviour
 				// has passed.
 				totalTime = 0;
 			}
-			Text countDownText = TimeCountDownObject.GetComponentInChildren<Text>();
+			Text countDownText = TimeCountDownObject.GetComponentInChildren<Text>(true);
 			countDownText.text = SFGooGlobals.FormatTime(totalTime);
 		}
 		
@@ -677,7 +677,7 @@ public class SFHUD : MonoBehaviour
 			}
 			
 			bool hasSurvival = (PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PIMHasSurvival", levelIndex)) == 1);
-			bool hasTimeTrial = (PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PIMHasSurvival", levelIndex)) == 1);
+			bool hasTimeTrial = (PlayerPrefs.GetInt(SFGooGlobals.GetPrefId("PIMHasTimeTrial", levelIndex)) == 1);
 
 			// An achievement is granted only when HasCrystal changes from false to true during
 			// this finish, so replaying an already completed level never counts again.

@@ -384,7 +384,7 @@ public class LevelObjectTests
     [Fact]
     public void LevelEndStopsTheMusicSavesCompletionCountsAchievementsAndShowsTheGears()
     {
-        var goo = Play(3, Program.Start);
+        var goo = Play(3, () => { Program.Start(); PlayerPrefs.SetInt("PIMHasTimeTrial3", 0); }); // survival, no time trial
         var music = SFSingleton<SFMusicThemeManager>.Instance.GetComponent<AudioSource>();
         var levelMusic = music.clip;
         var ball = Ball(goo);
@@ -407,6 +407,7 @@ public class LevelObjectTests
         Assert.Equal("6/4", gears.count_text[0].text);
         Assert.True(gears.anim.GetBool("showbuttons"));
         Assert.True(gears.NextModeButton.gameObject.activeSelf);
+        Assert.Equal(2, gears.gear_dummies.Count(d => d.childCount > 0)); // normal and survival gears
 
         ClickAndLoad(gears.NextModeButton);
         Assert.Equal(SFGooPlayMode.Survival, SFGooGlobals.GooPlayMode);

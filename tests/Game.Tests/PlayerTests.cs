@@ -256,14 +256,19 @@ public class PlayerTests
         Assert.Equal("Generic Gamepad", SFInputManager.Instance.GetInputDeviceDisplayName());
         Assert.True(goo.HUD.ControllerGameObject.activeSelf);
 
+        var machine = GameObject.Find("Machine");
+        machine.SendMessage("PlaySound", new AudioClip());
+        var sound = machine.transform.Find("DefaultAudioSource").GetComponent<AudioSource>();
         Input.JoystickNames = new[] { "Acme Pad" }; // no profile: its controls are asked for
         Run(0.6f);
         Assert.True(goo.HUD.ControlsMenuWindow.IsWindowVisible());
+        Assert.False(sound.isPlaying); // paused with the game
         foreach (SFControlGameAction action in Enum.GetValues(typeof(SFControlGameAction)))
         {
             Press(KeyCode.JoystickButton0 + (int)action, 0.35f);
         }
         Assert.False(goo.HUD.ControlsMenuWindow.IsWindowVisible());
+        Assert.True(sound.isPlaying);
 
         Application.LoadLevel(LevelScene.PlayerLevel);
         Run(0.6f);
@@ -306,7 +311,10 @@ public class PlayerTests
         Assert.Equal("00:01", goo.HUD.TimeCountDownObject.GetComponentInChildren<Text>().text);
         Assert.False(goo.HUD.CollectiblesGameObject.activeSelf);
 
+        var thrown = "";
+        Application.logMessageReceived += (text, stack, type) => thrown += type == LogType.Exception ? text : "";
         Run(2f);
+        Assert.Equal("", thrown);
         Assert.False(goo.HUD.gameObject.activeSelf);
         Assert.False(goo.HasInput);
         Assert.Equal(1, PlayerPrefs.GetInt("PISNumTimesLevelCompleted2"));
