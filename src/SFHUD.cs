@@ -452,6 +452,8 @@ public class SFHUD : MonoBehaviour
 
 		SFSingleton<SFMusicThemeManager>.Instance.LowerVolume();
 		SFEventDelegator.Broadcast<bool>(SFEventTypes.OnGameStateChanged, true);
+		if (SFTimeKeeping.GetInstance() != null)
+			SFTimeKeeping.GetInstance().SetPaused(true);
 	}
 	
 	public void OnResumeButtonClicked()
@@ -506,6 +508,8 @@ public class SFHUD : MonoBehaviour
 
 		SFSingleton<SFMusicThemeManager>.Instance.RaiseVolume();
 		SFEventDelegator.Broadcast<bool>(SFEventTypes.OnGameStateChanged, false);
+		if (SFTimeKeeping.GetInstance() != null)
+			SFTimeKeeping.GetInstance().SetPaused(false);
 	}
 	
 	public void OnMainMenuClicked()
@@ -872,6 +876,8 @@ public class SFHUD : MonoBehaviour
 	void OnEnable()
 	{
 		SFDebug.Log("OnEnable");
+		if (SFTimeKeeping.GetInstance() != null)
+			SFTimeKeeping.GetInstance().SetPaused(false);
 
 		SFEventDelegator.MarkAsPermanent(SFEventTypes.GameControllerConnectionStateChanged);
 		SFEventDelegator.AddListener(SFEventTypes.GameControllerConnectionStateChanged, SetOnScreenControlsState);
@@ -895,6 +901,8 @@ public class SFHUD : MonoBehaviour
 
 	void OnDisable()
 	{
+		if (SFTimeKeeping.GetInstance() != null)
+			SFTimeKeeping.GetInstance().SetPaused(true);
 		SFEventDelegator.RemoveListener<float, Color, Color, float>(SFEventTypes.BossEnabled, OnBossEnabled);
 		SFEventDelegator.RemoveListener<float>(SFEventTypes.BossLifeUpdated, OnBossHealthUpdated);
 		SFEventDelegator.RemoveListener(SFEventTypes.BossDisabled, OnBossDisabled);

@@ -301,6 +301,19 @@ public class ProgressTests
 
         var saved = PlayerPrefs.GetFloat("TotalTime");
         Assert.True(saved > 5f);
+        var keeper = SFTimeKeeping.GetInstance();
+        Assert.Equal(0f, keeper.TotalTimePlaying); // the menus are not play
+        Application.LoadLevel("3");
+        Program.Run(1f);
+        Press(KeyCode.P);
+        var played = keeper.TotalTimePlaying;
+        Assert.InRange(played, 0.9f, 1.1f);
+        Program.Run(1f);
+        Program.Click(Object.FindObjectOfType<SFHUD>().PauseMenu.transform.Find("ResumeButton"));
+        Program.Run(1f);
+        GameObject.Find("LevelEnd").SendMessage("OnTriggerEnter2D", Ball());
+        Program.Run(1f);
+        Assert.InRange(keeper.TotalTimePlaying, played + 0.7f, played + 1f); // the pause and the level's end are not
         Restart(false);
         Engine.Step();
         Assert.True(SFTimeKeeping.GetInstance().TotalTime > saved);
