@@ -361,6 +361,14 @@ public class SFMusicThemeManager : SFSingleton<SFMusicThemeManager>
         return null;
     }
 
+    /// <summary>
+    /// A new scene's music plays at full volume, also after leaving a paused level.
+    /// </summary>
+    private void OnLevelWasLoaded()
+    {
+        RaiseVolume();
+    }
+
     private void Update()
     {
         var deltaTime = Time.unscaledDeltaTime;

@@ -73,7 +73,16 @@ public class AudioTests
         Assert.Equal(0.3f, Music().volume, 3);
         Program.Click(hud.PauseMenu.transform.Find("ResumeButton"));
         Assert.Equal(1f, Music().volume);
+        Run(1.1f);
+        Pause();
+        Program.Click(hud.PauseMenu.transform.Find("MainMenuButton"));
+        PlayLoader();
+        Run(1.1f);
+        Assert.Equal("Map", Music().clip.name);
+        Assert.Equal(1f, Music().volume); // no longer lowered as while paused
 
+        LoadThroughLoader("3");
+        Run(1.1f);
         var levelTheme = Music().clip;
         GameObject.Find("LevelEnd").SendMessage("OnTriggerEnter2D", Ball());
         Run(0.4f);
