@@ -41,6 +41,20 @@ public class SFGameControlsWindow : MonoBehaviour
     }
 
     /// <summary>
+    /// The texts are shown in the current language on opening and again when it changes.
+    /// </summary>
+    void OnEnable()
+    {
+        Refresh();
+        LEManager.OnLanguageChanged += Refresh;
+    }
+
+    void OnDisable()
+    {
+        LEManager.OnLanguageChanged -= Refresh;
+    }
+
+    /// <summary>
     /// Opens the window; autoAssign starts assigning every action at once. onClosed runs when the
     /// window closes.
     /// </summary>

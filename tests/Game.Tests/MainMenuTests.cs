@@ -276,6 +276,12 @@ public class MainMenuTests
         Click(options.TipsButton);
         Run(0.2f);
         Assert.Equal("Astuce 1", options.TipsDialog.GetComponent<SFTipsWindow>().TipNumber.text);
+        Click(OpenOptions(start).ControlsButton);
+        Run(0.2f);
+        var controls = start.ControlsMenuWindow.ControlsText;
+        Assert.Contains("Aller à gauche", controls.text);
+        options.LanguageDialog.GetComponent<SFLanguageMenu>().LanguageItems[0].OnPointerDown(new PointerEventData(EventSystem.current));
+        Assert.Contains("Move left", controls.text); // changed while open
     }
 
     [Fact]
