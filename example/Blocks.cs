@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -43,6 +44,13 @@ public static class Blocks
     public static ParticleSystem Particles(string name, Transform parent)
     {
         return Child(name, parent, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+    }
+
+    /// <summary>Registers as a text asset the file that ships under Resources/ beside the game's assembly.</summary>
+    public static void TextResource(string name, string file)
+    {
+        var path = Path.Combine(Path.GetDirectoryName(typeof(SFGooSaveGame).Assembly.Location), "Resources", file);
+        Resources.Register(name, new TextAsset(File.ReadAllBytes(path)));
     }
 
     /// <summary>A button labelled with its name, calling click (if any).</summary>

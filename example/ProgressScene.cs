@@ -1,4 +1,3 @@
-using System.IO;
 using Assets.Common.Source.Achievements;
 using Assets.Common.Source.Achievements.Representation;
 using UnityEngine;
@@ -26,8 +25,7 @@ public static class ProgressScene
         LevelScene.RegisterResources();
         if (Resources.Load("cleanstate") == null)
         {
-            var file = Path.Combine(Path.GetDirectoryName(typeof(SFGooSaveGame).Assembly.Location), "Resources", "cleanstate.bytes");
-            Resources.Register("cleanstate", new TextAsset(File.ReadAllBytes(file)));
+            TextResource("cleanstate", "cleanstate.bytes");
             Resources.Register("Skins", BuildSkins());
         }
 

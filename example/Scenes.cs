@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -16,8 +15,7 @@ public static class Scenes
 
     public static void Register()
     {
-        var file = Path.Combine(Path.GetDirectoryName(typeof(SFGooSaveGame).Assembly.Location), "Resources", "Localization.txt");
-        Resources.Register("Localization", new TextAsset(File.ReadAllBytes(file)));
+        Blocks.TextResource("Localization", "Localization.txt");
         Engine.AddScene("logo", BuildLogo);
         for (var level = 1; level <= LevelCount; level++)
         {
