@@ -210,6 +210,7 @@ public class SFPlatformAchievementsManager : MonoBehaviour
         }
 
         m_bStatsValid = true;
+        SyncAchievements();
     }
 
 

@@ -58,6 +58,14 @@ namespace Steamworks
             StatsReceived = false;
         }
 
+        /// <summary>A new run of the program (Engine.Reset): callbacks, pending answers and received stats go; what the client keeps stays with the data folder.</summary>
+        internal static void Reset()
+        {
+            _handlers.Clear();
+            _queue.Clear();
+            StatsReceived = false;
+        }
+
         internal static void Register(ISteamHandler handler)
         {
             Sync();

@@ -48,7 +48,7 @@ namespace Steamworks
         public static bool GetAchievement(string pchName, out bool pbAchieved)
         {
             SteamClient.Sync();
-            pbAchieved = SteamClient.Achievements.Contains(pchName);
+            pbAchieved = SteamClient.StatsReceived && SteamClient.Achievements.Contains(pchName);
             return SteamClient.StatsReceived;
         }
 

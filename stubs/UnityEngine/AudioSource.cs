@@ -24,7 +24,7 @@ namespace UnityEngine
         /// <summary>A source on an inactive object or a disabled source does not play.</summary>
         public void Play() { if (!isActiveAndEnabled) return; isPlaying = true; _paused = false; }
         public void Stop() { isPlaying = _paused = false; }
-        public void Pause() { _paused = isPlaying; isPlaying = false; }
+        public void Pause() { _paused |= isPlaying; isPlaying = false; }
         public void UnPause() { if (_paused) isPlaying = true; _paused = false; }
         /// <summary>Plays on beside the clip: isPlaying until Stop, as clips here never end.</summary>
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)

@@ -52,6 +52,7 @@ namespace UnityEngine
             Soomla.Profile.SoomlaProfile.Reset();
             GameServer.Reset();
             FB.Reset();
+            Steamworks.SteamClient.Reset();
             Application.ClearLogHandlers();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
         }

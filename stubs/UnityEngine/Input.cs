@@ -17,6 +17,7 @@ namespace UnityEngine
     {
         private static readonly Dictionary<KeyCode, int> _keysHeld = new Dictionary<KeyCode, int>();
         private static readonly Dictionary<KeyCode, int> _keysUp = new Dictionary<KeyCode, int>();
+        private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
         private static Touch[] _touches = new Touch[0];
 
         public static string[] JoystickNames { get; set; } = new string[0];
@@ -47,8 +48,11 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-        /// <summary>No host moves an axis, so every axis reads 0.</summary>
-        public static float GetAxis(string axisName) { return 0f; }
+        /// <summary>Host setter: moves an axis (a stick, the mouse wheel) to a value it keeps until set again.</summary>
+        public static void SetAxis(string axisName, float value) { _axes[axisName] = value; }
+
+        /// <summary>An axis the host never moved reads 0.</summary>
+        public static float GetAxis(string axisName) { return _axes.TryGetValue(axisName, out var value) ? value : 0f; }
 
         public static string[] GetJoystickNames() { return JoystickNames; }
 
@@ -59,6 +63,7 @@ namespace UnityEngine
         {
             _keysHeld.Clear();
             _keysUp.Clear();
+            _axes.Clear();
             _touches = new Touch[0];
             JoystickNames = new string[0];
             mousePosition = Vector3.zero;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Material, MaterialPropertyBlock and Shader: named shader properties held as values; nothing is drawn.
+// Stand-in for UnityEngine.Material, MaterialPropertyBlock and Shader: named shader properties held as values (a new material's colour is white); nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,6 +35,7 @@ namespace UnityEngine
         {
             this.shader = shader;
             name = shader != null ? shader.name : "";
+            color = Color.white;
         }
 
         public Material(Material source)

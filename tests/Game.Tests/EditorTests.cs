@@ -304,6 +304,11 @@ public class EditorTests
         TapAt(OnScreen(Vector3.zero + new Vector3(1f, -1f, 0f)));
         Assert.Equal(new Color(1f, 0f, 1f, 1f), shape.GetComponent<MeshRenderer>().material.color);
         Assert.NotEqual(new Color(1f, 0f, 1f, 1f), editor.SelectionGizmo.MaterialSelector.Materials[0].color);
+        Row(LEManager.GetLocString(LEKeys.editor_txt_color)).Find("ColorButton").GetComponent<Button>().onClick.Invoke();
+        Engine.Step();
+        Get<Slider>("ColorDialog/Lightness").value = 0.25f; // from the material's first colour, opaque white
+        Click("ColorDialog/Ok");
+        Assert.Equal(new Color(0.25f, 0.25f, 0.25f, 1f), shape.GetComponent<MeshRenderer>().material.color);
         var fill = Row(LEManager.GetLocString(LEKeys.editor_txt_fill)).GetComponent<Toggle>();
         fill.isOn = false;
         Assert.Null(shape.GetComponent<MeshRenderer>());

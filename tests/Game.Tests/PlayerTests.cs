@@ -251,10 +251,18 @@ public class PlayerTests
         Run(0.6f);
         Assert.Equal("Generic Gamepad", SFInputManager.Instance.GetInputDeviceDisplayName());
         Assert.True(goo.HUD.ControllerGameObject.activeSelf);
+        Input.SetAxis("Joystick Axis 1", 1f); // the stick rolls the goo right, then left
+        Run(0.3f);
+        Assert.True(goo.GetAverageVelocity().x > 0f);
+        Input.SetAxis("Joystick Axis 1", -1f);
+        Run(0.5f);
+        Assert.True(goo.GetAverageVelocity().x < 0f);
+        Input.SetAxis("Joystick Axis 1", 0f);
 
         var machine = GameObject.Find("Machine");
         machine.SendMessage("PlaySound", new AudioClip());
         var sound = machine.transform.Find("DefaultAudioSource").GetComponent<AudioSource>();
+        Press(KeyCode.JoystickButton7); // paused, then paused again by the new pad's controls window
         Input.JoystickNames = new[] { "Acme Pad" }; // no profile: its controls are asked for
         Run(0.6f);
         Assert.True(goo.HUD.ControlsMenuWindow.IsWindowVisible());
@@ -264,6 +272,8 @@ public class PlayerTests
             Press(KeyCode.JoystickButton0 + (int)action, 0.35f);
         }
         Assert.False(goo.HUD.ControlsMenuWindow.IsWindowVisible());
+        Program.Click(goo.HUD.PauseMenu.transform.Find("ResumeButton"));
+        Run(0.6f);
         Assert.True(sound.isPlaying);
 
         Application.LoadLevel(LevelScene.PlayerLevel);

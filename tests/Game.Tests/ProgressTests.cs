@@ -223,6 +223,7 @@ public class ProgressTests
         Assert.Equal(0.5f, Time.timeScale);
 
         Restart(false);
+        Engine.Step(); // the stats arrive
         Assert.True(SFPlatformAchievementsManager.GetInstance().Achievements.Single(a => a.AchievementId == "UnboxArtist").IsCompleted());
     }
 
