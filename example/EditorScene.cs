@@ -282,7 +282,8 @@ public static class EditorScene
         var objects = Category("Objects", space.transform, new Vector3(0f, 5f, 0f));
         var platform = Prop("MovingPlatform", objects, new Vector3(-2f, 2f, 0f), 2f, 1f);
         platform.AddComponent<BoxCollider2D>().size = new Vector2(2f, 1f);
-        platform.AddComponent<SFMover>();
+        // Disabled, as the editor keeps movers while editing; a placed copy starts its path on Play.
+        platform.AddComponent<SFMover>().enabled = false;
         var block = Prop("Block", objects, new Vector3(2f, 2f, 0f), 0f, 0f);
         Prop("Decal", block.transform, Vector3.zero, 1f, 1f);
         block.AddComponent<MeshFilter>().sharedMesh = Quad(2f);

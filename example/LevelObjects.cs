@@ -277,6 +277,7 @@ public static class LevelObjects
             gears.pref_cap_complete[i] = Ui("CapComplete" + i, _prefabs, typeof(Image)).transform;
             gears.animcaps[i] = Ui("MovingCap" + i, root.transform, typeof(Image)).transform;
             gears.count_bars[i] = Ui("Bar" + i, root.transform).AddComponent<Image>();
+            gears.count_bars[i].fillAmount = 0f; // empty, as the counting fills it from 0
             gears.count_text[i] = Ui("Count" + i, root.transform).AddComponent<Text>();
             gears.counting_clips[i] = new AudioClip { name = "Counting" + i };
         }

@@ -422,9 +422,18 @@ public class EditorTests
         Place("Objects", "Spikes", new Vector3(-4f, 2f, 0f));
         Row(LEManager.GetLocString(LEKeys.editor_txt_instantdeath)).GetComponent<Toggle>().isOn = true;
         Place("Objects", "LevelEnd", new Vector3(6f, 2f, 0f));
-        var platform = Place("Objects", "MovingPlatform", new Vector3(0f, -3f, 0f)).position;
+        var platform = Place("Objects", "MovingPlatform", new Vector3(4f, 3f, 0f));
+        var start = platform.position;
+        Row(LEManager.GetLocString(LEKeys.editor_txt_auto)).GetComponent<Toggle>().isOn = true;
+        Row(LEManager.GetLocString(LEKeys.editor_btn_animate)).GetComponent<Button>().onClick.Invoke();
+        Drag(OnScreen(start + new Vector3(3f, 0f, 0f)), OnScreen(start + new Vector3(3f, 2f, 0f)));
+        Click("GooEditor/EditorUI/AnimatorTool/Done");
         Click("GooEditor/EditorUI/TopButtons/Play");
-        Run(0.2f);
+        var moved = new List<Vector3>();
+        for (var i = 0; i < 150; i++, Engine.Step()) moved.Add(platform.position - start);
+        // Back and forth on its path from (4,3) to (7,5), staying between the ends.
+        Assert.All(moved, d => Assert.True(d.x > -0.05f && d.x < 3.05f && Mathf.Abs(d.y - d.x * 2f / 3f) < 0.05f, d.ToString()));
+        Assert.Contains(moved.SkipWhile(d => (d - new Vector3(3f, 2f, 0f)).magnitude > 0.05f), d => d.magnitude < 0.05f);
         var goo = Object.FindObjectOfType<SFGoo>();
         Assert.False(editor.EditorUI.activeSelf);
         Assert.Same(goo.MainCamera, Camera.main);
@@ -449,7 +458,7 @@ public class EditorTests
         Assert.True(editor.EditorUI.activeSelf);
         Assert.Same(editor.EditorCamera, Camera.main);
         Assert.Equal(new[] { "GooStart", "Spikes", "LevelEnd", "MovingPlatform" }, editor.Level.Cast<Transform>().Select(t => t.name));
-        Assert.Equal(platform, editor.Level.Find("MovingPlatform").position);
+        Assert.Equal(start, editor.Level.Find("MovingPlatform").position);
         NoErrors();
     }
 

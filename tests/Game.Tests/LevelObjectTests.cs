@@ -416,6 +416,13 @@ public class LevelObjectTests
         Assert.Equal(SFGooPlayMode.Survival, SFGooGlobals.GooPlayMode);
         Assert.Equal("3", Application.loadedLevelName);
         Assert.NotSame(goo, SFGooGlobals.FindGoo());
+
+        // A time trial that runs out (75 s here) neither unlocks nor makes the map's upgrade button glow.
+        Play(3, () => { Program.Start(); SFGooGlobals.GooPlayMode = SFGooPlayMode.TimeTrial; });
+        Run(76f);
+        gears = CountGears();
+        Assert.Same(gears.time_is_up, gears.level_complete[0].sprite);
+        Assert.False(gears.anim.GetBool("unlock") || SFGooGlobals.GainedCrystal);
     }
 
     [Fact]
@@ -456,6 +463,8 @@ public class LevelObjectTests
             var goo = Play(level, Program.Start);
             var bar = goo.HUD.HealthBar;
             var boss = Object.FindObjectsOfType<SFEnemy>().Single(e => e.IsBoss);
+            var hurt = level == LevelObjects.FinalBossLevel; // hit by its spike ball: no completion, no unlock
+            if (hurt) Object.Instantiate(Object.FindObjectOfType<SFFinalBoss>().spike_ball).SendMessage("OnTriggerEnter2D", Ball(goo));
             Assert.True(bar.gameObject.activeSelf);
             Assert.Equal(1f, bar.FillImage.fillAmount);
             boss.BossVulnerable = true;
@@ -478,9 +487,11 @@ public class LevelObjectTests
             }
             var gears = CountGears();
             Assert.Same(gears.boss_defeated, gears.level_complete[0].sprite);
+            Assert.Equal(!hurt, gears.anim.GetBool("unlock"));
+            Assert.Equal(!hurt, SFGooGlobals.GainedCrystal);
             Run(2.5f);
             Assert.Equal(level == LevelObjects.Boss3Level ? "boss3" : "ending", Application.loadedLevelName);
-            Assert.Equal(1, PlayerPrefs.GetInt("PISNormalCompleted" + level));
+            Assert.Equal(hurt ? 0 : 1, PlayerPrefs.GetInt("PISNormalCompleted" + level));
             bool counted;
             SteamUserStats.GetAchievement(level == LevelObjects.Boss3Level ? "Boss3" : "Boss4", out counted);
             Assert.True(counted);
