@@ -83,7 +83,7 @@ public class SFCyvaFenServer : MonoBehaviour {
     // this is done automatically
     public void SendRegistrationRequest() {
 
-        if (_registrationCompleted) {
+        if (_registrationCompleted || _awaitingRegistrationResponse) {
             return;
         }
 

@@ -107,16 +107,18 @@ public class SFLeaderBoards : MonoBehaviour
 
     public void OnShowCompleted()
     {
-        if (Rank > 0)
+        // The rank chooses the page only when that page is loaded: on the first Show that finds the
+        // registration completed. Later shows keep the page of the rows already displayed.
+        var loadPage = _firstTime && SFCyvaFenServer.GetInstance().IsRegistrationCompleted();
+        if (Rank > 0 && loadPage)
         {
             // Turns a 1-based rank into a page index. For example, rank 250 gives page 2, which
             // shows ranks 201 to 300.
             _currentPage = (int)(Rank - 1) / 100;
         }
 
-        // Only the first Show posts the score and loads a page. Later shows keep the rows already
-        // displayed.
-        if (_firstTime)
+        // Only that Show posts the score and loads a page.
+        if (loadPage)
         {
             var fbProfile = _socialManager.GetUserProfile(Soomla.Profile.Provider.FACEBOOK);
             // A score is posted only when a positive rank is known and the player is not yet on
@@ -520,7 +522,7 @@ public class SFLeaderBoards : MonoBehaviour
         // chained on its completion handler.
         if (!SFCyvaFenServer.GetInstance().IsRegistrationCompleted())
         {
-            SFCyvaFenServer.GetInstance().SendCountryRequest();
+            SFCyvaFenServer.GetInstance().SendRegistrationRequest();
         }
 
         SFCyvaFenServer.GetInstance().AddRegistrationCompletedHandler((bool regRes) =>

@@ -36,12 +36,8 @@ public class SFTimeKeeping : MonoBehaviour
 	void Awake()
 	{
 		DontDestroyOnLoad(gameObject);
-	}
-
-	void Start () 
-	{
-		// Restores totals saved by Update; up to 5 seconds since the last save can be lost on
-		// exit.
+		// Restores totals saved by Update, here so that the registration sent in the frame this
+		// keeper is made carries them; up to 5 seconds since the last save can be lost on exit.
 		TotalTime = PlayerPrefs.GetFloat("TotalTime", 0);
 		TotalTimePlaying = PlayerPrefs.GetFloat("TotalTimePlaying", 0);
 	}

@@ -291,8 +291,14 @@ public class ProgressTests
         GameObject.Find("LevelEnd").SendMessage("OnTriggerEnter2D", Ball());
         Program.Run(1f);
         Assert.InRange(keeper.TotalTimePlaying, played + 0.7f, played + 1f); // the pause and the level's end are not
+        var totals = new[] { PlayerPrefs.GetFloat("TotalTime"), PlayerPrefs.GetFloat("TotalTimePlaying") };
         Restart(false);
         Engine.Step();
         Assert.True(SFTimeKeeping.GetInstance().TotalTime > saved);
+        var registration = GameServer.Requests.Single(r => r.Key == "registeruser").Value; // sent in the main scene's first frame
+        double total = 0, playing = 0;
+        registration.GetField(ref total, "TotalTime");
+        registration.GetField(ref playing, "TotalTimePlaying");
+        Assert.Equal(totals, new[] { (float)total, (float)playing });
     }
 }

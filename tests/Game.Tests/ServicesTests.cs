@@ -97,9 +97,17 @@ public class ServicesTests
     [Fact]
     public void LeaderBoardsScreenPagesPlayersThenFriendsAfterFacebookSignIn()
     {
-        var server = Launch();
+        var server = Launch(() => GameServer.Url = "http://offline.example/");
         FB.AddFriend("friend-1", "Ann", "Lee", "en_GB");
         Soomla.KeyValueStorage.SetValue("BestTime", "142.5");
+        Soomla.KeyValueStorage.SetValue("Rank", "7");
+        var open = GameObject.Find("FacebookLeaderBoardsButton").GetComponent<Button>();
+        Click(open);
+        var board = UnityEngine.Object.FindObjectOfType<SFLeaderBoards>();
+        // Offline: the stored rank and the best time, no page.
+        Assert.Equal(new[] { "142.5", "7", "" }, new[] { board.BestTimeText.text, board.RankText.text, board.PageText.text });
+
+        GameServer.Url = SFCyvaFenServer.BaseUrl;
         for (var i = 0; i < 200; i++)
         {
             var score = Body("FacebookAppId", i == 0 ? "friend-1" : "player-" + i);
@@ -109,9 +117,9 @@ public class ServicesTests
             score.AddField("Score", 10f + i);
             server.SendRequest("postscore", score, null);
         }
-        Click(GameObject.Find("FacebookLeaderBoardsButton").GetComponent<Button>());
-
-        var board = UnityEngine.Object.FindObjectOfType<SFLeaderBoards>();
+        // Reopened while the registration the scores started is awaited: no second one.
+        Click(open);
+        Assert.Single(GameServer.Requests, r => r.Key == "registeruser");
         Assert.Equal(new[] { "142.5", "134", "2/2", "101" }, new[] { board.BestTimeText.text, board.RankText.text, board.PageText.text, board.Entries[0].RankText.text });
         Assert.False(board.NextButton.interactable);
         Click(board.PrevButton);
@@ -121,6 +129,9 @@ public class ServicesTests
         Assert.Equal(new[] { "1", "Ann Lee", "10.0" }, new[] { first.RankText.text, first.NameText.text, first.ScoreText.text });
         Assert.True(first.FlagImage.gameObject.activeSelf && first.FlagImage.sprite != null);
         Assert.NotNull(first.ProfileImage.sprite);
+        Click(open); // reopened: the page stays that of the rows shown
+        Click(board.NextButton);
+        Assert.Equal("2/2", board.PageText.text);
 
         Click(board.FriendsButton);
         var posted = GameServer.Requests.Last(r => r.Key == "postscore").Value;
