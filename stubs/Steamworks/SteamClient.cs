@@ -49,13 +49,11 @@ namespace Steamworks
         {
             if (_session == Application.persistentDataPath) return;
             _session = Application.persistentDataPath;
-            _handlers.Clear();
-            _queue.Clear();
+            Reset();
             Stats.Clear();
             Achievements.Clear();
             Boards.Clear();
             BestScores.Clear();
-            StatsReceived = false;
         }
 
         /// <summary>A new run of the program (Engine.Reset): callbacks, pending answers and received stats go; what the client keeps stays with the data folder.</summary>
