@@ -6,7 +6,7 @@ using Assets.Common.Source.MultiLanguage;
 
 public class SFCyvaFenServer : MonoBehaviour {
 
-    public const string BaseUrl = "http://services.gameservices.example/services/";
+    public const string BaseUrl = "https://services.gameservices.example/services/";
 
 	// alpha mobile server for offer wall
 	public const string AlphaMobileUrl    = "http://203.0.113.10";
@@ -104,7 +104,7 @@ public class SFCyvaFenServer : MonoBehaviour {
         float bestTime = 0;
         var strBestTime = Soomla.KeyValueStorage.GetValue("BestTime");
         if (strBestTime != null && strBestTime.Length > 0) {
-           bestTime = System.Convert.ToSingle(strBestTime);
+           bestTime = System.Convert.ToSingle(strBestTime, System.Globalization.CultureInfo.InvariantCulture);
         }
         data.AddField("BestScore", bestTime);
         SendRequest("registeruser", data, HandleRegistrationResponse);
@@ -112,8 +112,10 @@ public class SFCyvaFenServer : MonoBehaviour {
     }
     
     void FailedToConnect() {
-        if (_registrationCompletedHandler != null) {
-            _registrationCompletedHandler(false);
+        var handler = _registrationCompletedHandler;
+        _registrationCompletedHandler = null;
+        if (handler != null) {
+            handler(false);
         }
     }
 

@@ -63,6 +63,11 @@ public class SFServerParams : MonoBehaviour {
         {
             LoadParamsFromConfig();
         }
+        else
+        {
+            // A failure clears the server's handlers, so this waits again for a later registration.
+            SFCyvaFenServer.GetInstance().AddRegistrationCompletedHandler(OnRegistrationCompleted);
+        }
     }
 
 
@@ -122,7 +127,7 @@ public class SFServerParams : MonoBehaviour {
 
         try
         {
-            val = Convert.ToSingle(json);
+            val = Convert.ToSingle(json, System.Globalization.CultureInfo.InvariantCulture);
         }
         catch (Exception)
         {

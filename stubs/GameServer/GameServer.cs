@@ -9,7 +9,7 @@ using UnityEngine;
 public static class GameServer
 {
     /// <summary>The base URL the stand-in answers; a WWW to any other URL fails as if offline.</summary>
-    public static string Url = "http://services.gameservices.example/services/";
+    public static string Url = "https://services.gameservices.example/services/";
     /// <summary>The game's file host: any file there is a small picture.</summary>
     public static string FilesUrl = "http://www.gameservices.example/games/";
     /// <summary>The location service the game asks for its country, and the two-letter code it answers (null: unreachable).</summary>
@@ -96,7 +96,7 @@ public static class GameServer
     /// <summary>For Engine.Reset: the settings back to their defaults.</summary>
     internal static void Reset()
     {
-        Url = "http://services.gameservices.example/services/";
+        Url = "https://services.gameservices.example/services/";
         FilesUrl = "http://www.gameservices.example/games/";
         LocationUrl = "http://ipinfo.io/country";
         Country = "US";

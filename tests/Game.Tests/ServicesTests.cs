@@ -35,22 +35,33 @@ public class ServicesTests
     [Fact]
     public void RegistrationStoresTokenRoleAndOptionsAsServerParams()
     {
-        var server = Launch(() =>
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // a comma for decimals
+        try
         {
-            GameServer.Options["VideoReward"] = "50";
-            GameServer.Role = 2;
-        });
+            var server = Launch(() =>
+            {
+                GameServer.Options["VideoReward"] = "50";
+                GameServer.Options["OfferMultiplier"] = "1.5";
+                GameServer.Role = 2;
+            });
 
-        var registration = GameServer.Requests.Single(r => r.Key == "registeruser").Value;
-        Assert.Equal(SystemInfo.deviceUniqueIdentifier, Field(registration, "DeviceId"));
-        Assert.True(server.IsRegistrationCompleted());
-        Assert.NotEmpty(server.AlphaMobileToken);
-        Assert.Equal(2, server.Role);
-        Assert.Equal(50, SFServerParams.GetInstance().VideoReward);
+            var registration = GameServer.Requests.Single(r => r.Key == "registeruser").Value;
+            Assert.Equal(SystemInfo.deviceUniqueIdentifier, Field(registration, "DeviceId"));
+            Assert.True(server.IsRegistrationCompleted());
+            Assert.NotEmpty(server.AlphaMobileToken);
+            Assert.Equal(2, server.Role);
+            Assert.Equal(50, SFServerParams.GetInstance().VideoReward);
+            Assert.Equal(1.5f, SFServerParams.GetInstance().OfferMultiplier);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
-    public void FailedConnectionTellsQueuedCallersAndALaterRegistrationSendsTheirRequestsAndServerParams()
+    public void FailedConnectionTellsQueuedCallersOnceAndALaterRegistrationSendsOnlyNewRequestsAndServerParams()
     {
         var server = Launch(() => GameServer.Url = "http://offline.example/");
         var answers = new List<bool>();
@@ -58,13 +69,16 @@ public class ServicesTests
         Program.Run(0.1f);
         Assert.Equal(new[] { false }, answers);
         Assert.False(server.IsRegistrationCompleted());
+        server.SendRequest("getrank", Body(), (ok, reply, bytes) => answers.Add(ok));
+        Program.Run(0.1f);
+        Assert.Equal(new[] { false, false }, answers);
 
         GameServer.Url = SFCyvaFenServer.BaseUrl;
         GameServer.Options["VideoReward"] = "50";
         server.SendRequest("getrank", Body(), (ok, reply, bytes) => answers.Add(ok));
         Program.Run(0.1f);
-        Assert.Equal(new[] { false, true, true }, answers);
-        Assert.Equal(new[] { "registeruser", "getrank", "getrank" }, GameServer.Requests.Select(r => r.Key));
+        Assert.Equal(new[] { false, false, true }, answers);
+        Assert.Equal(new[] { "registeruser", "getrank" }, GameServer.Requests.Select(r => r.Key));
         Assert.Equal(50, SFServerParams.GetInstance().VideoReward);
     }
 
