@@ -29,10 +29,12 @@ public class SFGooSaveGame
     }
 
     /// <summary>
-    /// Slot name used for both cloud save and cloud load, so every Perform* method reads and writes
-    /// the same cloud slot.
+    /// Slot names used for both cloud save and cloud load: PerformCloudSave2/PerformCloudLoad2 read
+    /// and write the Save2 layout in one slot, PerformCloudSave/PerformCloudLoad the Save layout in
+    /// the other.
     /// </summary>
     private static string _saveGameName = "goostate2.dat";
+    private static string _soomlaSaveGameName = "goostate.dat";
 
     /// <summary>
     /// Shared hasher. The base64 SHA1 of the bytes last saved is kept in "lastsavehash" so a cloud
@@ -601,11 +603,11 @@ public class SFGooSaveGame
 
         SFDebug.Log("performing cloud save");
         // Uses the Soomla Save layout, while PerformCloudSave2 uses Save2. The two write different
-        // layouts into the same slot.
+        // layouts, so each into its own slot.
         byte[] data = saveGame.Save();
         string hash = Convert.ToBase64String(_sha.ComputeHash(data));
         SFPlatformAchievementsManager.GetInstance().SaveGame(
-            _saveGameName,
+            _soomlaSaveGameName,
             data,
             (res) =>
             {
@@ -675,7 +677,7 @@ public class SFGooSaveGame
 
         SFDebug.Log("performing cloud load");
         SFPlatformAchievementsManager.GetInstance().LoadGame(
-            _saveGameName,
+            _soomlaSaveGameName,
             (res, data) =>
             {
                 SFDebug.Log("platform load result = " + res);

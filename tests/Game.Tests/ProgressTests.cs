@@ -131,7 +131,7 @@ public class ProgressTests
         StartMain();
         CompleteLevel1();
         Click(Object.FindObjectOfType<SFStartScreen>(), "CloudSaveButton");
-        Assert.True(SteamRemoteStorage.GetFileSize("goostate2.dat") > 0);
+        Assert.True(SteamRemoteStorage.GetFileSize("goostate.dat") > 0);
 
         Restart(true);
         Assert.False(GateStorage.IsOpen(SoomlaLevelUp.GetGate("Gate2")));
@@ -158,8 +158,8 @@ public class ProgressTests
 
         Assert.True(start);
         Assert.True(GateStorage.IsOpen(SoomlaLevelUp.GetGate("Gate2")));
-        var cloud = new byte[SteamRemoteStorage.GetFileSize("goostate2.dat")];
-        SteamRemoteStorage.FileRead("goostate2.dat", cloud, cloud.Length);
+        var cloud = new byte[SteamRemoteStorage.GetFileSize("goostate.dat")];
+        SteamRemoteStorage.FileRead("goostate.dat", cloud, cloud.Length);
         Assert.Equal(new SFGooSaveGame().Save(), cloud);
     }
 
@@ -180,6 +180,7 @@ public class ProgressTests
         Click(menu, "MessagePanel/OkButton");
         Program.Run(0.3f);
         Assert.False(menu.transform.Find("MessagePanel").gameObject.activeSelf);
+        Click(Object.FindObjectOfType<SFStartScreen>(), "CloudSaveButton"); // the start screen's cloud save
         PlayerPrefs.SetInt("SecretRoom6_1", 0);
         Click(menu, "CloudLoadButton");
         Click(menu, "LoadConfirmationDialog/Yes");
