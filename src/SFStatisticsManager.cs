@@ -11,6 +11,7 @@ public class SFStatisticsManager : MonoBehaviour
 	private static SFStatisticsManager _instance = null;
 	float _lastPushTime = 0;
 	bool _pushing = false;
+	int _numPushed = 0;
 
 	public static SFStatisticsManager GetInstance()
 	{
@@ -81,6 +82,7 @@ public class SFStatisticsManager : MonoBehaviour
 		}
 
 		_pushing = true;
+		_numPushed = numStats;
 		var jsStats = new List<JSONObject>();
 		for (int i = 0; i < numStats; i++)
 		{
@@ -112,14 +114,25 @@ public class SFStatisticsManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Re-reads NumActions, so actions recorded while the upload was running are deleted too
-	/// without having been sent.
+	/// Re-reads NumActions, so actions recorded while the upload was running move down to the
+	/// front and are kept for the next upload; only the sent ones are deleted.
 	/// </summary>
 	void OnPushCompleted()
 	{
 		int numStats = PlayerPrefs.GetInt("NumActions");
 		for (int i = 0; i < numStats; i++)
 		{
+			if (i >= _numPushed)
+			{
+				int j = i - _numPushed;
+				PlayerPrefs.SetString("ActionType" + j, PlayerPrefs.GetString("ActionType" + i));
+				PlayerPrefs.SetFloat("TotalTime" + j, PlayerPrefs.GetFloat("TotalTime" + i));
+				PlayerPrefs.SetFloat("TotalTimePlaying" + j, PlayerPrefs.GetFloat("TotalTimePlaying" + i));
+				PlayerPrefs.SetString("TimeStamp" + j, PlayerPrefs.GetString("TimeStamp" + i));
+				PlayerPrefs.SetString("ActionDataString1" + j, PlayerPrefs.GetString("ActionDataString1" + i));
+				PlayerPrefs.SetInt("ActionDataInt1" + j, PlayerPrefs.GetInt("ActionDataInt1" + i));
+				PlayerPrefs.SetFloat("ActionDataFloat1" + j, PlayerPrefs.GetFloat("ActionDataFloat1" + i));
+			}
 			PlayerPrefs.DeleteKey("ActionType" + i);
 			PlayerPrefs.DeleteKey("TotalTime" + i);
 			PlayerPrefs.DeleteKey("TotalTimePlaying" + i);
@@ -128,6 +141,6 @@ public class SFStatisticsManager : MonoBehaviour
 			PlayerPrefs.DeleteKey("ActionDataInt1" + i);
 			PlayerPrefs.DeleteKey("ActionDataFloat1" + i);
 		}
-		PlayerPrefs.SetInt("NumActions", 0);
+		PlayerPrefs.SetInt("NumActions", numStats - _numPushed);
 	}
 }

@@ -272,11 +272,13 @@ public class ProgressTests
         Assert.Equal(1, PlayerPrefs.GetInt("NumActions"));
         Assert.Equal("InviteFriends", PlayerPrefs.GetString("ActionType0"));
 
-        Program.Run(11f);
+        while (!GameServer.Requests.Any(r => r.Key == "saveactions")) Engine.Step();
+        SFStatisticsManager.GetInstance().RecordAction("Share", string.Empty, 1); // while the upload awaits its answer
+        Program.Run(0.1f);
         var sent = GameServer.Requests.Single(r => r.Key == "saveactions").Value;
         Assert.Equal("InviteFriends", sent[0]["ActionType"].str);
-        Assert.Equal(0, PlayerPrefs.GetInt("NumActions"));
-        Assert.Equal("", PlayerPrefs.GetString("ActionType0"));
+        Assert.Equal(1, PlayerPrefs.GetInt("NumActions"));
+        Assert.Equal(new[] { "Share", "" }, new[] { PlayerPrefs.GetString("ActionType0"), PlayerPrefs.GetString("ActionType1") });
 
         var saved = PlayerPrefs.GetFloat("TotalTime");
         Assert.True(saved > 5f);
