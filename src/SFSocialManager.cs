@@ -17,6 +17,7 @@ public class SFSocialManager : MonoBehaviour
 	public UnityAction<bool> TwitterLoggedInHandler;
 
 	private bool _googlePlayAuthenticated;
+	private System.Collections.Generic.List<CanvasGroup> _addedGroups = new System.Collections.Generic.List<CanvasGroup>();
 
 	/// <summary>
 	/// Indexed by GetProviderState: Facebook at 0, Twitter at 1, Google at 2, so reordering entries
@@ -285,8 +286,8 @@ public class SFSocialManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Blocking adds a CanvasGroup where a canvas has none; unblocking destroys every CanvasGroup
-	/// found, including ones that existed before blocking.
+	/// Blocking adds a CanvasGroup where a canvas has none; unblocking destroys only the groups it
+	/// added, and the ones that existed before blocking are made interactable again.
 	/// </summary>
 	void BlockInput(bool block)
 	{
@@ -299,6 +300,7 @@ public class SFSocialManager : MonoBehaviour
 				if (group == null)
 				{
 					group = (canvas as Component).gameObject.AddComponent<CanvasGroup>();
+					_addedGroups.Add(group);
 
 				}
 				group.interactable = false;
@@ -308,7 +310,10 @@ public class SFSocialManager : MonoBehaviour
 				if (group != null)
 				{
 					group.interactable = true;
-					Destroy(group);
+					if (_addedGroups.Remove(group))
+					{
+						Destroy(group);
+					}
 				}
 			}
 		}

@@ -191,6 +191,13 @@ public class ServicesTests
         social.PostImage(Provider.FACEBOOK, "look", "shot.png", new Texture2D(2, 2, TextureFormat.ARGB32, false), "", null);
         Assert.Equal(new[] { SocialActionType.UPDATE_STORY, SocialActionType.UPLOAD_IMAGE }, posted);
         Assert.True(button.IsInteractable());
+
+        Application.LoadLevel(LevelScene.PlayerLevel);
+        Program.Run(0.1f);
+        var hud = UnityEngine.Object.FindObjectOfType<SFHUD>().GetComponent<CanvasGroup>();
+        social.PostStory(Provider.FACEBOOK, "I did it", "name", "caption", "description", "link", "picture", null);
+        Engine.Step();
+        Assert.True(hud); // the HUD's own group outlives the unblocking
     }
 
     private class Faulty : MonoBehaviour
