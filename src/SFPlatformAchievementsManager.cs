@@ -26,6 +26,9 @@ public class SFPlatformAchievementsManager : MonoBehaviour
     // Did we get the stats from Steam?
     private bool m_bStatsValid;
 
+    // Has Authenticate reported success?
+    private bool _authenticated;
+
     // Should we store stats this frame?
     private bool m_bStoreStats;
 
@@ -95,6 +98,7 @@ public class SFPlatformAchievementsManager : MonoBehaviour
         // Authenticate reports true at once. An action set before Start therefore runs here, and
         // achievements sync.
         Authenticate((bool res) => {
+            _authenticated = res;
             if (res && (OnAuthenticatedAction != null))
                 OnAuthenticatedAction();
 
@@ -111,7 +115,7 @@ public class SFPlatformAchievementsManager : MonoBehaviour
     {
         OnAuthenticatedAction = action;
         // Setting the action after authentication still fires it once.
-        if (Social.localUser.authenticated && OnAuthenticatedAction != null)
+        if (_authenticated && OnAuthenticatedAction != null)
             OnAuthenticatedAction();
     }
 

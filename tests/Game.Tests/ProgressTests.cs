@@ -209,6 +209,9 @@ public class ProgressTests
         Assert.True(Unlocked("UnboxArtist"));
 
         var manager = SFPlatformAchievementsManager.GetInstance();
+        var authenticated = false;
+        manager.SetOnAuthenticatedAction(() => authenticated = true); // set after Start has authenticated
+        Assert.True(authenticated);
         manager.PostScore(manager.Leaderboards.First(b => b.LevelId == 3), 42500);
         Engine.Step();
         manager.PostScore(manager.Leaderboards.First(b => b.LevelId == 3), 50000);
