@@ -270,12 +270,16 @@ namespace Assets.Common.Source.Achievements
 				// The saved score is added to the current score rather than assigned, so restoring
 				// is meant for a freshly reset trigger; restoring twice doubles the progress. If
 				// the added score reaches the limit, the parent is notified and the achievement is
-				// deactivated before the active flag is read.
-				this._trigger.IncreaseScore(float.Parse(data[0]));
-				// Parsed after the score so the saved flag overrides the deactivation a completing
+				// deactivated before the active flag is set.
+				// All three are parsed before any is applied, so a malformed record changes nothing.
+				float score = float.Parse(data[0]);
+				bool active = bool.Parse(data[1]);
+				int completedTimes = int.Parse(data[2]);
+				this._trigger.IncreaseScore(score);
+				// Set after the score so the saved flag overrides the deactivation a completing
 				// restore may have caused.
-				this._active = bool.Parse(data[1]);
-				this._completedTimes = int.Parse(data[2]);	
+				this._active = active;
+				this._completedTimes = completedTimes;	
 			}catch(Exception){
 				SFDebug.LogError("Invalid data : "+storableData);
 				return false;

@@ -18,8 +18,8 @@ namespace Assets.Common.Source.Achievements
 
 		/// <summary>
 		/// The start time to consider. This is handy for the consideration
-		/// of the <c>_fishBites value</c>. It holds the time of the first update
-		/// with the tracked number of fish bites.
+		/// of the <c>_fishBites value</c>. It holds the start time of the attempt
+		/// last updated with the tracked number of fish bites.
 		/// </summary>
 		private float _startTime = -1;
 
@@ -51,9 +51,9 @@ namespace Assets.Common.Source.Achievements
 
 			if (this._fishBites == -1)
 			{
-				// This compares the raw time, but the score stores it truncated, so a time of 12.4
-				// over a score of 12 adds 0 and still reports success.
-				if (currentTime <= this.GetScore()) 
+				// The score stores the time truncated, so the truncated time is compared: a time of
+				// 12.4 over a score of 12 is no new record.
+				if ((int)currentTime <= this.GetScore()) 
 				{
 					return false;
 				}
@@ -64,15 +64,10 @@ namespace Assets.Common.Source.Achievements
 			}
 			else
 			{
-				// The start time is taken from the first matching update and is never cleared, not
-				// even by Reset.
-				if (this._startTime == -1)
-				{
-					this._startTime = currentTime;
-				}
+				// The start time is that of the attempt being updated.
+				this._startTime = startTime;
 
-				// The elapsed time is measured from that first matching update, not from the
-				// startTime argument, which this method never reads.
+				// The elapsed time is measured from the startTime argument.
 				if ((int)(currentTime - this._startTime) <= this.GetScore()) 
 				{
 					return false;
