@@ -249,6 +249,7 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 			rotation = 90 + (newVal * 45);
 			if(rotation == 0){ rotation = 360; }
 			_targetRotation = Quaternion.Euler(new Vector3(transform.rotation.x,transform.rotation.y,rotation));
+			_centerTargetRotation = Quaternion.Euler(new Vector3(transform.rotation.x,transform.rotation.y,-rotation));
 
 			_abilityClicked = -1;
 		}

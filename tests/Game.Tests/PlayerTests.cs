@@ -240,6 +240,12 @@ public class PlayerTests
         Run(0.6f);
         Assert.Equal("Vitality <color=white>[Level 1/3]</color>", wheel.AbilityNameText.text);
         Assert.Equal("0", KeyValueStorage.GetValue("Vitality"));
+
+        var slot = wheel.transform.Find("Ability2").GetComponent<SFAbilityGui>(); // a tap turns its slot into place, the centre against it
+        slot.OnPointerDown(Pointer(440f, 360f));
+        slot.OnPointerUp(Pointer(440f, 360f));
+        Run(1.5f);
+        Assert.Equal((180f, 180f), (Mathf.Round(wheel.transform.eulerAngles.z), Mathf.Round(wheel.CenterGooContainer.eulerAngles.z)));
     }
 
     [Fact]
