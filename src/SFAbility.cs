@@ -203,10 +203,10 @@ public class SFAbility
 
         try
         {
-            // The level is assigned before parsing can fail. A parse failure leaves the level
-            // unchanged, because int.Parse throws before the assignment. No range check is made
-            // against the level count.
-            _currentLevel = int.Parse(storableData);
+            // A parse failure leaves the level unchanged, because int.Parse throws before the
+            // assignment. A level past the level count, as from a longer level table, is restored
+            // as the top level.
+            _currentLevel = Mathf.Clamp(int.Parse(storableData), -1, _levels.Length - 1);
         }
         catch (Exception)
         {

@@ -218,6 +218,14 @@ public class PlayerTests
     }
 
     [Fact]
+    public void AbilityStoredPastItsLevelTableRestoresAtItsTopLevel()
+    {
+        var goo = Play(setup: () => KeyValueStorage.SetValue("Vitality", "5")); // from a longer table of levels
+        Assert.Equal(new[] { true, true, true, true, true, true }, goo.HUD.Hearts.Select(h => h.gameObject.activeSelf));
+        Assert.Equal("Vitality +3", SFAbilityManager.Instance.GetAbility(SFAbilityTypes.IncreaseMaxHealth).GetCurrentLevelDescription());
+    }
+
+    [Fact]
     public void AbilityWheelDragSnapsToAnAbilityAndACrystalUpgradesIt()
     {
         var start = StartMain();
