@@ -1137,6 +1137,7 @@ public class SFGoo : MonoBehaviour
 		float num = 6.28f / (float)NumBalls;
 		float num2 = 0f;
 		Balls = new GameObject[NumBalls];
+		BallRigs = new Rigidbody2D[NumBalls];
 		SkinBalls = new GameObject[NumBalls];
 		WheelJoints = new WheelJoint2D[NumBalls];
 		for (int k = 0; k < NumBalls; k++)
@@ -1152,7 +1153,6 @@ public class SFGoo : MonoBehaviour
 			sFCollisionNotifier.CollisionEnterHandler = CollisionEnterHandler;
 			Balls[k] = gameObject;
 			Balls[k].tag = "NoSoundColliders";
-			// BallRigs is not reallocated here, so it must already hold at least NumBalls entries.
 			BallRigs[k] = gameObject.GetComponent<Rigidbody2D>();
 			ConfigureStaticGoo(Balls[k], LayerMask.NameToLayer("Dead_Goo"));
 			GameObject gameObject2 = gameObject.GetComponentInChildren<SpriteRenderer>().gameObject;
@@ -1892,13 +1892,11 @@ public class SFGoo : MonoBehaviour
         inputMatrix.SetTRS(new Vector3(-0.5f, -0.5f, 0f), Quaternion.identity, new Vector3(1f, 1f, 1f));
         Matrix4x4 rotationMatrix = Matrix4x4.identity;
         Vector3 forward = default(Vector3);
-        // Expects at least 8 balls, because Balls[0..7] are indexed directly. With NumBalls below
-        // 8 this throws.
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Balls.Length; i++)
         {
-            if (i < 4)
+            if (i < Balls.Length / 2)
             {
-                // The first four balls add the direction toward the centre and the next four add
+                // The first half of the balls add the direction toward the centre and the rest add
                 // the direction away from it, so the sum gives one "down" axis for the UV
                 // rotation.
                 forward += (CenterObject.transform.position - Balls[i].transform.position).normalized;

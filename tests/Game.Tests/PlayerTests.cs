@@ -72,6 +72,28 @@ public class PlayerTests
     }
 
     [Fact]
+    public void GooOfTheDefaultFiveSimpleBallsIsBuiltAndTurnsItsCentreWithThem()
+    {
+        UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> onLoaded = (scene, mode) =>
+        {
+            var built = Object.FindObjectOfType<SFGoo>();
+            built.NumBalls = 5; // the component's own defaults
+            built.Complex = false;
+        };
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += onLoaded;
+        try
+        {
+            var goo = Play();
+            Assert.Equal(5, goo.BallRigs.Length);
+            Assert.NotEqual(0f, Mathf.Round(goo.CenterObject.eulerAngles.z)); // turned to the balls' down axis, as the skin's UV is
+        }
+        finally
+        {
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= onLoaded;
+        }
+    }
+
+    [Fact]
     public void JumpNeedsGroundContact()
     {
         var goo = Play();
