@@ -56,8 +56,8 @@ public static class LevelObjects
         Trap("Spikes", 4f, -2f, true);
         Trap("Acid", 6f, -2f, false);
 
-        // The goo ids hearts, collectibles, boxes and enemies by (x + y) * 100, so no two of them share x + y.
-        foreach (var p in new[] { new Vector2(1f, 4f), new Vector2(2f, 5f), new Vector2(3f, 6f) })
+        // A row of collectibles down a slope.
+        foreach (var p in new[] { new Vector2(1f, 4f), new Vector2(2f, 3f), new Vector2(3f, 2f) })
         {
             Object.Instantiate(goo.CollectiblePrefab, p, Quaternion.identity).name = "Collectible";
         }

@@ -340,25 +340,25 @@ public class SFGoo : MonoBehaviour
         SFHeartCollectible[] heartCollectibles = FindObjectsOfType<SFHeartCollectible>();
         foreach(SFHeartCollectible heartCollectible in heartCollectibles)
         {
-            // The id comes from x + y scaled by 100 and truncated. Objects whose coordinates add
-            // to the same sum get the same id, which the checkpoint restore below relies on.
-            heartCollectible.UniqueId = (int)((heartCollectible.transform.position.x +
-                heartCollectible.transform.position.y) * 100f);
+            // The id comes from x and y in truncated tenths of a unit, so it is stable across
+            // reloads and differs for objects in other tenths (y within 1000 units up or down).
+            heartCollectible.UniqueId = (int)(heartCollectible.transform.position.x * 10f) * 20000 +
+                (int)(heartCollectible.transform.position.y * 10f);
         }
 
         foreach (SFCollectible collectible in _collectibles)
         {
-            collectible.UniqueId = (int)((collectible.transform.position.x + collectible.transform.position.y) * 100f);
+            collectible.UniqueId = (int)(collectible.transform.position.x * 10f) * 20000 + (int)(collectible.transform.position.y * 10f);
         }
 
         foreach (SFEnemy enemy in enemyArray)
         {
-            enemy.UniqueId = (int)((enemy.transform.position.x + enemy.transform.position.y) * 100f);
+            enemy.UniqueId = (int)(enemy.transform.position.x * 10f) * 20000 + (int)(enemy.transform.position.y * 10f);
         }
 
         foreach (SFGiftBox box in giftBoxes)
         {
-            box.UniqueId = (int)((box.transform.position.x + box.transform.position.y) * 100f);
+            box.UniqueId = (int)(box.transform.position.x * 10f) * 20000 + (int)(box.transform.position.y * 10f);
         }
 
         Vector3 position = new Vector3();

@@ -377,7 +377,7 @@ public class LevelObjectTests
         goo = SFGooGlobals.FindGoo();
         Assert.Equal(new Vector3(19f, 2f, 0f), goo.transform.position);
         Assert.Equal(1, goo.CollectibleCount);
-        Assert.Equal(2, Object.FindObjectsOfType<SFCollectible>().Length);
+        Assert.Equal(2, Object.FindObjectsOfType<SFCollectible>().Length); // the two left on its slope
         Assert.Single(Object.FindObjectsOfType<SFHeartCollectible>());
         GameObject.Find("CheckPoint").SendMessage("OnTriggerEnter2D", Ball(goo));
         SteamUserStats.GetStat("StatCheckpoints", out stat);
