@@ -41,9 +41,9 @@ public class SFCheckPoint : MonoBehaviour
             GameObject.Destroy(gameObject);
         }
 
-        // Derived from position so it is stable across reloads, e.g. (12.3, 4) gives (int)(12.3 +
-        // 400) = 412. Two checkpoints whose x + 100y match would share an id.
-        UniqueId = (int)(transform.position.x + transform.position.y * 100);
+        // Derived from position in truncated tenths of a unit so it is stable across reloads, e.g.
+        // (12.3, 4) gives 123 * 20000 + 40; checkpoints in other tenths get other ids.
+        UniqueId = (int)(transform.position.x * 10f) * 20000 + (int)(transform.position.y * 10f);
         if (PersistentId >= 0)
         {
             _uniqueId = "Chkp" + SFGooGlobals.LevelIndex + "_" + PersistentId;
@@ -71,13 +71,11 @@ public class SFCheckPoint : MonoBehaviour
         }
 
         SFGoo goo = null;
-        // A mounted player touches through the mount's collider, so the rider is looked up first
-        // and the mount state is remembered for respawn.
+        // A mounted player touches through the mount's collider, so the rider is looked up first.
         SFMount mount = collider.GetComponentInParent<SFMount>();
         if (mount != null)
         {
             goo = mount.GetRider();
-            _gooMounted = true;
         }
 
         if (goo == null)
@@ -113,6 +111,8 @@ public class SFCheckPoint : MonoBehaviour
                 _lastCheckPointPos = SpawnPosition.position;
                 _lastCheckPointLevelId = Application.loadedLevel;
                 _lastCheckPointCollectibleCount = goo.CollectibleCount;
+                // The mount state is remembered for respawn, on foot as well as mounted.
+                _gooMounted = goo.GetMount() != null;
 
                 _lastCheckPointAliveCollectibles.Clear();
                 // Gift boxes and hearts still in the scene count as alive; collected ones are

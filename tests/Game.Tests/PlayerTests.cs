@@ -218,6 +218,26 @@ public class PlayerTests
     }
 
     [Fact]
+    public void CheckpointReachedOnFootAfterAMountedOneRespawnsTheGooOnFoot()
+    {
+        var goo = Play();
+        var mount = Object.FindObjectOfType<SFMount>();
+        var first = Object.FindObjectOfType<SFCheckPoint>();
+        var second = Object.Instantiate(first.gameObject, new Vector3(25f, 0f, 0f), Quaternion.identity); // a later checkpoint
+        Run(0.5f);
+        mount.SendMessage("OnTriggerEnter2D", Ball(goo));
+        first.SendMessage("OnTriggerEnter2D", mount.MountedCollider);
+        Run(1.7f);
+        Press(KeyCode.LeftShift, 0.05f); // Smash dismounts
+        second.SendMessage("OnTriggerEnter2D", Ball(goo));
+        goo.Die();
+        Run(3.1f);
+        goo = SFGooGlobals.FindGoo();
+        Assert.Null(goo.GetMount());
+        Assert.Equal(new Vector3(25f, 2f, 0f), goo.transform.position);
+    }
+
+    [Fact]
     public void AbilityUpgradeBuysAndLevelsWithCrystalsReachesTheGooIsStoredAndResetRefunds()
     {
         var goo = Play(setup: () => Crystals(3));
