@@ -45,8 +45,8 @@ public class SFAbilityGui : MonoBehaviour, IPointerDownHandler, IDragHandler, IP
 	{
 		CircleFillImage.color = color;
 		HandFillImage.color = color;
-		// Color channels range 0 to 1, so an alpha of 80 is beyond that range.
-		FocusImage.color = new Color(color.r, color.g, color.b, 80f);
+		// Color channels range 0 to 1, so an alpha of 80 out of 255 is 80 / 255.
+		FocusImage.color = new Color(color.r, color.g, color.b, 80f / 255f);
 		
 		// Fill is (level + 1) / levels, e.g. level 1 of 4 gives 0.5; a maxLevel of 0 divides by
 		// zero.

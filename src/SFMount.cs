@@ -364,11 +364,11 @@ public class SFMount : MonoBehaviour {
 			break;
 		}
 
-		// The callback checks _mountedObject because the rider may have dismounted before the
-		// timer fires.
+		// The callback checks _mountedObject and _disabled because the rider may have dismounted
+		// or died before the timer fires, and is kept until it is far away.
 		SFTimerManager.GetInstance().AddTimer(ControlTimer, delegate(){
 			
-			if (_mountedObject != null)
+			if (_mountedObject != null && !_disabled)
 			{
 				_rigidBody.isKinematic = false;
 				if (UpCollider) UpCollider.gameObject.SetActive(true);
