@@ -72,6 +72,28 @@ public class PlayerTests
     }
 
     [Fact]
+    public void GooOfTheDefaultFiveSimpleBallsIsBuiltAndTurnsItsCentreWithThem()
+    {
+        UnityEngine.Events.UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> onLoaded = (scene, mode) =>
+        {
+            var built = Object.FindObjectOfType<SFGoo>();
+            built.NumBalls = 5; // the component's own defaults
+            built.Complex = false;
+        };
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += onLoaded;
+        try
+        {
+            var goo = Play();
+            Assert.Equal(5, goo.BallRigs.Length);
+            Assert.NotEqual(0f, Mathf.Round(goo.CenterObject.eulerAngles.z)); // turned to the balls' down axis, as the skin's UV is
+        }
+        finally
+        {
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded -= onLoaded;
+        }
+    }
+
+    [Fact]
     public void JumpNeedsGroundContact()
     {
         var goo = Play();
@@ -196,6 +218,26 @@ public class PlayerTests
     }
 
     [Fact]
+    public void CheckpointReachedOnFootAfterAMountedOneRespawnsTheGooOnFoot()
+    {
+        var goo = Play();
+        var mount = Object.FindObjectOfType<SFMount>();
+        var first = Object.FindObjectOfType<SFCheckPoint>();
+        var second = Object.Instantiate(first.gameObject, new Vector3(25f, 0f, 0f), Quaternion.identity); // a later checkpoint
+        Run(0.5f);
+        mount.SendMessage("OnTriggerEnter2D", Ball(goo));
+        first.SendMessage("OnTriggerEnter2D", mount.MountedCollider);
+        Run(1.7f);
+        Press(KeyCode.LeftShift, 0.05f); // Smash dismounts
+        second.SendMessage("OnTriggerEnter2D", Ball(goo));
+        goo.Die();
+        Run(3.1f);
+        goo = SFGooGlobals.FindGoo();
+        Assert.Null(goo.GetMount());
+        Assert.Equal(new Vector3(25f, 2f, 0f), goo.transform.position);
+    }
+
+    [Fact]
     public void AbilityUpgradeBuysAndLevelsWithCrystalsReachesTheGooIsStoredAndResetRefunds()
     {
         var goo = Play(setup: () => Crystals(3));
@@ -215,6 +257,14 @@ public class PlayerTests
         SFEventDelegator.Broadcast(SFEventTypes.AbilityResetRequest, SFAbilityTypes.IncreaseMaxHealth);
         Assert.Equal("-1", KeyValueStorage.GetValue("Vitality"));
         Assert.Equal(3, SFAbilityManager.Instance.GetRemainingCrystals());
+    }
+
+    [Fact]
+    public void AbilityStoredPastItsLevelTableRestoresAtItsTopLevel()
+    {
+        var goo = Play(setup: () => KeyValueStorage.SetValue("Vitality", "5")); // from a longer table of levels
+        Assert.Equal(new[] { true, true, true, true, true, true }, goo.HUD.Hearts.Select(h => h.gameObject.activeSelf));
+        Assert.Equal("Vitality +3", SFAbilityManager.Instance.GetAbility(SFAbilityTypes.IncreaseMaxHealth).GetCurrentLevelDescription());
     }
 
     [Fact]
@@ -240,6 +290,12 @@ public class PlayerTests
         Run(0.6f);
         Assert.Equal("Vitality <color=white>[Level 1/3]</color>", wheel.AbilityNameText.text);
         Assert.Equal("0", KeyValueStorage.GetValue("Vitality"));
+
+        var slot = wheel.transform.Find("Ability2").GetComponent<SFAbilityGui>(); // a tap turns its slot into place, the centre against it
+        slot.OnPointerDown(Pointer(440f, 360f));
+        slot.OnPointerUp(Pointer(440f, 360f));
+        Run(1.5f);
+        Assert.Equal((180f, 180f), (Mathf.Round(wheel.transform.eulerAngles.z), Mathf.Round(wheel.CenterGooContainer.eulerAngles.z)));
     }
 
     [Fact]
