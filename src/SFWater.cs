@@ -203,7 +203,7 @@ public class SFWater : MonoBehaviour
 			float force = -SpringTension * _particlePos[i];
 			_particlePos[i] += _particleVel[i] * Time.fixedDeltaTime;
 			_particleVel[i] += force * Time.fixedDeltaTime;
-			_particleVel[i] *= SpringDamping;
+			_particleVel[i] *= 1.0f - SpringDamping * Time.fixedDeltaTime;
 
             if (Mathf.Abs(_particleVel[i]) > 0.01f)
                 _simulatePhysics = true;

@@ -169,6 +169,14 @@ public class PlayerTests
         water.SendMessage("OnTriggerExit2D", Ball(goo));
         Assert.All(goo.BallRigs, b => Assert.Equal((0f, 3f), (b.drag, b.gravityScale)));
         Assert.Same(AudioScene.NormalSnapshot, AudioScene.Mixer.Snapshot);
+
+        // A fast fall onto the surface splashes, and the waves die down again.
+        foreach (var rig in goo.BallRigs) rig.velocity = new Vector2(0f, -12f);
+        Engine.Step();
+        Ball(goo).transform.position = new Vector3(-25f, water.transform.position.y, 0f);
+        water.SendMessage("OnTriggerEnter2D", Ball(goo));
+        Run(10f);
+        Assert.All(water.GetComponent<MeshFilter>().sharedMesh.vertices, v => Assert.InRange(v.y, -7f, 2f));
     }
 
     [Fact]
