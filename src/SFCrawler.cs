@@ -133,7 +133,7 @@ public class SFCrawler : MonoBehaviour
         // ChangeDirection clears this so the same wall counts again.
         if (collider.gameObject.layer == 9 && collider != _lastHitCollider)
         {
-            if (_enemy.dead)
+            if (_enemy != null && _enemy.dead)
             {
                 var rig = GetComponent<Rigidbody2D>();
                 rig.velocity = new Vector2(0, 0);
