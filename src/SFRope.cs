@@ -176,9 +176,9 @@ public class SFRope : MonoBehaviour
                 hingeJoint.enableCollision = EnableCollision;
             }
 
-            // Assumes at least one link exists; a path shorter than one link leaves the list empty
-            // here.
-            if (Last != null && i == Points.Length - 2)
+            // A path shorter than one link leaves the list empty, so Last is then left unconnected,
+            // as First is.
+            if (Last != null && i == Points.Length - 2 && newSegments.Count > 0)
             {
                 GameObject lastConnect = newSegments[newSegments.Count - 1];
 
