@@ -19,7 +19,7 @@ public class SFSpinner : MonoBehaviour {
         else {
             var euler = transform.rotation.eulerAngles;
             _angle += speed * Time.fixedDeltaTime;
-            transform.rotation = Quaternion.Euler(euler.x, _angle, euler.z);
+            transform.rotation = Quaternion.Euler(euler.x, euler.y, _angle);
         }
     }
 }
