@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Shakes this object around the position it had when DoShake was called.
+/// Shakes this object around the position it had when DoShake started the shake, and puts it
+/// back there when the shake ends.
 /// </summary>
 public class SFShaker : MonoBehaviour
 {
@@ -16,6 +17,11 @@ public class SFShaker : MonoBehaviour
     /// </summary>
     private float _startTime = -1000.0f;
 
+    /// <summary>
+    /// Set from DoShake until the object is put back at the start position.
+    /// </summary>
+    private bool _shaking;
+
     void Start()
     {
 
@@ -24,7 +30,12 @@ public class SFShaker : MonoBehaviour
     public void DoShake()
     {
         _startTime = Time.time;
-        _startPosition = transform.position;
+        // A shake still running keeps its start, so the object is not shaken away from its rest.
+        if (!_shaking)
+        {
+            _startPosition = transform.position;
+        }
+        _shaking = true;
     }
 
     public void Update()
@@ -34,6 +45,11 @@ public class SFShaker : MonoBehaviour
             // One random factor scales all axes, so the offset always lies on the line through
             // Amount.
             transform.position = _startPosition + Random.Range(-1.0f, 1.0f) * Amount;
+        }
+        else if (_shaking)
+        {
+            transform.position = _startPosition;
+            _shaking = false;
         }
     }
 }
