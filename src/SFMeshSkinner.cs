@@ -83,7 +83,12 @@ public class SFMeshSkinner : MonoBehaviour {
         }
 
         newMesh.colors = staticMesh.colors;
-        GameObject.DestroyImmediate(staticMesh);
+        // Only a mesh this skinner made before (on the skinned renderer) is freed; the filter's
+        // mesh may be shared or an asset.
+        if (smr.sharedMesh == staticMesh)
+        {
+            GameObject.DestroyImmediate(staticMesh);
+        }
         staticMesh = newMesh;
         
         smr.sharedMesh = staticMesh;
