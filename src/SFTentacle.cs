@@ -208,8 +208,8 @@ public class SFTentacle : MonoBehaviour {
     }
 
     /// <summary>
-    /// Gives the first child renderer using the material its own copy; returns null when no
-    /// renderer uses it, so the field keeps the original.
+    /// Gives the first child renderer using the material its own copy, and returns the copy even
+    /// when no renderer uses it, so the shared original is never changed.
     /// </summary>
     private Material DuplicateMaterial(Material originalMaterial)
     {
@@ -219,8 +219,7 @@ public class SFTentacle : MonoBehaviour {
         if (rend != null)
         {
             rend.material = duplicatedMaterial;
-            return duplicatedMaterial;
         }
-        return null;
+        return duplicatedMaterial;
     }
 }
