@@ -251,7 +251,7 @@ public partial class SFMover : MonoBehaviour
         // in 0.02 s gives 5, times the multiplier, plus the offset.
         if( AnimationSpeedMultiplier > 0.0f )
         {
-            Vector3 delta2 = MovedObject.position - oldPos;
+            Vector3 delta2 = newPos - oldPos;
             delta2.z = 0.0f;
             float deltaDistance = delta2.magnitude;
             animSpeed = deltaDistance / Time.deltaTime;
