@@ -245,7 +245,8 @@ public class SFEnemy : MonoBehaviour {
             Destroy(destroy_parts[i].gameObject);
         }
 
-        if (die_effect != null)
+        // A dead enemy's effect was spawned by Kill.
+        if (die_effect != null && !dead)
         {
             Transform deatheffect = Instantiate(die_effect, transform.position, die_effect.rotation) as Transform;
             Destroy(deatheffect.gameObject, 1.5f);
