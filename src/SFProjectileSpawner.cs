@@ -122,9 +122,9 @@ public class SFProjectileSpawner : MonoBehaviour
 
         SFTimerManager.GetInstance().AddTimer(AutoDestructTime, delegate ()
         {
-            // The timer can outlive both objects. Unity's null check skips a destroyed spawner or
-            // an already-exploded projectile.
-            if (this == null || projectileGameObject == null)
+            // The timer can outlive both objects. Unity's null check skips an already-exploded
+            // projectile; one whose spawner was destroyed still goes.
+            if (projectileGameObject == null)
             {
                 return;
             }
