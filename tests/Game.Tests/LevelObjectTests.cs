@@ -267,6 +267,17 @@ public class LevelObjectTests
     }
 
     [Fact]
+    public void CrawlerWithoutAnEnemyTurnsAtWalls()
+    {
+        Play(3);
+        Object.DestroyImmediate(Find<SFEnemy>("Crawler"));
+        var crawler = Object.Instantiate(Find<SFCrawler>("Crawler")); // starts without one
+        Run(0.5f);
+        crawler.gameObject.SendMessage("OnTriggerEnter2D", GameObject.Find("WallLeft").GetComponent<Collider2D>());
+        Assert.Equal(1f, crawler.GetDirection());
+    }
+
+    [Fact]
     public void SentryFlySnakeMedusaHangerAndMuzzleFrogBehaveAsScripted()
     {
         var goo = Play(3);
