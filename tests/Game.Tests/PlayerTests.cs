@@ -389,6 +389,13 @@ public class PlayerTests
         Assert.Equal(50f, camera.position.x, 1);
         Assert.Equal(4f, camera.position.y, 1);
         Assert.Equal(-15f, camera.position.z, 1);
+
+        // A smash landing shakes the camera for a second; then it is back where it held.
+        var held = camera.position;
+        Press(KeyCode.LeftShift, 0.05f);
+        LevelScene.Contact(goo, new GameObject("Ground").AddComponent<BoxCollider2D>(), Vector2.up);
+        Run(1.05f);
+        Assert.True((camera.position - held).magnitude < 0.01f);
     }
 
     [Fact]
