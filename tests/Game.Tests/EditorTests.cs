@@ -269,6 +269,21 @@ public class EditorTests
     }
 
     [Fact]
+    public void SpinComponentTurnsAPropWithoutABodyInItsPlane()
+    {
+        Reset();
+        Load();
+        New();
+        var block = Place("Objects", "Block", new Vector3(4f, 2f, 0f));
+        Click("GooEditor/EditorUI/SelectionPanel/AddComponent");
+        ComponentButton("spin").onClick.Invoke();
+        Run(0.5f);
+        Assert.Equal(0f, block.eulerAngles.y, 2);
+        Assert.InRange(block.eulerAngles.z, 4f, 6f); // 10 degrees a second
+        NoErrors();
+    }
+
+    [Fact]
     public void PaintedShapeGetsFillOutlineAndCollider()
     {
         Reset();
