@@ -191,6 +191,14 @@ public class PlayerTests
         water.SendMessage("OnTriggerExit2D", Ball(goo));
         Assert.All(goo.BallRigs, b => Assert.Equal((0f, 3f), (b.drag, b.gravityScale)));
         Assert.Same(AudioScene.NormalSnapshot, AudioScene.Mixer.Snapshot);
+
+        // A fast fall onto the surface splashes, and the waves die down again.
+        foreach (var rig in goo.BallRigs) rig.velocity = new Vector2(0f, -12f);
+        Engine.Step();
+        Ball(goo).transform.position = new Vector3(-25f, water.transform.position.y, 0f);
+        water.SendMessage("OnTriggerEnter2D", Ball(goo));
+        Run(10f);
+        Assert.All(water.GetComponent<MeshFilter>().sharedMesh.vertices, v => Assert.InRange(v.y, -7f, 2f));
     }
 
     [Fact]
@@ -437,6 +445,13 @@ public class PlayerTests
         Assert.Equal(50f, camera.position.x, 1);
         Assert.Equal(4f, camera.position.y, 1);
         Assert.Equal(-15f, camera.position.z, 1);
+
+        // A smash landing shakes the camera for a second; then it is back where it held.
+        var held = camera.position;
+        Press(KeyCode.LeftShift, 0.05f);
+        LevelScene.Contact(goo, new GameObject("Ground").AddComponent<BoxCollider2D>(), Vector2.up);
+        Run(1.05f);
+        Assert.True((camera.position - held).magnitude < 0.01f);
     }
 
     [Fact]
