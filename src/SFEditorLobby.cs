@@ -295,7 +295,7 @@ public class SFEditorLobby : MonoBehaviour {
     /// <summary>
     /// Rewrites only the header of the level file and keeps the level data after it. The old header
     /// is read first to learn where the data starts, then the new header is written from position 0
-    /// and the data is appended.
+    /// and the data is appended, and the file ends there.
     /// </summary>
     private void UpdateLevelHeader(SFEditorLevelInfo levelInfo) {
         FileStream fs = null; 
@@ -318,6 +318,7 @@ public class SFEditorLobby : MonoBehaviour {
         // filePos is passed on so Serialize can match the layout of the old header.
         levelInfo.Serialize(bw, filePos);
         bw.Write(data);
+        fs.SetLength(fs.Position);
 
         fs.Close();
     }
@@ -623,11 +624,20 @@ public class SFEditorLobby : MonoBehaviour {
         JSONObject obj = new JSONObject();
         obj.AddField("Id", Levels[_selectedLevel].Id);
         SFCyvaFenServer.GetInstance().SendRequest("gooLeveldownload", obj, delegate(bool v, JSONObject resultObject, byte[] res) {
+            bool success = false;
+            if(v) {
+                resultObject.GetField(ref success, "success");
+            }
+            if(!success) {
+                FindObjectOfType<SFEditorMessageBox>().ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
+                return;
+            }
+
             string levelString = string.Empty;
             resultObject.GetField(ref levelString, "LevelData");
             byte[] serializedLevel = Convert.FromBase64String(levelString);
 
-            FileStream fs = File.OpenWrite(levelInfo.GetFullFileName());
+            FileStream fs = File.Create(levelInfo.GetFullFileName());
             BinaryWriter bw = new BinaryWriter(fs);
 
             // The header is written from the listing info, which holds the rating and owner
@@ -638,7 +648,7 @@ public class SFEditorLobby : MonoBehaviour {
             fs.Close();
 
             //Update current level if open
-            if(Levels[_selectedLevel] == levelInfo) {
+            if(_selectedLevel != -1 && Levels[_selectedLevel] == levelInfo) {
                 SetSelectedLevel(_selectedLevel);
             }
 

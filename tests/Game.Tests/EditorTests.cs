@@ -538,6 +538,11 @@ public class EditorTests
         PlayerPrefs.SetString("UserName", "Tester");
         SaveLevel(new SFEditorLevelInfo { Id = "m", Name = "Mine" });
         UploadOthers("t", "Theirs");
+        SaveLevel(new SFEditorLevelInfo { Id = "t", Name = "Theirs", AuthorName = "Other", IsOwned = false, Version = -1 });
+        using (var old = File.Open(Application.persistentDataPath + "/t.goo", FileMode.Append))
+        {
+            old.Write(new byte[400], 0, 400); // an outdated copy, longer than the new one
+        }
         Load();
 
         Click("Lobby/LobbyCanvas/Details/Upload");
@@ -563,10 +568,21 @@ public class EditorTests
         Run(0.1f);
         Assert.Equal(new[] { "Theirs" }, Rows());
         Assert.Equal(Color.white, Get<Image>("Lobby/LobbyCanvas/Details/Thumbnail").color);
+        var url = GameServer.Url;
+        GameServer.Url = "http://offline.example/";
+        Click("Lobby/LobbyCanvas/Details/Download");
+        Run(0.1f);
+        GameServer.Url = url;
+        Assert.Equal(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect), Message());
+        Click("MessageBox/Canvas/OkCancel/Ok");
         Click("Lobby/LobbyCanvas/Details/Download");
         Run(0.1f);
         Assert.Equal(LEManager.GetLocString(LEKeys.editor_txt_leveldownloaded), Message());
-        Assert.True(File.Exists(Application.persistentDataPath + "/t.goo"));
+        using (var reader = new BinaryReader(File.OpenRead(Application.persistentDataPath + "/t.goo")))
+        {
+            new SFEditorLevelInfo().Deserialize(reader);
+            Assert.Equal(new byte[] { 1, 2, 3 }, reader.ReadBytes(1000));
+        }
         Click("MessageBox/Canvas/OkCancel/Ok");
 
         Click("Lobby/LobbyCanvas/Details/Rate");
