@@ -23,7 +23,7 @@ public class SFResizeDialog : MonoBehaviour
     }
    
     /// <summary>
-    /// Steps by 5 percent with no lower limit, so repeated decreases can reach zero or go negative.
+    /// Steps by 5 percent, and no lower than 5 percent, so the reference height stays finite and positive.
     /// </summary>
     public void OnChangeSize(bool increase)
     {
@@ -33,7 +33,7 @@ public class SFResizeDialog : MonoBehaviour
         }
         else
         {
-            Percent -= 0.05f;
+            Percent = Mathf.Max(Percent - 0.05f, 0.05f);
         }
 
         ApplyScale();

@@ -59,7 +59,7 @@ public class SFSelectionGizmo : MonoBehaviour
     public Toggle ScaleToggle;
 
     public SFRadiusGizmo RadiusGizmo;
-    private float _startRot;
+    private readonly Dictionary<Transform, float> _startRot = new Dictionary<Transform, float>();
 
     public void Start()
     {
@@ -126,7 +126,7 @@ public class SFSelectionGizmo : MonoBehaviour
                     _lastPos = worldPos;
                     foreach(Transform t in _selection)
                     {
-                        _startRot = t.rotation.eulerAngles.z;
+                        _startRot[t] = t.rotation.eulerAngles.z;
                     }
                 }
             }
@@ -146,7 +146,7 @@ public class SFSelectionGizmo : MonoBehaviour
                         // The angle is set from the z rotation stored when the move began, not
                         // added each frame. This keeps a held drag from spinning further on its
                         // own.
-                        rot.z = _startRot + mod;
+                        rot.z = _startRot[t] + mod;
                         t.rotation = Quaternion.Euler(rot);
                     }
                 }

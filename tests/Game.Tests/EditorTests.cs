@@ -208,6 +208,15 @@ public class EditorTests
         Assert.Equal(15f, block.eulerAngles.z, 2);
         Assert.Equal(6f, block.position.x, 2);
         Assert.EndsWith("*", editor.SaveText.text);
+
+        var other = Place("Objects", "Block", new Vector3(0f, 3f, 0f));
+        Input.SetKey(KeyCode.LeftShift, true);
+        TapAt(OnScreen(block.position));
+        Input.SetKey(KeyCode.LeftShift, false);
+        Assert.Equal(2, editor.SelectionGizmo.GetSelection().Count());
+        Drag(OnScreen(other.position), OnScreen(other.position + Vector3.left * 2f), 0.3f, KeyCode.Mouse1);
+        Assert.Equal(30f, block.eulerAngles.z, 2);
+        Assert.Equal(15f, other.eulerAngles.z, 2);
         NoErrors();
     }
 
@@ -378,6 +387,12 @@ public class EditorTests
         Click("ResizeDialog/Canvas/Ok");
         Assert.Equal("105%", Get<Text>("ResizeDialog/Canvas/Size").text);
         Assert.All(Object.FindObjectOfType<SFResizeDialog>().CanvasScalers, c => Assert.Equal(600f / 1.05f, c.referenceResolution.y, 2));
+        Click("GooEditor/EditorUI/TopButtons/UIScale");
+        for (int i = 0; i < 25; i++) Click("ResizeDialog/Canvas/Smaller");
+        Assert.Equal("5%", Get<Text>("ResizeDialog/Canvas/Size").text);
+        Assert.All(Object.FindObjectOfType<SFResizeDialog>().CanvasScalers, c => Assert.Equal(600f / 0.05f, c.referenceResolution.y, 1));
+        for (int i = 0; i < 20; i++) Click("ResizeDialog/Canvas/Bigger");
+        Click("ResizeDialog/Canvas/Ok");
 
         Place("Objects", "Spikes", new Vector3(-4f, 2f, 0f));
         Click("GooEditor/EditorUI/TopButtons/Lobby");
