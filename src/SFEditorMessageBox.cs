@@ -39,20 +39,18 @@ public class SFEditorMessageBox : MonoBehaviour {
     /// </summary>
     public void OnOkButtonClicked(bool ok) {
         SFButtonShortcut.EnableShortcuts();
+        // The box is hidden before the callback, so a callback can show a new message in this
+        // same box.
+        MessageBoxCanvas.gameObject.SetActive(false);
         if(_action != null) {
             _action(ok);
         }
-
-        // The box is hidden after the callback, so a callback that shows a new message in this
-        // same box will have it hidden right away.
-        MessageBoxCanvas.gameObject.SetActive(false);
     }
     public void OnYesButtonClicked(int res) {
         SFButtonShortcut.EnableShortcuts();
+        MessageBoxCanvas.gameObject.SetActive(false);
         if(_yesNoCancelAction != null) {
             _yesNoCancelAction(res);
         }
-
-        MessageBoxCanvas.gameObject.SetActive(false);
     }
 }

@@ -309,14 +309,14 @@ public class SFFingerPainter : MonoBehaviour
 
 
         //SimplifyPolygon
-        for (int k = 0; k < 1; k++)
+        for (int k = 0; k < 1 && polygon.Length > 0; k++)
         {
             optimizedPoints.Clear();
 
             int start = 0;
             // Extends each run from start until the summed deviation of the skipped points exceeds
-            // 0.2 or the run spans over 20 points, then keeps the run's last point. This needs at
-            // least one point, or polygon[0] throws.
+            // 0.2 or the run spans over 20 points, then keeps the run's last point. It runs only
+            // with at least one point, so an empty outline gives no render points.
             while (true)
             {
                 optimizedPoints.Add(polygon[start]);

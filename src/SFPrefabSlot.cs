@@ -54,6 +54,7 @@ public class SFPrefabSlot : MonoBehaviour {
         if (b1.extents.x > 0 && b1.extents.y > 0)
         {
             obj.transform.localScale = new Vector3(newScale, newScale, 1);
+            obj.transform.localPosition *= newScale;
         }
     }
     #region Setter

@@ -281,11 +281,10 @@ public class SFSpline : MonoBehaviour
 
         SplineObjects = splineObjects.ToArray();
 
-        // Destroy is deferred, so it does not run in edit mode. Collectibles spawned while editing
-        // are not removed here.
+        // Removed at once, as the strips above are, so this also works in edit mode.
         foreach (GameObject collectible in _collectibles)
         {
-            Destroy(collectible);
+            DestroyImmediate(collectible);
         }
 
         _collectibles.Clear();
@@ -1150,6 +1149,11 @@ public class SFSpline : MonoBehaviour
         }
 
         PolygonCollider2D polygonCollider = GetComponent<PolygonCollider2D>();
+        // Without either collision option the collider is gone, and there is no inside to test.
+        if (polygonCollider == null)
+        {
+            return;
+        }
 
         Bounds b = polygonCollider.bounds;
         
