@@ -192,8 +192,14 @@ public class SFEditorLevelInfo
         // Throws if the file is missing, so check IsDownloaded first.
         FileStream stream = File.OpenRead(GetFullFileName());
         SFEditorLevelInfo info = new SFEditorLevelInfo();
-        info.Deserialize(new BinaryReader(stream));
-        stream.Close();
+        try
+        {
+            info.Deserialize(new BinaryReader(stream));
+        }
+        finally
+        {
+            stream.Close();
+        }
 
         // A local copy with an equal or higher version counts as current.
         return info.Version >= Version;

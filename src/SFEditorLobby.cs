@@ -390,7 +390,7 @@ public class SFEditorLobby : MonoBehaviour {
                 SFEditorUserNameDialog nameDialog = FindObjectOfType<SFEditorUserNameDialog>();
                 nameDialog.OnNameChangedAction = delegate(bool result) {
                     if(result) {
-                        UserNameText.text = nameDialog.UserNameField.text;
+                        UserNameText.text = PlayerPrefs.GetString("UserName", string.Empty);
                         UploadSelectedLevel();
                     }
                 };
@@ -677,7 +677,7 @@ public class SFEditorLobby : MonoBehaviour {
         SFEditorUserNameDialog nameDialog = FindObjectOfType<SFEditorUserNameDialog>();
         nameDialog.OnNameChangedAction = delegate(bool ok) {
             if(ok) {
-                UserNameText.text = nameDialog.UserNameField.text;
+                UserNameText.text = PlayerPrefs.GetString("UserName", string.Empty);
             }
         };
         nameDialog.Show();

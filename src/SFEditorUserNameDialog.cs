@@ -57,9 +57,10 @@ public class SFEditorUserNameDialog : MonoBehaviour
             return;
         }
         JSONObject data = new JSONObject();
-        data.AddField("UserName", UserNameField.text);
-        // The reply arrives later, so the field's text is read again inside the callback rather
-        // than captured here.
+        // The name sent is captured here, so the name saved on success is the one the server got
+        // even if the field is edited while the reply is pending.
+        string userName = UserNameField.text;
+        data.AddField("UserName", userName);
         SFCyvaFenServer.GetInstance().SendRequest("goolevelupdateusername", data, (bool result, JSONObject obj, byte[] d) =>
         {
             SFEditorMessageBox MessageBox1 = FindObjectOfType<SFEditorMessageBox>();
@@ -87,7 +88,7 @@ public class SFEditorUserNameDialog : MonoBehaviour
                 else
                 {
                     // The name is saved locally only after the server reports success.
-                    PlayerPrefs.SetString("UserName", UserNameField.text);
+                    PlayerPrefs.SetString("UserName", userName);
                     // Success is reported only once the player dismisses the confirmation message.
                     MessageBox1.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_usernameupdated), (b) =>
                     {

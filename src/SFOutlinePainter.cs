@@ -52,10 +52,9 @@ public class SFOutlinePainter : MonoBehaviour {
                 continue;
 
             var texture = style.MidMaterial.mainTexture;
-            // A style with a material but no texture stops the loop, so no later style gets a
-            // toggle either.
+            // A style with a material but no texture gets no toggle; later styles still do.
             if (texture == null)
-                return;
+                continue;
 
             var copy = Instantiate<RectTransform>(StyleTemplate);
             copy.SetParent(StyleTemplate.transform.parent, false);
