@@ -208,6 +208,15 @@ public class EditorTests
         Assert.Equal(15f, block.eulerAngles.z, 2);
         Assert.Equal(6f, block.position.x, 2);
         Assert.EndsWith("*", editor.SaveText.text);
+
+        var other = Place("Objects", "Block", new Vector3(0f, 3f, 0f));
+        Input.SetKey(KeyCode.LeftShift, true);
+        TapAt(OnScreen(block.position));
+        Input.SetKey(KeyCode.LeftShift, false);
+        Assert.Equal(2, editor.SelectionGizmo.GetSelection().Count());
+        Drag(OnScreen(other.position), OnScreen(other.position + Vector3.left * 2f), 0.3f, KeyCode.Mouse1);
+        Assert.Equal(30f, block.eulerAngles.z, 2);
+        Assert.Equal(15f, other.eulerAngles.z, 2);
         NoErrors();
     }
 
@@ -393,6 +402,12 @@ public class EditorTests
         Click("ResizeDialog/Canvas/Ok");
         Assert.Equal("105%", Get<Text>("ResizeDialog/Canvas/Size").text);
         Assert.All(Object.FindObjectOfType<SFResizeDialog>().CanvasScalers, c => Assert.Equal(600f / 1.05f, c.referenceResolution.y, 2));
+        Click("GooEditor/EditorUI/TopButtons/UIScale");
+        for (int i = 0; i < 25; i++) Click("ResizeDialog/Canvas/Smaller");
+        Assert.Equal("5%", Get<Text>("ResizeDialog/Canvas/Size").text);
+        Assert.All(Object.FindObjectOfType<SFResizeDialog>().CanvasScalers, c => Assert.Equal(600f / 0.05f, c.referenceResolution.y, 1));
+        for (int i = 0; i < 20; i++) Click("ResizeDialog/Canvas/Bigger");
+        Click("ResizeDialog/Canvas/Ok");
 
         Place("Objects", "Spikes", new Vector3(-4f, 2f, 0f));
         Click("GooEditor/EditorUI/TopButtons/Lobby");
@@ -553,6 +568,11 @@ public class EditorTests
         PlayerPrefs.SetString("UserName", "Tester");
         SaveLevel(new SFEditorLevelInfo { Id = "m", Name = "Mine" });
         UploadOthers("t", "Theirs");
+        SaveLevel(new SFEditorLevelInfo { Id = "t", Name = "Theirs", AuthorName = "Other", IsOwned = false, Version = -1 });
+        using (var old = File.Open(Application.persistentDataPath + "/t.goo", FileMode.Append))
+        {
+            old.Write(new byte[400], 0, 400); // an outdated copy, longer than the new one
+        }
         Load();
 
         Click("Lobby/LobbyCanvas/Details/Upload");
@@ -578,10 +598,21 @@ public class EditorTests
         Run(0.1f);
         Assert.Equal(new[] { "Theirs" }, Rows());
         Assert.Equal(Color.white, Get<Image>("Lobby/LobbyCanvas/Details/Thumbnail").color);
+        var url = GameServer.Url;
+        GameServer.Url = "http://offline.example/";
+        Click("Lobby/LobbyCanvas/Details/Download");
+        Run(0.1f);
+        GameServer.Url = url;
+        Assert.Equal(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect), Message());
+        Click("MessageBox/Canvas/OkCancel/Ok");
         Click("Lobby/LobbyCanvas/Details/Download");
         Run(0.1f);
         Assert.Equal(LEManager.GetLocString(LEKeys.editor_txt_leveldownloaded), Message());
-        Assert.True(File.Exists(Application.persistentDataPath + "/t.goo"));
+        using (var reader = new BinaryReader(File.OpenRead(Application.persistentDataPath + "/t.goo")))
+        {
+            new SFEditorLevelInfo().Deserialize(reader);
+            Assert.Equal(new byte[] { 1, 2, 3 }, reader.ReadBytes(1000));
+        }
         Click("MessageBox/Canvas/OkCancel/Ok");
 
         Click("Lobby/LobbyCanvas/Details/Rate");
