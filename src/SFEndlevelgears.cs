@@ -240,8 +240,8 @@ public class SFEndlevelgears : MonoBehaviour {
             if(geartype[current_gear] != 2)
             {
                 // Target fill is the collected share, clamped to 0..1. For example, 150/200 gives
-                // 0.75.
-                float comp_val = Mathf.Clamp(1f * collected_collectibles / max_collectibles, 0, 1);
+                // 0.75. A target of 0 collectibles is already reached, so it gives 1.
+                float comp_val = max_collectibles > 0 ? Mathf.Clamp(1f * collected_collectibles / max_collectibles, 0, 1) : 1;
                 // Fills at half a unit per unscaled second, so it keeps counting while the game is
                 // paused. A full bar takes 2 s.
                 count_bars[geartype[current_gear]].fillAmount = count_bars[geartype[current_gear]].fillAmount + Time.unscaledDeltaTime/2;
@@ -280,8 +280,9 @@ public class SFEndlevelgears : MonoBehaviour {
                 if(geartype[current_gear] == 0)
                 {
                     // The displayed count scales with the bar's progress toward the target, so the
-                    // number reaches exactly collected_collectibles at the end.
-                    float percentage = count_bars[geartype[current_gear]].fillAmount / comp_val;
+                    // number reaches exactly collected_collectibles at the end. An empty target
+                    // (nothing collected) shows the count at once.
+                    float percentage = comp_val > 0 ? count_bars[geartype[current_gear]].fillAmount / comp_val : 1;
                     float collected = Mathf.Round(collected_collectibles * percentage);
                     count_text[0].text = string.Empty + collected + "/" + max_collectibles;
                 }

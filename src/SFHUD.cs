@@ -727,8 +727,9 @@ public class SFHUD : MonoBehaviour
 					else
 					{
 						// This is a percentage of the 80% target, and it can go above 100. For
-						// example, 20 collected against a target of 18 gives 111.
-						int score = (100 * goo.CollectibleCount) / targetCollectibles; // 100%
+						// example, 20 collected against a target of 18 gives 111. A target of 0
+						// (fewer than 2 collectibles) counts as reached, 100.
+						int score = targetCollectibles > 0 ? (100 * goo.CollectibleCount) / targetCollectibles : 100; // 100%
 						collectibleScore.SetTempScore(score);
 					}
 				} else if(SFGooGlobals.GooPlayMode == SFGooPlayMode.Survival) {

@@ -423,13 +423,20 @@ public class LevelObjectTests
         gears = CountGears();
         Assert.Same(gears.time_is_up, gears.level_complete[0].sprite);
         Assert.False(gears.anim.GetBool("unlock") || SFGooGlobals.GainedCrystal);
+
+        // A level with no collectibles (the final boss's, its end reached) has reached its target of 0.
+        gears = Finish(Play(LevelObjects.FinalBossLevel, Program.Start));
+        Assert.Equal("0/0", gears.count_text[0].text);
+        Assert.True(gears.anim.GetBool("success"));
     }
 
     [Fact]
     public void GearsRetryReplaysTheLevelAndNextGoesToTheMap()
     {
         var goo = Play(3, Program.Start);
-        ClickAndLoad(Finish(goo).RetryButton);
+        var gears = Finish(goo);
+        Assert.Equal("0/4", gears.count_text[0].text); // nothing collected
+        ClickAndLoad(gears.RetryButton);
         Assert.Equal("3", Application.loadedLevelName);
         Assert.NotSame(goo, SFGooGlobals.FindGoo());
         Assert.Equal(SFGooPlayMode.Normal, SFGooGlobals.GooPlayMode);
