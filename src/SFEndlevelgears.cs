@@ -73,12 +73,12 @@ public class SFEndlevelgears : MonoBehaviour {
 
     public void Start()
     {
+        _audioSource = GetComponent<AudioSource>();
         // With SFGoo present, Initialize is expected to be called from outside instead of here.
         if(!FindObjectOfType<SFGoo>())
         {
             Initialize();
         }
-        _audioSource = GetComponent<AudioSource>();
 
         basepos = gear_dummies[0].position;
     }
@@ -108,7 +108,7 @@ public class SFEndlevelgears : MonoBehaviour {
         geartype = new int[3];
 
         if (normal_mode) geartype[0] = 0; else geartype[0] = 1;
-        if (hard_mode) geartype[1] = 1; else geartype[1] = 2;
+        if (normal_mode && hard_mode) geartype[1] = 1; else geartype[1] = 2;
         if (gears_total == 3) geartype[2] = 2;
 
         float scale = 167f;

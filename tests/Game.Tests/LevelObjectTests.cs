@@ -431,6 +431,20 @@ public class LevelObjectTests
     }
 
     [Fact]
+    public void GearsScreenWithoutTheGooSetsItselfUpForItsModes()
+    {
+        var prefab = Play(3, Program.Start).HUD.end_level.GetComponent<SFEndlevelgears>();
+        prefab.normal_mode = false; // hard mode and time trial: two gears, the second one timed out
+        prefab.current_gear = 1;
+        prefab.time_elapsed = 6f;
+        foreach (var goo in Object.FindObjectsOfType<SFGoo>()) Object.Destroy(goo.gameObject);
+        Engine.Step();
+        var gears = Object.Instantiate(prefab);
+        Engine.Step();
+        Assert.Equal(2, gears.anim.GetInteger("gear")); // the time gear
+    }
+
+    [Fact]
     public void GearsRetryReplaysTheLevelAndNextGoesToTheMap()
     {
         var goo = Play(3, Program.Start);
