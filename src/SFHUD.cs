@@ -170,10 +170,10 @@ public class SFHUD : MonoBehaviour
 		if (inputManager.ShowControlsConfigurationDialog())
 		{
 			// disable following
-			OnControlsMenuStateChanged(true);
 			if (Paused == true) {
 				OnResumeButtonClicked();
 			}
+			OnControlsMenuStateChanged(true);
 			
 			if(ControlsMenuWindow != null)
 				ControlsMenuWindow.Activate(inputManager.StartAutoAssignment(), () => OnControlsMenuStateChanged(false));
@@ -924,7 +924,7 @@ public class SFHUD : MonoBehaviour
 			if(activate) {
 				if(_healthBarWasActive)  {
 					HealthBar.gameObject.SetActive(true);
-					_healthBarWasActive = true;
+					_healthBarWasActive = false;
 				}
 			}
 			else {

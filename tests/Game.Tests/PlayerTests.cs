@@ -296,11 +296,17 @@ public class PlayerTests
         Press(KeyCode.Escape, 0.05f);
         Assert.False(window.IsWindowVisible());
 
+        var hud = Object.FindObjectOfType<SFHUD>();
+        Press(KeyCode.P, 0.05f); // paused: the window resumes the game, and holds its input while open
+        Run(0.5f);
         Input.JoystickNames = new[] { "Acme Pad" };
         Run(0.6f);
         Assert.True(window.IsWindowVisible());
+        Assert.False(hud.GetComponent<CanvasGroup>().interactable);
         Click(window.CloseButton);
         Assert.False(window.IsWindowVisible());
+        Run(1f);
+        Assert.True(hud.GetComponent<CanvasGroup>().interactable && !hud.Paused);
     }
 
     [Fact]
