@@ -372,7 +372,7 @@ public class SFEndlevelgears : MonoBehaviour {
 
     public void StopPlaying()
     {
-        // Fades the volume to 0 over 0.1 s.
+        // Fades the volume to 0 over 0.1 s, then stops the source.
         SFTimerManager.GetInstance().AddAnimator(_audioSource.volume, 0, 0.1f, (float val) => {
 
             // The callback can outlive the screen, so a destroyed component is skipped.
@@ -382,7 +382,7 @@ public class SFEndlevelgears : MonoBehaviour {
             }
 
             _audioSource.volume = val;
-            if (val == 1.0f)
+            if (val == 0f)
             {
                 _audioSource.Stop();
             }

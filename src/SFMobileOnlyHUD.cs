@@ -6,7 +6,11 @@ public class SFMobileOnlyHUD : MonoBehaviour
 {
 	void Start () 
 	{
-		// Hides every child Image, including inactive ones excluded, at Start only.
+		// Off mobile platforms, hides every active child Image, at Start only.
+		if (Application.isMobilePlatform)
+		{
+			return;
+		}
 		Image[] images = gameObject.GetComponentsInChildren<Image>();
 		foreach(Image i in images)
 		{
