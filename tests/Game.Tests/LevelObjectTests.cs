@@ -434,13 +434,34 @@ public class LevelObjectTests
         gears = CountGears();
         Assert.Same(gears.time_is_up, gears.level_complete[0].sprite);
         Assert.False(gears.anim.GetBool("unlock") || SFGooGlobals.GainedCrystal);
+
+        // A level with no collectibles (the final boss's, its end reached) has reached its target of 0.
+        gears = Finish(Play(LevelObjects.FinalBossLevel, Program.Start));
+        Assert.Equal("0/0", gears.count_text[0].text);
+        Assert.True(gears.anim.GetBool("success"));
+    }
+
+    [Fact]
+    public void GearsScreenWithoutTheGooSetsItselfUpForItsModes()
+    {
+        var prefab = Play(3, Program.Start).HUD.end_level.GetComponent<SFEndlevelgears>();
+        prefab.normal_mode = false; // hard mode and time trial: two gears, the second one timed out
+        prefab.current_gear = 1;
+        prefab.time_elapsed = 6f;
+        foreach (var goo in Object.FindObjectsOfType<SFGoo>()) Object.Destroy(goo.gameObject);
+        Engine.Step();
+        var gears = Object.Instantiate(prefab);
+        Engine.Step();
+        Assert.Equal(2, gears.anim.GetInteger("gear")); // the time gear
     }
 
     [Fact]
     public void GearsRetryReplaysTheLevelAndNextGoesToTheMap()
     {
         var goo = Play(3, Program.Start);
-        ClickAndLoad(Finish(goo).RetryButton);
+        var gears = Finish(goo);
+        Assert.Equal("0/4", gears.count_text[0].text); // nothing collected
+        ClickAndLoad(gears.RetryButton);
         Assert.Equal("3", Application.loadedLevelName);
         Assert.NotSame(goo, SFGooGlobals.FindGoo());
         Assert.Equal(SFGooPlayMode.Normal, SFGooGlobals.GooPlayMode);
