@@ -177,15 +177,16 @@ public class SFNavigationScreen : MonoBehaviour
 
     /// <summary>
     /// Walks from _currentIndex in the given direction with wraparound until it finds an item that
-    /// is both active and interactable. If no item qualifies, the loop never ends.
+    /// is both active and interactable. If no item qualifies within one lap, the selection is kept.
     /// </summary>
     void GetActiveObject(bool getNextObject)
     {
         SFSelectableDefault activeObject = null;
 
         int index = _currentIndex;
+        int remaining = _selectableObjects.Count();
 
-        while (activeObject == null)
+        while (activeObject == null && remaining-- > 0)
         {
             index = getNextObject ? ++index : --index;
 
@@ -210,6 +211,11 @@ public class SFNavigationScreen : MonoBehaviour
             {
                 activeObject = null;
             }
+        }
+
+        if (activeObject == null)
+        {
+            return;
         }
 
         _currentSelectedObject = activeObject;
@@ -239,7 +245,7 @@ public class SFNavigationScreen : MonoBehaviour
 
         GetActiveObject(true);
 
-        bool select = _currentSelectedObject.Trigger(SFSelectableObjectActions.OnPointerEnter);
+        bool select = _currentSelectedObject != null && _currentSelectedObject.Trigger(SFSelectableObjectActions.OnPointerEnter);
 
         if (select == false)
         {
@@ -278,7 +284,7 @@ public class SFNavigationScreen : MonoBehaviour
 
         GetActiveObject(false);
 
-        bool select = _currentSelectedObject.Trigger(SFSelectableObjectActions.OnPointerEnter);
+        bool select = _currentSelectedObject != null && _currentSelectedObject.Trigger(SFSelectableObjectActions.OnPointerEnter);
 
         if (select == false)
         {

@@ -39,13 +39,12 @@ public class SFSelectableDropDown : SFSelectableFocusable
     bool InitializeNavigationScreen()
     {
 
-        // Spins until the dropdown list child exists; the loop blocks the frame if Show did not
-        // create it.
+        // Nothing is set up when Show did not create the dropdown list child.
         Transform dropdownLayer = _dropdown.gameObject.transform.FindChild("Dropdown List");
 
-        while (dropdownLayer == null)
+        if (dropdownLayer == null)
         {
-            dropdownLayer = _dropdown.gameObject.transform.FindChild("Dropdown List");
+            return false;
         }
 
 

@@ -173,6 +173,9 @@ public class MainMenuTests
         Press(KeyCode.Space);
         Run(0.2f);
         Assert.True(options.GraphicsDialog.activeSelf);
+        var resolution = options.GraphicsDialog.transform.Find("Resolution");
+        resolution.GetComponent<EventTrigger>().OnPointerClick(new PointerEventData(EventSystem.current)); // a click before the list is shown
+        Assert.Null(resolution.Find("Dropdown List"));
         Press(KeyCode.Space);
         Assert.True(options.GraphicsDialog.transform.Find("Resolution/Dropdown List").gameObject.activeSelf);
         Press(KeyCode.DownArrow);
@@ -185,6 +188,13 @@ public class MainMenuTests
         Press(KeyCode.Escape);
         Assert.True(options.gameObject.activeSelf);
         Assert.False(options.GraphicsDialog.activeSelf);
+
+        foreach (var button in options.GetComponentsInChildren<SFTheButton>())
+        {
+            button.gameObject.SetActive(false);
+        }
+        Press(KeyCode.DownArrow); // no item to move to
+        Assert.True(options.gameObject.activeSelf);
     }
 
     [Fact]
