@@ -111,21 +111,21 @@ public class SFGooLevelLoader : MonoBehaviour {
     {
         Loading = false;
 
-        // Callbacks run once and are then cleared, so the next load starts with an empty list.
-        if (_onLoadCompletedAction != null)
-        {
-            _onLoadCompletedAction();
-        }
-
+        // Callbacks are cleared before they run once, so a load they start keeps its own callback.
+        var onLoadCompletedAction = _onLoadCompletedAction;
         _onLoadCompletedAction = null;
+        if (onLoadCompletedAction != null)
+        {
+            onLoadCompletedAction();
+        }
 
         // The level timer starts only once the screen has finished hiding, so loading time is not
         // counted.
         SFGooGlobals.LevelStartTime = Time.time;
 
         // Deactivation is delayed 0.7 seconds, which lets the hide animation finish before
-        // OnDisable broadcasts LevelLoadingEnd.
-        SFTimerManager.GetInstance().AddTimer(0.7f, () => gameObject.SetActive(false), true, string.Empty);
+        // OnDisable broadcasts LevelLoadingEnd. A load started meanwhile keeps the loader active.
+        SFTimerManager.GetInstance().AddTimer(0.7f, () => gameObject.SetActive(Loading), true, string.Empty);
         PatchImage.gameObject.SetActive(false);
 
         SFMusicThemeManager.Instance.NotifyLevelWasLoaded();

@@ -88,12 +88,16 @@ public class SFGooSkinContainer : MonoBehaviour, IPointerDownHandler
         }
 
         // Every child of the row is collected, this slot included, so that a selection can switch
-        // off the glow on all the others. A child without a container adds a null entry.
+        // off the glow on all the others. A child without a container is skipped.
         var parent = parentTransform.parent;
         for (int i = 0; i < parent.childCount; i++)
         {
             var child = parent.GetChild(i);
-            _containers.Add(child.GetComponentInChildren<SFGooSkinContainer>());
+            var container = child.GetComponentInChildren<SFGooSkinContainer>();
+            if (container != null)
+            {
+                _containers.Add(container);
+            }
 
             var glowChildTransform = child.Find("glow");
             if (glowChildTransform != null)

@@ -97,7 +97,7 @@ public class SFPowerUpsDialog : MonoBehaviour
             else
             {
                 var previousState = _previousButtonsStates[index];
-                theButton.gameObject.SetActive(true);
+                theButton.gameObject.SetActive(previousState);
             }
 
             index++;

@@ -156,7 +156,8 @@ public class SFTutorial : MonoBehaviour
         if (Time.time - _showStartTime < 2.0f)
             return;
 
-        if (Input.touchCount > 0
+        // Only a touch that begins this frame dismisses, so a held touch hides once.
+        if ((Input.touchCount > 0 && Input.touches[0].phase == TouchPhase.Began)
         || Input.GetMouseButtonDown(0))
             Hide(this.DeactivateOnDismiss);
     }

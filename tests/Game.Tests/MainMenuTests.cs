@@ -110,6 +110,14 @@ public class MainMenuTests
         Run(0.8f);
         Assert.False(loader.gameObject.activeSelf);
         Assert.Equal(1, ended);
+
+        loader.LoadLevel("main", () => loader.LoadLevel("credits", () => completed++)); // a callback that loads on
+        PlayLoader();
+        Run(0.8f);
+        Assert.True(loader.gameObject.activeSelf && loader.Loading);
+        PlayLoader();
+        Assert.Equal("credits", Application.loadedLevelName);
+        Assert.Equal(2, completed);
     }
 
     [Fact]
@@ -390,6 +398,7 @@ public class MainMenuTests
     public void UpgradesAndSkinsDialogsOpenAndCloseFromTheMapWithTheirTutorials()
     {
         var map = ShowMap(StartMain("MigratedData=1"));
+        map.BackButton.gameObject.SetActive(false); // hidden before the dialog opens
         SFGooGlobals.ActivateTutorial = true;
         Click(map.MapUpgradeButton);
         var dialog = map.UpgradeDialog;
@@ -429,7 +438,22 @@ public class MainMenuTests
         Click(dialog.CloseButton);
         Run(0.2f);
         Assert.False(dialog.gameObject.activeSelf);
-        Assert.True(map.BackButton.gameObject.activeSelf && map.LevelButtons[0].enabled);
+        Assert.True(map.MapUpgradeButton.gameObject.activeSelf && map.LevelButtons[0].enabled);
+        Assert.False(map.BackButton.gameObject.activeSelf);
+
+        var welcome = GameObject.Find("TutorialWelcomeUpgrades").GetComponent<SFTutorial>();
+        welcome.FadeOut = false;
+        welcome.TutorialEndAction = new UnityEngine.Events.UnityEvent();
+        var ended = 0;
+        welcome.TutorialEndAction.AddListener(() => ended++);
+        Click(map.MapUpgradeButton);
+        Run(3f);
+        Input.SetTouches(new Touch { phase = TouchPhase.Began });
+        Engine.Step();
+        Input.SetTouches(new Touch { phase = TouchPhase.Stationary }); // held
+        Run(1f);
+        Input.SetTouches();
+        Assert.Equal(1, ended);
     }
 
     [Fact]

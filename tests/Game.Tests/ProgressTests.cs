@@ -239,6 +239,7 @@ public class ProgressTests
         Engine.Step();
         var start = Object.FindObjectOfType<SFStartScreen>();
         var dialog = start.MapScreen.UpgradeDialog;
+        new GameObject("Divider").transform.SetParent(dialog.transform.Find("SkinsDialog/Frame/Row")); // a row child with no slot
         Program.Click(start.PlayButton);
         Program.Run(4f);
         Program.Click(start.MapScreen.MapUpgradeButton);
