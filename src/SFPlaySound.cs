@@ -141,6 +141,8 @@ public class SFPlaySound : MonoBehaviour
 
     void OnDisable()
     {
+        SFEventDelegator.RemoveListener(SFEventTypes.LoaderEnabled, OnLoaderEnabled);
+        SFEventDelegator.RemoveListener<bool>(SFEventTypes.OnGameStateChanged, OnGameStateChanged);
         FadeOutAudio();
     }
 
@@ -201,12 +203,17 @@ public class SFPlaySound : MonoBehaviour
     public void PlaySoundRandomPitch(AudioClip clip)
     {
         // Sets pitch on the same source PlaySound will use. With no external sources, aud_local
-        // must already exist here. The pitch range is 0.9 to 1.2.
-        if (ExternalSource.Length == 0)
+        // is made here if it does not exist yet. 2D sounds keep the pitch of the source every
+        // instance shares. The pitch range is 0.9 to 1.2.
+        if (ExternalSource.Length == 0 && !isSound2D)
         {
+            if (!aud_local)
+            {
+                AddDefault3DAudioSource();
+            }
             aud_local.pitch = Random.Range(0.9f, 1.2f);
         }
-        else
+        else if (ExternalSource.Length > 0)
         {
             ExternalSource[_targetSource].pitch = Random.Range(0.9f, 1.2f);
         }

@@ -156,15 +156,19 @@ public class AudioTests
         GameObject.Find("MenuSounds").SendMessage("PlaySoundUI", click);
         var shared = GameObject.Find("SoundPlayer").GetComponent<AudioSource>();
         Assert.Same(click, shared.LastOneShot);
+        var tick = new AudioClip { name = "Tick" };
+        GameObject.Find("MenuSounds").SendMessage("PlaySoundRandomPitch", tick);
+        Assert.Same(tick, shared.LastOneShot);
         Assert.Same(AudioScene.UiGroup, shared.outputAudioMixerGroup);
 
         LoadThroughLoader("3");
         Run(1f);
         var clank = new AudioClip { name = "Clank" };
         var machine = GameObject.Find("Machine");
-        machine.SendMessage("PlaySound", clank);
+        machine.SendMessage("PlaySoundRandomPitch", clank);
         var source = machine.transform.Find("DefaultAudioSource").GetComponent<AudioSource>();
         Assert.Same(clank, source.LastOneShot);
+        Assert.InRange(source.pitch, 0.9f, 1.2f);
         Assert.True(source.isActiveAndEnabled);
         Assert.Same(AudioScene.SfxGroup, source.outputAudioMixerGroup);
 
@@ -174,6 +178,14 @@ public class AudioTests
         var menu = Object.FindObjectOfType<SFHUD>().PauseMenu.transform;
         Program.Click(menu.Find("ResumeButton"));
         Assert.True(source.isPlaying && shared.isPlaying);
+        var machineSound = machine.GetComponent<SFPlaySound>();
+        machineSound.enabled = false;
+        Run(1.1f); // the resume's animation
+        Pause();
+        Assert.True(shared.isPlaying); // a disabled sound does not answer the pause
+        Program.Click(menu.Find("ResumeButton"));
+        Run(1.1f);
+        machineSound.enabled = true;
         machine.SendMessage("StopSound");
         Assert.False(source.isPlaying || shared.isPlaying);
 
