@@ -12,8 +12,7 @@ public class SFAudioMenu : MonoBehaviour
     public Slider SoundSlider;
 
     /// <summary>
-    /// Listeners are added on every enable and never removed, so each re-enable adds another
-    /// listener.
+    /// Listeners are added on every enable and removed on disable.
     /// </summary>
     private void OnEnable()
     {
@@ -52,6 +51,8 @@ public class SFAudioMenu : MonoBehaviour
     /// </summary>
     private void OnDisable()
     {
+        MusicSlider.onValueChanged.RemoveListener(OnMusicSliderEventChange);
+        SoundSlider.onValueChanged.RemoveListener(OnSoundSliderEventChange);
         _audioMixerGroupManager.StoreVolumes();
     }
 }

@@ -1,5 +1,6 @@
 using JetBrains.Annotations;
 using Soomla;
+using System.Globalization;
 using UnityEngine.Audio;
 
 /// <summary>
@@ -37,7 +38,7 @@ public class SFAudioMixerGroupManager : SFSingleton<SFAudioMixerGroupManager>
             // -1000 acts as a sentinel. A value that fails to parse becomes 0 under TryParse,
             // which still passes the check and is applied as 0.
             float result = -1000;
-            float.TryParse(musicVolume, out result);
+            float.TryParse(musicVolume, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
             if (result > -1000)
             {
                 _masterAudioMixer.SetFloat("MusicVolume", result);
@@ -50,7 +51,7 @@ public class SFAudioMixerGroupManager : SFSingleton<SFAudioMixerGroupManager>
         if (!string.IsNullOrEmpty(soundVolume))
         {
             float result = -1000;
-            float.TryParse(soundVolume, out result);
+            float.TryParse(soundVolume, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
             if (result > -1000)
             {
                 _masterAudioMixer.SetFloat("SoundVolume", result);
@@ -86,10 +87,10 @@ public class SFAudioMixerGroupManager : SFSingleton<SFAudioMixerGroupManager>
         float soundVolume = 0;
         _masterAudioMixer.GetFloat("SoundVolume", out soundVolume);
 
-        // The value is saved in the current culture's format, and restored by parsing with the
+        // The value is saved in the invariant culture's format, and restored by parsing with the
         // same culture.
-        KeyValueStorage.SetValue("MusicVolume", musicVolume.ToString());
-        KeyValueStorage.SetValue("SoundVolume", soundVolume.ToString());
+        KeyValueStorage.SetValue("MusicVolume", musicVolume.ToString(CultureInfo.InvariantCulture));
+        KeyValueStorage.SetValue("SoundVolume", soundVolume.ToString(CultureInfo.InvariantCulture));
     }
 
     public AudioMixerGroup GetMusicMixerGroup()

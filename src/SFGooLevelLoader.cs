@@ -133,6 +133,12 @@ public class SFGooLevelLoader : MonoBehaviour {
 
     void OnEnable()
     {
+        // A later copy, which Start destroys, announces nothing.
+        if (_instance != null && _instance != this)
+        {
+            return;
+        }
+
         SFEventDelegator.Broadcast(SFEventTypes.LoaderEnabled);
         PatchImage.gameObject.SetActive(true);
         // RandomPatches must not be empty, or indexing throws.
@@ -142,6 +148,11 @@ public class SFGooLevelLoader : MonoBehaviour {
 
     void OnDisable()
     {
+        if (_instance != null && _instance != this)
+        {
+            return;
+        }
+
         SFEventDelegator.Broadcast(SFEventTypes.LoaderDisabled);
     }
 

@@ -9,8 +9,7 @@ using UnityEngine;
 public class SFHSLConverter
 {
 	/// <summary>
-	/// h, sl and l are expected in 0 to 1. h = 1 gives sextant 6, which no case handles, so the
-	/// result is grey at lightness l.
+	/// h, sl and l are expected in 0 to 1. h = 1 gives sextant 6, the same hue as h = 0.
 	/// </summary>
 	public static Color HSL2RGB(double h, double sl, double l)
 	{
@@ -33,6 +32,7 @@ public class SFHSLConverter
 			switch (sextant)
 			{
 				case 0:
+				case 6:
 					r = v;
 					g = mid1;
 					b = m;

@@ -632,11 +632,12 @@ public class SFMapScreen : MonoBehaviour
         }
         else
         {
-            // The short delay lets the current frame finish before the loader starts; the lambda
-            // reads _selectedLevelButton when the timer fires, not when it is queued.
+            // The short delay lets the current frame finish before the loader starts; the level is
+            // read when the timer is queued, so a back press meanwhile does not lose it.
+            var levelIndex = _selectedLevelButton.LevelIndex;
             SFTimerManager.GetInstance().AddTimer(0.05f, () =>
             {
-                SFGooLevelLoader.GetInstance().LoadLevel("" + _selectedLevelButton.LevelIndex);
+                SFGooLevelLoader.GetInstance().LoadLevel("" + levelIndex);
             });
         }
     }
@@ -809,9 +810,9 @@ public class SFMapScreen : MonoBehaviour
         var buttonPos = (buttonCorners[2] + buttonCorners[0]) * 0.5f - scrollSize * 0.5f - contentCorners[0];
 
         // Normalized position is the offset divided by the scrollable range. If the content is no
-        // larger than the viewport on an axis, that divisor is zero or negative.
-        horzPos = buttonPos.x / (contentSize.x - scrollSize.x);
-        vertPos = buttonPos.y / (contentSize.y - scrollSize.y);
+        // larger than the viewport on an axis, that axis keeps its current position.
+        horzPos = contentSize.x > scrollSize.x ? buttonPos.x / (contentSize.x - scrollSize.x) : ScrollRect.horizontalNormalizedPosition;
+        vertPos = contentSize.y > scrollSize.y ? buttonPos.y / (contentSize.y - scrollSize.y) : ScrollRect.verticalNormalizedPosition;
     }
 
     public void UnSelectLevel()

@@ -86,7 +86,11 @@ public class SFPostProccessing : MonoBehaviour
 		if(noise_amount>0)
 		{
 			noisemat.SetTexture("_BTex",depth1);
-			Graphics.Blit(dofdown,dofdown,noisemat);
+			// The noise is written to the other buffer, then the two swap, so dofdown holds it.
+			Graphics.Blit(dofdown,dofdown2,noisemat);
+			RenderTexture noised = dofdown2;
+			dofdown2 = dofdown;
+			dofdown = noised;
 		}
 
 		postmat.SetFloat("_Bloom" , bloom_intensity) ;

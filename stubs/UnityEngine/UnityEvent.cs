@@ -47,6 +47,7 @@ namespace UnityEngine.Events
         internal override System.Collections.IList Calls { get { return _listeners; } }
 
         public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
         public void Invoke(T0 arg0) { foreach (var l in _listeners.ToArray()) l(arg0); }
     }
 }
