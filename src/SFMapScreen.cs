@@ -838,7 +838,8 @@ public class SFMapScreen : MonoBehaviour
         
         if (UpgradeDialog.gameObject.active)
         {
-            UpgradeDialog.gameObject.SetActive(false);
+            // Closed as its own close button does, after its delayed hiding of the map's buttons.
+            UpgradeDialog.OnCloseButtonClicked();
             return;
         }
         // Back first clears a level selection, and only leaves the map when nothing is selected.
