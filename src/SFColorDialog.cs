@@ -45,8 +45,7 @@ public class SFColorDialog : MonoBehaviour
     public void OnSliderChanged(float value)
     {
         if (_updating) return;
-        // HSL2RGB has no case for a hue of exactly 1, so the top of the slider is kept just below it.
-        Color color = SFHSLConverter.HSL2RGB(Mathf.Min(HueSlider.value, 0.999f), SaturationSlider.value, LightnessSlider.value);
+        Color color = SFHSLConverter.HSL2RGB(HueSlider.value, SaturationSlider.value, LightnessSlider.value);
         color.a = _original.a;
         PreviewImage.color = color;
         if (ColorChangedAction != null) ColorChangedAction(color);

@@ -476,16 +476,7 @@ public class SFGooEditor : MonoBehaviour
     /// </summary>
     public void OnShapeAcceptButtonClicked()
     {
-        List<SFSplineRenderPoint> points;
-        try
-        {
-            points = FingerPainter.Polygonize();
-        }
-        catch (System.IndexOutOfRangeException)
-        {
-            // Polygonize needs at least one painted pixel.
-            points = new List<SFSplineRenderPoint>();
-        }
+        List<SFSplineRenderPoint> points = FingerPainter.Polygonize();
         SFSpline old = _editedShape;
         StopTools();
         if (points.Count < 3) return;

@@ -212,7 +212,7 @@ namespace Assets.Common.Source.Achievements
 		/// </para>
 		/// 
 		/// <para>
-		/// Otherwise the record counts the time from the first update that reports the given number of fish bites.
+		/// Otherwise the record counts the time from the start of the attempt that reports the given number of fish bites.
 		/// </para>
 		/// </summary>
 		[UsedImplicitly]
@@ -243,7 +243,7 @@ namespace Assets.Common.Source.Achievements
 			this.VirtualItemIds = virtualItemIds;
 			this.Consume = consume;
 			// A value of -1 makes the record trigger measure total time; any other value ties the
-			// record to the first update that reports exactly this many bites.
+			// record to the attempts that report exactly this many bites.
 			this.FishBites = fishBites;
 			this.Lose = lose;
 		}
