@@ -276,7 +276,7 @@ public class ProgressTests
         Assert.Equal(1, PlayerPrefs.GetInt("NumActions"));
         Assert.Equal("InviteFriends", PlayerPrefs.GetString("ActionType0"));
 
-        while (!GameServer.Requests.Any(r => r.Key == "saveactions")) Engine.Step();
+        for (int i = 0; i < 1200 && !GameServer.Requests.Any(r => r.Key == "saveactions"); i++) Engine.Step();
         SFStatisticsManager.GetInstance().RecordAction("Share", string.Empty, 1); // while the upload awaits its answer
         Program.Run(0.1f);
         var sent = GameServer.Requests.Single(r => r.Key == "saveactions").Value;
