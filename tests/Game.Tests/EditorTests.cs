@@ -299,6 +299,9 @@ public class EditorTests
         Load();
         var editor = New();
         Click("GooEditor/EditorUI/CreateToolbar/CreateShape");
+        Click("GooEditor/EditorUI/ShapeToolbar/Accept"); // nothing painted
+        Assert.Null(editor.Level.Find("Shape"));
+        Click("GooEditor/EditorUI/CreateToolbar/CreateShape");
         Tap("GooEditor/EditorUI/ShapeToolbar/Box");
         Drag(OnScreen(new Vector3(-4f, 3f, 0f)), OnScreen(new Vector3(4f, -3f, 0f)));
         Tap("GooEditor/EditorUI/ShapeToolbar/Pen");
@@ -330,6 +333,11 @@ public class EditorTests
         Assert.NotEqual(new Color(1f, 0f, 1f, 1f), editor.SelectionGizmo.MaterialSelector.Materials[0].color);
         Row(LEManager.GetLocString(LEKeys.editor_txt_color)).Find("ColorButton").GetComponent<Button>().onClick.Invoke();
         Engine.Step();
+        Get<Slider>("ColorDialog/Saturation").value = 1f;
+        Get<Slider>("ColorDialog/Lightness").value = 0.5f;
+        Get<Slider>("ColorDialog/Hue").value = 1f; // the top of the hue slider is red again
+        Assert.Equal(new Color(1f, 0f, 0f, 1f), shape.GetComponent<MeshRenderer>().material.color);
+        Get<Slider>("ColorDialog/Saturation").value = 0f;
         Get<Slider>("ColorDialog/Lightness").value = 0.25f; // from the material's first colour, opaque white
         Click("ColorDialog/Ok");
         Assert.Equal(new Color(0.25f, 0.25f, 0.25f, 1f), shape.GetComponent<MeshRenderer>().material.color);
