@@ -82,13 +82,13 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 		_abilityDescriptionTextLoc = AbilityDescriptionText.GetComponent<LELocalize>();
  
 		// New Upg mechanism
-		SFEventDelegator.AddListener<PointerEventData, SFAbilityTypes>(4, OnAbilityClicked);
-		SFEventDelegator.AddListener<PointerEventData, SFAbilityTypes>(5, OnAbilityDragged);
-		SFEventDelegator.AddListener<PointerEventData, SFAbilityTypes>(6, OnAbilityReleased);
-		SFEventDelegator.AddListener<SFAbility>(9, OnAbilityUpgraded);
-		SFEventDelegator.AddListener<SFAbility>(10, OnAbilityUpgradeFailed);
-		SFEventDelegator.AddListener(11, OnAbilityReseted);
-		SFEventDelegator.AddListener(8, OnUpgradeAbilityRequest);
+		SFEventDelegator.AddListener<PointerEventData, SFAbilityTypes>(SFEventTypes.AbilityClicked, OnAbilityClicked);
+		SFEventDelegator.AddListener<PointerEventData, SFAbilityTypes>(SFEventTypes.AbilityDragged, OnAbilityDragged);
+		SFEventDelegator.AddListener<PointerEventData, SFAbilityTypes>(SFEventTypes.AbilityReleased, OnAbilityReleased);
+		SFEventDelegator.AddListener<SFAbility>(SFEventTypes.AbilityUpdated, OnAbilityUpgraded);
+		SFEventDelegator.AddListener<SFAbility>(SFEventTypes.AbilityUpdateFailed, OnAbilityUpgradeFailed);
+		SFEventDelegator.AddListener(SFEventTypes.AbilityReseted, OnAbilityReseted);
+		SFEventDelegator.AddListener(SFEventTypes.CrystalPressed, OnUpgradeAbilityRequest);
 
 		int aux = (int)_targetRotation.eulerAngles.z;
 		// Angle 0 is treated as 360 so the slot formula gives 6 rather than -2; e.g. 135 degrees
@@ -305,7 +305,7 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 		// is requested.
 		SFTimerManager.GetInstance().AddTimer(0.5f, () =>
 		{
-			SFEventDelegator.Broadcast<SFAbilityTypes>(12, _selectedAbility.Type);
+			SFEventDelegator.Broadcast<SFAbilityTypes>(SFEventTypes.AbilityUpgradeRequest, _selectedAbility.Type);
 		}, false, string.Empty);		
 	}
 	
@@ -361,7 +361,7 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 		
 		if(_snapToNearestSlot){ return; }
 		
-		SFEventDelegator.Broadcast<SFAbilityTypes>(13, _selectedAbility.Type);
+		SFEventDelegator.Broadcast<SFAbilityTypes>(SFEventTypes.AbilityResetRequest, _selectedAbility.Type);
 	}
 	#endregion
 	

@@ -27,18 +27,18 @@ public class SFAbilityGui : MonoBehaviour, IPointerDownHandler, IDragHandler, IP
 	public void OnPointerDown (PointerEventData data)
 	{
 		_focusableObject.ForceFocus ();
-		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(4, data, Type);
+		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(SFEventTypes.AbilityClicked, data, Type);
 	}
 	
 	public void OnPointerUp(PointerEventData data)
 	{
-		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(6, data, Type);
+		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(SFEventTypes.AbilityReleased, data, Type);
 	}
 	
 	public void OnDrag(PointerEventData data)
 	{
 		_focusableObject.ForceFocus ();
-		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(5, data, Type);
+		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(SFEventTypes.AbilityDragged, data, Type);
 	}
 
 	public void UpdateInfo(Color color, int currentLevel, int maxLevel)

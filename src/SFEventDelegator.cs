@@ -68,11 +68,10 @@ public static class SFEventDelegator
     }
 
     public static void AddListener(int id, SFCallback.SFCallbackHandler listener) { Add(id, listener); }
-    public static void AddListener<T>(int id, SFCallback.SFCallbackHandler<T> listener) { Add(id, listener); }
-    public static void AddListener<T, U>(int id, SFCallback.SFCallbackHandler<T, U> listener) { Add(id, listener); }
 
     public static void AddListener(SFEventTypes id, SFCallback.SFCallbackHandler listener) { Add((int)id, listener); }
     public static void AddListener<T>(SFEventTypes id, SFCallback.SFCallbackHandler<T> listener) { Add((int)id, listener); }
+    public static void AddListener<T, U>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U> listener) { Add((int)id, listener); }
     public static void AddListener<T, U, V, X>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U, V, X> listener) { Add((int)id, listener); }
 
     public static void RemoveListener(SFEventTypes id, SFCallback.SFCallbackHandler listener) { Remove((int)id, listener); }
@@ -91,9 +90,9 @@ public static class SFEventDelegator
         if (listener != null) listener(arg1);
     }
 
-    public static void Broadcast<T, U>(int id, T arg1, U arg2)
+    public static void Broadcast<T, U>(SFEventTypes id, T arg1, U arg2)
     {
-        var listener = Get<SFCallback.SFCallbackHandler<T, U>>(id);
+        var listener = Get<SFCallback.SFCallbackHandler<T, U>>((int)id);
         if (listener != null) listener(arg1, arg2);
     }
 
