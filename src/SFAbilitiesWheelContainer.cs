@@ -69,9 +69,9 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 		
 		// Get the ability controller
 		SortedDictionary<int, SFAbility> abilities = SFSingleton<SFAbilityManager>.Instance.GetAbilities();
-		foreach(KeyValuePair<int, SFAbility> iterator in abilities)
+		foreach(KeyValuePair<int, SFAbility> entry in abilities)
 		{
-			SFAbility ability = iterator.Value;
+			SFAbility ability = entry.Value;
 			// First throws if a managed ability has no matching SFAbilityGui in the scene.
 			SFAbilityGui ctrl = _abilities.First(x => (x.Type == ability.GetType()));
 			ctrl.UpdateInfo(ability.GetColor(), ability.GetCurrentLevel(), ability.GetLevels());
@@ -90,18 +90,18 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 		SFEventDelegator.AddListener(SFEventTypes.AbilityReseted, OnAbilityReseted);
 		SFEventDelegator.AddListener(SFEventTypes.CrystalPressed, OnUpgradeAbilityRequest);
 
-		int aux = (int)_targetRotation.eulerAngles.z;
+		int angle = (int)_targetRotation.eulerAngles.z;
 		// Angle 0 is treated as 360 so the slot formula gives 6 rather than -2; e.g. 135 degrees
 		// gives 135/45-2 = 1.
-		if(aux == 0){ aux = 360; }
-		int newVal = (aux / 45) - 2;
-		if(newVal < 0){ newVal = 8+newVal; }
-		_selectedAbility = _abilities[newVal];
+		if(angle == 0){ angle = 360; }
+		int slot = (angle / 45) - 2;
+		if(slot < 0){ slot = 8+slot; }
+		_selectedAbility = _abilities[slot];
 		_selectedAbility.transform.localScale = _selectedAbility.transform.localScale + new Vector3(0.05f,0.05f,0.05f);
 		_realSelectedAbility = _selectedAbility;
 		UpdateSelectedAbilityStats();
 
-		_navigationScreen.SetDefaultSelectableObjectIndex(newVal);
+		_navigationScreen.SetDefaultSelectableObjectIndex(slot);
 	}
 
 	private void OnEnable()
@@ -235,18 +235,17 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
  
 		int wheelRotation = (int)transform.rotation.eulerAngles.z;
 		int rotation = 0;
-		SFAbility ability = null;
  
-		int newVal = 0;
+		int slot = 0;
 		
 		// A tap on an ability (little rotation) snaps that ability's slot into place: index i
 		// targets 90 + 45*i degrees.
-		if(_abilityClicked != -1 && Mathf.Abs((float)(wheelRotation - _previousWheelRotation)) < 10f)
+		if(_abilityClicked != -1 && Mathf.Abs(wheelRotation - _previousWheelRotation) < 10f)
 		{
 			SFAbilityGui gui = _abilities.FirstOrDefault(x => (int)x.Type == _abilityClicked);
-			newVal = _abilities.IndexOf(gui);
+			slot = _abilities.IndexOf(gui);
 
-			rotation = 90 + (newVal * 45);
+			rotation = 90 + (slot * 45);
 			if(rotation == 0){ rotation = 360; }
 			_targetRotation = Quaternion.Euler(new Vector3(transform.rotation.x,transform.rotation.y,rotation));
 			_centerTargetRotation = Quaternion.Euler(new Vector3(transform.rotation.x,transform.rotation.y,-rotation));
@@ -255,21 +254,21 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 		}
 		else
 		{
-			float f = Mathf.Abs(wheelRotation) % 45f;
+			float remainder = Mathf.Abs(wheelRotation) % 45f;
 			// Rounds to the nearest 45-degree slot, e.g. 100 degrees (remainder 10) goes to 90 and
 			// 115 (remainder 25) goes to 135.
-			rotation = f > 22.5f ? (int) (Mathf.Ceil(wheelRotation / 45f) * 45f) : (int) (Mathf.Floor(wheelRotation / 45f) * 45f);
+			rotation = remainder > 22.5f ? (int) (Mathf.Ceil(wheelRotation / 45f) * 45f) : (int) (Mathf.Floor(wheelRotation / 45f) * 45f);
 			
 
 			_targetRotation = Quaternion.Euler(new Vector3(transform.rotation.x,transform.rotation.y,rotation));
 			_centerTargetRotation = Quaternion.Euler(new Vector3(transform.rotation.x,transform.rotation.y,-rotation)); 
 
 			if(rotation == 0){ rotation = 360; }
-			newVal = (rotation / 45) - 2;
-			if(newVal < 0){ newVal = 8+newVal; }
+			slot = (rotation / 45) - 2;
+			if(slot < 0){ slot = 8+slot; }
 		}
 		
-		_selectedAbility = _abilities[newVal];
+		_selectedAbility = _abilities[slot];
 	}
 	
 	void OnUpgradeAbilityRequest()
@@ -370,15 +369,15 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 	{
 		// Continuous slot position; values above 7.5 wrap to negative so the nearest slot rounds
 		// correctly across the 0/7 boundary.
-		float val = ((transform.eulerAngles.z / 45) - 2);
-		if(val < 0){ val += 8; }
-		if(val > 7.5f){ val -= 8; }
+		float slotPosition = ((transform.eulerAngles.z / 45) - 2);
+		if(slotPosition < 0){ slotPosition += 8; }
+		if(slotPosition > 7.5f){ slotPosition -= 8; }
 		
-		int abilityFocus = Mathf.RoundToInt(val);
+		int abilityFocus = Mathf.RoundToInt(slotPosition);
 
 		// Focused ability scales from 1.3 when exactly centered down to 0.8 halfway between slots;
 		// the previous one resets to 0.8.
-		float zoomVal = 1.3f - (Mathf.Abs(val - abilityFocus));
+		float zoomVal = 1.3f - (Mathf.Abs(slotPosition - abilityFocus));
 		_abilities[abilityFocus].transform.localScale = new Vector3(zoomVal,zoomVal,zoomVal);
 
 		if(abilityFocus != _prevAbilityZoom)
@@ -404,9 +403,9 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 			
 			// Pitch follows only small per-frame angle changes (under 0.1 slot), ignoring jumps
 			// such as the wrap from 7.5 to -0.5.
-			if(_prevAng != val && (Mathf.Abs(val -_prevAng)) * 10f < 1f)
+			if(_prevAng != slotPosition && (Mathf.Abs(slotPosition -_prevAng)) * 10f < 1f)
 			{
-				WheelAudioSource.pitch = Mathf.Lerp(WheelAudioSource.pitch, Mathf.Abs(val - _prevAng) * 15, Time.deltaTime * 60f);
+				WheelAudioSource.pitch = Mathf.Lerp(WheelAudioSource.pitch, Mathf.Abs(slotPosition - _prevAng) * 15, Time.deltaTime * 60f);
 				
 				if(WheelAudioSource.pitch < 0.2)
 				{
@@ -418,7 +417,7 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 				}
 			}
 			
-			_prevAng = val;
+			_prevAng = slotPosition;
 			_snapToNearestSlot = false;
 		}
 		else if(_snapToNearestSlot)
@@ -440,7 +439,7 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 				WheelAudioSource.PlayOneShot(SnapSound, 1f);
 				
 				Glow.enabled = true;
-				Glow.color = _abilities[abilityFocus].GetComponent<SFAbilityGui>().CircleFillImage.color;
+				Glow.color = _abilities[abilityFocus].CircleFillImage.color;
 				Glow2.enabled = true;
 				Glow2.color = Glow.color;
 
@@ -465,19 +464,19 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
  
 	void UpdateSelectedAbilityStats()
 	{
-		SFAbility SelectedAbility = SFSingleton<SFAbilityManager>.Instance.GetAbility(_selectedAbility.Type);
+		SFAbility selectedAbility = SFSingleton<SFAbilityManager>.Instance.GetAbility(_selectedAbility.Type);
 		
-		var name = LEManager.GetLocString("ability_"+SelectedAbility.GetName().ToLower()+"_name");
-		var description = LEManager.GetLocString("ability_"+SelectedAbility.GetName().ToLower()+"_description");
+		var name = LEManager.GetLocString("ability_"+selectedAbility.GetName().ToLower()+"_name");
+		var description = LEManager.GetLocString("ability_"+selectedAbility.GetName().ToLower()+"_description");
 		var level = LEManager.GetLocString("lvl_id");
 		// Levels are stored from 0, so the label adds 1, e.g. current level 2 of 5 shows "3/5".
-		AbilityNameText.text = name+" <color=white>["+level+" "+(SelectedAbility.GetCurrentLevel() + 1)+"/"+SelectedAbility.GetLevels()+"]</color>";
+		AbilityNameText.text = name+" <color=white>["+level+" "+(selectedAbility.GetCurrentLevel() + 1)+"/"+selectedAbility.GetLevels()+"]</color>";
 		AbilityDescriptionText.text = description;
 		
-		int newVal = _abilities.IndexOf(_selectedAbility);
+		int slot = _abilities.IndexOf(_selectedAbility);
 		if(SFSingleton<SFAbilityManager>.Instance.GetRemainingCrystals() == 0)
 		{
-			_navigationScreen.SetDefaultSelectableObjectIndex(newVal);
+			_navigationScreen.SetDefaultSelectableObjectIndex(slot);
 		}
 	}
 	
