@@ -50,17 +50,17 @@ public class SFAbilityGui : MonoBehaviour, IPointerDownHandler, IDragHandler, IP
 		
 		// Fill is (level + 1) / levels, e.g. level 1 of 4 gives 0.5; a maxLevel of 0 divides by
 		// zero.
-		CircleFillImage.fillAmount = (float)(currentLevel + 1) / (float)(maxLevel);
+		CircleFillImage.fillAmount = (float)(currentLevel + 1) / maxLevel;
 	}
 	
 	public void UpdateLevel(int currentLevel, int maxLevel)
 	{
-		float a = CircleFillImage.fillAmount;
-		float b = (float)(currentLevel + 1) / (float)(maxLevel);
+		float from = CircleFillImage.fillAmount;
+		float to = (float)(currentLevel + 1) / maxLevel;
 		
 		// Animates the fill from its current value to the new one over 0.3 seconds instead of
 		// jumping.
-		SFTimerManager.GetInstance().AddAnimator(a, b, 0.3f, (float amount) =>
+		SFTimerManager.GetInstance().AddAnimator(from, to, 0.3f, (float amount) =>
 		{
 			CircleFillImage.fillAmount = amount;
 		}, false, 0, "default", false, null);

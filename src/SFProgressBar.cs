@@ -22,8 +22,7 @@ public class SFProgressBar : MonoBehaviour
 	/// </summary>
 	public void SetProgress(int progress)
 	{
-		int val = progress;
-		float percent = ((float)val/10);
+		float percent = ((float)progress/10);
 		ProgressText.text = percent.ToString("n1")+"%";
 		
 		Bar.fillAmount = (float)progress/1000;
