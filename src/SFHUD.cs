@@ -274,29 +274,29 @@ public class SFHUD : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Despite its name, the parameter means that the controls menu is open. True cuts touch input
+	/// True menuOpen (the controls menu is open) cuts touch input
 	/// and hit-testing, lowers the music and broadcasts the game as paused.
 	/// </summary>
-	private void OnControlsMenuStateChanged(bool controllerAttached)
+	private void OnControlsMenuStateChanged(bool menuOpen)
 	{
 		// turn off on-screen controls as appropriate
-		ButtonHandler.SetIgnoreInputState(controllerAttached);
-		VirtualPadLeft.SetIgnoreInputState(controllerAttached);
+		ButtonHandler.SetIgnoreInputState(menuOpen);
+		VirtualPadLeft.SetIgnoreInputState(menuOpen);
 
-		UpdateHealthBarActiveState(!controllerAttached);
+		UpdateHealthBarActiveState(!menuOpen);
 
 		// make sure all on-screen controls are not hit-tested when a controller is attached
 		CanvasGroup group = GetComponent<CanvasGroup>();
-		group.interactable = !controllerAttached;
-		group.blocksRaycasts = !controllerAttached;
+		group.interactable = !menuOpen;
+		group.blocksRaycasts = !menuOpen;
 
-		if (!controllerAttached)
+		if (!menuOpen)
 			SFSingleton<SFMusicThemeManager>.Instance.RaiseVolume();
 		else
 			SFSingleton<SFMusicThemeManager>.Instance.LowerVolume();
 
 		// notify all interested parties that the game state has changed
-		SFEventDelegator.Broadcast<bool>(SFEventTypes.OnGameStateChanged, controllerAttached);
+		SFEventDelegator.Broadcast<bool>(SFEventTypes.OnGameStateChanged, menuOpen);
 	}
 
 	void Update ()
@@ -322,28 +322,28 @@ public class SFHUD : MonoBehaviour
 
 		// Elapsed level time is measured from SFGooGlobals.LevelStartTime with Time.time, so it
 		// counts scaled time and stands still while the pause fade holds timeScale at zero.
-		float deltaTime = Time.time - SFGooGlobals.LevelStartTime;
+		float levelTime = Time.time - SFGooGlobals.LevelStartTime;
 		if (TimeCountDownObject != null && TimeCountDownObject.activeSelf) {
 			// Remaining time-trial time. For example, a 60 second limit with 45.5 seconds elapsed
 			// leaves 14.5.
-			float totalTime = SFGooGlobals.TimeTrialTime - deltaTime;
-			if(totalTime < 0) {
+			float remainingTime = SFGooGlobals.TimeTrialTime - levelTime;
+			if(remainingTime < 0) {
 				// The flag makes the out-of-time finish fire once, even though Update keeps
-				// running and totalTime stays below zero every frame after that.
+				// running and remainingTime stays below zero every frame after that.
 				if(!_runOutOfTime) {
-					SFDebug.Log("hudcanvas time trial run out of time deltatime="+deltaTime+" timetrialtime="+SFGooGlobals.TimeTrialTime);
+					SFDebug.Log("hudcanvas time trial run out of time deltatime="+levelTime+" timetrialtime="+SFGooGlobals.TimeTrialTime);
 					_runOutOfTime = true;
 					ShowFinishMenu(true);
 				}
 				// Clamped so the countdown shows zero rather than a negative time once the limit
 				// has passed.
-				totalTime = 0;
+				remainingTime = 0;
 			}
 			Text countDownText = TimeCountDownObject.GetComponentInChildren<Text>(true);
-			countDownText.text = SFGooGlobals.FormatTime(totalTime);
+			countDownText.text = SFGooGlobals.FormatTime(remainingTime);
 		}
 		
-		TimeText.text = "" + (int)deltaTime;
+		TimeText.text = "" + (int)levelTime;
 		
 		// The label and animations update only when the count rises above the last shown value, so
 		// a count that stays the same or drops is left as is.
@@ -399,10 +399,9 @@ public class SFHUD : MonoBehaviour
 
 		FinalCollectiblesText.text = goo.CollectibleCount + "/" + goo.TotalCollectibleCount;
 		
-		float  deltaTime = Time.time - SFGooGlobals.LevelStartTime;
-		FinalTimeText.text = SFGooGlobals.FormatTime (deltaTime);
+		float  levelTime = Time.time - SFGooGlobals.LevelStartTime;
+		FinalTimeText.text = SFGooGlobals.FormatTime (levelTime);
 		
-		SFLevelInfo levelInfo = FindObjectOfType<SFLevelInfo>();
 	
 		if(SoomlaLevelUp.InitialWorld != null) {
 			Level level = SoomlaLevelUp.GetLevel("Level" + SFGooGlobals.LevelIndex);
@@ -443,8 +442,7 @@ public class SFHUD : MonoBehaviour
 		SFTimerManager.GetInstance().AddTimer(0.2f,
 		                                      delegate 
 		{
-			Animator an = PauseMenu.GetComponent<Animator>();
-			an.SetBool("IsVisible", true);
+			PauseMenu.GetComponent<Animator>().SetBool("IsVisible", true);
 		},
 		                                      true,
 		                                      string.Empty);
