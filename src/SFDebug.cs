@@ -106,7 +106,7 @@ public static class SFDebug
     {
         // With a non-empty filter list, a message is printed only when some filter, ignoring case,
         // occurs in the message, file name or method name; with no filters everything passes.
-        var shouldLog = true;
+        var filteredOut = true;
         if (_debugFilters != null && _debugFilters.Any())
         {
             foreach (var s in _debugFilters)
@@ -118,21 +118,21 @@ public static class SFDebug
                 // ToLower uses the current culture, so matching can depend on the device locale.
                 if (message.ToLower().Contains(s.ToLower()))
                 {
-                    shouldLog = false;
+                    filteredOut = false;
                     break;
                 }
                 else if (className != null && className.ToLower().Contains(s.ToLower()))
                 {
-                    shouldLog = false;
+                    filteredOut = false;
                     break;
                 }
                 else if (methodName != null && methodName.ToLower().Contains(s.ToLower()))
                 {
-                    shouldLog = false;
+                    filteredOut = false;
                     break;
                 }
             }
-            if (shouldLog)
+            if (filteredOut)
             {
                 return;
             }
