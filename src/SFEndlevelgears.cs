@@ -60,7 +60,7 @@ public class SFEndlevelgears : MonoBehaviour {
 
     public Canvas jewel_canvas;
     
-    private bool count = false;
+    private bool _counting = false;
     private Vector3 basepos;
 
     private bool success = false;
@@ -120,7 +120,7 @@ public class SFEndlevelgears : MonoBehaviour {
 
         for (int i = 0; i < gears_total; i++)
         {
-            gears[i] = Instantiate(pref_gear, Vector3.zero, pref_gear.rotation) as Transform;
+            gears[i] = Instantiate(pref_gear, Vector3.zero, pref_gear.rotation);
             gears[i].SetParent(gear_dummies[i]);
             gears[i].localPosition = new Vector3(start + scale * i, 0, 0);
             gears[i].localScale = new Vector3(0.625f, 0.625f, 0.625f);
@@ -142,7 +142,7 @@ public class SFEndlevelgears : MonoBehaviour {
                     {
                         capnum = 1;
                     }
-                    caps[0] = Instantiate(pref_cap_complete[capnum], gears[i].position, Quaternion.identity) as Transform;
+                    caps[0] = Instantiate(pref_cap_complete[capnum], gears[i].position, Quaternion.identity);
                     caps[0].SetParent(gears[i]);
                     caps[0].localScale = new Vector3(1.805359f, 1.805359f, 1.805359f);
 
@@ -156,13 +156,13 @@ public class SFEndlevelgears : MonoBehaviour {
                     {
                         if (current_gear < 2)
                         {
-                            caps[1] = Instantiate(pref_cap[1], gears[i].position, Quaternion.identity) as Transform;
+                            caps[1] = Instantiate(pref_cap[1], gears[i].position, Quaternion.identity);
                             caps[1].SetParent(gears[i]);
                             caps[1].localScale = new Vector3(1.805359f, 1.805359f, 1.805359f);
                         }
                         else
                         {
-                            caps[1] = Instantiate(pref_cap_complete[1], gears[i].position, Quaternion.identity) as Transform;
+                            caps[1] = Instantiate(pref_cap_complete[1], gears[i].position, Quaternion.identity);
                             caps[1].SetParent(gears[i]);
                             caps[1].localScale = new Vector3(1.805359f, 1.805359f, 1.805359f);
 
@@ -173,7 +173,7 @@ public class SFEndlevelgears : MonoBehaviour {
                     }
                     else
                     {
-                        caps[1] = Instantiate(pref_cap[2], gears[i].position, Quaternion.identity) as Transform;
+                        caps[1] = Instantiate(pref_cap[2], gears[i].position, Quaternion.identity);
                         caps[1].SetParent(gears[i]);
                         caps[1].localScale = new Vector3(1.805359f, 1.805359f, 1.805359f);
                     }
@@ -182,7 +182,7 @@ public class SFEndlevelgears : MonoBehaviour {
 
                 if (i == 2)
                 {
-                    caps[2] = Instantiate(pref_cap[2], gears[i].position, Quaternion.identity) as Transform;
+                    caps[2] = Instantiate(pref_cap[2], gears[i].position, Quaternion.identity);
                     caps[2].SetParent(gears[i]);
                     caps[2].localScale = new Vector3(1.805359f, 1.805359f, 1.805359f);
                 }
@@ -227,7 +227,7 @@ public class SFEndlevelgears : MonoBehaviour {
             return;
         }
 
-        if (count)
+        if (_counting)
         {
             if(_playSound)
             {
@@ -241,7 +241,7 @@ public class SFEndlevelgears : MonoBehaviour {
             {
                 // Target fill is the collected share, clamped to 0..1. For example, 150/200 gives
                 // 0.75. A target of 0 collectibles is already reached, so it gives 1.
-                float comp_val = max_collectibles > 0 ? Mathf.Clamp(1f * collected_collectibles / max_collectibles, 0, 1) : 1;
+                float targetFill = max_collectibles > 0 ? Mathf.Clamp(1f * collected_collectibles / max_collectibles, 0, 1) : 1;
                 // Fills at half a unit per unscaled second, so it keeps counting while the game is
                 // paused. A full bar takes 2 s.
                 count_bars[geartype[current_gear]].fillAmount = count_bars[geartype[current_gear]].fillAmount + Time.unscaledDeltaTime/2;
@@ -257,19 +257,19 @@ public class SFEndlevelgears : MonoBehaviour {
                 
                 // The counted trigger is set on every frame after the target is reached, not just
                 // once.
-                if (count_bars[geartype[current_gear]].fillAmount >= comp_val)
+                if (count_bars[geartype[current_gear]].fillAmount >= targetFill)
                 {
-                    count_bars[geartype[current_gear]].fillAmount = comp_val;
+                    count_bars[geartype[current_gear]].fillAmount = targetFill;
 
                     if (_stopSound)
                     {
                         _stopSound = false;
                         SFDebug.Log("Stop playing.");
                         StopPlaying();
-                        count = false;
+                        _counting = false;
                     }
 
-                    if (comp_val == 1)
+                    if (targetFill == 1)
                     {
                         anim.SetBool("success", true);
                         success = true;
@@ -282,7 +282,7 @@ public class SFEndlevelgears : MonoBehaviour {
                     // The displayed count scales with the bar's progress toward the target, so the
                     // number reaches exactly collected_collectibles at the end. An empty target
                     // (nothing collected) shows the count at once.
-                    float percentage = comp_val > 0 ? count_bars[geartype[current_gear]].fillAmount / comp_val : 1;
+                    float percentage = targetFill > 0 ? count_bars[geartype[current_gear]].fillAmount / targetFill : 1;
                     float collected = Mathf.Round(collected_collectibles * percentage);
                     count_text[0].text = string.Empty + collected + "/" + max_collectibles;
                 }
@@ -303,7 +303,7 @@ public class SFEndlevelgears : MonoBehaviour {
                         _stopSound = false;
                         Debug.Log("Stop playing.");
                         StopPlaying();
-                        count = false;
+                        _counting = false;
                     }
 
                     if (time_elapsed < time_limit)
@@ -395,7 +395,7 @@ public class SFEndlevelgears : MonoBehaviour {
     /// </summary>
     void SetCount()
     {
-        count = true;
+        _counting = true;
     }
 
     void WhiteGear()
@@ -419,7 +419,7 @@ public class SFEndlevelgears : MonoBehaviour {
         animcaps[geartype[current_gear]].SetParent(gears[current_gear]);
         // The cap is cloned onto the gear and the animated original is hidden, so the moving cap
         // can be reused.
-        caps[current_gear] = Instantiate(animcaps[geartype[current_gear]], gears[current_gear].position, animcaps[geartype[current_gear]].rotation) as Transform;
+        caps[current_gear] = Instantiate(animcaps[geartype[current_gear]], gears[current_gear].position, animcaps[geartype[current_gear]].rotation);
         caps[current_gear].SetParent(gears[current_gear]);
         caps[current_gear].localScale = new Vector3(1.805359f, 1.805359f, 1.805359f);
 
