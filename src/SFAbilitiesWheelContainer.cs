@@ -293,8 +293,8 @@ public class SFAbilitiesWheelContainer : MonoBehaviour, IPointerDownHandler, IDr
 			return;
 		}
 		
-		// Input stays blocked until the manager answers with event 9 or 10; without either reply
-		// the wheel stays unusable.
+		// Input stays blocked until the manager answers with AbilityUpdated or AbilityUpdateFailed;
+		// without either reply the wheel stays unusable.
 		_usable = false;
 		SFDebug.Log("Setting _usabled : "+_usable);
 		

@@ -5,8 +5,8 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// Forwards pointer events as events 4 (down), 5 (drag) and 6 (up) with this ability's Type, which
-/// the wheel listens for.
+/// Forwards pointer events as AbilityClicked (down), AbilityDragged and AbilityReleased (up) with
+/// this ability's Type, which the wheel listens for.
 /// </summary>
 public class SFAbilityGui : MonoBehaviour, IPointerDownHandler, IDragHandler, IPointerUpHandler
 {
