@@ -5,8 +5,8 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// Forwards pointer events as events 4 (down), 5 (drag) and 6 (up) with this ability's Type, which
-/// the wheel listens for.
+/// Forwards pointer events as AbilityClicked (down), AbilityDragged and AbilityReleased (up) with
+/// this ability's Type, which the wheel listens for.
 /// </summary>
 public class SFAbilityGui : MonoBehaviour, IPointerDownHandler, IDragHandler, IPointerUpHandler
 {
@@ -27,18 +27,18 @@ public class SFAbilityGui : MonoBehaviour, IPointerDownHandler, IDragHandler, IP
 	public void OnPointerDown (PointerEventData data)
 	{
 		_focusableObject.ForceFocus ();
-		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(4, data, Type);
+		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(SFEventTypes.AbilityClicked, data, Type);
 	}
 	
 	public void OnPointerUp(PointerEventData data)
 	{
-		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(6, data, Type);
+		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(SFEventTypes.AbilityReleased, data, Type);
 	}
 	
 	public void OnDrag(PointerEventData data)
 	{
 		_focusableObject.ForceFocus ();
-		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(5, data, Type);
+		SFEventDelegator.Broadcast<PointerEventData, SFAbilityTypes>(SFEventTypes.AbilityDragged, data, Type);
 	}
 
 	public void UpdateInfo(Color color, int currentLevel, int maxLevel)
@@ -50,17 +50,17 @@ public class SFAbilityGui : MonoBehaviour, IPointerDownHandler, IDragHandler, IP
 		
 		// Fill is (level + 1) / levels, e.g. level 1 of 4 gives 0.5; a maxLevel of 0 divides by
 		// zero.
-		CircleFillImage.fillAmount = (float)(currentLevel + 1) / (float)(maxLevel);
+		CircleFillImage.fillAmount = (float)(currentLevel + 1) / maxLevel;
 	}
 	
 	public void UpdateLevel(int currentLevel, int maxLevel)
 	{
-		float a = CircleFillImage.fillAmount;
-		float b = (float)(currentLevel + 1) / (float)(maxLevel);
+		float from = CircleFillImage.fillAmount;
+		float to = (float)(currentLevel + 1) / maxLevel;
 		
 		// Animates the fill from its current value to the new one over 0.3 seconds instead of
 		// jumping.
-		SFTimerManager.GetInstance().AddAnimator(a, b, 0.3f, (float amount) =>
+		SFTimerManager.GetInstance().AddAnimator(from, to, 0.3f, (float amount) =>
 		{
 			CircleFillImage.fillAmount = amount;
 		}, false, 0, "default", false, null);
