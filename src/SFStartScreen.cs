@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Soomla;
 using System.Collections.Generic;
 using System.Linq;
-using Progress = LocalizationEditor.LEManager;
+using LocalizationEditor;
 
 public class SFStartScreen : MonoBehaviour {
 
@@ -145,11 +145,11 @@ public class SFStartScreen : MonoBehaviour {
 	}
 
 	private void RegisterForLEEvents() {
-		Progress.OnLanguageChanged += OnLanguageChange;
+		LEManager.OnLanguageChanged += OnLanguageChange;
 	}
 	
 	private void UnRegisterForLEEvents() {
-		Progress.OnLanguageChanged -= OnLanguageChange;
+		LEManager.OnLanguageChanged -= OnLanguageChange;
 	}
 	
 	/// <summary>
@@ -157,7 +157,7 @@ public class SFStartScreen : MonoBehaviour {
 	/// variant is hidden.
 	/// </summary>
 	void OnLanguageChange() {
-		string lang = Progress.CurrentLocSet;
+		string lang = LEManager.CurrentLocSet;
 
 		int count = _localizationImages.Count();
 
