@@ -670,22 +670,22 @@ public class SFNavigationScreen : MonoBehaviour
 
         if (ScrollingBar != null)
         {
-            EventTrigger eventTrigger2 = ScrollingBar.GetComponent<EventTrigger>();
+            EventTrigger eventTrigger = ScrollingBar.GetComponent<EventTrigger>();
 
-            EventTrigger.Entry entry32 = new EventTrigger.Entry();
-            entry32.eventID = EventTriggerType.Drag;
-            entry32.callback.AddListener((data) => { OnDrag((PointerEventData)data); });
-            eventTrigger2.triggers.Add(entry32);
+            EventTrigger.Entry dragEntry = new EventTrigger.Entry();
+            dragEntry.eventID = EventTriggerType.Drag;
+            dragEntry.callback.AddListener((data) => { OnDrag((PointerEventData)data); });
+            eventTrigger.triggers.Add(dragEntry);
 
-            EventTrigger.Entry entry322 = new EventTrigger.Entry();
-            entry322.eventID = EventTriggerType.BeginDrag;
-            entry322.callback.AddListener((data) => { OnBeginDrag((PointerEventData)data); });
-            eventTrigger2.triggers.Add(entry322);
+            EventTrigger.Entry beginDragEntry = new EventTrigger.Entry();
+            beginDragEntry.eventID = EventTriggerType.BeginDrag;
+            beginDragEntry.callback.AddListener((data) => { OnBeginDrag((PointerEventData)data); });
+            eventTrigger.triggers.Add(beginDragEntry);
 
-            EventTrigger.Entry entry323 = new EventTrigger.Entry();
-            entry323.eventID = EventTriggerType.EndDrag;
-            entry323.callback.AddListener((data) => { OnEndDrag((PointerEventData)data); });
-            eventTrigger2.triggers.Add(entry323);
+            EventTrigger.Entry endDragEntry = new EventTrigger.Entry();
+            endDragEntry.eventID = EventTriggerType.EndDrag;
+            endDragEntry.callback.AddListener((data) => { OnEndDrag((PointerEventData)data); });
+            eventTrigger.triggers.Add(endDragEntry);
         }
     }
 
