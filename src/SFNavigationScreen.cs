@@ -351,72 +351,60 @@ public class SFNavigationScreen : MonoBehaviour
         {
             case SFSelectableObjectType.LevelButton:
 
-                SFSelectableLevelButton selectableObjectLevel = new SFSelectableLevelButton(selectableConfig, this);
-                _selectableObjects.Add(selectableObjectLevel);
+                _selectableObjects.Add(new SFSelectableLevelButton(selectableConfig, this));
                 break;
 
             case SFSelectableObjectType.Slider:
 
-                SFSelectableSlider selectableObjectSlider = new SFSelectableSlider(selectableConfig, this);
-                _selectableObjects.Add(selectableObjectSlider);
+                _selectableObjects.Add(new SFSelectableSlider(selectableConfig, this));
                 break;
 
             case SFSelectableObjectType.Ability:
 
-                SFSelectableAbility selectableObjectAbility = new SFSelectableAbility(selectableConfig, this);
-                _selectableObjects.Add(selectableObjectAbility);
+                _selectableObjects.Add(new SFSelectableAbility(selectableConfig, this));
                 break;
 
             case SFSelectableObjectType.Default:
 
-                SFSelectableDefault selectableDefault = new SFSelectableDefault(selectableConfig, this);
-                _selectableObjects.Add(selectableDefault);
+                _selectableObjects.Add(new SFSelectableDefault(selectableConfig, this));
                 break;
 
             case SFSelectableObjectType.Skin:
 
-                SFSelectableSkin selectableSkin = new SFSelectableSkin(selectableConfig, this);
-                _selectableObjects.Add(selectableSkin);
+                _selectableObjects.Add(new SFSelectableSkin(selectableConfig, this));
                 break;
 
             case SFSelectableObjectType.Language:
 
-                SFSelectableLanguage selectableDefaultLanguage = new SFSelectableLanguage(selectableConfig, this);
-                _selectableObjects.Add(selectableDefaultLanguage);
+                _selectableObjects.Add(new SFSelectableLanguage(selectableConfig, this));
                 break;
             case SFSelectableObjectType.Tutorial:
 
-                SFSelectableTutorial selectableDefaultTutorial = new SFSelectableTutorial(selectableConfig, this);
-                _selectableObjects.Add(selectableDefaultTutorial);
+                _selectableObjects.Add(new SFSelectableTutorial(selectableConfig, this));
                 break;
 
             case SFSelectableObjectType.Focusable:
 
-                SFSelectableFocusable selectableDefaultFocus = new SFSelectableFocusable(selectableConfig, this);
-                _selectableObjects.Add(selectableDefaultFocus);
+                _selectableObjects.Add(new SFSelectableFocusable(selectableConfig, this));
                 break;
             case SFSelectableObjectType.SelectedSkin:
 
-                SFSelectableSelectedSkin selectableDefaultSelectedSkin = new SFSelectableSelectedSkin(selectableConfig, this);
-                _selectableObjects.Add(selectableDefaultSelectedSkin);
+                _selectableObjects.Add(new SFSelectableSelectedSkin(selectableConfig, this));
                 break;
 
             case SFSelectableObjectType.Crystal:
 
-                SFSelectableCrystal selectableDefaultCrystal = new SFSelectableCrystal(selectableConfig, this);
-                _selectableObjects.Add(selectableDefaultCrystal);
+                _selectableObjects.Add(new SFSelectableCrystal(selectableConfig, this));
                 break;
 
             case SFSelectableObjectType.Toggle:
 
-                SFSelectableToggle selectableDefaultToggle = new SFSelectableToggle(selectableConfig, this);
-                _selectableObjects.Add(selectableDefaultToggle);
+                _selectableObjects.Add(new SFSelectableToggle(selectableConfig, this));
                 break;
 
             case SFSelectableObjectType.DropDown:
 
-                SFSelectableDropDown selectableDefaultDropDown= new SFSelectableDropDown(selectableConfig, this);
-                _selectableObjects.Add(selectableDefaultDropDown);
+                _selectableObjects.Add(new SFSelectableDropDown(selectableConfig, this));
                 break;
 
 
