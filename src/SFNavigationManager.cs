@@ -34,9 +34,9 @@ public class SFNavigationManager : SFSingleton<SFNavigationManager>
 
     void Awake()
     {
-        // Event 19 is kept as permanent so this listener survives event clearing.
-        SFEventDelegator.MarkAsPermanent(19);
-        SFEventDelegator.AddListener(19, OnGameControllerConnectionStateChanged);
+        // The event is kept as permanent so this listener survives event clearing.
+        SFEventDelegator.MarkAsPermanent(SFEventTypes.GameControllerConnectionStateChanged);
+        SFEventDelegator.AddListener(SFEventTypes.GameControllerConnectionStateChanged, OnGameControllerConnectionStateChanged);
     }
 
     /// <summary>

@@ -34,11 +34,11 @@ class SFSelectableAbility : SFSelectableFocusable
 	}
 
     /// <summary>
-    /// Upgrade input is passed on as event 8 rather than handled by the ability itself.
+    /// Upgrade input is passed on as CrystalPressed rather than handled by the ability itself.
     /// </summary>
     protected override bool OnIncreaseValue()
     {
-        SFEventDelegator.Broadcast(8);
+        SFEventDelegator.Broadcast(SFEventTypes.CrystalPressed);
         return true;
     }
 }
