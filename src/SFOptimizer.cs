@@ -54,8 +54,8 @@ public class SFOptimizer : MonoBehaviour
 		}
 
 		// push objects into cells
-        SFEnemy[] goArray = SFEnemy.FindObjectsOfType<SFEnemy>();
-        foreach(SFEnemy enemy in goArray)
+        SFEnemy[] enemies = SFEnemy.FindObjectsOfType<SFEnemy>();
+        foreach(SFEnemy enemy in enemies)
 		{
             // These enemies cull themselves through CheckCamera each frame and are kept out of the
             // grid.
@@ -67,8 +67,8 @@ public class SFOptimizer : MonoBehaviour
             AddToGrid(CreateOptimizedObject(enemy.gameObject));
 		}
 
-        SFCollectible[] goArray2 = SFCollectible.FindObjectsOfType<SFCollectible>();
-        foreach(SFCollectible collectible in goArray2)
+        SFCollectible[] collectibles = SFCollectible.FindObjectsOfType<SFCollectible>();
+        foreach(SFCollectible collectible in collectibles)
         {
             AddToGrid(CreateOptimizedObject(collectible.gameObject));
         }
@@ -107,7 +107,7 @@ public class SFOptimizer : MonoBehaviour
 	{
 		// Casting to int truncates toward zero, so positions up to one cell left of or below the
 		// bounds still land in column or row 0.
-		Vector2 p = (Vector2)pos - (Vector2)_sceneBounds.min;
+		Vector2 p = pos - (Vector2)_sceneBounds.min;
 		
 		int x = (int)(p.x / GridSize);
 		if (x < 0 || x >= _width) return -1;
@@ -121,11 +121,11 @@ public class SFOptimizer : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-        foreach (SFEnemy obj in _oldSystemObjects)
+        foreach (SFEnemy enemy in _oldSystemObjects)
         {	
-            if (obj != null && obj.gameObject != null)
+            if (enemy != null && enemy.gameObject != null)
             {
-                obj.CheckCamera();
+                enemy.CheckCamera();
             }
         }
 
