@@ -99,7 +99,7 @@ public class SFFogSettings : MonoBehaviour
 		Color startFogColor = FogMaterials[0].GetColor("_Fog");
 		// Interpolates from 0 to 1 over TransitionTime, applying the blend to every material on
 		// each step.
-		SFTimerManager.GetInstance().AddAnimator(0f, 1f, TransitionTime, (UnityAction<float>)delegate(float val)
+		SFTimerManager.GetInstance().AddAnimator(0f, 1f, TransitionTime, delegate(float val)
 		{
 			Color color = Color.Lerp(startFogColor, FogColor, val);
 			ApplyFog(color, Mathf.Lerp(minDistanceStart, FogMinDistance, val),
@@ -110,9 +110,9 @@ public class SFFogSettings : MonoBehaviour
 	public static void AddDynamicMaterial(Material dynamicMaterial)
 	{
 		// Duplicates are skipped so each material is updated once.
-		foreach (Material _ in _dynamicMaterialList)
+		foreach (Material material in _dynamicMaterialList)
 		{
-			if (_ == dynamicMaterial)
+			if (material == dynamicMaterial)
 			{
 				return;
 			}
