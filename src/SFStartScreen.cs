@@ -207,12 +207,12 @@ public class SFStartScreen : MonoBehaviour {
 		if (SFScreenFader.GetInstance () == null) {
 			ScreenFader.gameObject.SetActive (true);
 		}
-		// A missing or unparsable value leaves isTrue false and counts as a first play.
+		// A missing or unparsable value leaves playedBefore false and counts as a first play.
 		string secondStart = KeyValueStorage.GetValue ("secondPlay");
-		bool isTrue = false;
+		bool playedBefore = false;
 
-		bool.TryParse (secondStart, out isTrue);
-		if (isTrue) {
+		bool.TryParse (secondStart, out playedBefore);
+		if (playedBefore) {
 			// A repeat play goes straight to the map screen after a short delay.
 			SFTimerManager.GetInstance ().AddTimer (1f / 10f, FadeOut, true, string.Empty);
 			SFSingleton<SFMusicThemeManager>.Instance.StartPlaying (1);

@@ -136,8 +136,8 @@ public class SFTutorial : MonoBehaviour
 
     public void OnClick(BaseEventData bdata)
     {
-        PointerEventData cd = (PointerEventData)bdata;
-        SFDebug.Log("data=" + cd.pointerCurrentRaycast.gameObject.name);
+        PointerEventData pointerData = (PointerEventData)bdata;
+        SFDebug.Log("data=" + pointerData.pointerCurrentRaycast.gameObject.name);
     }
 
     public void Update()
