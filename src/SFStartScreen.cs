@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Soomla;
 using System.Collections.Generic;
 using System.Linq;
-using Progress = LocalizationEditor.LEManager;
+using LocalizationEditor;
 
 public class SFStartScreen : MonoBehaviour {
 
@@ -145,11 +145,11 @@ public class SFStartScreen : MonoBehaviour {
 	}
 
 	private void RegisterForLEEvents() {
-		Progress.OnLanguageChanged += OnLanguageChange;
+		LEManager.OnLanguageChanged += OnLanguageChange;
 	}
 	
 	private void UnRegisterForLEEvents() {
-		Progress.OnLanguageChanged -= OnLanguageChange;
+		LEManager.OnLanguageChanged -= OnLanguageChange;
 	}
 	
 	/// <summary>
@@ -157,7 +157,7 @@ public class SFStartScreen : MonoBehaviour {
 	/// variant is hidden.
 	/// </summary>
 	void OnLanguageChange() {
-		string lang = Progress.CurrentLocSet;
+		string lang = LEManager.CurrentLocSet;
 
 		int count = _localizationImages.Count();
 
@@ -207,12 +207,12 @@ public class SFStartScreen : MonoBehaviour {
 		if (SFScreenFader.GetInstance () == null) {
 			ScreenFader.gameObject.SetActive (true);
 		}
-		// A missing or unparsable value leaves isTrue false and counts as a first play.
+		// A missing or unparsable value leaves playedBefore false and counts as a first play.
 		string secondStart = KeyValueStorage.GetValue ("secondPlay");
-		bool isTrue = false;
+		bool playedBefore = false;
 
-		bool.TryParse (secondStart, out isTrue);
-		if (isTrue) {
+		bool.TryParse (secondStart, out playedBefore);
+		if (playedBefore) {
 			// A repeat play goes straight to the map screen after a short delay.
 			SFTimerManager.GetInstance ().AddTimer (1f / 10f, FadeOut, true, string.Empty);
 			SFSingleton<SFMusicThemeManager>.Instance.StartPlaying (1);
