@@ -17,10 +17,3 @@ public class SFMoverPoint
     /// </summary>
     public Vector3 Pos = Vector3.zero;
 }
-
-/// <summary>
-/// A moving platform; its path and movement are in SFMover.2.cs.
-/// </summary>
-public partial class SFMover : MonoBehaviour
-{
-}
