@@ -4,7 +4,7 @@ using UnityEngine;
 /// Moves an object along the Points path, measured as a segment index plus distance along that
 /// segment, with optional waits, looping, animators and a travel sound.
 /// </summary>
-public partial class SFMover : MonoBehaviour
+public class SFMover : MonoBehaviour
 {
     public Transform MovedObject;
     public SFMoverPoint[] Points;
