@@ -1746,74 +1746,74 @@ public class SFGoo : MonoBehaviour
 	public void CreateGeometry()
 	{
 		CenterObject.transform.position = GetAveragePos();
-		float num = Radius;
-		num += SkinnedMeshOffset;
+		float radius = Radius;
+		radius += SkinnedMeshOffset;
 		Mesh mesh = new Mesh();
-		List<Transform> list = new List<Transform>();
-		List<Vector3> list2 = new List<Vector3>();
-		List<Vector2> list3 = new List<Vector2>();
-		List<int> list4 = new List<int>();
-		List<BoneWeight> list5 = new List<BoneWeight>();
-		List<Matrix4x4> list6 = new List<Matrix4x4>();
-		List<Vector3> list7 = new List<Vector3>();
-		List<Vector4> list8 = new List<Vector4>();
-		float num2 = 0f;
+		List<Transform> bones = new List<Transform>();
+		List<Vector3> vertices = new List<Vector3>();
+		List<Vector2> uvs = new List<Vector2>();
+		List<int> triangles = new List<int>();
+		List<BoneWeight> boneWeights = new List<BoneWeight>();
+		List<Matrix4x4> bindposes = new List<Matrix4x4>();
+		List<Vector3> normals = new List<Vector3>();
+		List<Vector4> tangents = new List<Vector4>();
+		float angle = 0f;
 		int numBalls = NumBalls;
-		float num3 = 6.28f / (float)numBalls;
-		list2.Add(new Vector3(0f, 0f, 0f));
-		list3.Add(new Vector2(0.5f, 0.5f));
-		list7.Add(new Vector3(0f, 0f, 1f));
-		list8.Add(new Vector4(1f, 0f, 0f, 1f));
+		float angleStep = 6.28f / numBalls;
+		vertices.Add(new Vector3(0f, 0f, 0f));
+		uvs.Add(new Vector2(0.5f, 0.5f));
+		normals.Add(new Vector3(0f, 0f, 1f));
+		tangents.Add(new Vector4(1f, 0f, 0f, 1f));
 		BoneWeight boneWeight = default(BoneWeight);
 		boneWeight.boneIndex0 = 0;
 		boneWeight.weight0 = 1f;
-		list5.Add(boneWeight);
-		list.Add(CenterObject.transform);
+		boneWeights.Add(boneWeight);
+		bones.Add(CenterObject.transform);
 		// The centre bindpose is the product of a transform's inverse and forward matrix. For a
 		// regular transform that is identity, so the centre bone binds at the identity pose.
-		list6.Add(CenterObject.transform.worldToLocalMatrix * CenterObject.transform.localToWorldMatrix);
+		bindposes.Add(CenterObject.transform.worldToLocalMatrix * CenterObject.transform.localToWorldMatrix);
 		for (int i = 0; i < numBalls; i++)
 		{
-			list.Add(SkinBalls[i].transform);
+			bones.Add(SkinBalls[i].transform);
 			// Binds each ball bone against this object's space, because the mesh vertices above
 			// are laid out in local space around the origin.
-			list6.Add(SkinBalls[i].transform.worldToLocalMatrix * base.transform.localToWorldMatrix);
+			bindposes.Add(SkinBalls[i].transform.worldToLocalMatrix * base.transform.localToWorldMatrix);
 			for (int j = 0; j < 2; j++)
 			{
 				// Each ball gets two rim vertices at half of AngleOffset on either side of its
 				// angle. With the default 20 that is -10 and +10 degrees.
-				float num4 = ((j != 0) ? AngleOffset : (0f - AngleOffset)) / 2f;
-				num4 *= (float)Math.PI / 180f;
-				float num5 = Mathf.Cos(num2 + num4) * num;
-				float num6 = Mathf.Sin(num2 + num4) * num;
-				list2.Add(new Vector3(num5, num6, 0f));
-				list3.Add(new Vector2(0.5f * (num5 / num + 1f), 0.5f * (num6 / num + 1f)));
-				list7.Add(new Vector3(0f, 0f, 1f));
-				list8.Add(new Vector4(1f, 0f, 0f, 1f));
+				float offset = ((j != 0) ? AngleOffset : (0f - AngleOffset)) / 2f;
+				offset *= Mathf.Deg2Rad;
+				float x = Mathf.Cos(angle + offset) * radius;
+				float y = Mathf.Sin(angle + offset) * radius;
+				vertices.Add(new Vector3(x, y, 0f));
+				uvs.Add(new Vector2(0.5f * (x / radius + 1f), 0.5f * (y / radius + 1f)));
+				normals.Add(new Vector3(0f, 0f, 1f));
+				tangents.Add(new Vector4(1f, 0f, 0f, 1f));
 				boneWeight = default(BoneWeight);
 				boneWeight.boneIndex0 = i + 1;
 				boneWeight.weight0 = 1f;
-				list5.Add(boneWeight);
+				boneWeights.Add(boneWeight);
 			}
-			num2 += num3;
+			angle += angleStep;
 			// Wraps the last ball to 0 so the final wedge closes the ring. Vertex 0 is the centre,
 			// and ball i owns vertices 2i+1 and 2i+2.
-			int num7 = ((i != numBalls - 1) ? (i + 1) : 0);
-			list4.Add(0);
-			list4.Add(i * 2 + 1);
-			list4.Add(i * 2 + 2);
-			list4.Add(0);
-			list4.Add(num7 * 2 + 1);
-			list4.Add(i * 2 + 2);
+			int next = ((i != numBalls - 1) ? (i + 1) : 0);
+			triangles.Add(0);
+			triangles.Add(i * 2 + 1);
+			triangles.Add(i * 2 + 2);
+			triangles.Add(0);
+			triangles.Add(next * 2 + 1);
+			triangles.Add(i * 2 + 2);
 		}
-		mesh.bindposes = list6.ToArray();
-		mesh.vertices = list2.ToArray();
-		mesh.uv = list3.ToArray();
-		mesh.normals = list7.ToArray();
-		mesh.tangents = list8.ToArray();
+		mesh.bindposes = bindposes.ToArray();
+		mesh.vertices = vertices.ToArray();
+		mesh.uv = uvs.ToArray();
+		mesh.normals = normals.ToArray();
+		mesh.tangents = tangents.ToArray();
 		mesh.subMeshCount = 1;
-		mesh.boneWeights = list5.ToArray();
-		mesh.SetTriangles(list4.ToArray(), 0);
+		mesh.boneWeights = boneWeights.ToArray();
+		mesh.SetTriangles(triangles.ToArray(), 0);
 		mesh.RecalculateBounds();
 		SkinnedMeshRenderer skinnedMeshRenderer = base.gameObject.GetComponent<SkinnedMeshRenderer>();
 		if (skinnedMeshRenderer == null)
@@ -1827,7 +1827,7 @@ public class SFGoo : MonoBehaviour
 			UnityEngine.Object.DestroyImmediate(skinnedMeshRenderer.sharedMesh);
 		}
 		skinnedMeshRenderer.sharedMesh = mesh;
-		skinnedMeshRenderer.bones = list.ToArray();
+		skinnedMeshRenderer.bones = bones.ToArray();
 		skinnedMeshRenderer.updateWhenOffscreen = true;
 		if (GooMaterial != null)
 		{
