@@ -888,15 +888,15 @@ public class SFGoo : MonoBehaviour
 
 	private float GetAverageAngularVelocity(Vector2 avgVel)
 	{
-		float num = 0f;
+		float sum = 0f;
 		for (int i = 0; i < Balls.Length; i++)
 		{
 			// Converts each ball's velocity relative to the centroid into its own frame. Local x
 			// is the tangent, so the average gives the rolling speed.
 			Vector2 vector = Balls[i].transform.InverseTransformVector(BallRigs[i].velocity - avgVel);
-			num += vector.x;
+			sum += vector.x;
 		}
-		return num / (float)Balls.Length;
+		return sum / Balls.Length;
 	}
 
     private void ApplySmashVelocity(float amount)
@@ -1016,18 +1016,18 @@ public class SFGoo : MonoBehaviour
 		}
 		for (int j = 0; j < Balls.Length; j++)
 		{
-			int num;
+			int neighbour;
 			if (amount < 0f)
 			{
 				// Each ball is pulled toward a neighbour: the next one for negative amounts and
 				// the previous one for positive, wrapping at the ends.
-				num = ((j != Balls.Length - 1) ? (j + 1) : 0);
+				neighbour = ((j != Balls.Length - 1) ? (j + 1) : 0);
 			}
 			else
 			{
-				num = ((j != 0) ? (j - 1) : (Balls.Length - 1));
+				neighbour = ((j != 0) ? (j - 1) : (Balls.Length - 1));
 			}
-			Vector3 normalized = (Balls[num].transform.position - Balls[j].transform.position).normalized;
+			Vector3 normalized = (Balls[neighbour].transform.position - Balls[j].transform.position).normalized;
 			BallRigs[j].AddForce(normalized * Mathf.Abs(amount) * 0.5f);
 		}
 	}
@@ -1134,16 +1134,16 @@ public class SFGoo : MonoBehaviour
 		{
 			UnityEngine.Object.DestroyImmediate(components[j]);
 		}
-		float num = 6.28f / (float)NumBalls;
-		float num2 = 0f;
+		float angleStep = 6.28f / NumBalls;
+		float angle = 0f;
 		Balls = new GameObject[NumBalls];
 		BallRigs = new Rigidbody2D[NumBalls];
 		SkinBalls = new GameObject[NumBalls];
 		WheelJoints = new WheelJoint2D[NumBalls];
 		for (int k = 0; k < NumBalls; k++)
 		{
-			float x = Mathf.Cos(num2) * Radius;
-			float y = Mathf.Sin(num2) * Radius;
+			float x = Mathf.Cos(angle) * Radius;
+			float y = Mathf.Sin(angle) * Radius;
 			GameObject gameObject = UnityEngine.Object.Instantiate(BallTemplate);
 			gameObject.name = "Ball#" + (k + 1);
 			gameObject.transform.parent = base.transform;
@@ -1155,19 +1155,17 @@ public class SFGoo : MonoBehaviour
 			Balls[k].tag = "NoSoundColliders";
 			BallRigs[k] = gameObject.GetComponent<Rigidbody2D>();
 			ConfigureStaticGoo(Balls[k], LayerMask.NameToLayer("Dead_Goo"));
-			GameObject gameObject2 = gameObject.GetComponentInChildren<SpriteRenderer>().gameObject;
-			SkinBalls[k] = gameObject2;
+			SkinBalls[k] = gameObject.GetComponentInChildren<SpriteRenderer>().gameObject;
 			WheelJoint2D wheelJoint2D = base.gameObject.AddComponent<WheelJoint2D>();
 			wheelJoint2D.connectedBody = gameObject.GetComponent<Rigidbody2D>();
 			wheelJoint2D.anchor = gameObject.transform.localPosition;
 			JointSuspension2D jointSuspension = new JointSuspension2D();
-			// 57.29578 converts radians to degrees.
-			jointSuspension.angle = 57.29578f * num2;
+			jointSuspension.angle = Mathf.Rad2Deg * angle;
 			jointSuspension.dampingRatio = 0.7f;
 			jointSuspension.frequency = 3f;
 			wheelJoint2D.suspension = jointSuspension;
 			WheelJoints[k] = wheelJoint2D;
-			num2 += num;
+			angle += angleStep;
 		}
 		CheckFakeBalls();
 		CreateGeometry();
@@ -1195,15 +1193,15 @@ public class SFGoo : MonoBehaviour
 		}
 		// 6.28 is used as an approximation of 2π, so the last gap is slightly larger than the
 		// others.
-		float num = 6.28f / (float)NumBalls;
-		float num2 = 0f;
+		float angleStep = 6.28f / NumBalls;
+		float angle = 0f;
 		Balls = new GameObject[NumBalls];
 		BallRigs = new Rigidbody2D[NumBalls];
 		SkinBalls = new GameObject[NumBalls];
 		for (int j = 0; j < NumBalls; j++)
 		{
-			float x = Mathf.Cos(num2) * Radius;
-			float y = Mathf.Sin(num2) * Radius;
+			float x = Mathf.Cos(angle) * Radius;
+			float y = Mathf.Sin(angle) * Radius;
 			GameObject gameObject = UnityEngine.Object.Instantiate(BallTemplate);
 			gameObject.name = "Ball#" + (j + 1);
 			gameObject.tag = "NoSoundColliders";
@@ -1211,7 +1209,7 @@ public class SFGoo : MonoBehaviour
 			gameObject.transform.localPosition = new Vector3(x, y, 0f);
 			// Turns each ball so its right axis is tangent to the ring (angle minus 90 degrees).
 			// CheckInput pushes along transform.right to roll the blob.
-			gameObject.transform.localEulerAngles = new Vector3(0f, 0f, 57.29578f * num2 - 90f);
+			gameObject.transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Rad2Deg * angle - 90f);
 			gameObject.GetComponentInChildren<Rigidbody2D>().drag = 0.2f;
 			SFCollisionNotifier sFCollisionNotifier = gameObject.AddComponent<SFCollisionNotifier>();
 			sFCollisionNotifier.CollisionStayHandler = CollisionStayHandler;
@@ -1220,7 +1218,7 @@ public class SFGoo : MonoBehaviour
 			BallRigs[j] = gameObject.GetComponent<Rigidbody2D>();
 			SkinBalls[j] = gameObject;
 			ConfigureStaticGoo(Balls[j], LayerMask.NameToLayer("Dead_Goo"));
-			num2 += num;
+			angle += angleStep;
 		}
 	}
 
@@ -1317,10 +1315,10 @@ public class SFGoo : MonoBehaviour
 	{
 		for (int i = 0; i < NumBalls; i++)
 		{
-			int num = ((i != NumBalls - 1) ? (i + 1) : 0);
-			Vector3 vector = Balls[num].transform.position - Balls[i].transform.position;
+			int next = ((i != NumBalls - 1) ? (i + 1) : 0);
+			Vector3 vector = Balls[next].transform.position - Balls[i].transform.position;
 			SpringJoint2D springJoint2D = Balls[i].AddComponent<SpringJoint2D>();
-			springJoint2D.connectedBody = Balls[num].GetComponent<Rigidbody2D>();
+			springJoint2D.connectedBody = Balls[next].GetComponent<Rigidbody2D>();
 			springJoint2D.distance = vector.magnitude;
 			springJoint2D.frequency = 20f;
 		}
@@ -1329,7 +1327,7 @@ public class SFGoo : MonoBehaviour
 	private void CreateComplexMembrane()
 	{
 		List<SpringJoint2D> list = new List<SpringJoint2D>();
-		float num = 0f;
+		float anchorOffset = 0f;
 		// Keeps the extent of the last active collider on the first ball, and uses it as the
 		// anchor offset for every membrane spring.
 		Collider2D[] componentsInChildren = Balls[0].GetComponentsInChildren<Collider2D>();
@@ -1337,28 +1335,28 @@ public class SFGoo : MonoBehaviour
 		{
 			if (componentsInChildren[i].isActiveAndEnabled)
 			{
-				num = Mathf.Max(componentsInChildren[i].bounds.extents.x, componentsInChildren[i].bounds.extents.y);
+				anchorOffset = Mathf.Max(componentsInChildren[i].bounds.extents.x, componentsInChildren[i].bounds.extents.y);
 			}
 		}
 		for (int j = 0; j < NumBalls; j++)
 		{
-			int num2 = ((j != NumBalls - 1) ? (j + 1) : 0);
-			Vector3 normalized = (Balls[num2].transform.position - Balls[j].transform.position).normalized;
+			int next = ((j != NumBalls - 1) ? (j + 1) : 0);
+			Vector3 normalized = (Balls[next].transform.position - Balls[j].transform.position).normalized;
 			SpringJoint2D springJoint2D = Balls[j].AddComponent<SpringJoint2D>();
-			springJoint2D.anchor = new Vector2(0f - num, 0f);
-			springJoint2D.connectedBody = Balls[num2].GetComponent<Rigidbody2D>();
-			springJoint2D.connectedAnchor = new Vector2(num, 0f);
+			springJoint2D.anchor = new Vector2(0f - anchorOffset, 0f);
+			springJoint2D.connectedBody = Balls[next].GetComponent<Rigidbody2D>();
+			springJoint2D.connectedAnchor = new Vector2(anchorOffset, 0f);
 			// Rest length is measured from the current world positions of the anchors, so the ring
 			// must already be placed when this runs.
-			springJoint2D.distance = ComputeAnchorDistance(Balls[j], springJoint2D.anchor, Balls[num2], springJoint2D.connectedAnchor);
+			springJoint2D.distance = ComputeAnchorDistance(Balls[j], springJoint2D.anchor, Balls[next], springJoint2D.connectedAnchor);
 			springJoint2D.frequency = MembraneFrequency;
 			springJoint2D.dampingRatio = 0.5f;
 			list.Add(springJoint2D);
 			springJoint2D = Balls[j].AddComponent<SpringJoint2D>();
-			springJoint2D.anchor = new Vector2(0f, num);
-			springJoint2D.connectedBody = Balls[num2].GetComponent<Rigidbody2D>();
-			springJoint2D.connectedAnchor = new Vector2(0f, num);
-			springJoint2D.distance = ComputeAnchorDistance(Balls[j], springJoint2D.anchor, Balls[num2], springJoint2D.connectedAnchor);
+			springJoint2D.anchor = new Vector2(0f, anchorOffset);
+			springJoint2D.connectedBody = Balls[next].GetComponent<Rigidbody2D>();
+			springJoint2D.connectedAnchor = new Vector2(0f, anchorOffset);
+			springJoint2D.distance = ComputeAnchorDistance(Balls[j], springJoint2D.anchor, Balls[next], springJoint2D.connectedAnchor);
 			springJoint2D.frequency = MembraneFrequency;
 			springJoint2D.dampingRatio = 0.5f;
 			list.Add(springJoint2D);
@@ -1862,23 +1860,23 @@ public class SFGoo : MonoBehaviour
 		}
 		Vector3 averagePos = GetAveragePos();
 		Vector3 position = MainCamera.transform.position;
-		float num = 4f;
-		float num2 = 3f;
-		if (averagePos.x < position.x - num)
+		float maxOffsetX = 4f;
+		float maxOffsetY = 3f;
+		if (averagePos.x < position.x - maxOffsetX)
 		{
-			position.x = averagePos.x + num;
+			position.x = averagePos.x + maxOffsetX;
 		}
-		if (averagePos.x > position.x + num)
+		if (averagePos.x > position.x + maxOffsetX)
 		{
-			position.x = averagePos.x - num;
+			position.x = averagePos.x - maxOffsetX;
 		}
-		if (averagePos.y < position.y - num2)
+		if (averagePos.y < position.y - maxOffsetY)
 		{
-			position.y = averagePos.y + num2;
+			position.y = averagePos.y + maxOffsetY;
 		}
-		if (averagePos.y > position.y + num2)
+		if (averagePos.y > position.y + maxOffsetY)
 		{
-			position.y = averagePos.y - num2;
+			position.y = averagePos.y - maxOffsetY;
 		}
 		MainCamera.transform.position = position;
 	}
@@ -1948,47 +1946,47 @@ public class SFGoo : MonoBehaviour
 		}
 		Debug.Log("Reseting ball...");
 		Vector3 averagePos = GetAveragePos();
-		float num = 0f;
-		float num2 = 6.28f / (float)NumBalls;
+		float angle = 0f;
+		float angleStep = 6.28f / NumBalls;
 		for (int i = 0; i < NumBalls; i++)
 		{
-			float x = Mathf.Cos(num) * Radius;
-			float y = Mathf.Sin(num) * Radius;
+			float x = Mathf.Cos(angle) * Radius;
+			float y = Mathf.Sin(angle) * Radius;
 			Balls[i].transform.position = averagePos + new Vector3(x, y, 0f);
 			// Matches the rotation given in CreateBalls, so each ball's local right stays tangent
 			// to the ring. The rotational push in CheckInput depends on that.
-			Balls[i].transform.localEulerAngles = new Vector3(0f, 0f, 57.29578f * num - 90f);
-			num += num2;
+			Balls[i].transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Rad2Deg * angle - 90f);
+			angle += angleStep;
 		}
 	}
 
 	private void CheckAutoReset()
 	{
-		bool flag = false;
+		bool invalid = false;
 		Vector3 averagePos = GetAveragePos();
-		float num = 0f;
+		float spread = 0f;
 		for (int i = 0; i < Balls.Length; i++)
 		{
-			int num2 = ((i != Balls.Length - 1) ? (i + 1) : 0);
-			Vector3 vector = Balls[num2].transform.position - Balls[i].transform.position;
+			int next = ((i != Balls.Length - 1) ? (i + 1) : 0);
+			Vector3 vector = Balls[next].transform.position - Balls[i].transform.position;
 			Vector3 rhs = averagePos - Balls[i].transform.position;
 			// Rotates the edge to its outward perpendicular. If it points toward the centroid, the
 			// ring has folded over at this edge.
 			vector = new Vector3(vector.y, 0f - vector.x, 0f);
-			float num3 = Mathf.Abs((Balls[num2].transform.position - CenterObject.transform.position).x) + Mathf.Abs((Balls[num2].transform.position - CenterObject.transform.position).y);
-			num += num3;
+			float distance = Mathf.Abs((Balls[next].transform.position - CenterObject.transform.position).x) + Mathf.Abs((Balls[next].transform.position - CenterObject.transform.position).y);
+			spread += distance;
 			if (Vector3.Dot(vector, rhs) > 0f)
 			{
-				flag = true;
+				invalid = true;
 			}
 		}
 		// A sum of Manhattan distances below 7 means the ring has collapsed close to its centre.
 		// With NumBalls 5 that is an average under 1.4 per ball.
-		if (num < 7f)
+		if (spread < 7f)
 		{
-			flag = true;
+			invalid = true;
 		}
-		if (flag)
+		if (invalid)
 		{
 			_invalidFrameCount++;
 		}
