@@ -760,16 +760,16 @@ public class SFGoo : MonoBehaviour
 		float averageAngularVelocity2 = GetAverageAngularVelocity(averageVelocity2);
 		// The push scales down as speed nears the target. At zero speed the factor is 1, and at or
 		// above 1.2 × target it is 0.2.
-		float num = Mathf.Abs((TargetVelocity - Mathf.Min(Mathf.Abs(averageVelocity2.x), TargetVelocity * 1.2f)) / TargetVelocity);
-		float num2 = 1f;
+		float pushScale = Mathf.Abs((TargetVelocity - Mathf.Min(Mathf.Abs(averageVelocity2.x), TargetVelocity * 1.2f)) / TargetVelocity);
+		float opposingBoost = 1f;
 		// When input opposes the motion the push is boosted by up to ten times, for example 1 +
 		// 0.5 × 5 = 3.5 at a speed of 0.5. The 0.1 threshold means a speed of exactly 0 with
 		// rightward input also counts.
 		if ((averageVelocity2.x > 0.1f && _horzAxis * TargetVelocity < 0f) || (averageVelocity2.x < 0.1f && _horzAxis * TargetVelocity > 0f))
 		{
-			num2 = Mathf.Min(1f + Mathf.Abs(averageVelocity2.x) * 5f, 10f);
+			opposingBoost = Mathf.Min(1f + Mathf.Abs(averageVelocity2.x) * 5f, 10f);
 		}
-		horzAxis *= num * num2;
+		horzAxis *= pushScale * opposingBoost;
 		if (Time.time - _lastGroundedTime < 0.1f)
 		{
 			for (int j = 0; j < NumBalls; j++)
@@ -813,27 +813,26 @@ public class SFGoo : MonoBehaviour
 				}
 				if (!_inWater)
 				{
-					Transform transform = UnityEngine.Object.Instantiate(JumpEffect, new Vector3(Eyes.transform.position.x, y, Eyes.transform.position.z), JumpEffect.rotation) as Transform;
-					UnityEngine.Object.Destroy(transform.gameObject, 0.5f);
+					Transform effect = UnityEngine.Object.Instantiate(JumpEffect, new Vector3(Eyes.transform.position.x, y, Eyes.transform.position.z), JumpEffect.rotation) as Transform;
+					UnityEngine.Object.Destroy(effect.gameObject, 0.5f);
 				}
 				else
 				{
-					SFTentacle[] componentsInChildren = GetComponentsInChildren<SFTentacle>();
 					Compress();
 				}
 				_airBorne = true;
 			}
-			float num3 = (Time.time - _jumpStartTime) / JumpDuration;
-			if (num3 >= 1f)
+			float jumpProgress = (Time.time - _jumpStartTime) / JumpDuration;
+			if (jumpProgress >= 1f)
 			{
 				HUD.JumpButton.interactable = false;
-				num3 = 1f;
+				jumpProgress = 1f;
 			}
 			// Maps jump progress 0 to 1 onto 0.8 to 1, so the upward velocity grows while the
 			// button is held, until JumpDuration.
-			num3 = num3 * 0.2f + 0.8f;
-			float num4 = (!_inWater) ? 1f : 0.7f;
-			ApplyVerticalVelocity(GetStateJumpVelocity() * num3 * num4);
+			jumpProgress = jumpProgress * 0.2f + 0.8f;
+			float waterJumpFactor = (!_inWater) ? 1f : 0.7f;
+			ApplyVerticalVelocity(GetStateJumpVelocity() * jumpProgress * waterJumpFactor);
 		}
 		else
 		{
@@ -850,15 +849,15 @@ public class SFGoo : MonoBehaviour
 					gameObject.gameObject.layer = 8;
 				}
 			}
-			float num5 = (!_inWater) ? 1f : 0.5f;
-			ApplySmashVelocity(SmashVelocity * num5);
+			float waterSmashFactor = (!_inWater) ? 1f : 0.5f;
+			ApplySmashVelocity(SmashVelocity * waterSmashFactor);
 			_smashing = true;
 		}
 		if (_smashing)
 		{
 			// Smashing ends once 0.5 seconds have passed since the last smash landing and the blob
 			// is no longer falling faster than 7.
-			if ((float)Time.time > _lastSmashTime + 0.5f)
+			if (Time.time > _lastSmashTime + 0.5f)
 			{
 				if (GetAverageVelocity().y > -7f)
 				{
@@ -980,24 +979,24 @@ public class SFGoo : MonoBehaviour
 				}
 			}
 		}
-		float num = 0.9f * _runAxis + 0.1f * _facingAxis;
-		float num2 = 0.1f * _runAxis + 0.9f * _facingAxis;
-		num = Mathf.Clamp(num * 2f, -1f, 1f) * 1.3f;
-		num2 = Mathf.Clamp(num2 * 2f, -1f, 1f) * 1.3f;
+		float eyeShift = 0.9f * _runAxis + 0.1f * _facingAxis;
+		float pupilShift = 0.1f * _runAxis + 0.9f * _facingAxis;
+		eyeShift = Mathf.Clamp(eyeShift * 2f, -1f, 1f) * 1.3f;
+		pupilShift = Mathf.Clamp(pupilShift * 2f, -1f, 1f) * 1.3f;
 		float y = GetAverageVelocity().y;
-		float num3 = y * 0.1f;
-		_currentVely += (num3 - _currentVely) * Time.deltaTime * 4f;
-		float num4 = Eyes.transform.position.y - averagePos.y;
-		Eyes.transform.position = averagePos + new Vector3(num * 0.3f, Mathf.Clamp(_currentVely, -0.8f, 0.3f), 0f) + _eyePos;
+		float targetVely = y * 0.1f;
+		_currentVely += (targetVely - _currentVely) * Time.deltaTime * 4f;
+		float eyeHeight = Eyes.transform.position.y - averagePos.y;
+		Eyes.transform.position = averagePos + new Vector3(eyeShift * 0.3f, Mathf.Clamp(_currentVely, -0.8f, 0.3f), 0f) + _eyePos;
 		Eyes.transform.rotation = Quaternion.identity;
-		Eyes.transform.localScale = new Vector3(0.61f, 0.61f - Mathf.Abs(0.3f * num4), 0.61f);
-		Eyeballs[0].transform.localPosition = new Vector3(num2 * 0.1f, Mathf.Clamp(_currentVely, -0.1f, 0.1f), 0f);
-		Eyeballs[1].transform.localPosition = new Vector3(num2 * 0.1f, Mathf.Clamp(_currentVely, -0.1f, 0.1f), 0f);
-		Eye[0].transform.localPosition = new Vector3(-0.4f, num * 0.3f * num4, 0f);
-		Eye[1].transform.localPosition = new Vector3(0.4f, (0f - num) * 0.3f * num4, 0f);
-		float num5 = averagePos.x - Eyes.transform.position.x;
-		Eye[0].transform.localScale = new Vector3(1.7f - num5 / 2f, 1.7f + num5 / 3f, 1.7f);
-		Eye[1].transform.localScale = new Vector3(1.7f + num5 / 2f, 1.7f - num5 / 3f, 1.7f);
+		Eyes.transform.localScale = new Vector3(0.61f, 0.61f - Mathf.Abs(0.3f * eyeHeight), 0.61f);
+		Eyeballs[0].transform.localPosition = new Vector3(pupilShift * 0.1f, Mathf.Clamp(_currentVely, -0.1f, 0.1f), 0f);
+		Eyeballs[1].transform.localPosition = new Vector3(pupilShift * 0.1f, Mathf.Clamp(_currentVely, -0.1f, 0.1f), 0f);
+		Eye[0].transform.localPosition = new Vector3(-0.4f, eyeShift * 0.3f * eyeHeight, 0f);
+		Eye[1].transform.localPosition = new Vector3(0.4f, (0f - eyeShift) * 0.3f * eyeHeight, 0f);
+		float eyeLag = averagePos.x - Eyes.transform.position.x;
+		Eye[0].transform.localScale = new Vector3(1.7f - eyeLag / 2f, 1.7f + eyeLag / 3f, 1.7f);
+		Eye[1].transform.localScale = new Vector3(1.7f + eyeLag / 2f, 1.7f - eyeLag / 3f, 1.7f);
 	}
 
     public void PushBalls(Vector2 dir)
