@@ -301,10 +301,10 @@ public class SFGoo : MonoBehaviour
         SetPowerUps();
         _squezeState = SquezeState.Middle;
         meshRenderer = GetComponent<SkinnedMeshRenderer>();
-        SFHUD component = HUD.GetComponent<SFHUD>();
-        component.anim.SetTrigger("hearts");
-        component.show_hearts = true;
-        component.hearts_time = Time.time;
+        SFHUD hud = HUD.GetComponent<SFHUD>();
+        hud.anim.SetTrigger("hearts");
+        hud.show_hearts = true;
+        hud.hearts_time = Time.time;
         for (int i = 0; i < HUD.Hearts.Length; i++)
         {
             if (i >= Health)
@@ -1041,22 +1041,22 @@ public class SFGoo : MonoBehaviour
 		{
 			CreateAllSimple();
 		}
-		Renderer component = GetComponent<Renderer>();
-		component.sharedMaterial.color = Blob_Color;
-		component.sharedMaterial.SetColor("_RimColor", Blob_Rim);
+		Renderer blobRenderer = GetComponent<Renderer>();
+		blobRenderer.sharedMaterial.color = Blob_Color;
+		blobRenderer.sharedMaterial.SetColor("_RimColor", Blob_Rim);
 
-        SFTentacle component2 = GetComponentInChildren<SFTentacle>();
-        if (component2 != null)
+        SFTentacle tentacle = GetComponentInChildren<SFTentacle>();
+        if (tentacle != null)
         {
-            component2.LegMaterial1.color = Blob_Color;
-            component2.LegMaterial1.SetColor("_RimColor", Blob_Rim);
-            component2.LegMaterial2.color = Blob_Color;
-            component2.LegMaterial2.SetColor("_RimColor", Blob_Rim);
+            tentacle.LegMaterial1.color = Blob_Color;
+            tentacle.LegMaterial1.SetColor("_RimColor", Blob_Rim);
+            tentacle.LegMaterial2.color = Blob_Color;
+            tentacle.LegMaterial2.SetColor("_RimColor", Blob_Rim);
         }
         for (int i = 0; i < Eyeballs.Length; i++)
 		{
-			SpriteRenderer component3 = Eyeballs[i].GetComponent<SpriteRenderer>();
-			component3.color = (Blob_Color + Blob_Rim + Color.white) / 2f;
+			SpriteRenderer eyeball = Eyeballs[i].GetComponent<SpriteRenderer>();
+			eyeball.color = (Blob_Color + Blob_Rim + Color.white) / 2f;
 		}
 		Color color = (Blob_Rim + Blob_Color) / 2f;
 		BlobParts.SetColor("_TintColor", new Color(color.r, color.g, color.b, 0.5f));
@@ -1072,25 +1072,25 @@ public class SFGoo : MonoBehaviour
 		{
 			return;
 		}
-        Renderer component = GetComponent<Renderer>();
-        component.sharedMaterial.color = inner;
-        component.sharedMaterial.SetColor("_RimColor", rim);
+        Renderer blobRenderer = GetComponent<Renderer>();
+        blobRenderer.sharedMaterial.color = inner;
+        blobRenderer.sharedMaterial.SetColor("_RimColor", rim);
         // Fully opaque uses additive source blending (One), and anything else uses alpha blending.
-        component.sharedMaterial.SetInt("_SourceBlendMode", (transparency == 1f ? (int)UnityEngine.Rendering.BlendMode.One : (int)UnityEngine.Rendering.BlendMode.SrcAlpha));
-        component.sharedMaterial.SetFloat("_Transparency", transparency);
+        blobRenderer.sharedMaterial.SetInt("_SourceBlendMode", (transparency == 1f ? (int)UnityEngine.Rendering.BlendMode.One : (int)UnityEngine.Rendering.BlendMode.SrcAlpha));
+        blobRenderer.sharedMaterial.SetFloat("_Transparency", transparency);
 
         for ( int i = 0; i < Leg_Materials.Length; i++ )
 		{
-			Material obj = Leg_Materials[ i ];
-			obj.color = inner;
-			obj.SetColor( "_RimColor", rim);
+			Material legMaterial = Leg_Materials[ i ];
+			legMaterial.color = inner;
+			legMaterial.SetColor( "_RimColor", rim);
 		}
         for ( int i = 0; i < eyemats.Length; i++ )
 		{
-			Material obj = eyemats[ i ];
-			obj.color = inner - new Color( 0, 0, 0, 0.5f );
-			obj.SetColor("_Color", inner);
-			obj.SetColor( "_RimColor", rim);
+			Material eyeMaterial = eyemats[ i ];
+			eyeMaterial.color = inner - new Color( 0, 0, 0, 0.5f );
+			eyeMaterial.SetColor("_Color", inner);
+			eyeMaterial.SetColor( "_RimColor", rim);
 		}
 		if (StaticGoo)
 		{
@@ -1105,8 +1105,8 @@ public class SFGoo : MonoBehaviour
            GooLight.color = rim;
         for (int i = 0; i < Eyeballs.Length; i++)
         {
-            SpriteRenderer obj = Eyeballs[i].GetComponent<SpriteRenderer>();
-            obj.color = (inner + rim + Color.white) / 2f;
+            SpriteRenderer eyeball = Eyeballs[i].GetComponent<SpriteRenderer>();
+            eyeball.color = (inner + rim + Color.white) / 2f;
         }
 		Color color = (rim + inner) / 2f;
 		BlobParts.SetColor("_TintColor", new Color(color.r, color.g, color.b, 0.5f));
@@ -1233,10 +1233,10 @@ public class SFGoo : MonoBehaviour
         }
 		go.layer = layerNumber;
 		go.transform.localScale = new Vector3(1f, 1f, 1f);
-		Rigidbody2D component = go.GetComponent<Rigidbody2D>();
-		if (component != null)
+		Rigidbody2D body = go.GetComponent<Rigidbody2D>();
+		if (body != null)
 		{
-			component.isKinematic = true;
+			body.isKinematic = true;
 		}
 		SkinnedMeshRenderer skinnedMeshRenderer = GetComponent<SkinnedMeshRenderer>();
 		Transform[] componentsInChildren = go.GetComponentsInChildren<Transform>(true);
@@ -1476,10 +1476,10 @@ public class SFGoo : MonoBehaviour
 		Health--;
 		// Health has already been decremented, so it now indexes the heart that was just lost.
 		HUD.Hearts[Health].sprite = HUD.HeartOff;
-		SFHUD component = HUD.GetComponent<SFHUD>();
-		component.show_hearts = true;
-		component.hearts_time = Time.time;
-		component.anim.SetTrigger("hearts");
+		SFHUD hud = HUD.GetComponent<SFHUD>();
+		hud.show_hearts = true;
+		hud.hearts_time = Time.time;
+		hud.anim.SetTrigger("hearts");
 
 		_audioSource.PlayOneShot(DamageClip);
 		if (Health == 0)
@@ -1510,17 +1510,17 @@ public class SFGoo : MonoBehaviour
 			{
 				return;
 			}
-			Color result = Blob_Color;
-			Color result2 = Blob_Rim;
+			Color blobColor = Blob_Color;
+			Color rimColor = Blob_Rim;
 			// Toggles between 0.7 and 0.4 alpha about 60 times over the 2.5 seconds, and only
 			// calls ChangeColor when the parity changes.
-			int num = (int)(val * 60f) % 2;
-			if (num != lastRes)
+			int parity = (int)(val * 60f) % 2;
+			if (parity != lastRes)
 			{
-				lastRes = num;
-				Color inner = new Color(result.r, result.g, result.b, (num == 0) ? 0.7f : 0.4f);
-				Color rim = new Color(result2.r, result2.g, result2.b, (num == 0) ? 0.7f : 0.4f);
-				ChangeColor(inner, rim, (num == 0) ? 0.7f : 0.4f);
+				lastRes = parity;
+				Color inner = new Color(blobColor.r, blobColor.g, blobColor.b, (parity == 0) ? 0.7f : 0.4f);
+				Color rim = new Color(rimColor.r, rimColor.g, rimColor.b, (parity == 0) ? 0.7f : 0.4f);
+				ChangeColor(inner, rim, (parity == 0) ? 0.7f : 0.4f);
 			}
 			if (val == 1f)
 			{
@@ -1530,7 +1530,7 @@ public class SFGoo : MonoBehaviour
 				{
 					gameObject2.gameObject.layer = prevLayer;
 				}
-				ChangeColor(new Color(result.r, result.g, result.b, blobAlpha), new Color(result2.r, result2.g, result2.b, rimAlpha));
+				ChangeColor(new Color(blobColor.r, blobColor.g, blobColor.b, blobAlpha), new Color(rimColor.r, rimColor.g, rimColor.b, rimAlpha));
 			}
 		}, false, 0f);
 		if (_mount != null)
@@ -1548,7 +1548,7 @@ public class SFGoo : MonoBehaviour
         for (int i = 0; i < collision.contacts.Length; i++)
         {
             // A contact within 0.1 seconds after a smash landing still counts as a smash hit.
-            bool flag = _smashing || (float)Time.time - _lastSmashTime < 0.1f;
+            bool smashHit = _smashing || Time.time - _lastSmashTime < 0.1f;
             var contact = collision.contacts[i];
 
             SFBreakableScripted breakable = contact.collider.gameObject.GetComponent<SFBreakableScripted>();
@@ -1567,12 +1567,12 @@ public class SFGoo : MonoBehaviour
             SFEnemy enemy = contact.collider.gameObject.GetComponentInParent<SFEnemy>();
             if (enemy != null && enemy.enabled)
             {
-                if (flag && !enemy.CanBeKilled && !enemy.InjureGooWhenSmashed)
+                if (smashHit && !enemy.CanBeKilled && !enemy.InjureGooWhenSmashed)
                 {
                     enemy.CantKillGooTime = Time.time + 0.2f;
                     ApplyVerticalVelocity(15f);
                 }
-                if (!flag || !enemy.CanBeKilled)
+                if (!smashHit || !enemy.CanBeKilled)
                 {
                     if (enemy.KillGoo && enemy.CantKillGooTime < Time.time)
                     {
@@ -1588,7 +1588,7 @@ public class SFGoo : MonoBehaviour
                 }
                 // LockDamage blocks repeated hits from the same contact for 0.3 seconds, because
                 // Stay fires every physics step.
-                if (flag && enemy.CanBeKilled && !enemy.LockDamage)
+                if (smashHit && enemy.CanBeKilled && !enemy.LockDamage)
                 {
                     enemy.LockDamage = true;
                     SFTimerManager.GetInstance().AddTimer(0.3f, delegate
@@ -1645,8 +1645,8 @@ public class SFGoo : MonoBehaviour
                 {
                     if (!_inWater)
                     {
-                        SFShaker component = MainCamera.GetComponent<SFShaker>();
-                        component.DoShake();
+                        SFShaker shaker = MainCamera.GetComponent<SFShaker>();
+                        shaker.DoShake();
 
                         _audioSource.PlayOneShot(SmashClip);
                         ImpactParticle.startSpeed = 10f;
@@ -2038,10 +2038,10 @@ public class SFGoo : MonoBehaviour
 		for (int i = 0; i < _tentacles.Length; i++)
 		{
 			SFTentacle sFTentacle = _tentacles[i];
-			Rigidbody2D component = sFTentacle.GetComponent<Rigidbody2D>();
-			if (component != null)
+			Rigidbody2D body = sFTentacle.GetComponent<Rigidbody2D>();
+			if (body != null)
 			{
-				component.constraints = RigidbodyConstraints2D.FreezePositionX;
+				body.constraints = RigidbodyConstraints2D.FreezePositionX;
 			}
 		}
 	}
@@ -2069,10 +2069,10 @@ public class SFGoo : MonoBehaviour
 		{
 			return;
 		}
-		SFHUD component = HUD.GetComponent<SFHUD>();
-		component.show_hearts = true;
-		component.hearts_time = Time.time;
-		component.anim.SetTrigger("hearts");
+		SFHUD hud = HUD.GetComponent<SFHUD>();
+		hud.show_hearts = true;
+		hud.hearts_time = Time.time;
+		hud.anim.SetTrigger("hearts");
 	}
 
 	public void CheckIfInWater()
@@ -2182,19 +2182,19 @@ public class SFGoo : MonoBehaviour
 			{
 				return;
 			}
-			Vector2 vector = GetAveragePos();
+			Vector2 center = GetAveragePos();
 			Rigidbody2D[] array3 = balls;
 			foreach (Rigidbody2D rigidbody2D in array3)
 			{
-				Vector3 vector2 = (Vector3)rigidbody2D.position - (Vector3)vector;
-				float num = 15000f;
+				Vector3 offset = rigidbody2D.position - center;
+				float force = 15000f;
 				if (HUD.VirtualPadLeft.axis.y < -0.5f)
 				{
-					num = 4000f;
+					force = 4000f;
 				}
 				// The y component is flipped, so the balls spread sideways and are drawn in
 				// vertically.
-				rigidbody2D.AddForce(new Vector2(vector2.x, 0f - vector2.y) * Time.deltaTime * num);
+				rigidbody2D.AddForce(new Vector2(offset.x, 0f - offset.y) * Time.deltaTime * force);
 			}
 		});
 	}
@@ -2279,8 +2279,8 @@ public class SFGoo : MonoBehaviour
         eyemats[2].SetTexture("_RimTex", _currentSkin.EyesTextures.NormalRimTexture);
         for (int i = 0; i < Eyeballs.Length; i++)
         {
-            SpriteRenderer obj = Eyeballs[i].GetComponent<SpriteRenderer>();
-            obj.sprite = _currentSkin.EyesTextures.EyeBallSprite;
+            SpriteRenderer eyeball = Eyeballs[i].GetComponent<SpriteRenderer>();
+            eyeball.sprite = _currentSkin.EyesTextures.EyeBallSprite;
         }
 
         BlobGlow.material.SetTexture("_MainTex", _currentSkin.GlowTexture);
@@ -2545,16 +2545,16 @@ public class SFGoo : MonoBehaviour
             return;
         }
 
-        SFHUD component = HUD.GetComponent<SFHUD>();
+        SFHUD hud = HUD.GetComponent<SFHUD>();
 
         switch (ability.GetType())
         {
             case SFAbilityTypes.IncreaseMaxHealth:
-                if (component != null)
+                if (hud != null)
                 {
-                    component.anim.SetTrigger("hearts");
-                    component.show_hearts = true;
-                    component.hearts_time = Time.time;
+                    hud.anim.SetTrigger("hearts");
+                    hud.show_hearts = true;
+                    hud.hearts_time = Time.time;
                 }
 
                 UpdateMaxHealth();
