@@ -260,8 +260,7 @@ public class SFGoo : MonoBehaviour
 	{
 		_avgPos = Vector3.zero;
 		_avgVel = Vector2.zero;
-		Rigidbody2D[] ballRigs = BallRigs;
-		foreach (Rigidbody2D rigidbody2D in ballRigs)
+		foreach (Rigidbody2D rigidbody2D in BallRigs)
 		{
 			_avgPos += rigidbody2D.transform.position;
 			_avgVel += rigidbody2D.velocity;
@@ -563,8 +562,7 @@ public class SFGoo : MonoBehaviour
 		float abilityEffect = SFSingleton<SFAbilityManager>.Instance.GetAbilityEffect(SFAbilityTypes.CollectiblesMagnet);
 		if (abilityEffect > 0f)
 		{
-			SFCollectible[] collectibles = _collectibles;
-			foreach (SFCollectible collectible in collectibles)
+			foreach (SFCollectible collectible in _collectibles)
 			{
                 if (!collectible.Magnetized()) { continue; }
                 if (collectible.GetRigidbody() == null) { continue; }
@@ -597,15 +595,13 @@ public class SFGoo : MonoBehaviour
 		// With BaseVelocity 8 this gives a target of 12.0 at state 1, 8.8 at state 0 and 5.6 at
 		// state -1, before any speed ability.
 		TargetVelocity = BaseVelocity * (1.1f + GetStateMovementSpeed(state) * 0.4f);
-		SpringJoint2D[] membraneJoints = MembraneJoints;
-		foreach (SpringJoint2D springJoint2D in membraneJoints)
+		foreach (SpringJoint2D springJoint2D in MembraneJoints)
 		{
 			// With state in {-1, 0, 1} the lerp factor is 0, 0.5 or 1. For MembraneFrequency 25
 			// that gives 16.7, 25 or 37.5.
 			springJoint2D.frequency = Mathf.Lerp(MembraneFrequency / 1.5f, MembraneFrequency * 1.5f, 0.5f + state / 2f);
 		}
-		WheelJoint2D[] wheelJoints = WheelJoints;
-		foreach (WheelJoint2D wheelJoint2D in wheelJoints)
+		foreach (WheelJoint2D wheelJoint2D in WheelJoints)
 		{
 			JointSuspension2D suspension = wheelJoint2D.suspension;
 			// Gives a suspension frequency of 30 at state 1 and the 0.5 floor at states 0 and -1,
@@ -666,19 +662,17 @@ public class SFGoo : MonoBehaviour
 		// enabled value is not written to every joint each frame.
 		if (state < -0.5f && wheelEnabled)
 		{
-			WheelJoint2D[] array2 = WheelJoints;
-			foreach (WheelJoint2D wheelJoint2D2 in array2)
+			foreach (WheelJoint2D wheelJoint2D in WheelJoints)
 			{
-				wheelJoint2D2.enabled = false;
+				wheelJoint2D.enabled = false;
 			}
 			wheelEnabled = false;
 		}
 		if (state > -0.5f && !wheelEnabled)
 		{
-			WheelJoint2D[] wheelJoints3 = WheelJoints;
-			foreach (WheelJoint2D wheelJoint2D3 in wheelJoints3)
+			foreach (WheelJoint2D wheelJoint2D in WheelJoints)
 			{
-				wheelJoint2D3.enabled = true;
+				wheelJoint2D.enabled = true;
 			}
 			wheelEnabled = true;
 		}
@@ -843,10 +837,9 @@ public class SFGoo : MonoBehaviour
 		{
 			if (_isInvincible)
 			{
-				GameObject[] balls = Balls;
-				foreach (GameObject gameObject in balls)
+				foreach (GameObject ball in Balls)
 				{
-					gameObject.gameObject.layer = 8;
+					ball.layer = 8;
 				}
 			}
 			float waterSmashFactor = (!_inWater) ? 1f : 0.5f;
@@ -878,8 +871,7 @@ public class SFGoo : MonoBehaviour
 
 	public void GooJump(Vector2 velocity)
 	{
-		Rigidbody2D[] ballRigs = BallRigs;
-		foreach (Rigidbody2D rigidbody2D in ballRigs)
+		foreach (Rigidbody2D rigidbody2D in BallRigs)
 		{
 			rigidbody2D.velocity = velocity;
 		}
@@ -1273,13 +1265,11 @@ public class SFGoo : MonoBehaviour
 			return;
 		}
 		_isCrouched = value;
-		SpringJoint2D[] membraneJoints = MembraneJoints;
-		foreach (SpringJoint2D springJoint2D in membraneJoints)
+		foreach (SpringJoint2D springJoint2D in MembraneJoints)
 		{
 			springJoint2D.frequency = (_isCrouched ? 20f : MembraneFrequency);
 		}
-		WheelJoint2D[] wheelJoints = WheelJoints;
-		foreach (WheelJoint2D wheelJoint2D in wheelJoints)
+		foreach (WheelJoint2D wheelJoint2D in WheelJoints)
 		{
 			wheelJoint2D.enabled = !_isCrouched;
 		}
@@ -1424,13 +1414,11 @@ public class SFGoo : MonoBehaviour
 			_spawnDeathBlobCount = 6;
 			GetComponent<Renderer>().enabled = false;
 			Eyes.SetActive(false);
-			WheelJoint2D[] wheelJoints = WheelJoints;
-			foreach (WheelJoint2D wheelJoint2D in wheelJoints)
+			foreach (WheelJoint2D wheelJoint2D in WheelJoints)
 			{
 				wheelJoint2D.enabled = false;
 			}
-			SpringJoint2D[] membraneJoints = MembraneJoints;
-			foreach (SpringJoint2D springJoint2D in membraneJoints)
+			foreach (SpringJoint2D springJoint2D in MembraneJoints)
 			{
 				springJoint2D.enabled = false;
 				springJoint2D.gameObject.GetComponentInChildren<Renderer>().enabled = false;
@@ -1498,10 +1486,9 @@ public class SFGoo : MonoBehaviour
 		// The balls move to layer 15 for the invincibility window, and the original layer is
 		// restored when the animator reaches 1.
 		int prevLayer = Balls[0].layer;
-		GameObject[] balls = Balls;
-		foreach (GameObject gameObject in balls)
+		foreach (GameObject ball in Balls)
 		{
-			gameObject.gameObject.layer = 15;
+			ball.layer = 15;
 		}
 		int lastRes = 0;
 		SFTimerManager.GetInstance().AddAnimator(0f, 1f, 2.5f, delegate(float val)
@@ -1525,10 +1512,9 @@ public class SFGoo : MonoBehaviour
 			if (val == 1f)
 			{
 				_isInvincible = false;
-				GameObject[] balls2 = Balls;
-				foreach (GameObject gameObject2 in balls2)
+				foreach (GameObject ball in Balls)
 				{
-					gameObject2.gameObject.layer = prevLayer;
+					ball.layer = prevLayer;
 				}
 				ChangeColor(new Color(blobColor.r, blobColor.g, blobColor.b, blobAlpha), new Color(rimColor.r, rimColor.g, rimColor.b, rimAlpha));
 			}
@@ -1657,10 +1643,9 @@ public class SFGoo : MonoBehaviour
 
                     if (_isInvincible)
                     {
-                        GameObject[] balls = Balls;
-                        foreach (GameObject gameObject in balls)
+                        foreach (GameObject ball in Balls)
                         {
-                            gameObject.layer = 15;
+                            ball.layer = 15;
                         }
                     }
 
@@ -2082,10 +2067,9 @@ public class SFGoo : MonoBehaviour
 			return;
 		}
 		bool inWater = true;
-		SFTentacle[] array = _tentacles;
-		foreach (SFTentacle sFTentacle in array)
+		foreach (SFTentacle tentacle in _tentacles)
 		{
-			if (!sFTentacle.InWater)
+			if (!tentacle.InWater)
 			{
 				inWater = false;
 			}
@@ -2144,10 +2128,9 @@ public class SFGoo : MonoBehaviour
 		{
 			return;
 		}
-		SFTentacle[] array = _tentacles;
-		foreach (SFTentacle sFTentacle in array)
+		foreach (SFTentacle tentacle in _tentacles)
 		{
-			sFTentacle.InWater = false;
+			tentacle.InWater = false;
 		}
 		CheckIfInWater();
 	}
@@ -2158,10 +2141,9 @@ public class SFGoo : MonoBehaviour
 		{
 			return;
 		}
-		SFTentacle[] array = _tentacles;
-		foreach (SFTentacle sFTentacle in array)
+		foreach (SFTentacle tentacle in _tentacles)
 		{
-			sFTentacle.ForceTentacleVisible(true);
+			tentacle.ForceTentacleVisible(true);
 		}
 		SFTimerManager.GetInstance().AddTimer(0.1f, delegate
 		{
@@ -2169,10 +2151,9 @@ public class SFGoo : MonoBehaviour
 			{
 				return;
 			}
-			SFTentacle[] array2 = _tentacles;
-			foreach (SFTentacle sFTentacle2 in array2)
+			foreach (SFTentacle tentacle in _tentacles)
 			{
-				sFTentacle2.ForceTentacleVisible(false);
+				tentacle.ForceTentacleVisible(false);
 			}
 		});
 		Rigidbody2D[] balls = GetComponentsInChildren<Rigidbody2D>();
@@ -2183,8 +2164,7 @@ public class SFGoo : MonoBehaviour
 				return;
 			}
 			Vector2 center = GetAveragePos();
-			Rigidbody2D[] array3 = balls;
-			foreach (Rigidbody2D rigidbody2D in array3)
+			foreach (Rigidbody2D rigidbody2D in balls)
 			{
 				Vector3 offset = rigidbody2D.position - center;
 				float force = 15000f;
@@ -2293,8 +2273,7 @@ public class SFGoo : MonoBehaviour
 
         if (_tentacles != null)
         {
-            SFTentacle[] tentacles = _tentacles;
-            foreach (var tentacle in tentacles)
+            foreach (var tentacle in _tentacles)
             {
                 tentacle.UpdateLegMaterial(_currentSkin, StaticGoo);
             }
