@@ -266,7 +266,7 @@ public class SFGoo : MonoBehaviour
 			_avgVel += rigidbody2D.velocity;
 		}
 		_avgVel /= BallRigs.Length;
-		_avgPos /= (float)BallRigs.Length;
+		_avgPos /= BallRigs.Length;
 	}
 
 	private void OnCollectiblesSpawned(SFCollectible[] collectibles)
@@ -583,7 +583,7 @@ public class SFGoo : MonoBehaviour
 		// = -1, 0.4 gives (int)1.9 - 1 = 0, 0.6 gives (int)2.1 - 1 = 1. Every later use of state
 		// and goo_state depends on it being one of these three integers.
 		state = (int)(state + 1.5) - 1;
-		if ((bool)anim)
+		if (anim)
 		{
 			anim.SetInteger("EyeState", (!StaticGoo) ? ((int)(state + 1f)) : 1);
 		}
@@ -1231,15 +1231,14 @@ public class SFGoo : MonoBehaviour
 			body.isKinematic = true;
 		}
 		SkinnedMeshRenderer skinnedMeshRenderer = GetComponent<SkinnedMeshRenderer>();
-		Transform[] componentsInChildren = go.GetComponentsInChildren<Transform>(true);
-		foreach (Transform transform in componentsInChildren)
+		foreach (Transform child in go.GetComponentsInChildren<Transform>(true))
 		{
-			transform.gameObject.layer = layerNumber;
-			MeshRenderer componentInChildren = transform.gameObject.GetComponentInChildren<MeshRenderer>();
-			if (componentInChildren != null)
+			child.gameObject.layer = layerNumber;
+			MeshRenderer childRenderer = child.gameObject.GetComponentInChildren<MeshRenderer>();
+			if (childRenderer != null)
 			{
-				componentInChildren.sortingLayerName = skinnedMeshRenderer.sortingLayerName;
-				componentInChildren.sortingOrder += skinnedMeshRenderer.sortingOrder + 1;
+				childRenderer.sortingLayerName = skinnedMeshRenderer.sortingLayerName;
+				childRenderer.sortingOrder += skinnedMeshRenderer.sortingOrder + 1;
 			}
 		}
 		go.SetActive(ShowLegs);
@@ -1440,9 +1439,9 @@ public class SFGoo : MonoBehaviour
 
 	private void SpawnOneDeathBlob()
 	{
-		Transform transform = UnityEngine.Object.Instantiate(pref_deadgoo, Eyes.transform.position + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), 0f), pref_deadgoo.rotation) as Transform;
-		transform.SetParent(base.transform.parent);
-		transform.GetComponent<Rigidbody2D>().velocity = new Vector2(UnityEngine.Random.Range(-4f, 4f), UnityEngine.Random.Range(-4f, 4f));
+		Transform deadBlob = UnityEngine.Object.Instantiate(pref_deadgoo, Eyes.transform.position + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), 0f), pref_deadgoo.rotation) as Transform;
+		deadBlob.SetParent(base.transform.parent);
+		deadBlob.GetComponent<Rigidbody2D>().velocity = new Vector2(UnityEngine.Random.Range(-4f, 4f), UnityEngine.Random.Range(-4f, 4f));
 	}
 
 	public bool Injure()
@@ -2114,8 +2113,7 @@ public class SFGoo : MonoBehaviour
 		{
             water_bubbles2.enableEmission = false;
 		}
-		Rigidbody2D[] componentsInChildren = GetComponentsInChildren<Rigidbody2D>();
-		foreach (Rigidbody2D rigidbody2D in componentsInChildren)
+		foreach (Rigidbody2D rigidbody2D in GetComponentsInChildren<Rigidbody2D>())
 		{
 			rigidbody2D.drag = ((!_inWater) ? 0 : 4);
 			rigidbody2D.gravityScale = ((!_inWater) ? 3f : 1.5f);
