@@ -53,7 +53,7 @@ public class SFBoss3 : SFBossBase
         base.Start();
         hp = enemy.boss_hp;
         boss_campoint = camera_point.GetComponent<SFBossCameraPoint>();
-        SFEventDelegator.Broadcast<float, Color, Color, float>(SFEventTypes.BossEnabled, (float)hp, Color.clear, Color.clear, -1.0f);
+        SFEventDelegator.Broadcast<float, Color, Color, float>(SFEventTypes.BossEnabled, hp, Color.clear, Color.clear, -1.0f);
         BossAchievement = "Boss3";
     }
 
@@ -84,7 +84,7 @@ public class SFBoss3 : SFBossBase
         {
             Instantiate(hit_effect, transform.position, hit_effect.rotation);
             hp = current_hp;
-            SFEventDelegator.Broadcast<float>(SFEventTypes.BossLifeUpdated, (float)hp);
+            SFEventDelegator.Broadcast<float>(SFEventTypes.BossLifeUpdated, hp);
             if (hp > 0)
                 anim.SetTrigger("GetHit");
             else

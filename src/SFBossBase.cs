@@ -41,7 +41,7 @@ public class SFBossBase : MonoBehaviour
                                            {
                                                // Stops every scripted sound before leaving the
                                                // scene.
-                                               SFPlaySound[] s = FindObjectsOfType<SFPlaySound>() as SFPlaySound[];
+                                               SFPlaySound[] s = FindObjectsOfType<SFPlaySound>();
                                                foreach (SFPlaySound p in s)
                                                    p.StopSound();
 

@@ -49,9 +49,9 @@ public class SFBreakableScripted : MonoBehaviour
 		}
 
 		for(int x = 0;x<break_parts.Length;x++){
-			Collider2D temp = break_parts[x].GetComponent<Collider2D>();
-			if (temp != null){
-				Destroy(temp);
+			Collider2D coll = break_parts[x].GetComponent<Collider2D>();
+			if (coll != null){
+				Destroy(coll);
 			}
 			break_parts[x].transform.parent = null;
 			Rigidbody rig = break_parts[x].GetComponent<Rigidbody>();

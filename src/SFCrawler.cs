@@ -51,7 +51,7 @@ public class SFCrawler : MonoBehaviour
 
 	void FixedUpdate()
 	{
-        CheckMovement2();
+        CheckMovement();
 
         //die
         if(_enemy != null)
@@ -83,7 +83,7 @@ public class SFCrawler : MonoBehaviour
         }
 	}
 
-    private void CheckMovement2()
+    private void CheckMovement()
     {
         if (!_isMoving)
         {

@@ -84,8 +84,8 @@ public class SFEnemy : MonoBehaviour {
         {
             Break();
 
-            var collsss = GetComponents<Collider2D>();
-            foreach (var coll in collsss)
+            var colliders = GetComponents<Collider2D>();
+            foreach (var coll in colliders)
             {
                 coll.enabled = false;
             }
@@ -205,11 +205,11 @@ public class SFEnemy : MonoBehaviour {
                 // code then falls back to a 2D body.
                 rigid = break_parts[i].AddComponent<Rigidbody>();
             }
-            Rigidbody2D rigi2 = null;
+            Rigidbody2D rigid2D = null;
 
             if (rigid == null)
             {
-                rigi2 = break_parts[i].AddComponent<Rigidbody2D>();
+                rigid2D = break_parts[i].AddComponent<Rigidbody2D>();
             }
 
             SpriteRenderer sprend = break_parts[i].GetComponent<SpriteRenderer>();
@@ -233,10 +233,10 @@ public class SFEnemy : MonoBehaviour {
                 rigid.velocity = new Vector3(UnityEngine.Random.Range(-7f, 7f), UnityEngine.Random.Range(10f, 1f), UnityEngine.Random.Range(0f, -2f));
                 rigid.angularVelocity = new Vector3(0, 0, UnityEngine.Random.Range(-360f, 360f));
             }
-            if (rigi2 != null)
+            if (rigid2D != null)
             {
-                rigi2.velocity = new Vector2(UnityEngine.Random.Range(-7f, 7f), UnityEngine.Random.Range(10f, 1f));
-                rigi2.angularVelocity = UnityEngine.Random.Range(-360f, 360f);
+                rigid2D.velocity = new Vector2(UnityEngine.Random.Range(-7f, 7f), UnityEngine.Random.Range(10f, 1f));
+                rigid2D.angularVelocity = UnityEngine.Random.Range(-360f, 360f);
             }
         }
 

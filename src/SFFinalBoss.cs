@@ -146,14 +146,14 @@ public class SFFinalBoss : SFBossBase {
 	void SpawnExplosion()
 	{
 		Vector3 v = new Vector3(UnityEngine.Random.Range(-5f, 5f), UnityEngine.Random.Range(-2f, 2f), 0f);
-		Transform part = Instantiate(explosion, torso.position + v, Quaternion.identity) as Transform;
+		Instantiate(explosion, torso.position + v, Quaternion.identity);
 		SFCamera.shake = 0.4f;
 	}
 
 	void SpawnExplosionSmall()
 	{
 		Vector3 v = new Vector3(UnityEngine.Random.Range(-5f, 5f), UnityEngine.Random.Range(-2f, 2f), 0f);
-		Transform part = Instantiate(explosion_small, torso.position + v, Quaternion.identity) as Transform;
+		Instantiate(explosion_small, torso.position + v, Quaternion.identity);
 		SFCamera.shake = 0.2f;
 	}
 

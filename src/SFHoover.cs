@@ -19,8 +19,8 @@ public class SFHoover : MonoBehaviour
 
 	void Start()
 	{
-		SFCollisionNotifier sfinfo = GetComponentInChildren<SFCollisionNotifier> ();
-		sfinfo.TriggerEnterHandler = TriggerHandler;
+		SFCollisionNotifier notifier = GetComponentInChildren<SFCollisionNotifier> ();
+		notifier.TriggerEnterHandler = TriggerHandler;
 		_crawler = GetComponent<SFCrawler> ();
 		_animator = GetComponent<Animator> ();
 		HooverEffector.enabled = false;

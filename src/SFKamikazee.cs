@@ -21,9 +21,9 @@ public class SFKamikazee : MonoBehaviour
 
 	void Start()
 	{
-		SFCollisionNotifier sfinfo = GetComponentInChildren<SFCollisionNotifier> ();
-		sfinfo.TriggerEnterHandler = HandlerTrigger;
-		BoxCollider2D boxCollider = sfinfo.gameObject.GetComponent<BoxCollider2D>();
+		SFCollisionNotifier notifier = GetComponentInChildren<SFCollisionNotifier> ();
+		notifier.TriggerEnterHandler = HandlerTrigger;
+		BoxCollider2D boxCollider = notifier.gameObject.GetComponent<BoxCollider2D>();
 		_colliderOffset = boxCollider.offset;
 		_enemy = GetComponent<SFEnemy> ();
 		// Unbreakable until the explosion so the kill below goes through only once the blast has
