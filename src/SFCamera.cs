@@ -64,15 +64,15 @@ public class SFCamera : MonoBehaviour
         _vel = Mathf.Lerp(_vel, speed, Mathf.Clamp(1.5f * Time.deltaTime, 0.0f, 1.0f));
 
 
-        SFCameraPoint _lastpoint = GetPoint();
+        SFCameraPoint point = GetPoint();
 
         // When the active zone changes the current position and zoom become the start of a new 1.1
         // s blend; leaving all zones snaps in 0.01 s.
-        if (_lastpoint != last_point)//если смена контрольных точек
+        if (point != last_point)//если смена контрольных точек
         {
             _startZoom = transform.position.z; //ставим новую точку отчёта приближения
             _startPos = transform.position; //новая точка отсчёта положения
-            _transitionTime = _lastpoint != null ? 1.1f : 0.01f; //время смены, обычной и постепенной
+            _transitionTime = point != null ? 1.1f : 0.01f; //время смены, обычной и постепенной
             _transitionStartTime = Time.time;
         }
 
@@ -81,20 +81,20 @@ public class SFCamera : MonoBehaviour
         float move_cam_dy = Mathf.Clamp(vel_vec.y * 4.0f + 1.5f, -2.5f, 1.5f);
 
         //расстояние по вектору игла-камера
-        if (_lastpoint == null || _lastpoint.zoom_point)
+        if (point == null || point.zoom_point)
             _endPos = target.transform.position + new Vector3(offset.x * 15.0f, offset.y * 15.0f + move_cam_dy, 0.0f);
         else
-            _endPos = _lastpoint.transform.position; //новая позиция камеры
+            _endPos = point.transform.position; //новая позиция камеры
 
-        if (_lastpoint == null)
+        if (point == null)
         {
             // Outside any zone the camera pulls back as speed rises, plus the global zoom.
             _endZoom = -10.0f - _vel+ SFCameraPoint.gzoom;
         }
         else
         {
-            _endZoom = -11.0f + _lastpoint.zoom_level; //глобальный зум
-            _endPos += new Vector3(_lastpoint.offset.x, _lastpoint.offset.y, 0.0f);//позиция сдвига камеры в контрольных точках и переход в глобальный зум если зум пустой
+            _endZoom = -11.0f + point.zoom_level; //глобальный зум
+            _endPos += new Vector3(point.offset.x, point.offset.y, 0.0f);//позиция сдвига камеры в контрольных точках и переход в глобальный зум если зум пустой
         }
 
 
@@ -119,7 +119,7 @@ public class SFCamera : MonoBehaviour
         //приближение камеры
         transform.position = newpos;
 
-        last_point = _lastpoint;
+        last_point = point;
 
         if (shake > 0.0f)
         {
