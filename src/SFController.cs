@@ -39,8 +39,6 @@ public class SFController
             return 0.0f;
         }
 
-        float val = 0.0f;
-
-        return val;
+        return 0.0f;
     }
 }

@@ -400,12 +400,12 @@ public class SFMount : MonoBehaviour {
     /// The position is set before the anchors and pivot, so it is read against the new anchors only
     /// if Unity keeps the given anchoredPosition.
     /// </summary>
-    private void SetButtonPivotAndPos(RectTransform transform, Vector2 anchorMin, Vector2 anchorMax, Vector2 pivot, Vector3 pos)
+    private void SetButtonPivotAndPos(RectTransform rectTransform, Vector2 anchorMin, Vector2 anchorMax, Vector2 pivot, Vector3 pos)
     {
-        transform.anchoredPosition = (Vector2)pos;
-        transform.anchorMin = anchorMin;
-        transform.anchorMax = anchorMax;
-        transform.pivot = pivot;
+        rectTransform.anchoredPosition = pos;
+        rectTransform.anchorMin = anchorMin;
+        rectTransform.anchorMax = anchorMax;
+        rectTransform.pivot = pivot;
     }
 
 	public void OnCollisionEnter2D(Collision2D collision)

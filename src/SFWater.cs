@@ -198,8 +198,6 @@ public class SFWater : MonoBehaviour
         _simulatePhysics = false;
 		for(int i = 0; i < _numPoints; i++)
         {
-			float localX = i * _step; 
-
 			float force = -SpringTension * _particlePos[i];
 			_particlePos[i] += _particleVel[i] * Time.fixedDeltaTime;
 			_particleVel[i] += force * Time.fixedDeltaTime;
@@ -293,20 +291,20 @@ public class SFWater : MonoBehaviour
 	
 	public void OnTriggerEnter2D(Collider2D collider) 
 	{ 
-        SFTentacle tenatcle = collider.gameObject.GetComponent<SFTentacle>();
-		if (tenatcle != null)
+        SFTentacle tentacle = collider.gameObject.GetComponent<SFTentacle>();
+		if (tentacle != null)
 		{
-			if (tenatcle.InWater)
+			if (tentacle.InWater)
 				return; //avoid entering twice
 			
-			tenatcle.InWater = true;
+			tentacle.InWater = true;
 
 			SFGoo goo = collider.GetComponentInParent<SFGoo>();
             goo.CheckIfInWater();
 			
 			if(SurfaceSplashEffect != null)
             {
-                SurfaceSplashEffect.transform.position = new Vector3(tenatcle.transform.position.x, this.transform.position.y, 0);
+                SurfaceSplashEffect.transform.position = new Vector3(tentacle.transform.position.x, this.transform.position.y, 0);
 				SurfaceSplashEffect.Emit(1);
 			}
 
@@ -351,10 +349,10 @@ public class SFWater : MonoBehaviour
 
 	public void OnTriggerExit2D(Collider2D collider)
 	{
-		SFTentacle tenatcle = collider.gameObject.GetComponent<SFTentacle>();
-		if (tenatcle != null)
+		SFTentacle tentacle = collider.gameObject.GetComponent<SFTentacle>();
+		if (tentacle != null)
 		{
-			tenatcle.InWater = false;
+			tentacle.InWater = false;
 			SFGoo goo = collider.GetComponentInParent<SFGoo>();
             goo.CheckIfInWater();
 		}
