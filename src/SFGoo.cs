@@ -750,25 +750,25 @@ public class SFGoo : MonoBehaviour
             return;
         }
 
-        Vector2 averageVelocity2 = GetAverageVelocity();
-		float averageAngularVelocity2 = GetAverageAngularVelocity(averageVelocity2);
+        Vector2 velocity = GetAverageVelocity();
+		float angularVelocity = GetAverageAngularVelocity(velocity);
 		// The push scales down as speed nears the target. At zero speed the factor is 1, and at or
 		// above 1.2 × target it is 0.2.
-		float pushScale = Mathf.Abs((TargetVelocity - Mathf.Min(Mathf.Abs(averageVelocity2.x), TargetVelocity * 1.2f)) / TargetVelocity);
+		float pushScale = Mathf.Abs((TargetVelocity - Mathf.Min(Mathf.Abs(velocity.x), TargetVelocity * 1.2f)) / TargetVelocity);
 		float opposingBoost = 1f;
 		// When input opposes the motion the push is boosted by up to ten times, for example 1 +
 		// 0.5 × 5 = 3.5 at a speed of 0.5. The 0.1 threshold means a speed of exactly 0 with
 		// rightward input also counts.
-		if ((averageVelocity2.x > 0.1f && _horzAxis * TargetVelocity < 0f) || (averageVelocity2.x < 0.1f && _horzAxis * TargetVelocity > 0f))
+		if ((velocity.x > 0.1f && _horzAxis * TargetVelocity < 0f) || (velocity.x < 0.1f && _horzAxis * TargetVelocity > 0f))
 		{
-			opposingBoost = Mathf.Min(1f + Mathf.Abs(averageVelocity2.x) * 5f, 10f);
+			opposingBoost = Mathf.Min(1f + Mathf.Abs(velocity.x) * 5f, 10f);
 		}
 		horzAxis *= pushScale * opposingBoost;
 		if (Time.time - _lastGroundedTime < 0.1f)
 		{
 			for (int j = 0; j < NumBalls; j++)
 			{
-				if (Mathf.Abs(averageAngularVelocity2) < TargetVelocity * 1.2f)
+				if (Mathf.Abs(angularVelocity) < TargetVelocity * 1.2f)
 				{
 					BallRigs[j].velocity += (Vector2)Balls[j].transform.right * horzAxis * RotationalForceOnGround;
 				}
