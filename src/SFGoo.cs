@@ -260,14 +260,13 @@ public class SFGoo : MonoBehaviour
 	{
 		_avgPos = Vector3.zero;
 		_avgVel = Vector2.zero;
-		Rigidbody2D[] ballRigs = BallRigs;
-		foreach (Rigidbody2D rigidbody2D in ballRigs)
+		foreach (Rigidbody2D rigidbody2D in BallRigs)
 		{
 			_avgPos += rigidbody2D.transform.position;
 			_avgVel += rigidbody2D.velocity;
 		}
 		_avgVel /= BallRigs.Length;
-		_avgPos /= (float)BallRigs.Length;
+		_avgPos /= BallRigs.Length;
 	}
 
 	private void OnCollectiblesSpawned(SFCollectible[] collectibles)
@@ -301,10 +300,10 @@ public class SFGoo : MonoBehaviour
         SetPowerUps();
         _squezeState = SquezeState.Middle;
         meshRenderer = GetComponent<SkinnedMeshRenderer>();
-        SFHUD component = HUD.GetComponent<SFHUD>();
-        component.anim.SetTrigger("hearts");
-        component.show_hearts = true;
-        component.hearts_time = Time.time;
+        SFHUD hud = HUD.GetComponent<SFHUD>();
+        hud.anim.SetTrigger("hearts");
+        hud.show_hearts = true;
+        hud.hearts_time = Time.time;
         for (int i = 0; i < HUD.Hearts.Length; i++)
         {
             if (i >= Health)
@@ -563,8 +562,7 @@ public class SFGoo : MonoBehaviour
 		float abilityEffect = SFSingleton<SFAbilityManager>.Instance.GetAbilityEffect(SFAbilityTypes.CollectiblesMagnet);
 		if (abilityEffect > 0f)
 		{
-			SFCollectible[] collectibles = _collectibles;
-			foreach (SFCollectible collectible in collectibles)
+			foreach (SFCollectible collectible in _collectibles)
 			{
                 if (!collectible.Magnetized()) { continue; }
                 if (collectible.GetRigidbody() == null) { continue; }
@@ -585,7 +583,7 @@ public class SFGoo : MonoBehaviour
 		// = -1, 0.4 gives (int)1.9 - 1 = 0, 0.6 gives (int)2.1 - 1 = 1. Every later use of state
 		// and goo_state depends on it being one of these three integers.
 		state = (int)(state + 1.5) - 1;
-		if ((bool)anim)
+		if (anim)
 		{
 			anim.SetInteger("EyeState", (!StaticGoo) ? ((int)(state + 1f)) : 1);
 		}
@@ -597,15 +595,13 @@ public class SFGoo : MonoBehaviour
 		// With BaseVelocity 8 this gives a target of 12.0 at state 1, 8.8 at state 0 and 5.6 at
 		// state -1, before any speed ability.
 		TargetVelocity = BaseVelocity * (1.1f + GetStateMovementSpeed(state) * 0.4f);
-		SpringJoint2D[] membraneJoints = MembraneJoints;
-		foreach (SpringJoint2D springJoint2D in membraneJoints)
+		foreach (SpringJoint2D springJoint2D in MembraneJoints)
 		{
 			// With state in {-1, 0, 1} the lerp factor is 0, 0.5 or 1. For MembraneFrequency 25
 			// that gives 16.7, 25 or 37.5.
 			springJoint2D.frequency = Mathf.Lerp(MembraneFrequency / 1.5f, MembraneFrequency * 1.5f, 0.5f + state / 2f);
 		}
-		WheelJoint2D[] wheelJoints = WheelJoints;
-		foreach (WheelJoint2D wheelJoint2D in wheelJoints)
+		foreach (WheelJoint2D wheelJoint2D in WheelJoints)
 		{
 			JointSuspension2D suspension = wheelJoint2D.suspension;
 			// Gives a suspension frequency of 30 at state 1 and the 0.5 floor at states 0 and -1,
@@ -666,19 +662,17 @@ public class SFGoo : MonoBehaviour
 		// enabled value is not written to every joint each frame.
 		if (state < -0.5f && wheelEnabled)
 		{
-			WheelJoint2D[] array2 = WheelJoints;
-			foreach (WheelJoint2D wheelJoint2D2 in array2)
+			foreach (WheelJoint2D wheelJoint2D in WheelJoints)
 			{
-				wheelJoint2D2.enabled = false;
+				wheelJoint2D.enabled = false;
 			}
 			wheelEnabled = false;
 		}
 		if (state > -0.5f && !wheelEnabled)
 		{
-			WheelJoint2D[] wheelJoints3 = WheelJoints;
-			foreach (WheelJoint2D wheelJoint2D3 in wheelJoints3)
+			foreach (WheelJoint2D wheelJoint2D in WheelJoints)
 			{
-				wheelJoint2D3.enabled = true;
+				wheelJoint2D.enabled = true;
 			}
 			wheelEnabled = true;
 		}
@@ -756,25 +750,25 @@ public class SFGoo : MonoBehaviour
             return;
         }
 
-        Vector2 averageVelocity2 = GetAverageVelocity();
-		float averageAngularVelocity2 = GetAverageAngularVelocity(averageVelocity2);
+        Vector2 velocity = GetAverageVelocity();
+		float angularVelocity = GetAverageAngularVelocity(velocity);
 		// The push scales down as speed nears the target. At zero speed the factor is 1, and at or
 		// above 1.2 × target it is 0.2.
-		float num = Mathf.Abs((TargetVelocity - Mathf.Min(Mathf.Abs(averageVelocity2.x), TargetVelocity * 1.2f)) / TargetVelocity);
-		float num2 = 1f;
+		float pushScale = Mathf.Abs((TargetVelocity - Mathf.Min(Mathf.Abs(velocity.x), TargetVelocity * 1.2f)) / TargetVelocity);
+		float opposingBoost = 1f;
 		// When input opposes the motion the push is boosted by up to ten times, for example 1 +
 		// 0.5 × 5 = 3.5 at a speed of 0.5. The 0.1 threshold means a speed of exactly 0 with
 		// rightward input also counts.
-		if ((averageVelocity2.x > 0.1f && _horzAxis * TargetVelocity < 0f) || (averageVelocity2.x < 0.1f && _horzAxis * TargetVelocity > 0f))
+		if ((velocity.x > 0.1f && _horzAxis * TargetVelocity < 0f) || (velocity.x < 0.1f && _horzAxis * TargetVelocity > 0f))
 		{
-			num2 = Mathf.Min(1f + Mathf.Abs(averageVelocity2.x) * 5f, 10f);
+			opposingBoost = Mathf.Min(1f + Mathf.Abs(velocity.x) * 5f, 10f);
 		}
-		horzAxis *= num * num2;
+		horzAxis *= pushScale * opposingBoost;
 		if (Time.time - _lastGroundedTime < 0.1f)
 		{
 			for (int j = 0; j < NumBalls; j++)
 			{
-				if (Mathf.Abs(averageAngularVelocity2) < TargetVelocity * 1.2f)
+				if (Mathf.Abs(angularVelocity) < TargetVelocity * 1.2f)
 				{
 					BallRigs[j].velocity += (Vector2)Balls[j].transform.right * horzAxis * RotationalForceOnGround;
 				}
@@ -813,27 +807,26 @@ public class SFGoo : MonoBehaviour
 				}
 				if (!_inWater)
 				{
-					Transform transform = UnityEngine.Object.Instantiate(JumpEffect, new Vector3(Eyes.transform.position.x, y, Eyes.transform.position.z), JumpEffect.rotation) as Transform;
-					UnityEngine.Object.Destroy(transform.gameObject, 0.5f);
+					Transform effect = UnityEngine.Object.Instantiate(JumpEffect, new Vector3(Eyes.transform.position.x, y, Eyes.transform.position.z), JumpEffect.rotation) as Transform;
+					UnityEngine.Object.Destroy(effect.gameObject, 0.5f);
 				}
 				else
 				{
-					SFTentacle[] componentsInChildren = GetComponentsInChildren<SFTentacle>();
 					Compress();
 				}
 				_airBorne = true;
 			}
-			float num3 = (Time.time - _jumpStartTime) / JumpDuration;
-			if (num3 >= 1f)
+			float jumpProgress = (Time.time - _jumpStartTime) / JumpDuration;
+			if (jumpProgress >= 1f)
 			{
 				HUD.JumpButton.interactable = false;
-				num3 = 1f;
+				jumpProgress = 1f;
 			}
 			// Maps jump progress 0 to 1 onto 0.8 to 1, so the upward velocity grows while the
 			// button is held, until JumpDuration.
-			num3 = num3 * 0.2f + 0.8f;
-			float num4 = (!_inWater) ? 1f : 0.7f;
-			ApplyVerticalVelocity(GetStateJumpVelocity() * num3 * num4);
+			jumpProgress = jumpProgress * 0.2f + 0.8f;
+			float waterJumpFactor = (!_inWater) ? 1f : 0.7f;
+			ApplyVerticalVelocity(GetStateJumpVelocity() * jumpProgress * waterJumpFactor);
 		}
 		else
 		{
@@ -844,21 +837,20 @@ public class SFGoo : MonoBehaviour
 		{
 			if (_isInvincible)
 			{
-				GameObject[] balls = Balls;
-				foreach (GameObject gameObject in balls)
+				foreach (GameObject ball in Balls)
 				{
-					gameObject.gameObject.layer = 8;
+					ball.layer = 8;
 				}
 			}
-			float num5 = (!_inWater) ? 1f : 0.5f;
-			ApplySmashVelocity(SmashVelocity * num5);
+			float waterSmashFactor = (!_inWater) ? 1f : 0.5f;
+			ApplySmashVelocity(SmashVelocity * waterSmashFactor);
 			_smashing = true;
 		}
 		if (_smashing)
 		{
 			// Smashing ends once 0.5 seconds have passed since the last smash landing and the blob
 			// is no longer falling faster than 7.
-			if ((float)Time.time > _lastSmashTime + 0.5f)
+			if (Time.time > _lastSmashTime + 0.5f)
 			{
 				if (GetAverageVelocity().y > -7f)
 				{
@@ -879,8 +871,7 @@ public class SFGoo : MonoBehaviour
 
 	public void GooJump(Vector2 velocity)
 	{
-		Rigidbody2D[] ballRigs = BallRigs;
-		foreach (Rigidbody2D rigidbody2D in ballRigs)
+		foreach (Rigidbody2D rigidbody2D in BallRigs)
 		{
 			rigidbody2D.velocity = velocity;
 		}
@@ -888,15 +879,15 @@ public class SFGoo : MonoBehaviour
 
 	private float GetAverageAngularVelocity(Vector2 avgVel)
 	{
-		float num = 0f;
+		float sum = 0f;
 		for (int i = 0; i < Balls.Length; i++)
 		{
 			// Converts each ball's velocity relative to the centroid into its own frame. Local x
 			// is the tangent, so the average gives the rolling speed.
 			Vector2 vector = Balls[i].transform.InverseTransformVector(BallRigs[i].velocity - avgVel);
-			num += vector.x;
+			sum += vector.x;
 		}
-		return num / (float)Balls.Length;
+		return sum / Balls.Length;
 	}
 
     private void ApplySmashVelocity(float amount)
@@ -980,24 +971,24 @@ public class SFGoo : MonoBehaviour
 				}
 			}
 		}
-		float num = 0.9f * _runAxis + 0.1f * _facingAxis;
-		float num2 = 0.1f * _runAxis + 0.9f * _facingAxis;
-		num = Mathf.Clamp(num * 2f, -1f, 1f) * 1.3f;
-		num2 = Mathf.Clamp(num2 * 2f, -1f, 1f) * 1.3f;
+		float eyeShift = 0.9f * _runAxis + 0.1f * _facingAxis;
+		float pupilShift = 0.1f * _runAxis + 0.9f * _facingAxis;
+		eyeShift = Mathf.Clamp(eyeShift * 2f, -1f, 1f) * 1.3f;
+		pupilShift = Mathf.Clamp(pupilShift * 2f, -1f, 1f) * 1.3f;
 		float y = GetAverageVelocity().y;
-		float num3 = y * 0.1f;
-		_currentVely += (num3 - _currentVely) * Time.deltaTime * 4f;
-		float num4 = Eyes.transform.position.y - averagePos.y;
-		Eyes.transform.position = averagePos + new Vector3(num * 0.3f, Mathf.Clamp(_currentVely, -0.8f, 0.3f), 0f) + _eyePos;
+		float targetVely = y * 0.1f;
+		_currentVely += (targetVely - _currentVely) * Time.deltaTime * 4f;
+		float eyeHeight = Eyes.transform.position.y - averagePos.y;
+		Eyes.transform.position = averagePos + new Vector3(eyeShift * 0.3f, Mathf.Clamp(_currentVely, -0.8f, 0.3f), 0f) + _eyePos;
 		Eyes.transform.rotation = Quaternion.identity;
-		Eyes.transform.localScale = new Vector3(0.61f, 0.61f - Mathf.Abs(0.3f * num4), 0.61f);
-		Eyeballs[0].transform.localPosition = new Vector3(num2 * 0.1f, Mathf.Clamp(_currentVely, -0.1f, 0.1f), 0f);
-		Eyeballs[1].transform.localPosition = new Vector3(num2 * 0.1f, Mathf.Clamp(_currentVely, -0.1f, 0.1f), 0f);
-		Eye[0].transform.localPosition = new Vector3(-0.4f, num * 0.3f * num4, 0f);
-		Eye[1].transform.localPosition = new Vector3(0.4f, (0f - num) * 0.3f * num4, 0f);
-		float num5 = averagePos.x - Eyes.transform.position.x;
-		Eye[0].transform.localScale = new Vector3(1.7f - num5 / 2f, 1.7f + num5 / 3f, 1.7f);
-		Eye[1].transform.localScale = new Vector3(1.7f + num5 / 2f, 1.7f - num5 / 3f, 1.7f);
+		Eyes.transform.localScale = new Vector3(0.61f, 0.61f - Mathf.Abs(0.3f * eyeHeight), 0.61f);
+		Eyeballs[0].transform.localPosition = new Vector3(pupilShift * 0.1f, Mathf.Clamp(_currentVely, -0.1f, 0.1f), 0f);
+		Eyeballs[1].transform.localPosition = new Vector3(pupilShift * 0.1f, Mathf.Clamp(_currentVely, -0.1f, 0.1f), 0f);
+		Eye[0].transform.localPosition = new Vector3(-0.4f, eyeShift * 0.3f * eyeHeight, 0f);
+		Eye[1].transform.localPosition = new Vector3(0.4f, (0f - eyeShift) * 0.3f * eyeHeight, 0f);
+		float eyeLag = averagePos.x - Eyes.transform.position.x;
+		Eye[0].transform.localScale = new Vector3(1.7f - eyeLag / 2f, 1.7f + eyeLag / 3f, 1.7f);
+		Eye[1].transform.localScale = new Vector3(1.7f + eyeLag / 2f, 1.7f - eyeLag / 3f, 1.7f);
 	}
 
     public void PushBalls(Vector2 dir)
@@ -1016,18 +1007,18 @@ public class SFGoo : MonoBehaviour
 		}
 		for (int j = 0; j < Balls.Length; j++)
 		{
-			int num;
+			int neighbour;
 			if (amount < 0f)
 			{
 				// Each ball is pulled toward a neighbour: the next one for negative amounts and
 				// the previous one for positive, wrapping at the ends.
-				num = ((j != Balls.Length - 1) ? (j + 1) : 0);
+				neighbour = ((j != Balls.Length - 1) ? (j + 1) : 0);
 			}
 			else
 			{
-				num = ((j != 0) ? (j - 1) : (Balls.Length - 1));
+				neighbour = ((j != 0) ? (j - 1) : (Balls.Length - 1));
 			}
-			Vector3 normalized = (Balls[num].transform.position - Balls[j].transform.position).normalized;
+			Vector3 normalized = (Balls[neighbour].transform.position - Balls[j].transform.position).normalized;
 			BallRigs[j].AddForce(normalized * Mathf.Abs(amount) * 0.5f);
 		}
 	}
@@ -1042,22 +1033,22 @@ public class SFGoo : MonoBehaviour
 		{
 			CreateAllSimple();
 		}
-		Renderer component = GetComponent<Renderer>();
-		component.sharedMaterial.color = Blob_Color;
-		component.sharedMaterial.SetColor("_RimColor", Blob_Rim);
+		Renderer blobRenderer = GetComponent<Renderer>();
+		blobRenderer.sharedMaterial.color = Blob_Color;
+		blobRenderer.sharedMaterial.SetColor("_RimColor", Blob_Rim);
 
-        SFTentacle component2 = GetComponentInChildren<SFTentacle>();
-        if (component2 != null)
+        SFTentacle tentacle = GetComponentInChildren<SFTentacle>();
+        if (tentacle != null)
         {
-            component2.LegMaterial1.color = Blob_Color;
-            component2.LegMaterial1.SetColor("_RimColor", Blob_Rim);
-            component2.LegMaterial2.color = Blob_Color;
-            component2.LegMaterial2.SetColor("_RimColor", Blob_Rim);
+            tentacle.LegMaterial1.color = Blob_Color;
+            tentacle.LegMaterial1.SetColor("_RimColor", Blob_Rim);
+            tentacle.LegMaterial2.color = Blob_Color;
+            tentacle.LegMaterial2.SetColor("_RimColor", Blob_Rim);
         }
         for (int i = 0; i < Eyeballs.Length; i++)
 		{
-			SpriteRenderer component3 = Eyeballs[i].GetComponent<SpriteRenderer>();
-			component3.color = (Blob_Color + Blob_Rim + Color.white) / 2f;
+			SpriteRenderer eyeball = Eyeballs[i].GetComponent<SpriteRenderer>();
+			eyeball.color = (Blob_Color + Blob_Rim + Color.white) / 2f;
 		}
 		Color color = (Blob_Rim + Blob_Color) / 2f;
 		BlobParts.SetColor("_TintColor", new Color(color.r, color.g, color.b, 0.5f));
@@ -1073,25 +1064,25 @@ public class SFGoo : MonoBehaviour
 		{
 			return;
 		}
-        Renderer component = GetComponent<Renderer>();
-        component.sharedMaterial.color = inner;
-        component.sharedMaterial.SetColor("_RimColor", rim);
+        Renderer blobRenderer = GetComponent<Renderer>();
+        blobRenderer.sharedMaterial.color = inner;
+        blobRenderer.sharedMaterial.SetColor("_RimColor", rim);
         // Fully opaque uses additive source blending (One), and anything else uses alpha blending.
-        component.sharedMaterial.SetInt("_SourceBlendMode", (transparency == 1f ? (int)UnityEngine.Rendering.BlendMode.One : (int)UnityEngine.Rendering.BlendMode.SrcAlpha));
-        component.sharedMaterial.SetFloat("_Transparency", transparency);
+        blobRenderer.sharedMaterial.SetInt("_SourceBlendMode", (transparency == 1f ? (int)UnityEngine.Rendering.BlendMode.One : (int)UnityEngine.Rendering.BlendMode.SrcAlpha));
+        blobRenderer.sharedMaterial.SetFloat("_Transparency", transparency);
 
         for ( int i = 0; i < Leg_Materials.Length; i++ )
 		{
-			Material obj = Leg_Materials[ i ];
-			obj.color = inner;
-			obj.SetColor( "_RimColor", rim);
+			Material legMaterial = Leg_Materials[ i ];
+			legMaterial.color = inner;
+			legMaterial.SetColor( "_RimColor", rim);
 		}
         for ( int i = 0; i < eyemats.Length; i++ )
 		{
-			Material obj = eyemats[ i ];
-			obj.color = inner - new Color( 0, 0, 0, 0.5f );
-			obj.SetColor("_Color", inner);
-			obj.SetColor( "_RimColor", rim);
+			Material eyeMaterial = eyemats[ i ];
+			eyeMaterial.color = inner - new Color( 0, 0, 0, 0.5f );
+			eyeMaterial.SetColor("_Color", inner);
+			eyeMaterial.SetColor( "_RimColor", rim);
 		}
 		if (StaticGoo)
 		{
@@ -1106,8 +1097,8 @@ public class SFGoo : MonoBehaviour
            GooLight.color = rim;
         for (int i = 0; i < Eyeballs.Length; i++)
         {
-            SpriteRenderer obj = Eyeballs[i].GetComponent<SpriteRenderer>();
-            obj.color = (inner + rim + Color.white) / 2f;
+            SpriteRenderer eyeball = Eyeballs[i].GetComponent<SpriteRenderer>();
+            eyeball.color = (inner + rim + Color.white) / 2f;
         }
 		Color color = (rim + inner) / 2f;
 		BlobParts.SetColor("_TintColor", new Color(color.r, color.g, color.b, 0.5f));
@@ -1134,16 +1125,16 @@ public class SFGoo : MonoBehaviour
 		{
 			UnityEngine.Object.DestroyImmediate(components[j]);
 		}
-		float num = 6.28f / (float)NumBalls;
-		float num2 = 0f;
+		float angleStep = 6.28f / NumBalls;
+		float angle = 0f;
 		Balls = new GameObject[NumBalls];
 		BallRigs = new Rigidbody2D[NumBalls];
 		SkinBalls = new GameObject[NumBalls];
 		WheelJoints = new WheelJoint2D[NumBalls];
 		for (int k = 0; k < NumBalls; k++)
 		{
-			float x = Mathf.Cos(num2) * Radius;
-			float y = Mathf.Sin(num2) * Radius;
+			float x = Mathf.Cos(angle) * Radius;
+			float y = Mathf.Sin(angle) * Radius;
 			GameObject gameObject = UnityEngine.Object.Instantiate(BallTemplate);
 			gameObject.name = "Ball#" + (k + 1);
 			gameObject.transform.parent = base.transform;
@@ -1155,19 +1146,17 @@ public class SFGoo : MonoBehaviour
 			Balls[k].tag = "NoSoundColliders";
 			BallRigs[k] = gameObject.GetComponent<Rigidbody2D>();
 			ConfigureStaticGoo(Balls[k], LayerMask.NameToLayer("Dead_Goo"));
-			GameObject gameObject2 = gameObject.GetComponentInChildren<SpriteRenderer>().gameObject;
-			SkinBalls[k] = gameObject2;
+			SkinBalls[k] = gameObject.GetComponentInChildren<SpriteRenderer>().gameObject;
 			WheelJoint2D wheelJoint2D = base.gameObject.AddComponent<WheelJoint2D>();
 			wheelJoint2D.connectedBody = gameObject.GetComponent<Rigidbody2D>();
 			wheelJoint2D.anchor = gameObject.transform.localPosition;
 			JointSuspension2D jointSuspension = new JointSuspension2D();
-			// 57.29578 converts radians to degrees.
-			jointSuspension.angle = 57.29578f * num2;
+			jointSuspension.angle = Mathf.Rad2Deg * angle;
 			jointSuspension.dampingRatio = 0.7f;
 			jointSuspension.frequency = 3f;
 			wheelJoint2D.suspension = jointSuspension;
 			WheelJoints[k] = wheelJoint2D;
-			num2 += num;
+			angle += angleStep;
 		}
 		CheckFakeBalls();
 		CreateGeometry();
@@ -1195,15 +1184,15 @@ public class SFGoo : MonoBehaviour
 		}
 		// 6.28 is used as an approximation of 2π, so the last gap is slightly larger than the
 		// others.
-		float num = 6.28f / (float)NumBalls;
-		float num2 = 0f;
+		float angleStep = 6.28f / NumBalls;
+		float angle = 0f;
 		Balls = new GameObject[NumBalls];
 		BallRigs = new Rigidbody2D[NumBalls];
 		SkinBalls = new GameObject[NumBalls];
 		for (int j = 0; j < NumBalls; j++)
 		{
-			float x = Mathf.Cos(num2) * Radius;
-			float y = Mathf.Sin(num2) * Radius;
+			float x = Mathf.Cos(angle) * Radius;
+			float y = Mathf.Sin(angle) * Radius;
 			GameObject gameObject = UnityEngine.Object.Instantiate(BallTemplate);
 			gameObject.name = "Ball#" + (j + 1);
 			gameObject.tag = "NoSoundColliders";
@@ -1211,7 +1200,7 @@ public class SFGoo : MonoBehaviour
 			gameObject.transform.localPosition = new Vector3(x, y, 0f);
 			// Turns each ball so its right axis is tangent to the ring (angle minus 90 degrees).
 			// CheckInput pushes along transform.right to roll the blob.
-			gameObject.transform.localEulerAngles = new Vector3(0f, 0f, 57.29578f * num2 - 90f);
+			gameObject.transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Rad2Deg * angle - 90f);
 			gameObject.GetComponentInChildren<Rigidbody2D>().drag = 0.2f;
 			SFCollisionNotifier sFCollisionNotifier = gameObject.AddComponent<SFCollisionNotifier>();
 			sFCollisionNotifier.CollisionStayHandler = CollisionStayHandler;
@@ -1220,7 +1209,7 @@ public class SFGoo : MonoBehaviour
 			BallRigs[j] = gameObject.GetComponent<Rigidbody2D>();
 			SkinBalls[j] = gameObject;
 			ConfigureStaticGoo(Balls[j], LayerMask.NameToLayer("Dead_Goo"));
-			num2 += num;
+			angle += angleStep;
 		}
 	}
 
@@ -1236,21 +1225,20 @@ public class SFGoo : MonoBehaviour
         }
 		go.layer = layerNumber;
 		go.transform.localScale = new Vector3(1f, 1f, 1f);
-		Rigidbody2D component = go.GetComponent<Rigidbody2D>();
-		if (component != null)
+		Rigidbody2D body = go.GetComponent<Rigidbody2D>();
+		if (body != null)
 		{
-			component.isKinematic = true;
+			body.isKinematic = true;
 		}
 		SkinnedMeshRenderer skinnedMeshRenderer = GetComponent<SkinnedMeshRenderer>();
-		Transform[] componentsInChildren = go.GetComponentsInChildren<Transform>(true);
-		foreach (Transform transform in componentsInChildren)
+		foreach (Transform child in go.GetComponentsInChildren<Transform>(true))
 		{
-			transform.gameObject.layer = layerNumber;
-			MeshRenderer componentInChildren = transform.gameObject.GetComponentInChildren<MeshRenderer>();
-			if (componentInChildren != null)
+			child.gameObject.layer = layerNumber;
+			MeshRenderer childRenderer = child.gameObject.GetComponentInChildren<MeshRenderer>();
+			if (childRenderer != null)
 			{
-				componentInChildren.sortingLayerName = skinnedMeshRenderer.sortingLayerName;
-				componentInChildren.sortingOrder += skinnedMeshRenderer.sortingOrder + 1;
+				childRenderer.sortingLayerName = skinnedMeshRenderer.sortingLayerName;
+				childRenderer.sortingOrder += skinnedMeshRenderer.sortingOrder + 1;
 			}
 		}
 		go.SetActive(ShowLegs);
@@ -1276,13 +1264,11 @@ public class SFGoo : MonoBehaviour
 			return;
 		}
 		_isCrouched = value;
-		SpringJoint2D[] membraneJoints = MembraneJoints;
-		foreach (SpringJoint2D springJoint2D in membraneJoints)
+		foreach (SpringJoint2D springJoint2D in MembraneJoints)
 		{
 			springJoint2D.frequency = (_isCrouched ? 20f : MembraneFrequency);
 		}
-		WheelJoint2D[] wheelJoints = WheelJoints;
-		foreach (WheelJoint2D wheelJoint2D in wheelJoints)
+		foreach (WheelJoint2D wheelJoint2D in WheelJoints)
 		{
 			wheelJoint2D.enabled = !_isCrouched;
 		}
@@ -1317,10 +1303,10 @@ public class SFGoo : MonoBehaviour
 	{
 		for (int i = 0; i < NumBalls; i++)
 		{
-			int num = ((i != NumBalls - 1) ? (i + 1) : 0);
-			Vector3 vector = Balls[num].transform.position - Balls[i].transform.position;
+			int next = ((i != NumBalls - 1) ? (i + 1) : 0);
+			Vector3 vector = Balls[next].transform.position - Balls[i].transform.position;
 			SpringJoint2D springJoint2D = Balls[i].AddComponent<SpringJoint2D>();
-			springJoint2D.connectedBody = Balls[num].GetComponent<Rigidbody2D>();
+			springJoint2D.connectedBody = Balls[next].GetComponent<Rigidbody2D>();
 			springJoint2D.distance = vector.magnitude;
 			springJoint2D.frequency = 20f;
 		}
@@ -1329,7 +1315,7 @@ public class SFGoo : MonoBehaviour
 	private void CreateComplexMembrane()
 	{
 		List<SpringJoint2D> list = new List<SpringJoint2D>();
-		float num = 0f;
+		float anchorOffset = 0f;
 		// Keeps the extent of the last active collider on the first ball, and uses it as the
 		// anchor offset for every membrane spring.
 		Collider2D[] componentsInChildren = Balls[0].GetComponentsInChildren<Collider2D>();
@@ -1337,28 +1323,28 @@ public class SFGoo : MonoBehaviour
 		{
 			if (componentsInChildren[i].isActiveAndEnabled)
 			{
-				num = Mathf.Max(componentsInChildren[i].bounds.extents.x, componentsInChildren[i].bounds.extents.y);
+				anchorOffset = Mathf.Max(componentsInChildren[i].bounds.extents.x, componentsInChildren[i].bounds.extents.y);
 			}
 		}
 		for (int j = 0; j < NumBalls; j++)
 		{
-			int num2 = ((j != NumBalls - 1) ? (j + 1) : 0);
-			Vector3 normalized = (Balls[num2].transform.position - Balls[j].transform.position).normalized;
+			int next = ((j != NumBalls - 1) ? (j + 1) : 0);
+			Vector3 normalized = (Balls[next].transform.position - Balls[j].transform.position).normalized;
 			SpringJoint2D springJoint2D = Balls[j].AddComponent<SpringJoint2D>();
-			springJoint2D.anchor = new Vector2(0f - num, 0f);
-			springJoint2D.connectedBody = Balls[num2].GetComponent<Rigidbody2D>();
-			springJoint2D.connectedAnchor = new Vector2(num, 0f);
+			springJoint2D.anchor = new Vector2(0f - anchorOffset, 0f);
+			springJoint2D.connectedBody = Balls[next].GetComponent<Rigidbody2D>();
+			springJoint2D.connectedAnchor = new Vector2(anchorOffset, 0f);
 			// Rest length is measured from the current world positions of the anchors, so the ring
 			// must already be placed when this runs.
-			springJoint2D.distance = ComputeAnchorDistance(Balls[j], springJoint2D.anchor, Balls[num2], springJoint2D.connectedAnchor);
+			springJoint2D.distance = ComputeAnchorDistance(Balls[j], springJoint2D.anchor, Balls[next], springJoint2D.connectedAnchor);
 			springJoint2D.frequency = MembraneFrequency;
 			springJoint2D.dampingRatio = 0.5f;
 			list.Add(springJoint2D);
 			springJoint2D = Balls[j].AddComponent<SpringJoint2D>();
-			springJoint2D.anchor = new Vector2(0f, num);
-			springJoint2D.connectedBody = Balls[num2].GetComponent<Rigidbody2D>();
-			springJoint2D.connectedAnchor = new Vector2(0f, num);
-			springJoint2D.distance = ComputeAnchorDistance(Balls[j], springJoint2D.anchor, Balls[num2], springJoint2D.connectedAnchor);
+			springJoint2D.anchor = new Vector2(0f, anchorOffset);
+			springJoint2D.connectedBody = Balls[next].GetComponent<Rigidbody2D>();
+			springJoint2D.connectedAnchor = new Vector2(0f, anchorOffset);
+			springJoint2D.distance = ComputeAnchorDistance(Balls[j], springJoint2D.anchor, Balls[next], springJoint2D.connectedAnchor);
 			springJoint2D.frequency = MembraneFrequency;
 			springJoint2D.dampingRatio = 0.5f;
 			list.Add(springJoint2D);
@@ -1427,13 +1413,11 @@ public class SFGoo : MonoBehaviour
 			_spawnDeathBlobCount = 6;
 			GetComponent<Renderer>().enabled = false;
 			Eyes.SetActive(false);
-			WheelJoint2D[] wheelJoints = WheelJoints;
-			foreach (WheelJoint2D wheelJoint2D in wheelJoints)
+			foreach (WheelJoint2D wheelJoint2D in WheelJoints)
 			{
 				wheelJoint2D.enabled = false;
 			}
-			SpringJoint2D[] membraneJoints = MembraneJoints;
-			foreach (SpringJoint2D springJoint2D in membraneJoints)
+			foreach (SpringJoint2D springJoint2D in MembraneJoints)
 			{
 				springJoint2D.enabled = false;
 				springJoint2D.gameObject.GetComponentInChildren<Renderer>().enabled = false;
@@ -1455,9 +1439,9 @@ public class SFGoo : MonoBehaviour
 
 	private void SpawnOneDeathBlob()
 	{
-		Transform transform = UnityEngine.Object.Instantiate(pref_deadgoo, Eyes.transform.position + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), 0f), pref_deadgoo.rotation) as Transform;
-		transform.SetParent(base.transform.parent);
-		transform.GetComponent<Rigidbody2D>().velocity = new Vector2(UnityEngine.Random.Range(-4f, 4f), UnityEngine.Random.Range(-4f, 4f));
+		Transform deadBlob = UnityEngine.Object.Instantiate(pref_deadgoo, Eyes.transform.position + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f), 0f), pref_deadgoo.rotation) as Transform;
+		deadBlob.SetParent(base.transform.parent);
+		deadBlob.GetComponent<Rigidbody2D>().velocity = new Vector2(UnityEngine.Random.Range(-4f, 4f), UnityEngine.Random.Range(-4f, 4f));
 	}
 
 	public bool Injure()
@@ -1479,10 +1463,10 @@ public class SFGoo : MonoBehaviour
 		Health--;
 		// Health has already been decremented, so it now indexes the heart that was just lost.
 		HUD.Hearts[Health].sprite = HUD.HeartOff;
-		SFHUD component = HUD.GetComponent<SFHUD>();
-		component.show_hearts = true;
-		component.hearts_time = Time.time;
-		component.anim.SetTrigger("hearts");
+		SFHUD hud = HUD.GetComponent<SFHUD>();
+		hud.show_hearts = true;
+		hud.hearts_time = Time.time;
+		hud.anim.SetTrigger("hearts");
 
 		_audioSource.PlayOneShot(DamageClip);
 		if (Health == 0)
@@ -1501,10 +1485,9 @@ public class SFGoo : MonoBehaviour
 		// The balls move to layer 15 for the invincibility window, and the original layer is
 		// restored when the animator reaches 1.
 		int prevLayer = Balls[0].layer;
-		GameObject[] balls = Balls;
-		foreach (GameObject gameObject in balls)
+		foreach (GameObject ball in Balls)
 		{
-			gameObject.gameObject.layer = 15;
+			ball.layer = 15;
 		}
 		int lastRes = 0;
 		SFTimerManager.GetInstance().AddAnimator(0f, 1f, 2.5f, delegate(float val)
@@ -1513,27 +1496,26 @@ public class SFGoo : MonoBehaviour
 			{
 				return;
 			}
-			Color result = Blob_Color;
-			Color result2 = Blob_Rim;
+			Color blobColor = Blob_Color;
+			Color rimColor = Blob_Rim;
 			// Toggles between 0.7 and 0.4 alpha about 60 times over the 2.5 seconds, and only
 			// calls ChangeColor when the parity changes.
-			int num = (int)(val * 60f) % 2;
-			if (num != lastRes)
+			int parity = (int)(val * 60f) % 2;
+			if (parity != lastRes)
 			{
-				lastRes = num;
-				Color inner = new Color(result.r, result.g, result.b, (num == 0) ? 0.7f : 0.4f);
-				Color rim = new Color(result2.r, result2.g, result2.b, (num == 0) ? 0.7f : 0.4f);
-				ChangeColor(inner, rim, (num == 0) ? 0.7f : 0.4f);
+				lastRes = parity;
+				Color inner = new Color(blobColor.r, blobColor.g, blobColor.b, (parity == 0) ? 0.7f : 0.4f);
+				Color rim = new Color(rimColor.r, rimColor.g, rimColor.b, (parity == 0) ? 0.7f : 0.4f);
+				ChangeColor(inner, rim, (parity == 0) ? 0.7f : 0.4f);
 			}
 			if (val == 1f)
 			{
 				_isInvincible = false;
-				GameObject[] balls2 = Balls;
-				foreach (GameObject gameObject2 in balls2)
+				foreach (GameObject ball in Balls)
 				{
-					gameObject2.gameObject.layer = prevLayer;
+					ball.layer = prevLayer;
 				}
-				ChangeColor(new Color(result.r, result.g, result.b, blobAlpha), new Color(result2.r, result2.g, result2.b, rimAlpha));
+				ChangeColor(new Color(blobColor.r, blobColor.g, blobColor.b, blobAlpha), new Color(rimColor.r, rimColor.g, rimColor.b, rimAlpha));
 			}
 		}, false, 0f);
 		if (_mount != null)
@@ -1551,7 +1533,7 @@ public class SFGoo : MonoBehaviour
         for (int i = 0; i < collision.contacts.Length; i++)
         {
             // A contact within 0.1 seconds after a smash landing still counts as a smash hit.
-            bool flag = _smashing || (float)Time.time - _lastSmashTime < 0.1f;
+            bool smashHit = _smashing || Time.time - _lastSmashTime < 0.1f;
             var contact = collision.contacts[i];
 
             SFBreakableScripted breakable = contact.collider.gameObject.GetComponent<SFBreakableScripted>();
@@ -1570,12 +1552,12 @@ public class SFGoo : MonoBehaviour
             SFEnemy enemy = contact.collider.gameObject.GetComponentInParent<SFEnemy>();
             if (enemy != null && enemy.enabled)
             {
-                if (flag && !enemy.CanBeKilled && !enemy.InjureGooWhenSmashed)
+                if (smashHit && !enemy.CanBeKilled && !enemy.InjureGooWhenSmashed)
                 {
                     enemy.CantKillGooTime = Time.time + 0.2f;
                     ApplyVerticalVelocity(15f);
                 }
-                if (!flag || !enemy.CanBeKilled)
+                if (!smashHit || !enemy.CanBeKilled)
                 {
                     if (enemy.KillGoo && enemy.CantKillGooTime < Time.time)
                     {
@@ -1591,7 +1573,7 @@ public class SFGoo : MonoBehaviour
                 }
                 // LockDamage blocks repeated hits from the same contact for 0.3 seconds, because
                 // Stay fires every physics step.
-                if (flag && enemy.CanBeKilled && !enemy.LockDamage)
+                if (smashHit && enemy.CanBeKilled && !enemy.LockDamage)
                 {
                     enemy.LockDamage = true;
                     SFTimerManager.GetInstance().AddTimer(0.3f, delegate
@@ -1648,8 +1630,8 @@ public class SFGoo : MonoBehaviour
                 {
                     if (!_inWater)
                     {
-                        SFShaker component = MainCamera.GetComponent<SFShaker>();
-                        component.DoShake();
+                        SFShaker shaker = MainCamera.GetComponent<SFShaker>();
+                        shaker.DoShake();
 
                         _audioSource.PlayOneShot(SmashClip);
                         ImpactParticle.startSpeed = 10f;
@@ -1660,10 +1642,9 @@ public class SFGoo : MonoBehaviour
 
                     if (_isInvincible)
                     {
-                        GameObject[] balls = Balls;
-                        foreach (GameObject gameObject in balls)
+                        foreach (GameObject ball in Balls)
                         {
-                            gameObject.layer = 15;
+                            ball.layer = 15;
                         }
                     }
 
@@ -1746,74 +1727,74 @@ public class SFGoo : MonoBehaviour
 	public void CreateGeometry()
 	{
 		CenterObject.transform.position = GetAveragePos();
-		float num = Radius;
-		num += SkinnedMeshOffset;
+		float radius = Radius;
+		radius += SkinnedMeshOffset;
 		Mesh mesh = new Mesh();
-		List<Transform> list = new List<Transform>();
-		List<Vector3> list2 = new List<Vector3>();
-		List<Vector2> list3 = new List<Vector2>();
-		List<int> list4 = new List<int>();
-		List<BoneWeight> list5 = new List<BoneWeight>();
-		List<Matrix4x4> list6 = new List<Matrix4x4>();
-		List<Vector3> list7 = new List<Vector3>();
-		List<Vector4> list8 = new List<Vector4>();
-		float num2 = 0f;
+		List<Transform> bones = new List<Transform>();
+		List<Vector3> vertices = new List<Vector3>();
+		List<Vector2> uvs = new List<Vector2>();
+		List<int> triangles = new List<int>();
+		List<BoneWeight> boneWeights = new List<BoneWeight>();
+		List<Matrix4x4> bindposes = new List<Matrix4x4>();
+		List<Vector3> normals = new List<Vector3>();
+		List<Vector4> tangents = new List<Vector4>();
+		float angle = 0f;
 		int numBalls = NumBalls;
-		float num3 = 6.28f / (float)numBalls;
-		list2.Add(new Vector3(0f, 0f, 0f));
-		list3.Add(new Vector2(0.5f, 0.5f));
-		list7.Add(new Vector3(0f, 0f, 1f));
-		list8.Add(new Vector4(1f, 0f, 0f, 1f));
+		float angleStep = 6.28f / numBalls;
+		vertices.Add(new Vector3(0f, 0f, 0f));
+		uvs.Add(new Vector2(0.5f, 0.5f));
+		normals.Add(new Vector3(0f, 0f, 1f));
+		tangents.Add(new Vector4(1f, 0f, 0f, 1f));
 		BoneWeight boneWeight = default(BoneWeight);
 		boneWeight.boneIndex0 = 0;
 		boneWeight.weight0 = 1f;
-		list5.Add(boneWeight);
-		list.Add(CenterObject.transform);
+		boneWeights.Add(boneWeight);
+		bones.Add(CenterObject.transform);
 		// The centre bindpose is the product of a transform's inverse and forward matrix. For a
 		// regular transform that is identity, so the centre bone binds at the identity pose.
-		list6.Add(CenterObject.transform.worldToLocalMatrix * CenterObject.transform.localToWorldMatrix);
+		bindposes.Add(CenterObject.transform.worldToLocalMatrix * CenterObject.transform.localToWorldMatrix);
 		for (int i = 0; i < numBalls; i++)
 		{
-			list.Add(SkinBalls[i].transform);
+			bones.Add(SkinBalls[i].transform);
 			// Binds each ball bone against this object's space, because the mesh vertices above
 			// are laid out in local space around the origin.
-			list6.Add(SkinBalls[i].transform.worldToLocalMatrix * base.transform.localToWorldMatrix);
+			bindposes.Add(SkinBalls[i].transform.worldToLocalMatrix * base.transform.localToWorldMatrix);
 			for (int j = 0; j < 2; j++)
 			{
 				// Each ball gets two rim vertices at half of AngleOffset on either side of its
 				// angle. With the default 20 that is -10 and +10 degrees.
-				float num4 = ((j != 0) ? AngleOffset : (0f - AngleOffset)) / 2f;
-				num4 *= (float)Math.PI / 180f;
-				float num5 = Mathf.Cos(num2 + num4) * num;
-				float num6 = Mathf.Sin(num2 + num4) * num;
-				list2.Add(new Vector3(num5, num6, 0f));
-				list3.Add(new Vector2(0.5f * (num5 / num + 1f), 0.5f * (num6 / num + 1f)));
-				list7.Add(new Vector3(0f, 0f, 1f));
-				list8.Add(new Vector4(1f, 0f, 0f, 1f));
+				float offset = ((j != 0) ? AngleOffset : (0f - AngleOffset)) / 2f;
+				offset *= Mathf.Deg2Rad;
+				float x = Mathf.Cos(angle + offset) * radius;
+				float y = Mathf.Sin(angle + offset) * radius;
+				vertices.Add(new Vector3(x, y, 0f));
+				uvs.Add(new Vector2(0.5f * (x / radius + 1f), 0.5f * (y / radius + 1f)));
+				normals.Add(new Vector3(0f, 0f, 1f));
+				tangents.Add(new Vector4(1f, 0f, 0f, 1f));
 				boneWeight = default(BoneWeight);
 				boneWeight.boneIndex0 = i + 1;
 				boneWeight.weight0 = 1f;
-				list5.Add(boneWeight);
+				boneWeights.Add(boneWeight);
 			}
-			num2 += num3;
+			angle += angleStep;
 			// Wraps the last ball to 0 so the final wedge closes the ring. Vertex 0 is the centre,
 			// and ball i owns vertices 2i+1 and 2i+2.
-			int num7 = ((i != numBalls - 1) ? (i + 1) : 0);
-			list4.Add(0);
-			list4.Add(i * 2 + 1);
-			list4.Add(i * 2 + 2);
-			list4.Add(0);
-			list4.Add(num7 * 2 + 1);
-			list4.Add(i * 2 + 2);
+			int next = ((i != numBalls - 1) ? (i + 1) : 0);
+			triangles.Add(0);
+			triangles.Add(i * 2 + 1);
+			triangles.Add(i * 2 + 2);
+			triangles.Add(0);
+			triangles.Add(next * 2 + 1);
+			triangles.Add(i * 2 + 2);
 		}
-		mesh.bindposes = list6.ToArray();
-		mesh.vertices = list2.ToArray();
-		mesh.uv = list3.ToArray();
-		mesh.normals = list7.ToArray();
-		mesh.tangents = list8.ToArray();
+		mesh.bindposes = bindposes.ToArray();
+		mesh.vertices = vertices.ToArray();
+		mesh.uv = uvs.ToArray();
+		mesh.normals = normals.ToArray();
+		mesh.tangents = tangents.ToArray();
 		mesh.subMeshCount = 1;
-		mesh.boneWeights = list5.ToArray();
-		mesh.SetTriangles(list4.ToArray(), 0);
+		mesh.boneWeights = boneWeights.ToArray();
+		mesh.SetTriangles(triangles.ToArray(), 0);
 		mesh.RecalculateBounds();
 		SkinnedMeshRenderer skinnedMeshRenderer = base.gameObject.GetComponent<SkinnedMeshRenderer>();
 		if (skinnedMeshRenderer == null)
@@ -1827,7 +1808,7 @@ public class SFGoo : MonoBehaviour
 			UnityEngine.Object.DestroyImmediate(skinnedMeshRenderer.sharedMesh);
 		}
 		skinnedMeshRenderer.sharedMesh = mesh;
-		skinnedMeshRenderer.bones = list.ToArray();
+		skinnedMeshRenderer.bones = bones.ToArray();
 		skinnedMeshRenderer.updateWhenOffscreen = true;
 		if (GooMaterial != null)
 		{
@@ -1862,23 +1843,23 @@ public class SFGoo : MonoBehaviour
 		}
 		Vector3 averagePos = GetAveragePos();
 		Vector3 position = MainCamera.transform.position;
-		float num = 4f;
-		float num2 = 3f;
-		if (averagePos.x < position.x - num)
+		float maxOffsetX = 4f;
+		float maxOffsetY = 3f;
+		if (averagePos.x < position.x - maxOffsetX)
 		{
-			position.x = averagePos.x + num;
+			position.x = averagePos.x + maxOffsetX;
 		}
-		if (averagePos.x > position.x + num)
+		if (averagePos.x > position.x + maxOffsetX)
 		{
-			position.x = averagePos.x - num;
+			position.x = averagePos.x - maxOffsetX;
 		}
-		if (averagePos.y < position.y - num2)
+		if (averagePos.y < position.y - maxOffsetY)
 		{
-			position.y = averagePos.y + num2;
+			position.y = averagePos.y + maxOffsetY;
 		}
-		if (averagePos.y > position.y + num2)
+		if (averagePos.y > position.y + maxOffsetY)
 		{
-			position.y = averagePos.y - num2;
+			position.y = averagePos.y - maxOffsetY;
 		}
 		MainCamera.transform.position = position;
 	}
@@ -1948,47 +1929,47 @@ public class SFGoo : MonoBehaviour
 		}
 		Debug.Log("Reseting ball...");
 		Vector3 averagePos = GetAveragePos();
-		float num = 0f;
-		float num2 = 6.28f / (float)NumBalls;
+		float angle = 0f;
+		float angleStep = 6.28f / NumBalls;
 		for (int i = 0; i < NumBalls; i++)
 		{
-			float x = Mathf.Cos(num) * Radius;
-			float y = Mathf.Sin(num) * Radius;
+			float x = Mathf.Cos(angle) * Radius;
+			float y = Mathf.Sin(angle) * Radius;
 			Balls[i].transform.position = averagePos + new Vector3(x, y, 0f);
 			// Matches the rotation given in CreateBalls, so each ball's local right stays tangent
 			// to the ring. The rotational push in CheckInput depends on that.
-			Balls[i].transform.localEulerAngles = new Vector3(0f, 0f, 57.29578f * num - 90f);
-			num += num2;
+			Balls[i].transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Rad2Deg * angle - 90f);
+			angle += angleStep;
 		}
 	}
 
 	private void CheckAutoReset()
 	{
-		bool flag = false;
+		bool invalid = false;
 		Vector3 averagePos = GetAveragePos();
-		float num = 0f;
+		float spread = 0f;
 		for (int i = 0; i < Balls.Length; i++)
 		{
-			int num2 = ((i != Balls.Length - 1) ? (i + 1) : 0);
-			Vector3 vector = Balls[num2].transform.position - Balls[i].transform.position;
+			int next = ((i != Balls.Length - 1) ? (i + 1) : 0);
+			Vector3 vector = Balls[next].transform.position - Balls[i].transform.position;
 			Vector3 rhs = averagePos - Balls[i].transform.position;
 			// Rotates the edge to its outward perpendicular. If it points toward the centroid, the
 			// ring has folded over at this edge.
 			vector = new Vector3(vector.y, 0f - vector.x, 0f);
-			float num3 = Mathf.Abs((Balls[num2].transform.position - CenterObject.transform.position).x) + Mathf.Abs((Balls[num2].transform.position - CenterObject.transform.position).y);
-			num += num3;
+			float distance = Mathf.Abs((Balls[next].transform.position - CenterObject.transform.position).x) + Mathf.Abs((Balls[next].transform.position - CenterObject.transform.position).y);
+			spread += distance;
 			if (Vector3.Dot(vector, rhs) > 0f)
 			{
-				flag = true;
+				invalid = true;
 			}
 		}
 		// A sum of Manhattan distances below 7 means the ring has collapsed close to its centre.
 		// With NumBalls 5 that is an average under 1.4 per ball.
-		if (num < 7f)
+		if (spread < 7f)
 		{
-			flag = true;
+			invalid = true;
 		}
-		if (flag)
+		if (invalid)
 		{
 			_invalidFrameCount++;
 		}
@@ -2041,10 +2022,10 @@ public class SFGoo : MonoBehaviour
 		for (int i = 0; i < _tentacles.Length; i++)
 		{
 			SFTentacle sFTentacle = _tentacles[i];
-			Rigidbody2D component = sFTentacle.GetComponent<Rigidbody2D>();
-			if (component != null)
+			Rigidbody2D body = sFTentacle.GetComponent<Rigidbody2D>();
+			if (body != null)
 			{
-				component.constraints = RigidbodyConstraints2D.FreezePositionX;
+				body.constraints = RigidbodyConstraints2D.FreezePositionX;
 			}
 		}
 	}
@@ -2072,10 +2053,10 @@ public class SFGoo : MonoBehaviour
 		{
 			return;
 		}
-		SFHUD component = HUD.GetComponent<SFHUD>();
-		component.show_hearts = true;
-		component.hearts_time = Time.time;
-		component.anim.SetTrigger("hearts");
+		SFHUD hud = HUD.GetComponent<SFHUD>();
+		hud.show_hearts = true;
+		hud.hearts_time = Time.time;
+		hud.anim.SetTrigger("hearts");
 	}
 
 	public void CheckIfInWater()
@@ -2085,10 +2066,9 @@ public class SFGoo : MonoBehaviour
 			return;
 		}
 		bool inWater = true;
-		SFTentacle[] array = _tentacles;
-		foreach (SFTentacle sFTentacle in array)
+		foreach (SFTentacle tentacle in _tentacles)
 		{
-			if (!sFTentacle.InWater)
+			if (!tentacle.InWater)
 			{
 				inWater = false;
 			}
@@ -2133,8 +2113,7 @@ public class SFGoo : MonoBehaviour
 		{
             water_bubbles2.enableEmission = false;
 		}
-		Rigidbody2D[] componentsInChildren = GetComponentsInChildren<Rigidbody2D>();
-		foreach (Rigidbody2D rigidbody2D in componentsInChildren)
+		foreach (Rigidbody2D rigidbody2D in GetComponentsInChildren<Rigidbody2D>())
 		{
 			rigidbody2D.drag = ((!_inWater) ? 0 : 4);
 			rigidbody2D.gravityScale = ((!_inWater) ? 3f : 1.5f);
@@ -2147,10 +2126,9 @@ public class SFGoo : MonoBehaviour
 		{
 			return;
 		}
-		SFTentacle[] array = _tentacles;
-		foreach (SFTentacle sFTentacle in array)
+		foreach (SFTentacle tentacle in _tentacles)
 		{
-			sFTentacle.InWater = false;
+			tentacle.InWater = false;
 		}
 		CheckIfInWater();
 	}
@@ -2161,10 +2139,9 @@ public class SFGoo : MonoBehaviour
 		{
 			return;
 		}
-		SFTentacle[] array = _tentacles;
-		foreach (SFTentacle sFTentacle in array)
+		foreach (SFTentacle tentacle in _tentacles)
 		{
-			sFTentacle.ForceTentacleVisible(true);
+			tentacle.ForceTentacleVisible(true);
 		}
 		SFTimerManager.GetInstance().AddTimer(0.1f, delegate
 		{
@@ -2172,10 +2149,9 @@ public class SFGoo : MonoBehaviour
 			{
 				return;
 			}
-			SFTentacle[] array2 = _tentacles;
-			foreach (SFTentacle sFTentacle2 in array2)
+			foreach (SFTentacle tentacle in _tentacles)
 			{
-				sFTentacle2.ForceTentacleVisible(false);
+				tentacle.ForceTentacleVisible(false);
 			}
 		});
 		Rigidbody2D[] balls = GetComponentsInChildren<Rigidbody2D>();
@@ -2185,19 +2161,18 @@ public class SFGoo : MonoBehaviour
 			{
 				return;
 			}
-			Vector2 vector = GetAveragePos();
-			Rigidbody2D[] array3 = balls;
-			foreach (Rigidbody2D rigidbody2D in array3)
+			Vector2 center = GetAveragePos();
+			foreach (Rigidbody2D rigidbody2D in balls)
 			{
-				Vector3 vector2 = (Vector3)rigidbody2D.position - (Vector3)vector;
-				float num = 15000f;
+				Vector3 offset = rigidbody2D.position - center;
+				float force = 15000f;
 				if (HUD.VirtualPadLeft.axis.y < -0.5f)
 				{
-					num = 4000f;
+					force = 4000f;
 				}
 				// The y component is flipped, so the balls spread sideways and are drawn in
 				// vertically.
-				rigidbody2D.AddForce(new Vector2(vector2.x, 0f - vector2.y) * Time.deltaTime * num);
+				rigidbody2D.AddForce(new Vector2(offset.x, 0f - offset.y) * Time.deltaTime * force);
 			}
 		});
 	}
@@ -2282,8 +2257,8 @@ public class SFGoo : MonoBehaviour
         eyemats[2].SetTexture("_RimTex", _currentSkin.EyesTextures.NormalRimTexture);
         for (int i = 0; i < Eyeballs.Length; i++)
         {
-            SpriteRenderer obj = Eyeballs[i].GetComponent<SpriteRenderer>();
-            obj.sprite = _currentSkin.EyesTextures.EyeBallSprite;
+            SpriteRenderer eyeball = Eyeballs[i].GetComponent<SpriteRenderer>();
+            eyeball.sprite = _currentSkin.EyesTextures.EyeBallSprite;
         }
 
         BlobGlow.material.SetTexture("_MainTex", _currentSkin.GlowTexture);
@@ -2296,8 +2271,7 @@ public class SFGoo : MonoBehaviour
 
         if (_tentacles != null)
         {
-            SFTentacle[] tentacles = _tentacles;
-            foreach (var tentacle in tentacles)
+            foreach (var tentacle in _tentacles)
             {
                 tentacle.UpdateLegMaterial(_currentSkin, StaticGoo);
             }
@@ -2548,16 +2522,16 @@ public class SFGoo : MonoBehaviour
             return;
         }
 
-        SFHUD component = HUD.GetComponent<SFHUD>();
+        SFHUD hud = HUD.GetComponent<SFHUD>();
 
         switch (ability.GetType())
         {
             case SFAbilityTypes.IncreaseMaxHealth:
-                if (component != null)
+                if (hud != null)
                 {
-                    component.anim.SetTrigger("hearts");
-                    component.show_hearts = true;
-                    component.hearts_time = Time.time;
+                    hud.anim.SetTrigger("hearts");
+                    hud.show_hearts = true;
+                    hud.hearts_time = Time.time;
                 }
 
                 UpdateMaxHealth();
