@@ -4,23 +4,23 @@ public class SFSkinEffect : MonoBehaviour {
 
     public UnityEngine.ParticleSystem[] parts;
     public UnityEngine.ParticleSystem[] parts_rim;
-    private SFGoo scr;
+    private SFGoo _goo;
 
     void LateUpdate()
     {
         // The parent goo is looked up lazily; the first frame after the lookup is skipped.
-        if (!scr) { scr = this.transform.GetComponentInParent<SFGoo>(); return; }
+        if (!_goo) { _goo = this.transform.GetComponentInParent<SFGoo>(); return; }
 
         // Particle colours follow the blob colours every frame, so skin changes take effect
         // immediately.
         for (int i = 0; i < parts.Length; i++)
         {
-            parts[i].startColor = scr.Blob_Color;
+            parts[i].startColor = _goo.Blob_Color;
         }
 
         for (int i = 0; i < parts_rim.Length; i++)
         {
-            parts_rim[i].startColor = scr.Blob_Rim;
+            parts_rim[i].startColor = _goo.Blob_Rim;
         }
     }
 }
