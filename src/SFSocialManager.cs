@@ -294,12 +294,12 @@ public class SFSocialManager : MonoBehaviour
 		var canvases = FindObjectsOfType<Canvas>();
 		foreach (var canvas in canvases)
 		{
-			var group = (canvas as Component).gameObject.GetComponent<CanvasGroup>();
+			var group = canvas.gameObject.GetComponent<CanvasGroup>();
 			if (block)
 			{
 				if (group == null)
 				{
-					group = (canvas as Component).gameObject.AddComponent<CanvasGroup>();
+					group = canvas.gameObject.AddComponent<CanvasGroup>();
 					_addedGroups.Add(group);
 
 				}
