@@ -179,9 +179,8 @@ public class SFCyvaFenServer : MonoBehaviour {
     }
 
     // responseHandler can be null
-    public void SendRequest(string name, JSONObject data, UnityEngine.Events.UnityAction<bool, JSONObject, byte[]> responseHandler1) {
+    public void SendRequest(string name, JSONObject data, UnityEngine.Events.UnityAction<bool, JSONObject, byte[]> responseHandler) {
         SFDebug.Log("Cyvafen Server Sending Request : " + name + " data : " + data );
-        var responseHandler = responseHandler1;
         if (!name.Equals("crashreport") && !name.Equals("registeruser") && !_registrationCompleted) {
             AddRegistrationCompletedHandler((bool res) => {
                 if (!res) {
