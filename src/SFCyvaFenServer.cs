@@ -128,9 +128,9 @@ public class SFCyvaFenServer : MonoBehaviour {
             return;
         }
 
-        bool flag = false;
-        obj.GetField(ref flag, "success");
-        if (!flag) {
+        bool registered = false;
+        obj.GetField(ref registered, "success");
+        if (!registered) {
             string message = string.Empty;
             obj.GetField(ref message, "message");
             SFDebug.LogError("offerworld server registration failed success=false message=" + message);
