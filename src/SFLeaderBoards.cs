@@ -114,7 +114,7 @@ public class SFLeaderBoards : MonoBehaviour
         {
             // Turns a 1-based rank into a page index. For example, rank 250 gives page 2, which
             // shows ranks 201 to 300.
-            _currentPage = (int)(Rank - 1) / 100;
+            _currentPage = (Rank - 1) / 100;
         }
 
         // Only that Show posts the score and loads a page.
