@@ -274,13 +274,13 @@ public class SFLeaderBoards : MonoBehaviour
         {
             // Rows are clones of the hidden template. SetParent with false keeps them laid out
             // like the template's siblings.
-            var invitableFriend = Instantiate<SFLeaderBoardEntry>(LeaderBoardEntryTemplate);
+            var entry = Instantiate<SFLeaderBoardEntry>(LeaderBoardEntryTemplate);
 
-            invitableFriend.gameObject.SetActive(true);
+            entry.gameObject.SetActive(true);
 
-            invitableFriend.transform.SetParent(LeaderBoardEntryTemplate.transform.parent, false);
-            Entries.Add(invitableFriend);
-            invitableFriend.SetData(entryData);
+            entry.transform.SetParent(LeaderBoardEntryTemplate.transform.parent, false);
+            Entries.Add(entry);
+            entry.SetData(entryData);
         }
     }
 
