@@ -76,8 +76,7 @@ public class SFRateDialog : MonoBehaviour {
         _rating = togglable.Index + 1;
         for (int i=0; i<StarToggles.Length; i++)
         {
-            var tx = StarToggles[i];
-            tx.GetComponent<Toggle>().isOn = i < _rating;
+            StarToggles[i].GetComponent<Toggle>().isOn = i < _rating;
         }
     }
 
@@ -86,8 +85,7 @@ public class SFRateDialog : MonoBehaviour {
         _difficulty = toggleable.Index + 1;
         for (int i=0; i<SkullToggles.Length; i++)
         {
-            var tx = SkullToggles[i];
-            tx.GetComponent<Toggle>().isOn = i < _difficulty;
+            SkullToggles[i].GetComponent<Toggle>().isOn = i < _difficulty;
         }
     }
     #endregion
