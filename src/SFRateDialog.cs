@@ -55,10 +55,10 @@ public class SFRateDialog : MonoBehaviour {
         obj.AddField("LevelId", _levelInfo.Id);
         obj.AddField("Rating", _rating);
         obj.AddField("Difficulty", _difficulty);
-        SFCyvaFenServer.GetInstance().SendRequest("goolevelrate", obj, (v, opt, res) =>
+        SFCyvaFenServer.GetInstance().SendRequest("goolevelrate", obj, (success, response, data) =>
         {
             var box = FindObjectOfType<SFEditorMessageBox>();
-            if (!v)
+            if (!success)
             {
                 box.ShowMessage(LocalizationEditor.LEManager.GetLocString(LocalizationEditor.LEKeys.editor_txt_failedtoconnect), null);
                 return;
