@@ -109,8 +109,8 @@ public class SFGooSaveGame
 
 			writer.Write (PlayerPrefs.GetInt(SFGooGlobals.GetPrefId ("PIMHasSurvival", levelId),0));
 
-			int has_survival = PlayerPrefs.GetInt (SFGooGlobals.GetPrefId ("PISSurvivalCompleted", levelId), 0);
-			writer.Write (has_survival);
+			int survival = PlayerPrefs.GetInt (SFGooGlobals.GetPrefId ("PISSurvivalCompleted", levelId), 0);
+			writer.Write (survival);
 
 			writer.Write (PlayerPrefs.GetInt(SFGooGlobals.GetPrefId ("PIMHasTimeTrial", levelId),0));
 
@@ -125,7 +125,7 @@ public class SFGooSaveGame
 			if (normal != 0)
 				_numGatesOpen ++;
 
-			if (has_survival != 0)
+			if (survival != 0)
 				_numGatesOpen ++;
 			
 			if (bestTime != 0)
