@@ -110,7 +110,7 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
         // The flag is only set when a platform manager exists, so a later call can still award it.
         if (SFPlatformAchievementsManager.GetInstance() != null && isAllUnlocked)
         {
-            SFPlatformAchievementsManager.GetInstance().IncrementAchievement(SkinsPrefab);
+            SFPlatformAchievementsManager.GetInstance().IncrementAchievement("Skins");
             PlayerPrefs.SetInt("SkinAchievement", 1);
         }
     }
@@ -275,7 +275,7 @@ public class SFSkinManager : SFSingleton<SFSkinManager>
         // CheckAchievement can increment again.
         if (SFPlatformAchievementsManager.GetInstance() != null && isAllUnlocked)
         {
-            SFPlatformAchievementsManager.GetInstance().IncrementAchievement(SkinsPrefab);
+            SFPlatformAchievementsManager.GetInstance().IncrementAchievement("Skins");
         }
 
         // Stored as bool text so RestorePersistence can read it back with bool.TryParse.
