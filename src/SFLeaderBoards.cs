@@ -500,17 +500,17 @@ public class SFLeaderBoards : MonoBehaviour
         // -1 means no cached value. This is what callers receive when the server cannot be
         // reached.
         Rank = -1;
-        var v = Soomla.KeyValueStorage.GetValue("Rank");
-        if (v != null)
+        var storedRank = Soomla.KeyValueStorage.GetValue("Rank");
+        if (storedRank != null)
         {
-            Rank = Convert.ToInt32(v);
+            Rank = Convert.ToInt32(storedRank);
         }
 
         TotalCount = -1;
-        var v2 = Soomla.KeyValueStorage.GetValue("TotalCount");
-        if (v2 != null)
+        var storedTotalCount = Soomla.KeyValueStorage.GetValue("TotalCount");
+        if (storedTotalCount != null)
         {
-            TotalCount = Convert.ToInt32(v2);
+            TotalCount = Convert.ToInt32(storedTotalCount);
         }
 
     }
