@@ -620,11 +620,8 @@ public class SFLeaderBoards : MonoBehaviour
         // same friend count.
         var friendRewards = GetComponentsInChildren<SFLeaderBoardFriendReward>();
 
-        var i = 0;
         foreach (var friendReward in friendRewards)
         {
-            var key = "friend_reward" + i++;
-            
             friendReward.SetNumFriends(numFriends);
         }
     }
