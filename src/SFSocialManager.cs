@@ -270,7 +270,6 @@ public class SFSocialManager : MonoBehaviour
 
 	void PostStory(SFSocialStory story)
 	{
-		var state = GetProviderState(story.Provider);
 		SoomlaProfile.UpdateStory(story.Provider, story.Message, story.Name, story.Caption, story.Description, story.Link, story.PictureUrl, string.Empty, story.StoryReward);
 	}
 
@@ -380,8 +379,7 @@ public class SFSocialManager : MonoBehaviour
 
 	public static bool IsLoggedInTwitter()
 	{
-		bool loggedIn = SoomlaProfile.IsLoggedIn(Provider.TWITTER);
-		return loggedIn;
+		return SoomlaProfile.IsLoggedIn(Provider.TWITTER);
 	}
 
 	public bool IsGooglePlayAuthenticated()
