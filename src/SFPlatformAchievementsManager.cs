@@ -200,15 +200,15 @@ public class SFPlatformAchievementsManager : MonoBehaviour
 
     }
 
-    public void OnUserStatsReceived(UserStatsReceived_t store)
+    public void OnUserStatsReceived(UserStatsReceived_t data)
     {
 
-        if (EResult.k_EResultOK != store.m_eResult)
+        if (EResult.k_EResultOK != data.m_eResult)
         {
             return;
         }
 
-        if ((ulong)m_GameID != store.m_nGameID)
+        if ((ulong)m_GameID != data.m_nGameID)
         {
             return;
         }
