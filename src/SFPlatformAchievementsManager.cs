@@ -39,7 +39,7 @@ public class SFPlatformAchievementsManager : MonoBehaviour
     //on leaderboard found action
     UnityAction<SteamLeaderboard_t> _onLeaderboardFoundAction;
 
-    private CallResult<LeaderboardFindResult_t> _LeaderboardFindResult;
+    private CallResult<LeaderboardFindResult_t> _leaderboardFindResult;
 
     //store a reference to game center platform achievements
     [HideInInspector]
@@ -90,7 +90,7 @@ public class SFPlatformAchievementsManager : MonoBehaviour
 
         m_GameOverlayActivated = Callback<GameOverlayActivated_t>.Create(OnGameOverlayActivated);
 
-        _LeaderboardFindResult = CallResult<LeaderboardFindResult_t>.Create(OnLeaderboardFindResult);
+        _leaderboardFindResult = CallResult<LeaderboardFindResult_t>.Create(OnLeaderboardFindResult);
 
         //we need to request the current stats
         SteamUserStats.RequestCurrentStats();
@@ -266,7 +266,7 @@ public class SFPlatformAchievementsManager : MonoBehaviour
         // One pending score is held. A second PostScore before the lookup returns overwrites the
         // first.
         SteamAPICall_t t = SteamUserStats.FindLeaderboard(leaderBoard.GetPlatformId());
-        _LeaderboardFindResult.Set(t, null);
+        _leaderboardFindResult.Set(t, null);
 
     }
 

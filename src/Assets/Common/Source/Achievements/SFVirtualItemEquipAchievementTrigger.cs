@@ -19,7 +19,7 @@ namespace Assets.Common.Source.Achievements
 		/// <summary>
 		/// List of all the virtual item IDs that have been equippedd already.
 		/// </summary>
-		private readonly List<string> equippedItems = new List<string>();
+		private readonly List<string> _equippedItems = new List<string>();
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="SFVirtualItemEquipAchievementTrigger"/> class.
@@ -64,7 +64,7 @@ namespace Assets.Common.Source.Achievements
 			{
 				// Each tracked item counts only once per trigger, so equipping it again does not
 				// add progress; the list is not cleared by Reset.
-				if (this.equippedItems.Contains(virtualItemId))
+				if (this._equippedItems.Contains(virtualItemId))
 				{
 					continue;
 				}
@@ -75,7 +75,7 @@ namespace Assets.Common.Source.Achievements
 					// equipped.
 					this.IncreaseScore(1);
 					equiped = true;
-					this.equippedItems.Add(virtualItemId);	
+					this._equippedItems.Add(virtualItemId);	
 				}
 			}
 
