@@ -114,7 +114,7 @@ public class SFLeaderBoards : MonoBehaviour
         {
             // Turns a 1-based rank into a page index. For example, rank 250 gives page 2, which
             // shows ranks 201 to 300.
-            _currentPage = (int)(Rank - 1) / 100;
+            _currentPage = (Rank - 1) / 100;
         }
 
         // Only that Show posts the score and loads a page.
@@ -274,13 +274,13 @@ public class SFLeaderBoards : MonoBehaviour
         {
             // Rows are clones of the hidden template. SetParent with false keeps them laid out
             // like the template's siblings.
-            var invitableFriend = Instantiate<SFLeaderBoardEntry>(LeaderBoardEntryTemplate);
+            var entry = Instantiate<SFLeaderBoardEntry>(LeaderBoardEntryTemplate);
 
-            invitableFriend.gameObject.SetActive(true);
+            entry.gameObject.SetActive(true);
 
-            invitableFriend.transform.SetParent(LeaderBoardEntryTemplate.transform.parent, false);
-            Entries.Add(invitableFriend);
-            invitableFriend.SetData(entryData);
+            entry.transform.SetParent(LeaderBoardEntryTemplate.transform.parent, false);
+            Entries.Add(entry);
+            entry.SetData(entryData);
         }
     }
 
@@ -500,17 +500,17 @@ public class SFLeaderBoards : MonoBehaviour
         // -1 means no cached value. This is what callers receive when the server cannot be
         // reached.
         Rank = -1;
-        var v = Soomla.KeyValueStorage.GetValue("Rank");
-        if (v != null)
+        var storedRank = Soomla.KeyValueStorage.GetValue("Rank");
+        if (storedRank != null)
         {
-            Rank = Convert.ToInt32(v);
+            Rank = Convert.ToInt32(storedRank);
         }
 
         TotalCount = -1;
-        var v2 = Soomla.KeyValueStorage.GetValue("TotalCount");
-        if (v2 != null)
+        var storedTotalCount = Soomla.KeyValueStorage.GetValue("TotalCount");
+        if (storedTotalCount != null)
         {
-            TotalCount = Convert.ToInt32(v2);
+            TotalCount = Convert.ToInt32(storedTotalCount);
         }
 
     }
@@ -620,11 +620,8 @@ public class SFLeaderBoards : MonoBehaviour
         // same friend count.
         var friendRewards = GetComponentsInChildren<SFLeaderBoardFriendReward>();
 
-        var i = 0;
         foreach (var friendReward in friendRewards)
         {
-            var key = "friend_reward" + i++;
-            
             friendReward.SetNumFriends(numFriends);
         }
     }

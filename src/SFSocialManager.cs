@@ -270,7 +270,6 @@ public class SFSocialManager : MonoBehaviour
 
 	void PostStory(SFSocialStory story)
 	{
-		var state = GetProviderState(story.Provider);
 		SoomlaProfile.UpdateStory(story.Provider, story.Message, story.Name, story.Caption, story.Description, story.Link, story.PictureUrl, string.Empty, story.StoryReward);
 	}
 
@@ -294,12 +293,12 @@ public class SFSocialManager : MonoBehaviour
 		var canvases = FindObjectsOfType<Canvas>();
 		foreach (var canvas in canvases)
 		{
-			var group = (canvas as Component).gameObject.GetComponent<CanvasGroup>();
+			var group = canvas.gameObject.GetComponent<CanvasGroup>();
 			if (block)
 			{
 				if (group == null)
 				{
-					group = (canvas as Component).gameObject.AddComponent<CanvasGroup>();
+					group = canvas.gameObject.AddComponent<CanvasGroup>();
 					_addedGroups.Add(group);
 
 				}
@@ -380,8 +379,7 @@ public class SFSocialManager : MonoBehaviour
 
 	public static bool IsLoggedInTwitter()
 	{
-		bool loggedIn = SoomlaProfile.IsLoggedIn(Provider.TWITTER);
-		return loggedIn;
+		return SoomlaProfile.IsLoggedIn(Provider.TWITTER);
 	}
 
 	public bool IsGooglePlayAuthenticated()
