@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Sends the game's events, keyed by SFEventTypes (or its int value), to listeners of the
+/// Sends the game's events, keyed by SFEventTypes, to listeners of the
 /// SFCallback delegate types. Listeners are dropped when a scene unloads unless their event was
 /// marked permanent. Removing an absent listener or broadcasting to none does nothing.
 /// </summary>
@@ -28,12 +28,10 @@ public static class SFEventDelegator
         }
     }
 
-    public static void MarkAsPermanent(int id)
+    public static void MarkAsPermanent(SFEventTypes id)
     {
-        _permanent.Add(id);
+        _permanent.Add((int)id);
     }
-
-    public static void MarkAsPermanent(SFEventTypes id) { MarkAsPermanent((int)id); }
 
     private static void Add(int id, Delegate listener)
     {
@@ -67,8 +65,6 @@ public static class SFEventDelegator
         return current as T;
     }
 
-    public static void AddListener(int id, SFCallback.SFCallbackHandler listener) { Add(id, listener); }
-
     public static void AddListener(SFEventTypes id, SFCallback.SFCallbackHandler listener) { Add((int)id, listener); }
     public static void AddListener<T>(SFEventTypes id, SFCallback.SFCallbackHandler<T> listener) { Add((int)id, listener); }
     public static void AddListener<T, U>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U> listener) { Add((int)id, listener); }
@@ -78,15 +74,15 @@ public static class SFEventDelegator
     public static void RemoveListener<T>(SFEventTypes id, SFCallback.SFCallbackHandler<T> listener) { Remove((int)id, listener); }
     public static void RemoveListener<T, U, V, X>(SFEventTypes id, SFCallback.SFCallbackHandler<T, U, V, X> listener) { Remove((int)id, listener); }
 
-    public static void Broadcast(int id)
+    public static void Broadcast(SFEventTypes id)
     {
-        var listener = Get<SFCallback.SFCallbackHandler>(id);
+        var listener = Get<SFCallback.SFCallbackHandler>((int)id);
         if (listener != null) listener();
     }
 
-    public static void Broadcast<T>(int id, T arg1)
+    public static void Broadcast<T>(SFEventTypes id, T arg1)
     {
-        var listener = Get<SFCallback.SFCallbackHandler<T>>(id);
+        var listener = Get<SFCallback.SFCallbackHandler<T>>((int)id);
         if (listener != null) listener(arg1);
     }
 
@@ -95,9 +91,6 @@ public static class SFEventDelegator
         var listener = Get<SFCallback.SFCallbackHandler<T, U>>((int)id);
         if (listener != null) listener(arg1, arg2);
     }
-
-    public static void Broadcast(SFEventTypes id) { Broadcast((int)id); }
-    public static void Broadcast<T>(SFEventTypes id, T arg1) { Broadcast((int)id, arg1); }
 
     public static void Broadcast<T, U, V, X>(SFEventTypes id, T arg1, U arg2, V arg3, X arg4)
     {

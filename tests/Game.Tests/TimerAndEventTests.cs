@@ -63,7 +63,7 @@ public class TimerAndEventTests
         SFCallback.SFCallbackHandler onPermanent = () => permanent++;
         SFEventDelegator.MarkAsPermanent(SFEventTypes.MovementEnded);
         SFEventDelegator.AddListener(SFEventTypes.MovementStarted, () => plain++);
-        SFEventDelegator.AddListener((int)SFEventTypes.MovementEnded, onPermanent);
+        SFEventDelegator.AddListener(SFEventTypes.MovementEnded, onPermanent);
         SFEventDelegator.Broadcast(SFEventTypes.MovementStarted);
         SFEventDelegator.Broadcast(SFEventTypes.MovementEnded);
 
