@@ -190,16 +190,16 @@ public class SFSpline : MonoBehaviour
             DestroyImmediate(go);
         }
 
-        MeshFilter meshFilter0 = gameObject.GetComponent<MeshFilter>();
-        if (meshFilter0 != null)
+        MeshFilter oldMeshFilter = gameObject.GetComponent<MeshFilter>();
+        if (oldMeshFilter != null)
         {
-            DestroyImmediate(meshFilter0);
+            DestroyImmediate(oldMeshFilter);
         }
 
-        MeshRenderer meshRenderer0 = gameObject.GetComponent<MeshRenderer>();
-        if (meshRenderer0 != null)
+        MeshRenderer oldMeshRenderer = gameObject.GetComponent<MeshRenderer>();
+        if (oldMeshRenderer != null)
         {
-            DestroyImmediate(meshRenderer0);
+            DestroyImmediate(oldMeshRenderer);
         }
 
         _triangleCount = 0;
@@ -327,9 +327,9 @@ public class SFSpline : MonoBehaviour
             }
         }
 
-        Vector2[] xxx = pathList.ToArray();
+        Vector2[] points = pathList.ToArray();
 
-        var triangulator = new SFTriangulator(xxx);
+        var triangulator = new SFTriangulator(points);
 
         // The UV shift is the integer part of the scaled bounds centre. Fill UVs stay near the
         // origin while whole-unit tiling stays continuous.
@@ -338,11 +338,11 @@ public class SFSpline : MonoBehaviour
 
         var mesh = new SFSplineMesh();
 
-        for (int k = 0; k < xxx.Length; k++)
+        for (int k = 0; k < points.Length; k++)
         {
             // The fill is pushed to z 0.02, behind the strips drawn at the profile's own depth.
-            mesh.Verts.Add(new Vector3(xxx[k].x, xxx[k].y, 0.02f));
-            Vector3 v = (TransformUv ? transform.TransformPoint(xxx[k]) : (Vector3)(xxx[k]));
+            mesh.Verts.Add(new Vector3(points[k].x, points[k].y, 0.02f));
+            Vector3 v = (TransformUv ? transform.TransformPoint(points[k]) : (Vector3)(points[k]));
             v.x *= FillUScale;
             v.y *= FillVScale;
             v.x -= (int)halfX;
@@ -600,7 +600,7 @@ public class SFSpline : MonoBehaviour
             totalLen += (interval[j + 1].Pos - interval[j].Pos).magnitude;
         }
 
-        float progress2 = 0;
+        float distance = 0;
 
         var revPath = new List<Vector2>();
         var path = new List<Vector2>();
@@ -631,7 +631,7 @@ public class SFSpline : MonoBehaviour
             {
                 float len = (point.Pos - lastPoint.Pos).magnitude;
                 progress += len * uScale * uOffset;
-                progress2 += len;
+                distance += len;
             }
 
             float totalLocalLen = 0;
@@ -641,7 +641,7 @@ public class SFSpline : MonoBehaviour
                 totalLocalLen += (style.Points[k + 1] - style.Points[k]).magnitude;
             }
 
-            float progress3 = 0;
+            float profileDistance = 0;
 
             for (int k = 0; k < style.Points.Length; k++)
             {
@@ -666,7 +666,7 @@ public class SFSpline : MonoBehaviour
                 // distance. The middle strip uses accumulated tiling progress instead.
                 if (type == 0 || type == 2)
                 {
-                    uValue = progress2 / totalLen;
+                    uValue = distance / totalLen;
                 }
 
                 if (type == 0)
@@ -678,11 +678,11 @@ public class SFSpline : MonoBehaviour
                     uValue += style.RightUOffset;
                 }
 
-                mesh.Uvs.Add(new Vector2(uValue, 0 + style.VOffset + (progress3 / totalLocalLen)));
+                mesh.Uvs.Add(new Vector2(uValue, 0 + style.VOffset + (profileDistance / totalLocalLen)));
 
                 if (k != style.Points.Length - 1)
                 {
-                    progress3 += (style.Points[k + 1] - style.Points[k]).magnitude;
+                    profileDistance += (style.Points[k + 1] - style.Points[k]).magnitude;
                 }
 
                 mesh.Colors.Add(Color.white);
@@ -1297,11 +1297,11 @@ public class SFSpline : MonoBehaviour
     
     public void SmoothRenderPoints()
     {
-        bool[] smooth = new bool[RenderPoints.Count];
+        bool[] cornerPoints = new bool[RenderPoints.Count];
 
-        for (int i = 0; i < smooth.Length; i++)
+        for (int i = 0; i < cornerPoints.Length; i++)
         {
-            smooth[i] = false;
+            cornerPoints[i] = false;
         }
 
         for (int i = 0; i < RenderPoints.Count; i++)
@@ -1321,9 +1321,9 @@ public class SFSpline : MonoBehaviour
             // sharp.
             if (Mathf.Abs(dot) < 0.4f)
             {
-                smooth[(i - 1 + smooth.Length) % smooth.Length] = true;
-                smooth[i] = true;
-                smooth[(i + 1) % smooth.Length] = true;
+                cornerPoints[(i - 1 + cornerPoints.Length) % cornerPoints.Length] = true;
+                cornerPoints[i] = true;
+                cornerPoints[(i + 1) % cornerPoints.Length] = true;
             }
         }
 
@@ -1332,7 +1332,7 @@ public class SFSpline : MonoBehaviour
             int prev = i == 0 ? RenderPoints.Count - 1 : i - 1;
             int next = i == RenderPoints.Count - 1 ? 0 : i + 1;
 
-            if (!smooth[i])
+            if (!cornerPoints[i])
             {
                  RenderPoints[i].Pos = 0.3f * RenderPoints[prev].Pos +
                                        0.4f * RenderPoints[i].Pos +
