@@ -316,7 +316,7 @@ public class SFEditorObject : MonoBehaviour
 			GetValueMethod = delegate() { return col.sharedMaterial == gooEditor.SlipperyMaterial;  },
 			SetValueMethod = delegate(object v) 
 			{
-				bool slippery = ((bool)v);
+				bool slippery = (bool)v;
 				// Turning slippery off sets the material to null rather than restoring any earlier
 				// material.
 				col.sharedMaterial = slippery ? gooEditor.SlipperyMaterial : null;
@@ -593,11 +593,11 @@ public class SFEditorObject : MonoBehaviour
 				Color col = (Color)val;
 				MeshRenderer mr = gameObject.GetComponent<MeshRenderer>();
 
-				OriginalColor = (Color)col;
+				OriginalColor = col;
 
 				if(mr != null && mr.material != null)
 				{
-					mr.material.color = (Color)col;
+					mr.material.color = col;
 					SFFogSettings.AddDynamicMaterial(mr.material);
 				}
 			}

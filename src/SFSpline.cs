@@ -576,7 +576,7 @@ public class SFSpline : MonoBehaviour
             Vector3 forPrefab = p0 + alpha * (p1 - p0);
 
             forPrefab = transform.TransformPoint(forPrefab);
-            GameObject spawned = (GameObject) Instantiate(style.SpawnedPrefab, forPrefab, Quaternion.identity);
+            GameObject spawned = Instantiate(style.SpawnedPrefab, forPrefab, Quaternion.identity);
             spawned.transform.SetParent(transform);
             PlacedPrefabs.Add(spawned);
 
@@ -1175,7 +1175,7 @@ public class SFSpline : MonoBehaviour
                     continue;
                 }
 
-                GameObject go = (GameObject)Instantiate(CollectiblePrefab);
+                GameObject go = Instantiate(CollectiblePrefab);
                 go.transform.position = new Vector3(x, y, transform.position.z);
                 _collectibles.Add(go);
                 go.transform.SetParent(transform);
@@ -1217,7 +1217,7 @@ public class SFSpline : MonoBehaviour
             {
                 Vector3 pos = Vector3.Lerp(w0, w1, x/len);
 
-                GameObject go = (GameObject)Instantiate(CollectiblePrefab);
+                GameObject go = Instantiate(CollectiblePrefab);
                 go.transform.position = new Vector3(pos.x, pos.y, transform.position.z);
                 _collectibles.Add(go);
                 go.transform.SetParent(transform);
