@@ -304,12 +304,12 @@ public class SFSelectionGizmo : MonoBehaviour
     public void AddToSelection(Transform obj)
     {
         MeshRenderer rend = obj.GetComponent<MeshRenderer>();
-        SFEditorObject oldEo = obj.GetComponent<SFEditorObject>();
+        SFEditorObject eo = obj.GetComponent<SFEditorObject>();
         if(rend != null)
         {
             // The color is saved before the highlight overwrites it, so ClearSelection can restore
             // it.
-            oldEo.OriginalColor = rend.material.color;
+            eo.OriginalColor = rend.material.color;
             rend.material.SetColor("_Color", new Color(1f, 0f, 1f, 1f));
         }
 
@@ -457,7 +457,6 @@ public class SFSelectionGizmo : MonoBehaviour
 
     public GameObject CreateEditorVariable(SFEditorVariable variable, RectTransform parent = null)
     {
-        SFEditorVariable v = variable;
         GameObject go = null;
 
         if(variable.Type == SFEditorVariableType.Bool)
@@ -469,11 +468,11 @@ public class SFSelectionGizmo : MonoBehaviour
 
             newToggle.gameObject.SetActive(true);
             Text newText = newToggle.transform.FindChild("Text").GetComponent<Text>();
-            newText.text = v.Name;
+            newText.text = variable.Name;
             newToggle.isOn = (bool) variable.GetValueMethod();
             newToggle.onValueChanged.AddListener(delegate(bool val)
             {
-                v.SetValueMethod(val);
+                variable.SetValueMethod(val);
                 SFGooGlobals.Modified = true;
             });
         }
@@ -490,7 +489,7 @@ public class SFSelectionGizmo : MonoBehaviour
             GameObject target = (GameObject)variable.GetValueMethod();
 
             Text newText = newToggle.transform.FindChild("Text").GetComponent<Text>();
-            newText.text = v.Name + "="+ (target != null ? target.name : "None");
+            newText.text = variable.Name + "="+ (target != null ? target.name : "None");
             newToggle.isOn = false;
             EventTrigger trigger = newToggle.gameObject.AddComponent<EventTrigger>();
             EventTrigger.TriggerEvent triggerEvent = new EventTrigger.TriggerEvent();
@@ -507,7 +506,7 @@ public class SFSelectionGizmo : MonoBehaviour
                 else
                 {
                     ReferenceToggle = newToggle;
-                    ReferenceVariable = v;
+                    ReferenceVariable = variable;
                 }
                 SFGooGlobals.Modified = true;
             });
@@ -531,13 +530,13 @@ public class SFSelectionGizmo : MonoBehaviour
             slider.value = val;
             Text name = newVar.transform.GetChild(1).GetComponent<Text>();
             Text numberText = newVar.transform.GetChild(2).GetComponent<Text>();
-            name.text = v.Name;
+            name.text = variable.Name;
             numberText.text = string.Format("{0:N1}", val);
 
             slider.onValueChanged.AddListener(delegate(float newValue)
             {
                 numberText.text = string.Format("{0:N1}", newValue);
-                v.SetValueMethod(newValue);
+                variable.SetValueMethod(newValue);
                 SFGooGlobals.Modified = true;
             });
 
@@ -568,28 +567,27 @@ public class SFSelectionGizmo : MonoBehaviour
             t.gameObject.SetActive(true);
 
             go = t.gameObject;
-            Color color = (Color)v.GetValueMethod();
-            Transform b2 = t.transform.FindChild("ColorButton");
-            Image b = b2.GetComponent<Image>();
-            Button button2 = b2.GetComponent<Button>();
-            b.color = color;
+            Color color = (Color)variable.GetValueMethod();
+            Transform colorButton = t.transform.FindChild("ColorButton");
+            Image colorImage = colorButton.GetComponent<Image>();
+            Button button = colorButton.GetComponent<Button>();
+            colorImage.color = color;
             t.transform.FindChild("NameText").GetComponent<Text>().text = variable.Name;
 
             // The color template may carry listeners in its clone, so they are cleared before this
             // variable's handler is bound.
-            button2.onClick.RemoveAllListeners();
-            button2.onClick.AddListener(delegate
+            button.onClick.RemoveAllListeners();
+            button.onClick.AddListener(delegate
             {
-                Image img = b;
                 // The shared color dialog is rebound on each click, so edits go to the row that
                 // opened it.
                 ColorDialog.ColorChangedAction = delegate(Color newCol)
                 {
-                    img.color = newCol;
-                    v.SetValueMethod(newCol);
+                    colorImage.color = newCol;
+                    variable.SetValueMethod(newCol);
                     SFGooGlobals.Modified = true;
                 };
-                ColorDialog.Show((Color) v.GetValueMethod());
+                ColorDialog.Show((Color) variable.GetValueMethod());
             });
         }
 
@@ -602,7 +600,7 @@ public class SFSelectionGizmo : MonoBehaviour
 
             newToggle.gameObject.SetActive(true);
             Text newText = newToggle.transform.FindChild("Text").GetComponent<Text>();
-            newText.text = v.Name;
+            newText.text = variable.Name;
             newToggle.isOn = false;
 
 
@@ -636,10 +634,10 @@ public class SFSelectionGizmo : MonoBehaviour
         MaterialSelector.gameObject.SetActive(false);
         foreach(Transform t in _selection)
         {
-            SFSpline eo = t.GetComponent<SFSpline>();
-            if(eo == null) continue;
+            SFSpline spline = t.GetComponent<SFSpline>();
+            if(spline == null) continue;
             // A fill material not in the selector's list falls back to index 0.
-            int materialInd = System.Array.IndexOf(MaterialSelector.Materials, eo.FillMaterial);
+            int materialInd = System.Array.IndexOf(MaterialSelector.Materials, spline.FillMaterial);
             if(materialInd == -1) materialInd = 0;
             MaterialSelector.gameObject.SetActive(true);
             MaterialSelector.SetSelectedMaterial(materialInd);
