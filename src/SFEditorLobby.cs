@@ -308,15 +308,15 @@ public class SFEditorLobby : MonoBehaviour {
         BinaryReader br = new BinaryReader(fs);
 
         SFEditorLevelInfo tempInfo = new SFEditorLevelInfo();
-        int filePos = tempInfo.Deserialize(br);
+        int fileVersion = tempInfo.Deserialize(br);
         int dataLength = (int) (fs.Length - fs.Position);
         byte[] data = br.ReadBytes(dataLength);
 
         fs.Seek(0, SeekOrigin.Begin);
 
         BinaryWriter bw = new BinaryWriter(fs);
-        // filePos is passed on so Serialize can match the layout of the old header.
-        levelInfo.Serialize(bw, filePos);
+        // fileVersion is passed on so Serialize can match the layout of the old header.
+        levelInfo.Serialize(bw, fileVersion);
         bw.Write(data);
         fs.SetLength(fs.Position);
 
@@ -442,9 +442,9 @@ public class SFEditorLobby : MonoBehaviour {
         obj.AddField("ThumbnailData", Convert.ToBase64String(thumbnailTemp));
 
         SFCyvaFenServer.GetInstance().SendRequest("goolevelupload", obj, delegate(bool v, JSONObject resultObj, byte[] res) {
-            SFEditorMessageBox signal = FindObjectOfType<SFEditorMessageBox>();
+            SFEditorMessageBox messageBox = FindObjectOfType<SFEditorMessageBox>();
             if(!v) {
-                signal.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
+                messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
                 return;
             }
 
@@ -454,12 +454,12 @@ public class SFEditorLobby : MonoBehaviour {
             if(!success) {
                 string reason = string.Empty;
                 resultObj.GetField(ref reason, "reason");
-                signal.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoupload) + reason);
+                messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoupload) + reason);
                 return;
             } else {
                 string message = string.Empty;
                 resultObj.GetField(ref message, "message");
-                signal.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveluploadsuccess) + message);
+                messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveluploadsuccess) + message);
                 // Status 0 marks the level as pending until the next status request, which also
                 // brings up the remove button.
                 _status[levelInfo.Id] = new SFPair<int, string>(0, string.Empty);
@@ -609,8 +609,8 @@ public class SFEditorLobby : MonoBehaviour {
                     Levels.Add(info);
                 }
             } else {
-                SFEditorMessageBox signal = FindObjectOfType<SFEditorMessageBox>();
-                signal.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
+                SFEditorMessageBox messageBox = FindObjectOfType<SFEditorMessageBox>();
+                messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
             }
 
             CreateLevelList();
@@ -652,8 +652,8 @@ public class SFEditorLobby : MonoBehaviour {
                 SetSelectedLevel(_selectedLevel);
             }
 
-            SFEditorMessageBox signal = FindObjectOfType<SFEditorMessageBox>();
-            signal.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveldownloaded));
+            SFEditorMessageBox messageBox = FindObjectOfType<SFEditorMessageBox>();
+            messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveldownloaded));
         });
     }
 
@@ -710,8 +710,8 @@ public class SFEditorLobby : MonoBehaviour {
             // level even if the selection changes.
             string levelId = Levels[_selectedLevel].Id;
             obj.AddField("Id", levelId);
-            SFCyvaFenServer.GetInstance().SendRequest("goolevelremove", obj, delegate(bool res1, JSONObject data, byte[] raw) {
-                if(!res1) {
+            SFCyvaFenServer.GetInstance().SendRequest("goolevelremove", obj, delegate(bool removed, JSONObject data, byte[] raw) {
+                if(!removed) {
                     msgBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
                 } else {
                     msgBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveluploadremoved));
