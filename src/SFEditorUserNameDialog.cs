@@ -21,10 +21,10 @@ public class SFEditorUserNameDialog : MonoBehaviour
     {
         // A stored name only pre-fills the field; an empty one leaves whatever text was already
         // there.
-        string usernname = PlayerPrefs.GetString("UserName", string.Empty);
-        if (!string.IsNullOrEmpty(usernname))
+        string storedName = PlayerPrefs.GetString("UserName", string.Empty);
+        if (!string.IsNullOrEmpty(storedName))
         {
-            UserNameField.text = usernname;
+            UserNameField.text = storedName;
         }
         UiCanvas.gameObject.SetActive(true);
     }
@@ -45,10 +45,10 @@ public class SFEditorUserNameDialog : MonoBehaviour
 
         if (!ValidateUserName(UserNameField.text))
         {
-            SFEditorMessageBox MessageBox = FindObjectOfType<SFEditorMessageBox>();
-            if (MessageBox != null)
+            SFEditorMessageBox messageBox = FindObjectOfType<SFEditorMessageBox>();
+            if (messageBox != null)
             {
-                MessageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_usernameshort));
+                messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_usernameshort));
             }
             if (OnNameChangedAction != null)
             {
@@ -63,11 +63,11 @@ public class SFEditorUserNameDialog : MonoBehaviour
         data.AddField("UserName", userName);
         SFCyvaFenServer.GetInstance().SendRequest("goolevelupdateusername", data, (bool result, JSONObject obj, byte[] d) =>
         {
-            SFEditorMessageBox MessageBox1 = FindObjectOfType<SFEditorMessageBox>();
+            SFEditorMessageBox messageBox = FindObjectOfType<SFEditorMessageBox>();
             if (!result)
             {
                 // Unlike the validation path, this assumes a message box exists in the scene.
-                MessageBox1.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
+                messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
                 if (OnNameChangedAction != null)
                 {
                     OnNameChangedAction(false);
@@ -79,7 +79,7 @@ public class SFEditorUserNameDialog : MonoBehaviour
                 obj.GetField(ref success, "success");
                 if (!success)
                 {
-                    MessageBox1.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_nametaken));
+                    messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_nametaken));
                     if (OnNameChangedAction != null)
                     {
                         OnNameChangedAction(false);
@@ -90,7 +90,7 @@ public class SFEditorUserNameDialog : MonoBehaviour
                     // The name is saved locally only after the server reports success.
                     PlayerPrefs.SetString("UserName", userName);
                     // Success is reported only once the player dismisses the confirmation message.
-                    MessageBox1.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_usernameupdated), (b) =>
+                    messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_usernameupdated), (b) =>
                     {
                         if (OnNameChangedAction != null)
                         {
