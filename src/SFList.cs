@@ -93,11 +93,11 @@ public class SFList : MonoBehaviour
 
 			// Each item's height is taken as the tallest RectTransform in it, the item included,
 			// so expanded children push later items down.
-			float minHeight = 0;
+			float maxHeight = 0;
 
 			foreach (RectTransform rectT in components)
 			{
-				if (rectT.rect.height > minHeight){ minHeight = rectT.rect.height; }
+				if (rectT.rect.height > maxHeight){ maxHeight = rectT.rect.height; }
 			}
 			
 			currentPos -= Spacing;
@@ -105,7 +105,7 @@ public class SFList : MonoBehaviour
 			Vector2 position = item.anchoredPosition;
 			position.y = currentPos + _scrollPosition;
 			item.anchoredPosition = position;
-			currentPos -= minHeight;
+			currentPos -= maxHeight;
 		}
 		
 		if (_rectTransform == null){ return; }

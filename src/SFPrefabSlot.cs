@@ -18,8 +18,7 @@ public class SFPrefabSlot : MonoBehaviour {
     /// </summary>
     void UpdateTransform()
     {
-        var obj = PrefabObject;
-        var renderers = obj.GetComponentsInChildren<SpriteRenderer>();
+        var renderers = PrefabObject.GetComponentsInChildren<SpriteRenderer>();
         // Boxed so that null can mean no bounds yet, because Bounds is a struct.
         object boundsObject = null;
         foreach (var renderer in renderers)
@@ -44,17 +43,17 @@ public class SFPrefabSlot : MonoBehaviour {
             SFDebug.Log("no renderers found for prefab " + PrefabObject.name);
             return;
         }
-        var b1 = (Bounds) boundsObject;
+        var totalBounds = (Bounds) boundsObject;
 
-        obj.transform.SetParent(this.transform, false);
-        obj.transform.localPosition = new Vector3(-b1.center.x, -b1.center.y, 0.0f);
+        PrefabObject.transform.SetParent(this.transform, false);
+        PrefabObject.transform.localPosition = new Vector3(-totalBounds.center.x, -totalBounds.center.y, 0.0f);
 
-        float newScale = 25.0f / Mathf.Max(b1.extents.x, b1.extents.y);
+        float newScale = 25.0f / Mathf.Max(totalBounds.extents.x, totalBounds.extents.y);
         // The scale is skipped when either extent is zero.
-        if (b1.extents.x > 0 && b1.extents.y > 0)
+        if (totalBounds.extents.x > 0 && totalBounds.extents.y > 0)
         {
-            obj.transform.localScale = new Vector3(newScale, newScale, 1);
-            obj.transform.localPosition *= newScale;
+            PrefabObject.transform.localScale = new Vector3(newScale, newScale, 1);
+            PrefabObject.transform.localPosition *= newScale;
         }
     }
     #region Setter

@@ -31,12 +31,12 @@ public class SFRadiusGizmo : MonoBehaviour {
         {
             var angle = Mathf.Deg2Rad * i;
             var off = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0) * (TheLight == null ? Radius : TheLight.range);
-            var center2 = (TheLight == null ? Center : TheLight.transform.position);
-            GL.Vertex(center2 + off);
+            var center = (TheLight == null ? Center : TheLight.transform.position);
+            GL.Vertex(center + off);
             // Inner points are emitted twice so that, in GL.LINES mode, the consecutive points
             // form joined segments in 10-degree steps.
             if (i != 0 && i != 360)
-                GL.Vertex(center2 + off);
+                GL.Vertex(center + off);
         }
         GL.End();
     }
