@@ -105,15 +105,15 @@ public class SFOutlinePainter : MonoBehaviour {
             int closestIndex = -1;
             for (int i = 0; i < spline.RenderPoints.Count; i++)
             {
-                var p1 = spline.transform.TransformPoint(spline.RenderPoints[i].Pos);
-                var p2 = p1 - pos;
-                var p3 = p2.magnitude;
+                var pointPos = spline.transform.TransformPoint(spline.RenderPoints[i].Pos);
+                var offset = pointPos - pos;
+                var distance = offset.magnitude;
                 // Only render points within 1.2 world units of the touch count as hits.
-                if (p3 < 1.2f)
+                if (distance < 1.2f)
                 {
-                    if (closestIndex == -1 || p3 < closest)
+                    if (closestIndex == -1 || distance < closest)
                     {
-                        closest = p3;
+                        closest = distance;
                         closestIndex = i;
                     }
                 }
@@ -140,14 +140,14 @@ public class SFOutlinePainter : MonoBehaviour {
                 int n = _modifiedSpline.RenderPoints.Count;
                 int p1 = _minIndex;
                 int p2 = _curIndex;
-                bool changed = OrderPoints(ref p1, ref p2, n);
+                bool reversed = OrderPoints(ref p1, ref p2, n);
 
                 // p1..p2 may exceed n after the offset in OrderPoints, so the modulo wraps them
                 // back onto the closed loop.
                 for (int i = p1 ; i <= p2; i++)
                 {
                     int j = i % n;
-                    _modifiedSpline.Points[j].SetStyle(_materialIndices[_selectedStyle], !changed);
+                    _modifiedSpline.Points[j].SetStyle(_materialIndices[_selectedStyle], !reversed);
                 }
 
                 _modifiedSpline.BuildMesh(_modifiedSpline.RenderPoints);
@@ -212,18 +212,18 @@ public class SFOutlinePainter : MonoBehaviour {
         int n = _modifiedSpline.RenderPoints.Count;
         int p1 = _minIndex;
         int p2 = _curIndex;
-        bool reverted = OrderPoints(ref p1, ref p2, n);
+        bool reversed = OrderPoints(ref p1, ref p2, n);
 
         GL.Begin(GL.LINES);
         // Red marks a run that goes backwards from the start point; green marks one that goes
         // forwards.
-        GL.Color(reverted ? Color.red : Color.green);
+        GL.Color(reversed ? Color.red : Color.green);
         for (int i = p1; i < p2; i++)
         {
-                Vector3 p3 = _modifiedSpline.transform.TransformPoint(_modifiedSpline.RenderPoints[(i + 0) % n].Pos);
-                Vector3 p4 = _modifiedSpline.transform.TransformPoint(_modifiedSpline.RenderPoints[(i + 1) % n].Pos);
-                GL.Vertex(p3);
-                GL.Vertex(p4);
+                Vector3 start = _modifiedSpline.transform.TransformPoint(_modifiedSpline.RenderPoints[(i + 0) % n].Pos);
+                Vector3 end = _modifiedSpline.transform.TransformPoint(_modifiedSpline.RenderPoints[(i + 1) % n].Pos);
+                GL.Vertex(start);
+                GL.Vertex(end);
         }
         GL.End();
     }
