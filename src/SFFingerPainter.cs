@@ -635,8 +635,7 @@ public class SFFingerPainter : MonoBehaviour
             {
                 // mesh.vertices returns a copy on each access, so this is costly for large meshes.
                 Vector3 worldPos = spline.transform.TransformPoint(mesh.vertices[triangles[i*3+v]]);
-                Vector2 pos = WorldPosToImagePos(worldPos);
-                p[v] = pos;
+                p[v] = WorldPosToImagePos(worldPos);
             }
             RasterizeTriangle(p);
         }
@@ -773,7 +772,7 @@ public class SFFingerPainter : MonoBehaviour
     /// Always assigns a style, taken from the start point of the closest closed-loop source
     /// segment, with no distance limit and no check for empty styles.
     /// </summary>
-    public void TransferStyle2(List<SFSplineRenderPoint> sourceRenderPoints, SFSplinePoint[] sourcePoints, Matrix4x4 w1, List<SFSplineRenderPoint> targetRenderPoints, SFSplinePoint[] targetPoints, Matrix4x4 w2)
+    public void TransferStyleFromNearestSegment(List<SFSplineRenderPoint> sourceRenderPoints, SFSplinePoint[] sourcePoints, Matrix4x4 w1, List<SFSplineRenderPoint> targetRenderPoints, SFSplinePoint[] targetPoints, Matrix4x4 w2)
     {    
         for (int i = 0; i < targetRenderPoints.Count; i++)
         {

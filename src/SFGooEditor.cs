@@ -490,7 +490,7 @@ public class SFGooEditor : MonoBehaviour
             spline.FillMaterial = old.FillMaterial;
             spline.Fill = old.Fill;
             SFSplinePoint[] sourcePoints = old.RenderPoints.Select(p => old.Points[p.Segment]).ToArray();
-            FingerPainter.TransferStyle2(old.RenderPoints, sourcePoints, old.transform.localToWorldMatrix, spline.RenderPoints, spline.Points, go.transform.localToWorldMatrix);
+            FingerPainter.TransferStyleFromNearestSegment(old.RenderPoints, sourcePoints, old.transform.localToWorldMatrix, spline.RenderPoints, spline.Points, go.transform.localToWorldMatrix);
             // The transfer shares the style arrays; each point gets its own so later edits stay local.
             foreach (SFSplinePoint p in spline.Points)
             {
