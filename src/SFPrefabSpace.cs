@@ -107,7 +107,7 @@ public class SFPrefabSpace : MonoBehaviour {
             return false;
         }
     
-        GameObject selectedProp = null;
+        GameObject touchedProp = null;
         foreach (var prefab in Prefabs)
         {
             var edObj = prefab.GetComponent<SFEditorObject>();
@@ -127,23 +127,23 @@ public class SFPrefabSpace : MonoBehaviour {
             }
             if (found)
             {
-                selectedProp = prefab;
+                touchedProp = prefab;
                 break;
             }   
         }
 
         var phase = SFGooEditor.TouchPhase;
-        if (phase == TouchPhase.Began && selectedProp != null)
+        if (phase == TouchPhase.Began && touchedProp != null)
         {
             _startTime = Time.realtimeSinceStartup;
-            _selectedProp = selectedProp;
+            _selectedProp = touchedProp;
         }
 
         // Once the hold passes 0.3 s, the drag starts only if the touch is still on the same prop;
         // either way the pending prop is cleared.
         if (_selectedProp != null && Time.realtimeSinceStartup - _startTime > 0.3f)
         {
-            if (_selectedProp == selectedProp)
+            if (_selectedProp == touchedProp)
             {
                 _dragging = true;
                 if (OnDragStarted != null)
