@@ -28,7 +28,7 @@ public class SFColorDialog : MonoBehaviour
     {
         _original = color;
         float h, s, l;
-        SFHSLConverter.RGB2HSL2(color, out h, out s, out l);
+        SFHSLConverter.RGB2HSLFloat(color, out h, out s, out l);
 
         // Setting the sliders fires their listeners, which must not report the same color back.
         _updating = true;

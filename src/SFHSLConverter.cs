@@ -122,7 +122,7 @@ public class SFHSLConverter
     /// <summary>
     /// Float version using the chroma formula; h wraps into 0 to 1 by Floor, e.g. -1/6 becomes 5/6.
     /// </summary>
-    public static void RGB2HSL2(Color rgb, out float h, out float s, out float l)
+    public static void RGB2HSLFloat(Color rgb, out float h, out float s, out float l)
     {
         float max = Mathf.Max(Mathf.Max(rgb.r, rgb.g), rgb.b);
         float min = Mathf.Min(Mathf.Min(rgb.r, rgb.g), rgb.b);
