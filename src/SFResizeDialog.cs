@@ -13,12 +13,12 @@ public class SFResizeDialog : MonoBehaviour
 
     
 
-    float Percent = 1f;
+    float _scale = 1f;
 
     // Start is called before the first frame update
     void Start()
     {
-        Percent = PlayerPrefs.GetFloat("EditorScale", 1f);
+        _scale = PlayerPrefs.GetFloat("EditorScale", 1f);
         ApplyScale();
     }
    
@@ -29,24 +29,24 @@ public class SFResizeDialog : MonoBehaviour
     {
         if (increase)
         {
-            Percent += 0.05f;
+            _scale += 0.05f;
         }
         else
         {
-            Percent = Mathf.Max(Percent - 0.05f, 0.05f);
+            _scale = Mathf.Max(_scale - 0.05f, 0.05f);
         }
 
         ApplyScale();
 
-        PlayerPrefs.SetFloat("EditorScale", Percent);
+        PlayerPrefs.SetFloat("EditorScale", _scale);
     }
 
     void ApplyScale()
     {
         foreach (var c in CanvasScalers)
-            c.referenceResolution = new Vector2(c.referenceResolution.x, 600f / Percent);
+            c.referenceResolution = new Vector2(c.referenceResolution.x, 600f / _scale);
 
-        SizeText.text = string.Empty + Mathf.Round(Percent * 100) + "%";
+        SizeText.text = string.Empty + Mathf.Round(_scale * 100) + "%";
     }
 
     public void OnOkButtonClicked()
