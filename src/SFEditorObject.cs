@@ -274,15 +274,15 @@ public class SFEditorObject : MonoBehaviour
 
 				// Collision reads as on when any collider is enabled, and as off only when all of
 				// them are disabled.
-				bool e = false;
+				bool anyEnabled = false;
 				foreach(Collider2D col in colliders)
 				{
 					if(col.enabled)
 					{
-						e = true;
+						anyEnabled = true;
 					}
 				}
-				return e; 
+				return anyEnabled; 
 			},
 			SetValueMethod = delegate(object v) 
 			{

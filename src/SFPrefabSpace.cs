@@ -93,10 +93,10 @@ public class SFPrefabSpace : MonoBehaviour {
                     _oldCameraPos = PrefabCamera.transform.position;
                     this.MoveCameraTo(new Vector3(center.x, center.y, -size));
 
-                    foreach (var tx in _prefabCategories)
+                    foreach (var other in _prefabCategories)
                     {
-                        if (tx != ActiveCategory)
-                            tx.gameObject.SetActive(false);
+                        if (other != ActiveCategory)
+                            other.gameObject.SetActive(false);
                     }
 
                     BackButton.gameObject.SetActive(true);

@@ -655,29 +655,29 @@ public class SFSelectionGizmo : MonoBehaviour
         GL.Begin(GL.LINES);
         // Yellow shows that the long-press has armed moving.
         GL.Color(_pressed ? Color.yellow : Color.white);
-        float height = (min.z + max.z) / 2f;
+        float z = (min.z + max.z) / 2f;
 
-        GL.Vertex(new Vector3(min.x, min.y, height));
-        GL.Vertex(new Vector3(max.x, min.y, height));
+        GL.Vertex(new Vector3(min.x, min.y, z));
+        GL.Vertex(new Vector3(max.x, min.y, z));
 
-        GL.Vertex(new Vector3(max.x, min.y, height));
-        GL.Vertex(new Vector3(max.x, max.y, height));
+        GL.Vertex(new Vector3(max.x, min.y, z));
+        GL.Vertex(new Vector3(max.x, max.y, z));
 
-        GL.Vertex(new Vector3(max.x, max.y, height));
-        GL.Vertex(new Vector3(min.x, max.y, height));
+        GL.Vertex(new Vector3(max.x, max.y, z));
+        GL.Vertex(new Vector3(min.x, max.y, z));
 
-        GL.Vertex(new Vector3(min.x, max.y, height));
-        GL.Vertex(new Vector3(min.x, min.y, height));
+        GL.Vertex(new Vector3(min.x, max.y, z));
+        GL.Vertex(new Vector3(min.x, min.y, z));
 
         GL.End();
 
         GL.Begin(GL.TRIANGLE_STRIP);
         // A strip of four vertices fills the box as two triangles.
         GL.Color(_pressed ? new Color(Color.yellow.r, Color.yellow.g, Color.yellow.b, 0.2f) : new Color(0.8f, 0.8f, 0.94f, 0.15f));
-        GL.Vertex(new Vector3(min.x, min.y, height));
-        GL.Vertex(new Vector3(max.x, min.y, height));
-        GL.Vertex(new Vector3(min.x, max.y, height));
-        GL.Vertex(new Vector3(max.x, max.y, height));
+        GL.Vertex(new Vector3(min.x, min.y, z));
+        GL.Vertex(new Vector3(max.x, min.y, z));
+        GL.Vertex(new Vector3(min.x, max.y, z));
+        GL.Vertex(new Vector3(max.x, max.y, z));
 
         GL.End();
     }
