@@ -209,7 +209,7 @@ public class SFEditorLobby : MonoBehaviour {
             } else if(levelInfo.IsRemote) {
                 JSONObject obj = new JSONObject();
                 obj.AddField("Id", levelInfo.Id);
-                SFCyvaFenServer.GetInstance().SendRequest("goolevelthumbnail", obj, delegate(bool v, JSONObject resultObject, byte[] res) {
+                SFCyvaFenServer.GetInstance().SendRequest("goolevelthumbnail", obj, delegate(bool ok, JSONObject resultObject, byte[] raw) {
                     string thumbnailString = string.Empty;
                     // A null reply leaves the thumbnail black, because the color was set before
                     // the request.
@@ -441,9 +441,9 @@ public class SFEditorLobby : MonoBehaviour {
         obj.AddField("LevelData", Convert.ToBase64String(data));
         obj.AddField("ThumbnailData", Convert.ToBase64String(thumbnailTemp));
 
-        SFCyvaFenServer.GetInstance().SendRequest("goolevelupload", obj, delegate(bool v, JSONObject resultObj, byte[] res) {
+        SFCyvaFenServer.GetInstance().SendRequest("goolevelupload", obj, delegate(bool ok, JSONObject resultObj, byte[] raw) {
             SFEditorMessageBox messageBox = FindObjectOfType<SFEditorMessageBox>();
-            if(!v) {
+            if(!ok) {
                 messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
                 return;
             }
@@ -555,7 +555,7 @@ public class SFEditorLobby : MonoBehaviour {
         obj.AddField("authorFilter", SortingDialog.AuthorFilter);
         _allowRemoteRequest = false;
 
-        SFCyvaFenServer.GetInstance().SendRequest("goolevelsget", obj, delegate(bool v, JSONObject resultObject, byte[] res) {
+        SFCyvaFenServer.GetInstance().SendRequest("goolevelsget", obj, delegate(bool ok, JSONObject resultObject, byte[] raw) {
             _allowRemoteRequest = true;
             // The reply is discarded if the user has switched away from the remote tab in the
             // meantime.
@@ -565,7 +565,7 @@ public class SFEditorLobby : MonoBehaviour {
 
             Levels.Clear();
 
-            if(v) {
+            if(ok) {
                 JSONObject levels = resultObject.GetField("gooLevels");
 
                 int totalPages = 0;
@@ -623,9 +623,9 @@ public class SFEditorLobby : MonoBehaviour {
         var levelInfo = Levels[_selectedLevel];
         JSONObject obj = new JSONObject();
         obj.AddField("Id", Levels[_selectedLevel].Id);
-        SFCyvaFenServer.GetInstance().SendRequest("gooLeveldownload", obj, delegate(bool v, JSONObject resultObject, byte[] res) {
+        SFCyvaFenServer.GetInstance().SendRequest("gooLeveldownload", obj, delegate(bool ok, JSONObject resultObject, byte[] raw) {
             bool success = false;
-            if(v) {
+            if(ok) {
                 resultObject.GetField(ref success, "success");
             }
             if(!success) {
@@ -710,8 +710,8 @@ public class SFEditorLobby : MonoBehaviour {
             // level even if the selection changes.
             string levelId = Levels[_selectedLevel].Id;
             obj.AddField("Id", levelId);
-            SFCyvaFenServer.GetInstance().SendRequest("goolevelremove", obj, delegate(bool removed, JSONObject data, byte[] raw) {
-                if(!removed) {
+            SFCyvaFenServer.GetInstance().SendRequest("goolevelremove", obj, delegate(bool ok, JSONObject data, byte[] raw) {
+                if(!ok) {
                     msgBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
                 } else {
                     msgBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveluploadremoved));
