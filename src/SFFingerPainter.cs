@@ -221,13 +221,13 @@ public class SFFingerPainter : MonoBehaviour
             {
                 // Outside the image counts as clear, so a shape touching the border still gets an
                 // edge there.
-                Color col1 = x == 0 ? _clearColor : _texture.GetPixel(x-1, y);
-                Color col2 = _texture.GetPixel(x, y);
-                Color col3 = x == Width-1 ? _clearColor : _texture.GetPixel(x+1, y);
+                Color before = x == 0 ? _clearColor : _texture.GetPixel(x-1, y);
+                Color pixel = _texture.GetPixel(x, y);
+                Color after = x == Width-1 ? _clearColor : _texture.GetPixel(x+1, y);
 
                 // Only the blue channel matters: filled is 1 and clear is 0. Fill pixels next to a
                 // clear pixel on either side are marked.
-                if ((col2.b != col1.b && col2.b > 0) || (col2.b != col3.b && col3.b == 0))
+                if ((pixel.b != before.b && pixel.b > 0) || (pixel.b != after.b && after.b == 0))
                 {          
                     SFPair<int, int> p = new SFPair<int, int>(x, y);
                     outlinePoints.Add(p);
@@ -235,11 +235,11 @@ public class SFFingerPainter : MonoBehaviour
 
                 // The same test runs along columns by swapping the indices, which again assumes
                 // Width equals Height.
-                col1 = (x == 0 ? _clearColor : _texture.GetPixel(y, x - 1));
-                col2 = _texture.GetPixel(y, x);
-                col3 = (x == Width - 1 ? _clearColor : _texture.GetPixel(y, x + 1));
+                before = (x == 0 ? _clearColor : _texture.GetPixel(y, x - 1));
+                pixel = _texture.GetPixel(y, x);
+                after = (x == Width - 1 ? _clearColor : _texture.GetPixel(y, x + 1));
 
-                if ((col2.b != col1.b && col2.b > 0) || (col2.b != col3.b && col3.b == 0))
+                if ((pixel.b != before.b && pixel.b > 0) || (pixel.b != after.b && after.b == 0))
                 {
                     SFPair<int, int> p = new SFPair<int, int>(y, x);
                     outlinePoints.Add(p);
