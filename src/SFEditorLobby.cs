@@ -209,7 +209,7 @@ public class SFEditorLobby : MonoBehaviour {
             } else if(levelInfo.IsRemote) {
                 JSONObject obj = new JSONObject();
                 obj.AddField("Id", levelInfo.Id);
-                SFCyvaFenServer.GetInstance().SendRequest("goolevelthumbnail", obj, delegate(bool v, JSONObject resultObject, byte[] res) {
+                SFCyvaFenServer.GetInstance().SendRequest("goolevelthumbnail", obj, delegate(bool ok, JSONObject resultObject, byte[] raw) {
                     string thumbnailString = string.Empty;
                     // A null reply leaves the thumbnail black, because the color was set before
                     // the request.
@@ -308,15 +308,15 @@ public class SFEditorLobby : MonoBehaviour {
         BinaryReader br = new BinaryReader(fs);
 
         SFEditorLevelInfo tempInfo = new SFEditorLevelInfo();
-        int filePos = tempInfo.Deserialize(br);
+        int fileVersion = tempInfo.Deserialize(br);
         int dataLength = (int) (fs.Length - fs.Position);
         byte[] data = br.ReadBytes(dataLength);
 
         fs.Seek(0, SeekOrigin.Begin);
 
         BinaryWriter bw = new BinaryWriter(fs);
-        // filePos is passed on so Serialize can match the layout of the old header.
-        levelInfo.Serialize(bw, filePos);
+        // fileVersion is passed on so Serialize can match the layout of the old header.
+        levelInfo.Serialize(bw, fileVersion);
         bw.Write(data);
         fs.SetLength(fs.Position);
 
@@ -441,10 +441,10 @@ public class SFEditorLobby : MonoBehaviour {
         obj.AddField("LevelData", Convert.ToBase64String(data));
         obj.AddField("ThumbnailData", Convert.ToBase64String(thumbnailTemp));
 
-        SFCyvaFenServer.GetInstance().SendRequest("goolevelupload", obj, delegate(bool v, JSONObject resultObj, byte[] res) {
-            SFEditorMessageBox signal = FindObjectOfType<SFEditorMessageBox>();
-            if(!v) {
-                signal.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
+        SFCyvaFenServer.GetInstance().SendRequest("goolevelupload", obj, delegate(bool ok, JSONObject resultObj, byte[] raw) {
+            SFEditorMessageBox messageBox = FindObjectOfType<SFEditorMessageBox>();
+            if(!ok) {
+                messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
                 return;
             }
 
@@ -454,12 +454,12 @@ public class SFEditorLobby : MonoBehaviour {
             if(!success) {
                 string reason = string.Empty;
                 resultObj.GetField(ref reason, "reason");
-                signal.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoupload) + reason);
+                messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoupload) + reason);
                 return;
             } else {
                 string message = string.Empty;
                 resultObj.GetField(ref message, "message");
-                signal.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveluploadsuccess) + message);
+                messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveluploadsuccess) + message);
                 // Status 0 marks the level as pending until the next status request, which also
                 // brings up the remove button.
                 _status[levelInfo.Id] = new SFPair<int, string>(0, string.Empty);
@@ -555,7 +555,7 @@ public class SFEditorLobby : MonoBehaviour {
         obj.AddField("authorFilter", SortingDialog.AuthorFilter);
         _allowRemoteRequest = false;
 
-        SFCyvaFenServer.GetInstance().SendRequest("goolevelsget", obj, delegate(bool v, JSONObject resultObject, byte[] res) {
+        SFCyvaFenServer.GetInstance().SendRequest("goolevelsget", obj, delegate(bool ok, JSONObject resultObject, byte[] raw) {
             _allowRemoteRequest = true;
             // The reply is discarded if the user has switched away from the remote tab in the
             // meantime.
@@ -565,7 +565,7 @@ public class SFEditorLobby : MonoBehaviour {
 
             Levels.Clear();
 
-            if(v) {
+            if(ok) {
                 JSONObject levels = resultObject.GetField("gooLevels");
 
                 int totalPages = 0;
@@ -609,8 +609,8 @@ public class SFEditorLobby : MonoBehaviour {
                     Levels.Add(info);
                 }
             } else {
-                SFEditorMessageBox signal = FindObjectOfType<SFEditorMessageBox>();
-                signal.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
+                SFEditorMessageBox messageBox = FindObjectOfType<SFEditorMessageBox>();
+                messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
             }
 
             CreateLevelList();
@@ -623,9 +623,9 @@ public class SFEditorLobby : MonoBehaviour {
         var levelInfo = Levels[_selectedLevel];
         JSONObject obj = new JSONObject();
         obj.AddField("Id", Levels[_selectedLevel].Id);
-        SFCyvaFenServer.GetInstance().SendRequest("gooLeveldownload", obj, delegate(bool v, JSONObject resultObject, byte[] res) {
+        SFCyvaFenServer.GetInstance().SendRequest("gooLeveldownload", obj, delegate(bool ok, JSONObject resultObject, byte[] raw) {
             bool success = false;
-            if(v) {
+            if(ok) {
                 resultObject.GetField(ref success, "success");
             }
             if(!success) {
@@ -652,8 +652,8 @@ public class SFEditorLobby : MonoBehaviour {
                 SetSelectedLevel(_selectedLevel);
             }
 
-            SFEditorMessageBox signal = FindObjectOfType<SFEditorMessageBox>();
-            signal.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveldownloaded));
+            SFEditorMessageBox messageBox = FindObjectOfType<SFEditorMessageBox>();
+            messageBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveldownloaded));
         });
     }
 
@@ -710,8 +710,8 @@ public class SFEditorLobby : MonoBehaviour {
             // level even if the selection changes.
             string levelId = Levels[_selectedLevel].Id;
             obj.AddField("Id", levelId);
-            SFCyvaFenServer.GetInstance().SendRequest("goolevelremove", obj, delegate(bool res1, JSONObject data, byte[] raw) {
-                if(!res1) {
+            SFCyvaFenServer.GetInstance().SendRequest("goolevelremove", obj, delegate(bool ok, JSONObject data, byte[] raw) {
+                if(!ok) {
                     msgBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_failedtoconnect));
                 } else {
                     msgBox.ShowMessage(LEManager.GetLocString(LEKeys.editor_txt_leveluploadremoved));
