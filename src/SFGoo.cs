@@ -1135,21 +1135,21 @@ public class SFGoo : MonoBehaviour
 		{
 			float x = Mathf.Cos(angle) * Radius;
 			float y = Mathf.Sin(angle) * Radius;
-			GameObject gameObject = UnityEngine.Object.Instantiate(BallTemplate);
-			gameObject.name = "Ball#" + (k + 1);
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localPosition = new Vector3(x, y, 0f);
-			SFCollisionNotifier sFCollisionNotifier = gameObject.AddComponent<SFCollisionNotifier>();
-			sFCollisionNotifier.CollisionStayHandler = CollisionStayHandler;
-			sFCollisionNotifier.CollisionEnterHandler = CollisionEnterHandler;
-			Balls[k] = gameObject;
+			GameObject ball = UnityEngine.Object.Instantiate(BallTemplate);
+			ball.name = "Ball#" + (k + 1);
+			ball.transform.parent = base.transform;
+			ball.transform.localPosition = new Vector3(x, y, 0f);
+			SFCollisionNotifier notifier = ball.AddComponent<SFCollisionNotifier>();
+			notifier.CollisionStayHandler = CollisionStayHandler;
+			notifier.CollisionEnterHandler = CollisionEnterHandler;
+			Balls[k] = ball;
 			Balls[k].tag = "NoSoundColliders";
-			BallRigs[k] = gameObject.GetComponent<Rigidbody2D>();
+			BallRigs[k] = ball.GetComponent<Rigidbody2D>();
 			ConfigureStaticGoo(Balls[k], LayerMask.NameToLayer("Dead_Goo"));
-			SkinBalls[k] = gameObject.GetComponentInChildren<SpriteRenderer>().gameObject;
+			SkinBalls[k] = ball.GetComponentInChildren<SpriteRenderer>().gameObject;
 			WheelJoint2D wheelJoint2D = base.gameObject.AddComponent<WheelJoint2D>();
-			wheelJoint2D.connectedBody = gameObject.GetComponent<Rigidbody2D>();
-			wheelJoint2D.anchor = gameObject.transform.localPosition;
+			wheelJoint2D.connectedBody = ball.GetComponent<Rigidbody2D>();
+			wheelJoint2D.anchor = ball.transform.localPosition;
 			JointSuspension2D jointSuspension = new JointSuspension2D();
 			jointSuspension.angle = Mathf.Rad2Deg * angle;
 			jointSuspension.dampingRatio = 0.7f;
@@ -1193,21 +1193,21 @@ public class SFGoo : MonoBehaviour
 		{
 			float x = Mathf.Cos(angle) * Radius;
 			float y = Mathf.Sin(angle) * Radius;
-			GameObject gameObject = UnityEngine.Object.Instantiate(BallTemplate);
-			gameObject.name = "Ball#" + (j + 1);
-			gameObject.tag = "NoSoundColliders";
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localPosition = new Vector3(x, y, 0f);
+			GameObject ball = UnityEngine.Object.Instantiate(BallTemplate);
+			ball.name = "Ball#" + (j + 1);
+			ball.tag = "NoSoundColliders";
+			ball.transform.parent = base.transform;
+			ball.transform.localPosition = new Vector3(x, y, 0f);
 			// Turns each ball so its right axis is tangent to the ring (angle minus 90 degrees).
 			// CheckInput pushes along transform.right to roll the blob.
-			gameObject.transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Rad2Deg * angle - 90f);
-			gameObject.GetComponentInChildren<Rigidbody2D>().drag = 0.2f;
-			SFCollisionNotifier sFCollisionNotifier = gameObject.AddComponent<SFCollisionNotifier>();
-			sFCollisionNotifier.CollisionStayHandler = CollisionStayHandler;
-			sFCollisionNotifier.CollisionEnterHandler = CollisionEnterHandler;
-			Balls[j] = gameObject;
-			BallRigs[j] = gameObject.GetComponent<Rigidbody2D>();
-			SkinBalls[j] = gameObject;
+			ball.transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Rad2Deg * angle - 90f);
+			ball.GetComponentInChildren<Rigidbody2D>().drag = 0.2f;
+			SFCollisionNotifier notifier = ball.AddComponent<SFCollisionNotifier>();
+			notifier.CollisionStayHandler = CollisionStayHandler;
+			notifier.CollisionEnterHandler = CollisionEnterHandler;
+			Balls[j] = ball;
+			BallRigs[j] = ball.GetComponent<Rigidbody2D>();
+			SkinBalls[j] = ball;
 			ConfigureStaticGoo(Balls[j], LayerMask.NameToLayer("Dead_Goo"));
 			angle += angleStep;
 		}
@@ -1252,8 +1252,8 @@ public class SFGoo : MonoBehaviour
 		}
 		for (int i = 0; i < _tentacles.Length; i++)
 		{
-			SFTentacle sFTentacle = _tentacles[i];
-			sFTentacle.ForceTentacleVisible(false);
+			SFTentacle tentacle = _tentacles[i];
+			tentacle.ForceTentacleVisible(false);
 		}
 	}
 
@@ -1282,9 +1282,9 @@ public class SFGoo : MonoBehaviour
 		for (int i = 0; i < NumBalls / 2; i++)
 		{
 			WheelJoint2D wheelJoint2D = Balls[i].AddComponent<WheelJoint2D>();
-			GameObject gameObject = Balls[i + NumBalls / 2];
-			wheelJoint2D.connectedBody = gameObject.GetComponent<Rigidbody2D>();
-			wheelJoint2D.anchor = wheelJoint2D.transform.InverseTransformPoint(gameObject.transform.position);
+			GameObject opposite = Balls[i + NumBalls / 2];
+			wheelJoint2D.connectedBody = opposite.GetComponent<Rigidbody2D>();
+			wheelJoint2D.anchor = wheelJoint2D.transform.InverseTransformPoint(opposite.transform.position);
 			JointSuspension2D suspension = new JointSuspension2D
 			{
 				angle = 90f,
@@ -1318,12 +1318,12 @@ public class SFGoo : MonoBehaviour
 		float anchorOffset = 0f;
 		// Keeps the extent of the last active collider on the first ball, and uses it as the
 		// anchor offset for every membrane spring.
-		Collider2D[] componentsInChildren = Balls[0].GetComponentsInChildren<Collider2D>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Collider2D[] colliders = Balls[0].GetComponentsInChildren<Collider2D>();
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			if (componentsInChildren[i].isActiveAndEnabled)
+			if (colliders[i].isActiveAndEnabled)
 			{
-				anchorOffset = Mathf.Max(componentsInChildren[i].bounds.extents.x, componentsInChildren[i].bounds.extents.y);
+				anchorOffset = Mathf.Max(colliders[i].bounds.extents.x, colliders[i].bounds.extents.y);
 			}
 		}
 		for (int j = 0; j < NumBalls; j++)
@@ -1375,17 +1375,17 @@ public class SFGoo : MonoBehaviour
 		// instead of reloading the scene.
 		SFScreenFader.GetInstance().FadeOut(3f, delegate
 			{
-				SFGooEditor sFGooEditor = FindObjectOfType<SFGooEditor>();
-				if (sFGooEditor != null)
+				SFGooEditor editor = FindObjectOfType<SFGooEditor>();
+				if (editor != null)
 				{
-					sFGooEditor.StopGame(false);
-					sFGooEditor.gameObject.SetActive(true);
-					bool activeSelf = sFGooEditor.EditorLobby.gameObject.activeSelf;
+					editor.StopGame(false);
+					editor.gameObject.SetActive(true);
+					bool activeSelf = editor.EditorLobby.gameObject.activeSelf;
 					if (activeSelf)
 					{
-						sFGooEditor.EditorLobby.gameObject.SetActive(false);
+						editor.EditorLobby.gameObject.SetActive(false);
 					}
-					sFGooEditor.PlayGame(activeSelf, false);
+					editor.PlayGame(activeSelf, false);
                     }
 				else
 				{
@@ -1427,8 +1427,8 @@ public class SFGoo : MonoBehaviour
 		{
 			_audioSource.volume = 0f;
 		}
-		SFCamera sFCamera = FindObjectOfType<SFCamera>();
-		sFCamera.enabled = false;
+		SFCamera gameCamera = FindObjectOfType<SFCamera>();
+		gameCamera.enabled = false;
 
         if (_mount != null)
         {
@@ -2021,8 +2021,8 @@ public class SFGoo : MonoBehaviour
 		}
 		for (int i = 0; i < _tentacles.Length; i++)
 		{
-			SFTentacle sFTentacle = _tentacles[i];
-			Rigidbody2D body = sFTentacle.GetComponent<Rigidbody2D>();
+			SFTentacle tentacle = _tentacles[i];
+			Rigidbody2D body = tentacle.GetComponent<Rigidbody2D>();
 			if (body != null)
 			{
 				body.constraints = RigidbodyConstraints2D.FreezePositionX;
